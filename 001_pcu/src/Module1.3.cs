@@ -1,0 +1,1475 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using pcu;
+using std;
+using _picconitem = pcu.CPCPicconDB._picconitem;
+
+internal partial class Module1
+{
+	internal unsafe static yt* AllocateNodeArray(zl* c, ulong _Count)
+	{
+		void* p;
+		// A zero count yields null without allocating and without calling jyz. Callers must read
+		// null here as an empty block, while null after jyz means the request was refused.
+		if (_Count == 0)
+		{
+			p = null;
+		}
+		else
+		{
+			// 384307168202282325 is the largest count whose byte size still fits in 64 bits:
+			// 384307168202282325 * 48 = 18446744073709551600, and one more element would wrap past
+			// 2^64. Testing the count first keeps the multiplication from wrapping into a small
+			// request.
+			if (384307168202282325 < _Count || (p = @new(_Count * 48uL)) == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (yt*)p;
+	}
+
+	internal unsafe static void ConstructEmptyPair(dh* c, dh* A_0)
+	{
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsEqualToString(ef* _Left, sbyte* _Right)
+	{
+		// The result is true only when gmn reports 0. Any other result from gmn, of either sign,
+		// gives false.
+		if (gmn(_Left, _Right) == 0)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	internal unsafe static ef* PassThroughEfFirst(ef* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static ef* PassThroughEfValue(ef* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static int* PassThroughIntFirst(int* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static Block16I* PassThroughXsArg(Block16I* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void SwapSbytes(sbyte* _Left, sbyte* _Right)
+	{
+		sbyte b = *_Left;
+		*_Left = *_Right;
+		*_Right = b;
+	}
+
+	internal unsafe static Block16I* PassThroughXsValue(Block16I* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void ReleaseXsSlot(yv* c, Block16I* _Ptr)
+	{
+	}
+
+	internal unsafe static _pcuparameters* PassThroughParamsValue(_pcuparameters* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void CopyParametersChecked(za* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			// A null slot skips the copy but still counts as success, so nothing is deleted for
+			// it.
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, h);
+			}
+			// flag becomes true only when gjm returns normally.
+			flag = true;
+		}
+		finally
+		{
+			// If gjm threw, the slot is handed to delete and the exception keeps propagating. Any
+			// change here must keep the flag set after the copy, or a successful copy would be
+			// deleted.
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void CopyParametersCheckedAlt(za* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, h);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static yi** PassThroughYiRef(yi** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void ReleaseYiSlot(zk* c, yi** _Ptr)
+	{
+	}
+
+	internal unsafe static _picconitem* PassThroughPicconItemValue(_picconitem* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static _picconitem* PassThroughPicconItemPtr(_picconitem* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static yq** PassThroughYqRef(yq** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void ReleaseYqSlot(zs* c, yq** _Ptr)
+	{
+	}
+
+	internal unsafe static int* CastXsToInt(Block16I* _Val)
+	{
+		return (int*)_Val;
+	}
+
+	internal unsafe static yt** PassThroughYtRef(yt** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void ReleaseYtSlot(yv* c, yt** _Ptr)
+	{
+	}
+
+	internal unsafe static zg** PassThroughZgRef(zg** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void ReleaseZgSlot(zu* c, zg** _Ptr)
+	{
+	}
+
+	internal unsafe static int* PassThroughIntPtr(int* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void ReleaseIntSlot(zs* c, int* _Ptr)
+	{
+	}
+
+	internal unsafe static void DestroyEfAt(zu* c, ef* _Ptr)
+	{
+		gni(_Ptr, true, 0uL);
+	}
+
+	/// <summary>
+	/// This copies the 8-byte pointer held in h, not the object it points to. Both slots then refer
+	/// to the same yi.
+	/// </summary>
+	internal unsafe static void AssignYiPointerGuarded(zk* c, yi** _Ptr, yi** h)
+	{
+		yi** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignYqPointerGuarded(zs* c, yq** _Ptr, yq** h)
+	{
+		yq** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static _pcuparameters* AllocateParameters(ulong _Count, _pcuparameters* __unnamed001)
+	{
+		void* p;
+		if (_Count == 0)
+		{
+			p = null;
+		}
+		else
+		{
+			// The limit 35474507834056830 is the largest count for 520-byte elements:
+			// 35474507834056830 * 520 = 18446744073709551600. Any larger count would wrap the byte
+			// size.
+			if (35474507834056830 < _Count || (p = @new(_Count * 520uL)) == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (_pcuparameters*)p;
+	}
+
+	internal unsafe static void AssignZgPointerGuarded(zu* c, zg** _Ptr, zg** h)
+	{
+		zg** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignYtPointerGuarded(yv* c, yt** _Ptr, yt** h)
+	{
+		yt** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static yi* AllocateYiArray(ulong _Count, yi* __unnamed001)
+	{
+		void* p;
+		if (_Count == 0)
+		{
+			p = null;
+		}
+		else
+		{
+			// The limit 329406144173384850 is the largest count for 56-byte elements:
+			// 329406144173384850 * 56 = 18446744073709551600.
+			if (329406144173384850 < _Count || (p = @new(_Count * 56uL)) == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (yi*)p;
+	}
+
+	internal unsafe static yq* AllocateYqArray(ulong _Count, yq* __unnamed001)
+	{
+		void* p;
+		if (_Count == 0)
+		{
+			p = null;
+		}
+		else
+		{
+			// The limit 768614336404564650 is the largest count for 24-byte elements:
+			// 768614336404564650 * 24 = 18446744073709551600.
+			if (768614336404564650 < _Count || (p = @new(_Count * 24uL)) == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (yq*)p;
+	}
+
+	internal unsafe static zg* AllocateZgArray(ulong _Count, zg* __unnamed001)
+	{
+		void* p;
+		if (_Count == 0)
+		{
+			p = null;
+		}
+		else
+		{
+			// This uses the same 48-byte limit as AllocateNodeArray, and the test must come before
+			// the multiplication.
+			if (384307168202282325 < _Count || (p = @new(_Count * 48uL)) == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (zg*)p;
+	}
+
+	internal unsafe static yt* AllocateYtArray(ulong _Count, yt* __unnamed001)
+	{
+		void* p;
+		if (_Count == 0)
+		{
+			p = null;
+		}
+		else
+		{
+			if (384307168202282325 < _Count || (p = @new(_Count * 48uL)) == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (yt*)p;
+	}
+
+	internal unsafe static void ConstructNilSentinel(xq* c, _Nil A_0)
+	{
+	}
+
+	internal unsafe static xt* ResetXtObject(xt* c)
+	{
+		hng((zd*)c);
+		return c;
+	}
+
+	internal unsafe static yq* ReadXfPointer(xf* c)
+	{
+		return (yq*)(*(long*)c);
+	}
+
+	internal unsafe static ulong GetMaxCountXk(xk* c)
+	{
+		// This is the same limit AllocateYiArray enforces for 56-byte elements, and the two must
+		// change together.
+		return 329406144173384850uL;
+	}
+
+	internal unsafe static ulong GetMaxCountXp(xp* c)
+	{
+		// This is the same limit AllocateYqArray enforces for 24-byte elements.
+		return 768614336404564650uL;
+	}
+
+	internal unsafe static xb* ResetXbObject(xb* c)
+	{
+		hng((zd*)c);
+		return c;
+	}
+
+	internal unsafe static sbyte* ReadLgPointer(lg* c)
+	{
+		return (sbyte*)(*(long*)c);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool AreDhEqual(dh* c, dh* _Right)
+	{
+		// Only the first 8 bytes are compared, so two dh values are equal when they hold the same
+		// address. The text behind that address is never compared.
+		return *(long*)c == *(long*)_Right;
+	}
+
+	internal unsafe static ulong GetMaxCountZk(zk* c)
+	{
+		return 329406144173384850uL;
+	}
+
+	internal unsafe static ulong GetMaxCountZs(zs* c)
+	{
+		return 768614336404564650uL;
+	}
+
+	internal unsafe static sbyte* ReadDhPointer(dh* c)
+	{
+		return (sbyte*)(*(long*)c);
+	}
+
+	internal unsafe static ulong GetMaxCountZr(zr* _Al)
+	{
+		return 329406144173384850uL;
+	}
+
+	internal unsafe static ulong GetMaxCountZw(zw* _Al)
+	{
+		return 768614336404564650uL;
+	}
+
+	internal unsafe static ulong GetMaxCountZrFromAlloc(zr* c)
+	{
+		return 329406144173384850uL;
+	}
+
+	internal unsafe static ulong GetMaxCountZwFromAlloc(zw* c)
+	{
+		return 768614336404564650uL;
+	}
+
+	internal unsafe static int* PassThroughIntArg(int* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static CBitmap** PassThroughBitmapRef(CBitmap** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static _picconitem* PassThroughPicconItemArg(_picconitem* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static sbyte* PassThroughSbytePtr(sbyte* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void ReleaseXsNode(zl* _Al, Block16I* _Ptr)
+	{
+	}
+
+	internal unsafe static _pcuparameters* PassThroughParamsArg(_pcuparameters* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void CopyParametersGuardedZt(zt* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, c);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static _pcuparameters* PassThroughParamsPtr(_pcuparameters* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void CopyParametersGuardedZtAlt(zt* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, c);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void ReleaseYiNode(zr* _Al, yi** _Ptr)
+	{
+	}
+
+	internal unsafe static _Nonscalar_ptr_iterator_tag MakeEfIteratorTag(ef* A_0, ef* A_1)
+	{
+		return default(_Nonscalar_ptr_iterator_tag);
+	}
+
+	internal unsafe static void ReleaseYqNode(zw* _Al, yq** _Ptr)
+	{
+	}
+
+	internal unsafe static void ReleaseYtNode(zl* _Al, yt** _Ptr)
+	{
+	}
+
+	internal unsafe static _pcuparameters* CopyParametersRange(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, za* _Al)
+	{
+		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
+		return hqn(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+	}
+
+	internal unsafe static void ReleaseZgNode(zy* _Al, zg** _Ptr)
+	{
+	}
+
+	internal unsafe static void ReleaseIntNode(zw* _Al, int* _Ptr)
+	{
+	}
+
+	internal unsafe static _Nonscalar_ptr_iterator_tag MakeParamsIteratorTag(_pcuparameters* A_0, _pcuparameters* A_1)
+	{
+		return default(_Nonscalar_ptr_iterator_tag);
+	}
+
+	internal unsafe static void DestroyEfNode(zy* _Al, ef* _Ptr)
+	{
+		gni(_Ptr, true, 0uL);
+	}
+
+	internal unsafe static yi** PassThroughYiArg(yi** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void AssignYiNodeGuarded(zr* _Al, yi** _Ptr, yi** c)
+	{
+		yi** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)c;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static yq** PassThroughYqArg(yq** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void AssignYqNodeGuarded(zw* _Al, yq** _Ptr, yq** c)
+	{
+		yq** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)c;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static zg** PassThroughZgArg(zg** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void AssignZgNodeGuarded(zy* _Al, zg** _Ptr, zg** c)
+	{
+		zg** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)c;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static yt** PassThroughYtArg(yt** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void AssignYtNodeGuarded(zl* _Al, yt** _Ptr, yt** c)
+	{
+		yt** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)c;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static ulong GetMaxCountXq(xq* c)
+	{
+		// This is the same limit the 48-byte allocators enforce, and it must match them if that
+		// size changes.
+		return 384307168202282325uL;
+	}
+
+	internal unsafe static void AssignParametersGuarded(zt* c, _pcuparameters* _Ptr, _pcuparameters* _Val)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, _Val);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static xf* CopyXcToXf(xc* c, xf* h)
+	{
+		*(long*)h = *(long*)c;
+		return h;
+	}
+
+	internal unsafe static ulong GetMaxCountYv(yv* c)
+	{
+		return 384307168202282325uL;
+	}
+
+	internal unsafe static ulong GetMaxCountZl(zl* _Al)
+	{
+		return 384307168202282325uL;
+	}
+
+	internal unsafe static ulong GetMaxCountZlFromAlloc(zl* c)
+	{
+		return 384307168202282325uL;
+	}
+
+	/// <summary>
+	/// This follows the same guard as the parameter copies, with gzn doing the copy. Only a throw
+	/// from gzn leads to delete.
+	/// </summary>
+	internal unsafe static void AssignPicconItemGuarded(zk* c, _picconitem* _Ptr, _picconitem* h)
+	{
+		_picconitem* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gzn(_Ptr, h);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignIntGuarded(zs* c, int* _Ptr, int* h)
+	{
+		int* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*_Ptr = *h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static yt* ConstructXsNode(xq* c, _Nil __unnamed000, Block16I* _Val)
+	{
+		return hqk((yg*)c, _Val);
+	}
+
+	internal unsafe static xt* PassThroughXtArg(xt* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static bool* PassThroughBoolPtr(bool* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static xt* PassThroughXtPtr(xt* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void ReleaseXsBlock(zl* c, Block16I* _Ptr)
+	{
+	}
+
+	internal unsafe static void CopyParametersGuardedSlot(zt* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, h);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void ReleaseYiBlock(zr* c, yi** _Ptr)
+	{
+	}
+
+	internal unsafe static void DestroyEfBlock(zm* c, ef* _Ptr)
+	{
+		gni(_Ptr, true, 0uL);
+	}
+
+	internal unsafe static void ReleaseYqBlock(zw* c, yq** _Ptr)
+	{
+	}
+
+	internal unsafe static void ReleaseYtBlock(zl* c, yt** _Ptr)
+	{
+	}
+
+	internal unsafe static _pcuparameters* PassThroughParamsSrc(_pcuparameters* _Src)
+	{
+		return _Src;
+	}
+
+	internal unsafe static _pcuparameters* CopyParametersRangeAlt(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, za* _Al)
+	{
+		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
+		return hqn(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+	}
+
+	/// <summary>
+	/// Only the address is stored, and the 520-byte parameter block is not copied.
+	/// </summary>
+	internal unsafe static _pcuparameters** AssignParamsPointer(_pcuparameters** _Dest, _pcuparameters* _Src)
+	{
+		*(long*)_Dest = (long)_Src;
+		return _Dest;
+	}
+
+	internal unsafe static void ReleaseZgBlock(zy* c, zg** _Ptr)
+	{
+	}
+
+	internal unsafe static void ReleaseIntBlock(zw* c, int* _Ptr)
+	{
+	}
+
+	internal unsafe static void DestroyParameters(za* c, _pcuparameters* _Ptr)
+	{
+		gjj(_Ptr);
+	}
+
+	internal unsafe static void DestroyEfSlot(zy* c, ef* _Ptr)
+	{
+		gni(_Ptr, true, 0uL);
+	}
+
+	internal unsafe static void AssignYiBlockGuarded(zr* c, yi** _Ptr, yi** h)
+	{
+		yi** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignYqBlockGuarded(zw* c, yq** _Ptr, yq** h)
+	{
+		yq** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignZgBlockGuarded(zy* c, zg** _Ptr, zg** h)
+	{
+		zg** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignYtBlockGuarded(zl* c, yt** _Ptr, yt** h)
+	{
+		yt** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*(long*)_Ptr = *(long*)h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	/// <summary>
+	/// gni always runs. Bit 0 of A_0 then decides whether the storage itself is deleted.
+	/// </summary>
+	internal unsafe static void* ReleaseEfAndReturn(ef* c, uint A_0)
+	{
+		gni(c, true, 0uL);
+		if ((A_0 & 1u) != 0)
+		{
+			delete(c);
+		}
+		// The returned pointer is the same address even when bit 0 was set, and in that case it
+		// must not be dereferenced.
+		return c;
+	}
+
+	internal unsafe static int* GetXfOffsetPointer(xf* c)
+	{
+		// This adds 16 bytes to the stored address, not 16 ints. A stored 0x1000 gives 0x1010.
+		return (int*)(void*)(*(long*)c + 16L);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsXfNotEqual(xf* c, xf* _Right)
+	{
+		// This compares the stored addresses only. It is the exact negation of IsXfEqual.
+		if (*(long*)c != *(long*)_Right)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsXfEqual(xf* c, xf* _Right)
+	{
+		return *(long*)c == *(long*)_Right;
+	}
+
+	internal unsafe static void AssignPicconItemNodeGuarded(zr* _Al, _picconitem* _Ptr, _picconitem* c)
+	{
+		_picconitem* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gzn(_Ptr, c);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignIntNodeGuarded(zw* _Al, int* _Ptr, int* c)
+	{
+		int* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*_Ptr = *c;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void DestroyEfYx(yx* _Al, ef* _Ptr)
+	{
+		gni(_Ptr, true, 0uL);
+	}
+
+	internal unsafe static _pcuparameters* GetNullParameters(_pcuparameters* A_0)
+	{
+		return null;
+	}
+
+	internal unsafe static void DestroyParametersZt(zt* _Al, _pcuparameters* _Ptr)
+	{
+		gjj(_Ptr);
+	}
+
+	internal unsafe static void DeleteYtNode(yg* c, yt* _Pnode)
+	{
+		delete(_Pnode);
+	}
+
+	internal unsafe static void AssignPicconItemGuardedZr(zr* c, _picconitem* _Ptr, _picconitem* h)
+	{
+		_picconitem* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gzn(_Ptr, h);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignIntGuardedZw(zw* c, int* _Ptr, int* h)
+	{
+		int* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				*_Ptr = *h;
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void DestroyEfYxSlot(yx* c, ef* _Ptr)
+	{
+		gni(_Ptr, true, 0uL);
+	}
+
+	internal unsafe static void AssignParametersGuardedZa(za* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, h);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	/// <summary>
+	/// gjj runs on the element in place. The storage is not freed here.
+	/// </summary>
+	internal unsafe static void DestroyParametersSlot(zt* c, _pcuparameters* _Ptr)
+	{
+		gjj(_Ptr);
+	}
+
+	internal unsafe static _pcuparameters* PassThroughParamsAlt(_pcuparameters* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void CopyParametersGuardedZtC(zt* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, c);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static void AssignParametersChecked(zt* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	{
+		_pcuparameters* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				gjm(_Ptr, h);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal unsafe static int* PassThroughIntAlt(int* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static CBitmap** PassThroughBitmapAlt(CBitmap** _Arg)
+	{
+		return _Arg;
+	}
+
+	/// <summary>
+	/// The 32 bits are stored unchanged, so values above int.MaxValue keep their bit pattern rather
+	/// than being clamped.
+	/// </summary>
+	internal unsafe static void StoreUintCounter(uint* _Counter, uint _Value)
+	{
+		*(int*)_Counter = (int)_Value;
+	}
+
+	internal unsafe static void* GetNullTypeInfo(_Ref_count_base* c, type_info* A_0)
+	{
+		return null;
+	}
+
+	internal unsafe static void NoOpPointerPair(void* A_0, void* A_1)
+	{
+	}
+
+	/// <summary>
+	/// hsw is registered with the managed exit list, so it runs at module exit in reverse order of
+	/// registration.
+	/// </summary>
+	internal unsafe static void RegisterExitHandler2()
+	{
+		_atexit_m((delegate*<void>)(&hsw));
+	}
+
+	/// <summary>
+	/// axn is set only after gih returns. If gih throws, the flag stays false.
+	/// </summary>
+	internal unsafe static void InitializeAndFlag()
+	{
+		gih();
+		axn = true;
+	}
+
+	internal unsafe static byte* ReadAbdPointer(Block16S* c)
+	{
+		return (byte*)(*(long*)c);
+	}
+
+	internal unsafe static byte* ReadAbePointer(abe* c)
+	{
+		return (byte*)(*(long*)c);
+	}
+
+	/// <summary>
+	/// Only the two pointer values trade places. Neither reference count is touched, so ownership
+	/// moves with the pointer.
+	/// </summary>
+	internal unsafe static void SwapRefCountPointers(_Ref_count_base** _Left, _Ref_count_base** _Right)
+	{
+		_Ref_count_base* value = (_Ref_count_base*)(*(long*)_Left);
+		*(long*)_Left = *(long*)_Right;
+		*(long*)_Right = (long)value;
+	}
+
+	internal unsafe static void SwapBytePointers(byte** _Left, byte** _Right)
+	{
+		byte* value = (byte*)(*(long*)_Left);
+		*(long*)_Left = *(long*)_Right;
+		*(long*)_Right = (long)value;
+	}
+
+	internal unsafe static _Ref_count_base** PassThroughRefCountArg(_Ref_count_base** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static byte** PassThroughBytePtrArg(byte** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void RegisterExitHandlerAlt()
+	{
+		_atexit_m((delegate*<void>)(&hvm));
+	}
+
+	internal unsafe static void InitializeAndFlagAlt()
+	{
+		gih();
+		axn = true;
+	}
+
+	internal static void ThrowIfFailed2(int hr)
+	{
+		// Only negative HRESULTs count as failure. S_OK, S_FALSE and other non-negative codes
+		// return normally.
+		if (hr < 0)
+		{
+			_com_issue_error(hr);
+		}
+	}
+
+	[SpecialName]
+	internal unsafe static _variant_t* AssignVariant(_variant_t* c, _variant_t* varSrc)
+	{
+		// VariantCopy clears its destination before copying into it. Initializing first keeps it
+		// from freeing whatever bytes c held before.
+		VariantInit((tagVARIANT*)c);
+		int num = VariantCopy((tagVARIANT*)c, (tagVARIANT*)varSrc);
+		// A negative HRESULT from the copy is raised as a COM error, so this method returns only
+		// after a successful copy.
+		if (num < 0)
+		{
+			_com_issue_error(num);
+		}
+		return c;
+	}
+
+	/// <summary>
+	/// The interface pointer is stored as given, and no AddRef is made here. The caller must keep
+	/// the object alive for as long as c uses it.
+	/// </summary>
+	internal unsafe static void SetPictureControlPointer(CPicConLUTManager* c, INikonImageAdjustment_PictureControl* pPic)
+	{
+		*(long*)c = (long)pPic;
+	}
+
+	internal unsafe static void ApplyLutParameters(CPicConLUTManager* c, _lutparameters* param)
+	{
+		meu(c, param);
+	}
+
+	/// <summary>
+	/// Only the leading 8-byte pointer is copied, so h points at the same element that
+	/// GetPositionAt(c, 0) returns.
+	/// </summary>
+	internal unsafe static acg* CopyJaToAcg(ja* c, acg* h)
+	{
+		*(long*)h = *(long*)c;
+		return h;
+	}
+
+	/// <summary>
+	/// Positions are 16 bytes apart, so _Pos 3 gives the stored base plus 48. _Pos is not checked,
+	/// so callers must keep it inside the range.
+	/// </summary>
+	internal unsafe static _position* GetPositionAt(ja* c, ulong _Pos)
+	{
+		return (_position*)(*(long*)c + (long)(_Pos * 16uL));
+	}
+
+	internal unsafe static _position* ReadDgPointer(dg* c)
+	{
+		return (_position*)(*(long*)c);
+	}
+
+	/// <summary>
+	/// This steps by one 16-byte position, the same stride GetPositionAt uses.
+	/// </summary>
+	internal unsafe static dg* AdvanceDg(dg* c)
+	{
+		*(long*)c = *(long*)c + 16;
+		return c;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsDgNotEqual(dg* c, dg* _Right)
+	{
+		if (*(long*)c != *(long*)_Right)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	internal unsafe static void ReleasePositionRange(ja* c, _position* A_0, _position* A_1)
+	{
+	}
+
+	internal unsafe static _position* ReadDgPosition(dg* c)
+	{
+		return (_position*)(*(long*)c);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsDgEqual(dg* c, dg* _Right)
+	{
+		return *(long*)c == *(long*)_Right;
+	}
+
+	/// <summary>
+	/// Only the position pointer is stored, and _Pvector is not used.
+	/// </summary>
+	internal unsafe static acg* InitializeIterator(acg* c, _position* _Parg, _Container_base0* _Pvector)
+	{
+		*(long*)c = (long)_Parg;
+		return c;
+	}
+
+	internal unsafe static _position* PassThroughPositionArg(_position* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void NoOpDgAssign(dg* c, dg* A_0)
+	{
+	}
+
+	internal unsafe static INikonImageAdjustment_Curves* GetCurvesInterface(INikonImage* pImage)
+	{
+		return hye(pImage);
+	}
+
+	internal unsafe static _position* PassThroughPositionPtr(_position* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static _position* PassThroughPositionAlt(_position* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static _position* CopyPositionRange(_position* _First, _position* _Last, _position* _Dest, kj* _Al)
+	{
+		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
+		return hyl(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+	}
+
+	internal unsafe static _position* CopyPositionRangeAlt(_position* _First, _position* _Last, _position* _Dest, kj* _Al)
+	{
+		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
+		return hyl(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+	}
+
+	internal unsafe static _position* GetNullPosition(_position* A_0)
+	{
+		return null;
+	}
+
+	internal unsafe static _position* PassThroughPositionOther(_position* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void RegisterShutdownHandler()
+	{
+		_atexit_m((delegate*<void>)(&iab));
+	}
+
+	internal unsafe static void InitializeOnceFlag()
+	{
+		gih();
+		axn = true;
+	}
+
+	/// <summary>
+	/// This rounds away from zero, unlike Math.Ceiling alone: 2.1 gives 3 and -2.1 gives -3, where
+	/// Math.Ceiling(-2.1) would give -2. Whole numbers come back unchanged.
+	/// </summary>
+	internal static double CeilingMagnitude(double inValue)
+	{
+		// NaN and negative zero both fail this test and go straight through Math.Ceiling, so each
+		// is returned as it came.
+		bool flag = 0.0 > inValue;
+		if (flag)
+		{
+			inValue *= -1.0;
+		}
+		double num = Math.Ceiling(inValue);
+		if (flag)
+		{
+			num *= -1.0;
+		}
+		return num;
+	}
+}

@@ -1,0 +1,1473 @@
+using pcu;
+using System;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+	internal static unsafe pcu._adliteminfo* CopyNonscalarAdl(pcu._adliteminfo* _First, pcu._adliteminfo* _Last, pcu._adliteminfo* _Dest, std.lb* _Al)
+	{
+		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
+		// The default nonscalar tag selects the element-by-element copy in inm, so each item is
+		// copied individually rather than as a raw block.
+		return inm(_First, _Last, _Dest, _Al, 0uL, val);
+	}
+
+	internal static unsafe pcu._adliteminfo* GetAdliteBegin(std.afa* self)
+	{
+		return *(pcu._adliteminfo**)self;
+	}
+
+	internal static unsafe pcu._wbiteminfo* GetWbiteBegin(std.aez* self)
+	{
+		return *(pcu._wbiteminfo**)self;
+	}
+
+	internal static unsafe std._Nonscalar_ptr_iterator_tag NonscalarIteratorTagWb(pcu._wbiteminfo* first, pcu._wbiteminfo* last)
+	{
+		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal static unsafe std._Nonscalar_ptr_iterator_tag NonscalarIteratorTagAdl(pcu._adliteminfo* first, pcu._adliteminfo* last)
+	{
+		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal static unsafe pcu._wbiteminfo* NullWbitePointer(pcu._wbiteminfo* unused)
+	{
+		return null;
+	}
+
+	internal static unsafe pcu._adliteminfo* NullAdlitePointer(pcu._adliteminfo* unused)
+	{
+		return null;
+	}
+
+	/// <summary>
+	/// flag is set only after construction succeeds. The finally block deletes the slot only if imr
+	/// threw. A null _Ptr skips construction and counts as success.
+	/// </summary>
+	internal static unsafe void ConstructWbiteGuarded(std.kx* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
+	{
+		pcu._wbiteminfo* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				imr(_Ptr, _Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	/// <summary>
+	/// This is the same guarded pattern as the wbiteminfo version, with ims doing the construction.
+	/// The cleanup in finally runs only when ims throws.
+	/// </summary>
+	internal static unsafe void ConstructAdliteGuarded(std.lb* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
+	{
+		pcu._adliteminfo* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				ims(_Ptr, _Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe pcu._wbiteminfo* IdentityWbitePointer(pcu._wbiteminfo* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe void ConstructWbiteAllocGuarded(std.le* _Al, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
+	{
+		pcu._wbiteminfo* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				imr(_Ptr, _Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe pcu._adliteminfo* IdentityAdlitePointer(pcu._adliteminfo* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe void ConstructAdliteAllocGuarded(std.lf* _Al, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
+	{
+		pcu._adliteminfo* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				ims(_Ptr, _Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe void ConstructWbiteAllocOwned(std.le* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
+	{
+		pcu._wbiteminfo* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				imr(_Ptr, _Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe void ConstructAdliteAllocOwned(std.lf* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
+	{
+		pcu._adliteminfo* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				ims(_Ptr, _Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static int AbsoluteValue(int _X)
+	{
+		return Math.Abs(_X);
+	}
+
+	internal static unsafe char* wmemmove(char* _S1, char* _S2, ulong _N)
+	{
+		// _N counts chars, so the byte count is twice it. memmove, not memcpy, is used so that
+		// overlapping ranges copy correctly.
+		return (char*)memmove((ushort*)_S1, (ushort*)_S2, _N * 2L);
+	}
+
+	internal static unsafe char* CopyWideChars(char* _First1, char* _First2, ulong _Count)
+	{
+		char* result;
+		// A zero count returns the destination without touching memory, so the pointers may be
+		// null or invalid in that case.
+		if (_Count == 0uL)
+		{
+			result = _First1;
+		}
+		else
+		{
+			result = (char*)memmove((ushort*)_First1, (ushort*)_First2, _Count * 2L);
+		}
+		return result;
+	}
+
+	internal static unsafe void AssignWideChar(char* _Left, char* _Right)
+	{
+		*(short*)_Left = *(short*)_Right;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool WideCharEquals(char* _Left, char* _Right)
+	{
+		// This compares raw 16-bit code units, with no case or culture folding.
+		return *(short*)_Left == *(short*)_Right;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool GuidEquals(_GUID* guidOne, _GUID* guidOther)
+	{
+		int result;
+		// IsEqualGUID returns an int, and any nonzero value means equal.
+		if (IsEqualGUID(guidOne, guidOther) == 0)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result != 0;
+	}
+
+	internal static unsafe void* AllocateRaw(ulong nBytes)
+	{
+		return malloc(nBytes);
+	}
+
+	internal static unsafe void FreeRaw(void* p)
+	{
+		free(p);
+	}
+
+	internal static uint GetSentinelValue()
+	{
+		return 3u;
+	}
+
+	internal static unsafe char* ConvertToWideEx(char* lp, uint unused)
+	{
+		return lp;
+	}
+
+	internal static unsafe void RegisterExitHandler4()
+	{
+		// ipy is registered to run at process exit. Registering it again would run it twice.
+		_atexit_m((delegate*<void>)&ipy);
+	}
+
+	internal static unsafe void ShutdownCleanupFlag()
+	{
+		gih();
+		// gih runs before axn is set, so axn is true only once gih has returned.
+		axn = true;
+	}
+
+	/// <summary>
+	/// This reinterprets the object in place. It relies on the two types sharing one layout, and
+	/// nothing is copied.
+	/// </summary>
+	internal static unsafe nikon_render_data* AsRenderData(CPCURenderedData* renderedData)
+	{
+		return (nikon_render_data*)renderedData;
+	}
+
+	internal static unsafe void FreeGdiplusMemory(void* in_pVoid)
+	{
+		GdipFree(in_pVoid);
+	}
+
+	internal static unsafe void* AllocGdiplusMemory(ulong in_size)
+	{
+		return GdipAlloc(in_size);
+	}
+
+	internal static unsafe void FreeGdiplusBuffer(void* in_pVoid)
+	{
+		GdipFree(in_pVoid);
+	}
+
+	/// <summary>
+	/// Only the first field is overwritten. The previous native path is not released here.
+	/// </summary>
+	internal static unsafe void SetGraphicsPathNative(Gdiplus.GraphicsPath* path, Gdiplus.GpPath* nativePath)
+	{
+		*(Gdiplus.GpPath**)path = nativePath;
+	}
+
+	/// <summary>
+	/// size is in bytes, not in encoders. The buffer passed to GetImageEncoders must be at least
+	/// size bytes.
+	/// </summary>
+	internal static unsafe Gdiplus.Status GetImageEncodersSize(uint* numEncoders, uint* size)
+	{
+		return GdipGetImageEncodersSize(numEncoders, size);
+	}
+
+	internal static unsafe Gdiplus.Status GetImageEncoders(uint numEncoders, uint size, Gdiplus.ImageCodecInfo* encoders)
+	{
+		// numEncoders and size must be the values just returned by GetImageEncodersSize, or GDI+
+		// returns an error status.
+		return GdipGetImageEncoders(numEncoders, size, encoders);
+	}
+
+	internal static int ComputeStride(int nWidth, int nBPP)
+	{
+		// The row length in bytes is rounded up to a multiple of 4 bytes (32 bits). For example,
+		// width 10 at 24 bpp gives 240 bits, (240 + 31) / 32 = 8 words, which is 32 bytes. nWidth
+		// * nBPP is int arithmetic and wraps for very large images.
+		return (nWidth * nBPP + 31) / 32 * 4;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool InitializeGraphicsState()
+	{
+		ird();
+		irf();
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsRenderReady()
+	{
+		return irm(ird());
+	}
+
+	/// <summary>
+	/// Zeroing the first 8 bytes marks the handle empty.
+	/// </summary>
+	internal static unsafe ATL._ATL_SAFE_ALLOCA_IMPL.hf* ClearAllocaHandle(ATL._ATL_SAFE_ALLOCA_IMPL.hf* self)
+	{
+		*(long*)self = 0L;
+		return self;
+	}
+
+	internal static unsafe std.eq* AssignContainer(std.eq* self, std.eq* _Right)
+	{
+		// This self-assignment check is required because the contents are cleared before copying.
+		// Without it, assigning a container to itself would empty it.
+		if (self != _Right)
+		{
+			// Clearing first frees the old elements before ivl copies _Right in.
+			ivt(self, true, 0uL);
+			ivl(self, _Right);
+		}
+		return self;
+	}
+
+	internal static unsafe void ResetContainer(std.eq* self)
+	{
+		ivt(self, true, 0uL);
+	}
+
+	internal static unsafe INikonImage* GetImagePointer(Block16O* self)
+	{
+		return *(INikonImage**)self;
+	}
+
+	internal static unsafe INikonImageRenderService* GetRenderServicePointer(Block16Q* self)
+	{
+		return *(INikonImageRenderService**)self;
+	}
+
+	internal static unsafe void DestroyHolder(Block24G* self)
+	{
+		iwh(self);
+	}
+
+	/// <summary>
+	/// Only the first 8 bytes (the held pointer) are copied. No reference is added, so both then
+	/// share one object.
+	/// </summary>
+	internal static unsafe std.agx* CopyHolderPointer(Block24G* self, std.agx* _Ptr)
+	{
+		*(long*)_Ptr = *(long*)self;
+		return _Ptr;
+	}
+
+	internal static unsafe INikonImageLoadService* GetLoadServicePointer(Block16P* self)
+	{
+		return *(INikonImageLoadService**)self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool HasLoadService(Block16P* self)
+	{
+		int result;
+		// A load service is present exactly when the first pointer-sized word is nonzero.
+		if (*(long*)self == 0L)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result != 0;
+	}
+
+	internal static unsafe CBitmap* GetBitmapPointer(Block16K* self)
+	{
+		return *(CBitmap**)self;
+	}
+
+	internal static unsafe ATL.ahb* SetStringHandle(ATL.ahb* self, char* psz)
+	{
+		*(char**)self = psz;
+		return self;
+	}
+
+	internal static unsafe void ResetStringHandle(ATL.ahb* self)
+	{
+	}
+
+	internal static unsafe char* GetStringHandle(ATL.ahb* self)
+	{
+		return *(char**)self;
+	}
+
+	internal static unsafe INikonDebayerService* GetDebayerServicePointer(Block16M* self)
+	{
+		return *(INikonDebayerService**)self;
+	}
+
+	internal static unsafe INikonStockFilterComposerService* GetStockFilterServicePointer(Block16R* self)
+	{
+		return *(INikonStockFilterComposerService**)self;
+	}
+
+	internal static unsafe INikonFilterComposer* GetFilterComposerPointer(Block16N* self)
+	{
+		return *(INikonFilterComposer**)self;
+	}
+
+	internal static unsafe Block16L* GetFirstElement(std.agx* self)
+	{
+		return *(Block16L**)self;
+	}
+
+	internal static unsafe std.ahh* ClearIteratorPointer(std.ahh* self)
+	{
+		*(long*)self = 0L;
+		return self;
+	}
+
+	internal static unsafe Block16L* GetIteratorTarget(std.ahh* self)
+	{
+		return *(Block16L**)self;
+	}
+
+	/// <summary>
+	/// 16 is the size of one Block16L element, matching the _Count * 16 allocations. Changing the
+	/// element layout requires changing this stride.
+	/// </summary>
+	internal static unsafe std.ahh* AdvanceIterator(std.ahh* self)
+	{
+		*(long*)self += 16L;
+		return self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IteratorNotEquals(std.ahh* self, std.ahh* _Right)
+	{
+		return *(long*)self != *(long*)_Right;
+	}
+
+	internal static unsafe CPCURenderedData* GetRenderedDataPointer(Block16L* self)
+	{
+		return *(CPCURenderedData**)self;
+	}
+
+	internal static unsafe std.eq* ClearContainerRange(std.eq* self, std.eq* _Right)
+	{
+		// Position 0 with count ulong.MaxValue (npos) means the whole of _Right, from start to
+		// end.
+		return ixj(self, _Right, 0uL, 18446744073709551615uL);
+	}
+
+	internal static unsafe std.jp* GetStringAllocator(std.jp* self)
+	{
+		return self;
+	}
+
+	internal static unsafe void NoOpAssignString(std.jq* self, std.jr* other)
+	{
+	}
+
+	internal static unsafe std.jr* ReturnStringArg(std.jq* self, std.jr* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal static unsafe INikonImageRenderService* GetRenderServiceFromHolder(std.ahi* self)
+	{
+		return *(INikonImageRenderService**)self;
+	}
+
+	internal static unsafe void NoOpHolderRange(Block24G* self, Block16L* first, Block16L* last)
+	{
+	}
+
+	internal static unsafe std.ahj* IdentityAllocator(std.ahj* self)
+	{
+		return self;
+	}
+
+	internal static unsafe std.ahl* IdentityAllocatorRef(std.ahk* self, std.ahl* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal static unsafe INikonImageLoadService* GetLoadServiceFromHolder(std.aho* self)
+	{
+		return *(INikonImageLoadService**)self;
+	}
+
+	internal static unsafe INikonDebayerService* GetDebayerFromHolder(std.ahp* self)
+	{
+		return *(INikonDebayerService**)self;
+	}
+
+	internal static unsafe INikonStockFilterComposerService* GetStockFilterFromHolder(std.ahq* self)
+	{
+		return *(INikonStockFilterComposerService**)self;
+	}
+
+	internal static unsafe INikonFilterComposer* GetFilterFromHolder(std.ahr* self)
+	{
+		return *(INikonFilterComposer**)self;
+	}
+
+	internal static unsafe std.agx* InitVectorIterator(std.agx* self, Block16L* _Parg, std._Container_base0* _Pvector)
+	{
+		*(Block16L**)self = _Parg;
+		return self;
+	}
+
+	internal static unsafe Block16L* GetVectorPointer(std.agx* self)
+	{
+		return *(Block16L**)self;
+	}
+
+	internal static unsafe std.agx* AdvanceVectorIterator(std.agx* self)
+	{
+		*(long*)self += 16L;
+		return self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IteratorEquals(std.ahh* self, std.ahh* _Right)
+	{
+		return *(long*)self == *(long*)_Right;
+	}
+
+	internal static unsafe CPCURenderedData* GetRenderedDataFromHandle(std.aht* self)
+	{
+		return *(CPCURenderedData**)self;
+	}
+
+	internal static unsafe Block16L* IdentityPointer(Block16L* _Val)
+	{
+		return _Val;
+	}
+
+	internal static unsafe std.eq* EraseAllElements(std.eq* self, std.eq* _Right)
+	{
+		// As with ClearContainerRange, position 0 with npos covers every element of _Right.
+		return ixj(self, _Right, 0uL, 18446744073709551615uL);
+	}
+
+	internal static unsafe std.jr* GetStringAllocatorRef(std.jr* self)
+	{
+		return self;
+	}
+
+	internal static unsafe void FreeStringBuffer(std.jr* self, char* _Ptr, ulong _Count)
+	{
+		delete(_Ptr);
+	}
+
+	/// <summary>
+	/// This is the same bound as the allocation check, ulong.MaxValue / 16 for 16-byte elements.
+	/// Keep the two in step.
+	/// </summary>
+	internal static unsafe ulong GetMaxHolderSize(Block24G* self)
+	{
+		return 1152921504606846975uL;
+	}
+
+	internal static unsafe std.ahl* IdentityBufferAllocator(std.ahl* self)
+	{
+		return self;
+	}
+
+	internal static unsafe void FreeElementBuffer(std.ahl* self, Block16L* _Ptr, ulong _Count)
+	{
+		delete(_Ptr);
+	}
+
+	internal static unsafe std.ahh* InitIteratorFromPointer(std.ahh* self, Block16L* _Parg, std._Container_base0* _Pvector)
+	{
+		*(Block16L**)self = _Parg;
+		return self;
+	}
+
+	internal static unsafe void NoOpIteratorCopy(std.ahh* self, std.ahh* other)
+	{
+	}
+
+	internal static unsafe std.lh* InitStringPointer(std.lh* self, char* _Parg, std._Container_base0* _Pstring)
+	{
+		*(char**)self = _Parg;
+		return self;
+	}
+
+	internal static unsafe void FreeCharBuffer(std.jp* self, char* _Ptr, ulong unused)
+	{
+		delete(_Ptr);
+	}
+
+	internal static unsafe void FreeElementBufferAlloc(std.ahj* self, Block16L* _Ptr, ulong unused)
+	{
+		delete(_Ptr);
+	}
+
+	internal static unsafe Block16L* AllocateElements(std.ahl* self, ulong _Count)
+	{
+		void* result = null;
+		// A zero count skips allocation and returns null without calling jyz. Callers must accept
+		// null for an empty request.
+		if (_Count != 0uL)
+		{
+			// 1152921504606846975 is ulong.MaxValue / 16. It is the largest count whose 16-byte
+			// total fits in ulong, so the checked multiply cannot throw. A larger count leaves
+			// result null and goes to jyz.
+			if (1152921504606846975uL >= _Count)
+			{
+				result = @new(checked(_Count * 16uL));
+			}
+			if (result == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (Block16L*)result;
+	}
+
+	internal static unsafe ulong GetMaxElementCount(std.ahl* self)
+	{
+		return 1152921504606846975uL;
+	}
+
+	internal static unsafe std.di* InitCharPointer(std.di* self, char* _Parg, std._Container_base0* _Pstring)
+	{
+		*(char**)self = _Parg;
+		return self;
+	}
+
+	internal static unsafe ulong GetMaxVectorSize(std.eq* self)
+	{
+		return 9223372036854775806uL;
+	}
+
+	internal static unsafe Block16L* AllocateElementsAlloc(std.ahj* self, ulong _Count)
+	{
+		void* result = null;
+		if (_Count != 0uL)
+		{
+			if (1152921504606846975uL >= _Count)
+			{
+				result = @new(checked(_Count * 16uL));
+			}
+			if (result == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (Block16L*)result;
+	}
+
+	internal static unsafe ulong GetMaxAllocCount(std.ahj* _Al)
+	{
+		return 1152921504606846975uL;
+	}
+
+	internal static unsafe char* AllocateWideChars(std.jr* self, ulong _Count)
+	{
+		void* result = null;
+		if (_Count != 0uL)
+		{
+			// 9223372036854775807 is ulong.MaxValue / 2, the largest char count whose 2-byte total
+			// fits. A larger count falls through to jyz.
+			if (9223372036854775807uL >= _Count)
+			{
+				result = @new(checked(_Count * 2uL));
+			}
+			if (result == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (char*)result;
+	}
+
+	internal static unsafe ulong GetMaxWideCharCount(std.jr* self)
+	{
+		return 9223372036854775807uL;
+	}
+
+	internal static unsafe ulong GetMaxAllocElementCount(std.ahj* self)
+	{
+		return 1152921504606846975uL;
+	}
+
+	internal static unsafe char* AllocateCharBuffer(std.jp* self, ulong _Count)
+	{
+		void* result = null;
+		if (_Count != 0uL)
+		{
+			if (9223372036854775807uL >= _Count)
+			{
+				result = @new(checked(_Count * 2uL));
+			}
+			if (result == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (char*)result;
+	}
+
+	internal static unsafe ulong GetMaxCharCount(std.jp* _Al)
+	{
+		return 9223372036854775807uL;
+	}
+
+	internal static unsafe long ComputePointerDistance(std.di* self, std.di* _Right)
+	{
+		// The stored pointers address 2-byte chars, so the byte difference is halved to get a char
+		// count. For example, 0x1010 - 0x1000 = 16 bytes, which is 8 chars. Both iterators must
+		// point into the same buffer.
+		return (*(long*)self - *(long*)_Right) >> 1;
+	}
+
+	internal static unsafe ulong GetMaxStringLength(std.jp* self)
+	{
+		return 9223372036854775807uL;
+	}
+
+	internal static unsafe void NoOpStringAssign(std.di* self, std.di* other)
+	{
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsNullHolder(Block16O* _Left, void* _Right)
+	{
+		return *(long*)_Left != 0L;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsNullLoadHolder(Block16P* _Left, void* unused)
+	{
+		return *(long*)_Left == 0L;
+	}
+
+	internal static unsafe INikonImageAdjustment_PictureControl* GetPictureControlAdjustment(INikonImage* pImage)
+	{
+		return jcm(pImage);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsNullImageHolder(Block16O* _Left, void* unused)
+	{
+		return *(long*)_Left == 0L;
+	}
+
+	internal static unsafe INikonImageAdjustment_ExposureSettings* GetExposureAdjustment(INikonImage* pImage)
+	{
+		return jcn(pImage);
+	}
+
+	internal static unsafe INikonImageAdjustment_WhiteBalance* GetWhiteBalanceAdjustment(INikonImage* pImage)
+	{
+		return jco(pImage);
+	}
+
+	internal static unsafe INikonImageAdjustment_Transform* GetTransformAdjustment(INikonImage* pImage)
+	{
+		return jcp(pImage);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool StringNotEquals(std.ef* _Left, sbyte* _Right)
+	{
+		return gmn(_Left, _Right) != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsNullRenderHolder(Block16Q* _Left, void* unused)
+	{
+		return *(long*)_Left == 0L;
+	}
+
+	internal static ulong CheckedAddSize(ulong tLeft, ulong tRight)
+	{
+		ulong result = 0uL;
+		// This is the overflow test written without overflowing: ulong.MaxValue - tLeft is how
+		// much room is left. For example, tLeft = ulong.MaxValue - 2 with tRight = 3 fails and
+		// goes to ThrowIfFailed. The result stays 0 if ThrowIfFailed returns.
+		if (18446744073709551615uL - tLeft >= tRight)
+		{
+			result = tLeft + tRight;
+		}
+		else
+		{
+			ThrowIfFailed(-2147024362);
+		}
+		return result;
+	}
+
+	internal static unsafe std.eq* IdentityVector(std.eq* _Arg)
+	{
+		return _Arg;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NeverEqualStrings(std.jr* _Left, std.jr* _Right)
+	{
+		// Returning false here means the two are always treated as unequal.
+		return false;
+	}
+
+	internal static unsafe Block16L* IdentityElementPointer(Block16L* _Val)
+	{
+		return _Val;
+	}
+
+	/// <summary>
+	/// The slot gets a copy of the pointer value, not of the characters it points to. A null _Ptr
+	/// does nothing.
+	/// </summary>
+	internal static unsafe void ConstructStringPtrGuarded(std.jr* self, char** _Ptr, char** _Val)
+	{
+		char** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				*(long*)_Ptr = *(long*)_Val;
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe void NoOpStringPtrDestroy(std.jr* self, char** _Ptr)
+	{
+	}
+
+	internal static unsafe char* IdentityCharPointer(char* _Val)
+	{
+		return _Val;
+	}
+
+	internal static unsafe Block16L* IdentityElementRef(Block16L* _Val)
+	{
+		return _Val;
+	}
+
+	internal static unsafe void SwapImagePointers(INikonImage** _Left, INikonImage** _Right)
+	{
+		INikonImage* ptr = *_Left;
+		*_Left = *_Right;
+		*_Right = ptr;
+	}
+
+	internal static unsafe void SwapRenderServicePointers(INikonImageRenderService** _Left, INikonImageRenderService** _Right)
+	{
+		INikonImageRenderService* ptr = *_Left;
+		*_Left = *_Right;
+		*_Right = ptr;
+	}
+
+	internal static unsafe void SwapLoadServicePointers(INikonImageLoadService** _Left, INikonImageLoadService** _Right)
+	{
+		INikonImageLoadService* ptr = *_Left;
+		*_Left = *_Right;
+		*_Right = ptr;
+	}
+
+	internal static unsafe void SwapBitmapPointers(CBitmap** _Left, CBitmap** _Right)
+	{
+		CBitmap* ptr = *_Left;
+		*_Left = *_Right;
+		*_Right = ptr;
+	}
+
+	internal static unsafe void SwapRenderedDataPointers(CPCURenderedData** _Left, CPCURenderedData** _Right)
+	{
+		CPCURenderedData* ptr = *_Left;
+		*_Left = *_Right;
+		*_Right = ptr;
+	}
+
+	internal static unsafe Block16L* AllocateElementArray(ulong _Count, Block16L* unused)
+	{
+		void* result = null;
+		if (_Count != 0uL)
+		{
+			if (1152921504606846975uL >= _Count)
+			{
+				result = @new(checked(_Count * 16uL));
+			}
+			if (result == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (Block16L*)result;
+	}
+
+	internal static unsafe char* AllocateCharArray(ulong _Count, char* unused)
+	{
+		void* result = null;
+		if (_Count != 0uL)
+		{
+			if (9223372036854775807uL >= _Count)
+			{
+				result = @new(checked(_Count * 2uL));
+			}
+			if (result == null)
+			{
+				jyz();
+				return null;
+			}
+		}
+		return (char*)result;
+	}
+
+	internal static unsafe INikonImageRenderService* GetRenderServiceHandle(Block16Q* self)
+	{
+		return *(INikonImageRenderService**)self;
+	}
+
+	internal static unsafe INikonImageLoadService* GetLoadServiceHandle(Block16P* self)
+	{
+		return *(INikonImageLoadService**)self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool CharPointersEqual(std.di* self, std.di* _Right)
+	{
+		return *(long*)self == *(long*)_Right;
+	}
+
+	internal static unsafe char* GetStringPointer(std.lh* self)
+	{
+		return *(char**)self;
+	}
+
+	internal static unsafe char* GetCharPointer(std.di* self)
+	{
+		return *(char**)self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AlwaysEqualStrings(std.jr* _Left, std.jr* _Right)
+	{
+		return true;
+	}
+
+	internal static unsafe Block16L* IdentityArg(Block16L* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe Block16L* IdentityArgPointer(Block16L* _Arg)
+	{
+		return _Arg;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AlwaysEqualAllocators(std.jp* left, std.jp* right)
+	{
+		return true;
+	}
+
+	internal static unsafe char** IdentityCharPointerRef(char** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe void ConstructCharPtrGuarded(std.jp* _Al, char** _Ptr, char** _Val)
+	{
+		char** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				*(long*)_Ptr = *(long*)_Val;
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe void NoOpCharPtrDestroy(std.jp* _Al, char** _Ptr)
+	{
+	}
+
+	internal static unsafe std._Nonscalar_ptr_iterator_tag NonscalarIteratorTagElem(Block16L* first, Block16L* last)
+	{
+		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal static unsafe INikonImage** IdentityImagePointerRef(INikonImage** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe INikonImageRenderService** IdentityRenderServicePointerRef(INikonImageRenderService** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe Block16L* CopyElementsAlloc(Block16L* _First, Block16L* _Last, Block16L* _Dest, std.ahl* _Al)
+	{
+		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
+		// The nonscalar tag makes jgp copy element by element, since Block16L is copied through
+		// iyc.
+		return jgp(_First, _Last, _Dest, _Al, 0uL, val);
+	}
+
+	internal static unsafe INikonImageLoadService** IdentityLoadServicePointerRef(INikonImageLoadService** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe CBitmap** IdentityBitmapPointerRef(CBitmap** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe CPCURenderedData** IdentityRenderedDataPointerRef(CPCURenderedData** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe void* DestroyRenderedData(CPCURenderedData* renderedData, uint flags)
+	{
+		hsz(renderedData);
+		// hsz always runs. The memory itself is freed only when bit 0 of flags is set. The
+		// returned pointer no longer refers to valid memory in that case and must not be used.
+		if ((flags & 1u) != 0u)
+		{
+			delete(renderedData);
+		}
+		return renderedData;
+	}
+
+	internal static unsafe void ConstructCharPtrCopy(std.jp* self, char** _Ptr, char** _Val)
+	{
+		char** ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				*(long*)_Ptr = *(long*)_Val;
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe void NoOpCharPtrClear(std.jp* self, char** _Ptr)
+	{
+	}
+
+	internal static unsafe Block16L* IdentitySourcePointer(Block16L* _Src)
+	{
+		return _Src;
+	}
+
+	internal static unsafe Block16L* CopyElementsAllocFallback(Block16L* _First, Block16L* _Last, Block16L* _Dest, std.ahl* _Al)
+	{
+		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
+		return jgp(_First, _Last, _Dest, _Al, 0uL, val);
+	}
+
+	internal static unsafe Block16L** AssignElementPointer(Block16L** _Dest, Block16L* _Src)
+	{
+		*_Dest = _Src;
+		return _Dest;
+	}
+
+	internal static unsafe Block16L* NullElementPointer(Block16L* unused)
+	{
+		return null;
+	}
+
+	/// <summary>
+	/// iyc fills the 16-byte element. If it throws, the finally block deletes the slot before the
+	/// exception propagates.
+	/// </summary>
+	internal static unsafe void ConstructElementGuarded(std.ahl* self, Block16L* _Ptr, Block16L* _Val)
+	{
+		Block16L* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				iyc((std.aht*)_Ptr, (std.aht*)_Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe Block16L* IdentityElementSource(Block16L* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe void ConstructElementGuardedAlloc(std.ahj* _Al, Block16L* _Ptr, Block16L* _Val)
+	{
+		Block16L* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				iyc((std.aht*)_Ptr, (std.aht*)_Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe void ConstructElementRangeGuarded(std.ahj* self, Block16L* _Ptr, Block16L* _Val)
+	{
+		Block16L* ptr = _Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				iyc((std.aht*)_Ptr, (std.aht*)_Val);
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, _Ptr);
+			}
+		}
+	}
+
+	internal static unsafe Block16L* CopyElementAssign(Block16L* self, Block16L* _Right)
+	{
+		// This copy has no self-assignment check, so self and _Right may be the same element.
+		iyc((std.aht*)self, (std.aht*)_Right);
+		return self;
+	}
+
+	internal static unsafe std.aht* IdentityHandlePointer(std.aht* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal static unsafe void RegisterShutdownHandler2()
+	{
+		_atexit_m((delegate*<void>)&jik);
+	}
+
+	internal static unsafe void ShutdownCleanup()
+	{
+		gih();
+		axn = true;
+	}
+
+	internal static unsafe uint MapRegistryValueType(pcu.CPCRegistry* registry, pcu.CPCRegistry.ValueType type)
+	{
+		uint result = 0u;
+		// These are the Win32 registry type codes REG_SZ (1), REG_BINARY (3) and REG_DWORD (4).
+		// Any other ValueType maps to 0.
+		switch (type)
+		{
+		case pcu.CPCRegistry.ValueType.String:
+			result = 1u;
+			break;
+		case pcu.CPCRegistry.ValueType.Binary:
+			result = 3u;
+			break;
+		case pcu.CPCRegistry.ValueType.Dword:
+			return 4u;
+		}
+		return result;
+	}
+
+	internal static unsafe std.ajr* CopyNodeHandle(std.xw* self, std.ajr* _Ptr)
+	{
+		*(long*)_Ptr = *(long*)self;
+		return _Ptr;
+	}
+
+	internal static unsafe std.ajr* InitNodeHandle(std.ajr* self, std.zg* _Pnode, std.zf* _Plist)
+	{
+		*(std.zg**)self = _Pnode;
+		return self;
+	}
+
+	internal static unsafe std.zg* GetNodeFromHandle(std.zv* self)
+	{
+		return *(std.zg**)self;
+	}
+
+	internal static unsafe ulong GetMaxNodeCount(std.xw* self)
+	{
+		return 384307168202282325uL;
+	}
+
+	internal static unsafe ulong GetMaxListNodeCount(std.zu* self)
+	{
+		return 384307168202282325uL;
+	}
+
+	internal static unsafe ulong GetMaxMapNodeCount(std.zy* _Al)
+	{
+		return 384307168202282325uL;
+	}
+
+	internal static unsafe ulong GetMaxTreeNodeCount(std.zy* self)
+	{
+		return 384307168202282325uL;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool CharEquals(sbyte* _Left, sbyte* _Right)
+	{
+		return *_Left == *_Right;
+	}
+
+	internal static unsafe sbyte ToSignedChar(int* _Meta)
+	{
+		// Only the low 8 bits survive. For example, 0x141 becomes 0x41.
+		return (sbyte)(*_Meta);
+	}
+
+	internal static unsafe int ToUnsignedChar(sbyte* _Ch)
+	{
+		// Going through byte keeps high characters positive. (sbyte)-1 gives 255, which stays
+		// distinct from the end-of-file value -1.
+		return (byte)(*_Ch);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IntPointersEqual(int* _Left, int* _Right)
+	{
+		return *_Left == *_Right;
+	}
+
+	internal static unsafe int ConvertMetaToChar(int* _Meta)
+	{
+		int num = *_Meta;
+		int result;
+		// The end-of-file value -1 is turned into 0, so the result never reads as end of file.
+		// Every other value passes through unchanged.
+		if (num == -1)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = num;
+		}
+		return result;
+	}
+
+	internal static int GetEofValue()
+	{
+		return -1;
+	}
+
+	internal static unsafe void DestroySentry(std.em.sentry* self)
+	{
+		jmu((std.em._Sentry_base*)self);
+	}
+
+	internal static void ThrowLastWin32Error()
+	{
+		uint error = GetLastError();
+		uint num;
+		// Negative values as int are already failure HRESULTs and pass through unchanged, as does
+		// zero (success). A positive Win32 code keeps only its low 16 bits, with the Win32
+		// facility and failure bit set: error 5 becomes 0x80070005.
+		if ((int)error <= 0)
+		{
+			num = error;
+		}
+		else
+		{
+			// 2147942400 is 0x80070000. Without the mask, a code above 0xFFFF would spill into the
+			// facility bits.
+			num = ((error & 65535u) | 2147942400u);
+		}
+		ThrowIfFailed((int)num);
+	}
+
+	internal static unsafe void RegisterStreamCleanup()
+	{
+		_atexit_m((delegate*<void>)&jlt);
+	}
+
+	internal static unsafe void StreamCleanupFlag()
+	{
+		gih();
+		axn = true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool ReadByte(sbyte* _Byte, _iobuf* _File)
+	{
+		int num = fgetc(_File);
+		bool result;
+		// fgetc returns -1 on end of file or on error. *_Byte is written only on success.
+		if (num == -1)
+		{
+			result = false;
+		}
+		else
+		{
+			*_Byte = (sbyte)num;
+			result = true;
+		}
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool WriteByte(sbyte _Byte, _iobuf* _File)
+	{
+		// fputc writes the byte's low 8 bits, and only its -1 return signals failure.
+		return fputc(_Byte, _File) != -1;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool UngetByte(sbyte* _Byte, _iobuf* _File)
+	{
+		// Casting through byte keeps a 0xFF byte from reaching ungetc as -1, which ungetc would
+		// treat as end of file and refuse.
+		return ungetc((byte)(*_Byte), _File) != -1;
+	}
+
+	internal static unsafe pcu.CPcuMutex* InitializeMutex(pcu.CPcuMutex* mutex)
+	{
+		// The mutex pointer itself is passed as the critical section, so the critical section must
+		// sit at offset 0 of CPcuMutex. Call this once, before any lock is taken.
+		InitializeCriticalSection((_RTL_CRITICAL_SECTION*)mutex);
+		return mutex;
+	}
+}
