@@ -279,6 +279,36 @@ namespace pcu
            return (PCURESULT)NativeMethods.CallIfas(romeFrame);
        }
 
+       // The members below are the engine API that the application calls. Their bodies are
+       // written by the engine work (store, tone curve, image, files).
+       public CdotNetRomeControl() { throw new NotImplementedException(); }
+       ~CdotNetRomeControl() { Dispose(false); }
+       public PCURESULT GetPreviewBitmapSize(double ratio, ref int width, ref int height) { throw new NotImplementedException(); }
+       public System.Drawing.Bitmap GetPreviewBitmap(double ratio, int left, int top, int width, int height) { throw new NotImplementedException(); }
+       public System.Drawing.Bitmap GetPreviewBitmap(double ratio, int left, int top, int width, int height, int id) { throw new NotImplementedException(); }
+       public PCURESULT CanLoadImageFile(string path) { throw new NotImplementedException(); }
+       public PCURESULT LoadImageFile(string path, ref bool isEdited, ref bool isADLApplied, ref bool isSidecarFilePresent) { throw new NotImplementedException(); }
+       public PCURESULT GetIsD2XModeCameraImage(ref bool isD2X) { throw new NotImplementedException(); }
+       public PCURESULT SetMonitorColorProfilePath(string iccPath) { throw new NotImplementedException(); }
+       public MANAGED_HISTOGRAM_DATA GetHistogramData() { throw new NotImplementedException(); }
+       public PCURESULT GetPixelData(int x, int y, out MANAGED_PIXEL_DATA pix) { throw new NotImplementedException(); }
+       public MANGAGE_ADJUSTMENT_PREVIEW_DATA GetAdjustmentPreview() { throw new NotImplementedException(); }
+       public MANAGED_PCU_PARAMETERS GetPicconParameters() { throw new NotImplementedException(); }
+       public PCURESULT GetIsCurrentPicconDirty(ref bool dirty) { throw new NotImplementedException(); }
+       public System.Collections.Generic.List<MANAGED_PCU_PARAMETERS> GetStoredPictureControlList() { throw new NotImplementedException(); }
+       public PCURESULT CreateThumbnail(int id, string imagePath, int size) { throw new NotImplementedException(); }
+       public PCURESULT SaveAsNew(int version, out int newId) { throw new NotImplementedException(); }
+       public PCURESULT SetName(string name) { throw new NotImplementedException(); }
+       public PCURESULT SetComment(string comment) { throw new NotImplementedException(); }
+       public PCURESULT ImportPicconFile(string path) { throw new NotImplementedException(); }
+       public PCURESULT ExportPicconFile(int id, int version, string comment, string path) { throw new NotImplementedException(); }
+       public PCURESULT GetPicconParametersFromFile(string path, ref MANAGED_PCU_PARAMETERS param) { throw new NotImplementedException(); }
+       public MANAGED_LUT_PARAMETERS GetLUTParameters() { throw new NotImplementedException(); }
+       public PCURESULT AddLUTViewPointValues(double x, double y, ref int index) { throw new NotImplementedException(); }
+       public PCURESULT ModifyLUTViewPointValues(double oldX, double oldY, double newX, double newY, ref int index) { throw new NotImplementedException(); }
+       public PCURESULT ImportLUTFile(string path, ref int numOfAnchorPoints) { throw new NotImplementedException(); }
+       public PCURESULT ExportLUTFile(string path) { throw new NotImplementedException(); }
+
        [HandleProcessCorruptedStateExceptions]
        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
        {

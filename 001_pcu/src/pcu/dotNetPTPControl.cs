@@ -6,6 +6,7 @@ namespace pcu
         public dotNetPTPControl()
         {
         }
+        public uint GetCount() { throw new System.NotImplementedException(); }
         private void mas()
         {
         }
