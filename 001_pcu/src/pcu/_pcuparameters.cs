@@ -1,0 +1,103 @@
+using System.Runtime.InteropServices;
+
+namespace pcu
+{
+	// One adjustable value of a picture control with its range.
+	internal struct _pcuvalue { public double Value; public double Min; public double Max; public double Step; }
+
+	// The values of one picture control (520 bytes).
+	internal struct _pcuparameters
+	{
+		public int PictureControlID;
+		public int BasePicconID;
+		public int Process;
+		public int ModifiedPictureControlVersion;
+		public int RecordedPictureControlVersion;
+		public byte isValidParameters;
+		public byte isSelectable;
+		public byte UsingCustomCurve;
+		public byte IsDetailAdjustApplied;
+		public std.ef Name;
+		public std.ef Comment;
+		public std.ef Copyright;
+		public _pcuvalue QuickAdjust;
+		public _pcuvalue Sharpening;
+		public _pcuvalue Clarity;
+		public _pcuvalue Contrast;
+		public _pcuvalue Brightness;
+		public _pcuvalue Saturation;
+		public _pcuvalue Hue;
+		public _pcuvalue ToningSaturation;
+		public byte CanSetQuickAdjust;
+		public byte CanSetClarity;
+		public byte CanSetContrast;
+		public byte CanSetBrightness;
+		public byte CanSetSaturation;
+		public byte CanSetHue;
+		public byte CanSetToningSaturation;
+		public byte CanSetFilter;
+		public byte CanSetToning;
+		public byte IsAutoSharpeningEnabled;
+		public byte IsAutoClarityEnabled;
+		public byte IsAutoContrastEnabled;
+		public byte IsAutoSaturationEnabled;
+		public int FilterType;
+		public int ToningType;
+		public std.Block24B FilterList;
+		public std.Block24D ToningList;
+		// The custom curve stored with the picture control.
+		public std.ja CurvePoints;
+		public double BlackLevel;
+		public double BlackOutLevel;
+		public double WhiteLevel;
+		public double WhiteOutLevel;
+		public double Gamma;
+		public double GammaLevel;
+	}
+}
+
+internal partial class Module1
+{
+	/// <summary>
+	/// Copy constructor: the plain values byte for byte, then fresh copies of the strings, the
+	/// filter and toning lists and the curve points.
+	/// </summary>
+	internal static unsafe void gjm(pcu._pcuparameters* self, pcu._pcuparameters* other)
+	{
+		*self = *other;
+		self->Name = default;
+		AssignEf(&self->Name, &other->Name);
+		self->Comment = default;
+		AssignEf(&self->Comment, &other->Comment);
+		self->Copyright = default;
+		AssignEf(&self->Copyright, &other->Copyright);
+		std.jz filterAl = default;
+		ulong count = (ulong)(other->FilterList.Last - other->FilterList.First);
+		self->FilterList.First = AllocateFilterItems(&filterAl, count);
+		self->FilterList.Last = CopyFilterItems(other->FilterList.First, other->FilterList.Last, self->FilterList.First, &filterAl);
+		self->FilterList.End = self->FilterList.Last;
+		std.ke toningAl = default;
+		count = (ulong)(other->ToningList.Last - other->ToningList.First);
+		self->ToningList.First = AllocateToningItems(&toningAl, count);
+		self->ToningList.Last = CopyToningItems(other->ToningList.First, other->ToningList.Last, self->ToningList.First, &toningAl);
+		self->ToningList.End = self->ToningList.Last;
+		std.kj positionAl = default;
+		count = (ulong)(other->CurvePoints.Last - other->CurvePoints.First);
+		self->CurvePoints.First = AllocatePositions(&positionAl, count);
+		self->CurvePoints.Last = CopyPositions(other->CurvePoints.First, other->CurvePoints.Last, self->CurvePoints.First, &positionAl);
+		self->CurvePoints.End = self->CurvePoints.Last;
+	}
+
+	/// <summary>
+	/// Destructor: frees the strings, the lists and the curve points.
+	/// </summary>
+	internal static unsafe void gjj(pcu._pcuparameters* self)
+	{
+		ClearEf(&self->Name);
+		ClearEf(&self->Comment);
+		ClearEf(&self->Copyright);
+		ClearIy(&self->FilterList);
+		ClearIz(&self->ToningList);
+		ClearJa(&self->CurvePoints);
+	}
+}

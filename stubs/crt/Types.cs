@@ -1,0 +1,3 @@
+// Replaces the C runtime's FILE: a GCHandle to the .NET stream it reads and writes, and the one
+// character ungetc pushed back (-1 for none).
+internal struct _iobuf { public System.IntPtr Stream; public int Pushed; }

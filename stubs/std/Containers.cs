@@ -1,0 +1,395 @@
+// Replaces the internals of the C++ standard containers the native half calls: vector, list and
+// map destructors, node creation, the map's lower bound, insert and iterator step, shared_ptr
+// copy and release, and the uninitialised copy/move/fill loops over element ranges.
+using System.Threading;
+using pcu;
+
+internal partial class Module1
+{
+	// Vector destructors: each element, then the storage.
+	internal static unsafe void gnv(std.Block24B* self)
+	{
+		for (_filteriteminfo* p = self->First; p < self->Last; p++)
+		{
+			ReleaseFilterItems(null, p);
+		}
+		FreeVector((void**)self);
+	}
+
+	internal static unsafe void goe(std.Block24D* self)
+	{
+		for (_toningiteminfo* p = self->First; p < self->Last; p++)
+		{
+			ReleaseToningItems(null, p);
+		}
+		FreeVector((void**)self);
+	}
+
+	internal static unsafe void gos(std.Block24E* self)
+	{
+		for (_wbiteminfo* p = self->First; p < self->Last; p++)
+		{
+			ClearEf(&p->caption);
+		}
+		FreeVector((void**)self);
+	}
+
+	internal static unsafe void got(std.Block24A* self)
+	{
+		for (_adliteminfo* p = self->First; p < self->Last; p++)
+		{
+			ClearEf(&p->caption);
+		}
+		FreeVector((void**)self);
+	}
+
+	internal static unsafe void gon(std.ja* self) => FreeVector((void**)self);
+
+	internal static unsafe void hfq(Block24F* self)
+	{
+		for (std.ef* p = self->First; p < self->Last; p++)
+		{
+			ClearEf(p);
+		}
+		FreeVector((void**)self);
+	}
+
+	internal static unsafe void iwh(Block24G* self)
+	{
+		for (Block16L* p = self->First; p < self->Last; p++)
+		{
+			ReleaseShared(p->Rep);
+		}
+		FreeVector((void**)self);
+	}
+
+	// Frees a vector's storage (first, last, end) and leaves it empty.
+	private static unsafe void FreeVector(void** self)
+	{
+		delete(self[0]);
+		self[0] = self[1] = self[2] = null;
+	}
+
+	// Destroy an element in place; the storage stays.
+	internal static unsafe void ReleaseFilterItems(std.FilterItemAllocator* al, _filteriteminfo* p) => ClearEf(&p->caption);
+	internal static unsafe void ReleaseToningItems(std.ToningItemAllocator* al, _toningiteminfo* p) => ClearEf(&p->caption);
+
+	// List destructors: each node with its element, then the head node.
+	internal static unsafe void hbr(std.xk* self)
+	{
+		if (self->Head != null)
+		{
+			for (std.yi* node = self->Head->Next; node != self->Head; node = node->Next)
+			{
+				DestroyPicconItem(&node->Value);
+			}
+		}
+		FreeList((void**)self);
+	}
+
+	internal static unsafe void hhg(std.xp* self) => FreeList((void**)self);
+
+	internal static unsafe void hig(std.xw* self)
+	{
+		if (self->Head != null)
+		{
+			for (std.zg* node = self->Head->Next; node != self->Head; node = node->Next)
+			{
+				ClearEf(&node->Value);
+			}
+		}
+		FreeList((void**)self);
+	}
+
+	// Frees the nodes of a list (head pointer, size; every node starts with next, prev).
+	private static unsafe void FreeList(void** self)
+	{
+		void** head = (void**)self[0];
+		if (head == null)
+		{
+			return;
+		}
+		void** node = (void**)head[0];
+		while (node != head)
+		{
+			void** next = (void**)node[0];
+			delete(node);
+			node = next;
+		}
+		delete(head);
+		self[0] = null;
+		self[1] = null;
+	}
+
+	// _Buynode: a node whose links are next and prev, or itself where they are null (a head).
+	internal static unsafe std.yi* hjs(std.yk* self, std.yi* next, std.yi* prev) => (std.yi*)BuyNode(56, next, prev);
+	internal static unsafe std.yq* hju(std.yo* self, std.yq* next, std.yq* prev) => (std.yq*)BuyNode(24, next, prev);
+	internal static unsafe std.zg* hkc(std.ze* self, std.zg* next, std.zg* prev) => (std.zg*)BuyNode(48, next, prev);
+
+	private static unsafe void* BuyNode(ulong size, void* next, void* prev)
+	{
+		void** node = (void**)@new(size);
+		node[0] = next != null ? next : node;
+		node[1] = prev != null ? prev : node;
+		return node;
+	}
+
+	// The map (a sorted binary tree under a head node; it is kept in order, not rebalanced).
+	private static unsafe std.yt* TreeHead(std.xq* tree)
+	{
+		if (tree->Head == null)
+		{
+			std.yt* head = (std.yt*)@new(48);
+			head->Left = head->Parent = head->Right = head;
+			head->Color = 1;
+			head->IsNil = 1;
+			tree->Head = head;
+			tree->Size = 0;
+		}
+		return tree->Head;
+	}
+
+	/// <summary>
+	/// A new node holding value, its links at the head (nil).
+	/// </summary>
+	internal static unsafe std.yt* hqk(std.yg* self, Block16I* value)
+	{
+		std.yt* node = (std.yt*)@new(48);
+		node->Left = node->Parent = node->Right = self->Head;
+		node->Color = 0;
+		node->IsNil = 0;
+		node->Value = *value;
+		return node;
+	}
+
+	/// <summary>
+	/// The first node whose key is not less than key, or the head.
+	/// </summary>
+	internal static unsafe std.yt* hhj(std.xq* self, int* key)
+	{
+		std.yt* where = TreeHead(self);
+		for (std.yt* node = where->Parent; node->IsNil == 0;)
+		{
+			if (node->Value.Key < *key)
+			{
+				node = node->Right;
+			}
+			else
+			{
+				where = node;
+				node = node->Left;
+			}
+		}
+		return where;
+	}
+
+	/// <summary>
+	/// Inserts value unless its key is there; result holds the node with that key and whether it
+	/// was inserted.
+	/// </summary>
+	internal static unsafe Block16J* hlh(std.xq* self, Block16J* result, bool leftish, Block16I* value, std._Nil nil)
+	{
+		std.yt* head = TreeHead(self);
+		std.yt* parent = head;
+		bool left = true;
+		for (std.yt* node = head->Parent; node->IsNil == 0;)
+		{
+			parent = node;
+			if (value->Key < node->Value.Key)
+			{
+				left = true;
+				node = node->Left;
+			}
+			else if (node->Value.Key < value->Key)
+			{
+				left = false;
+				node = node->Right;
+			}
+			else
+			{
+				result->Node = node;
+				result->Inserted = 0;
+				return result;
+			}
+		}
+		std.yt* added = hqk((std.yg*)self, value);
+		added->Parent = parent;
+		if (parent == head)
+		{
+			head->Parent = head->Left = head->Right = added;
+		}
+		else if (left)
+		{
+			parent->Left = added;
+			if (parent == head->Left)
+			{
+				head->Left = added;
+			}
+		}
+		else
+		{
+			parent->Right = added;
+			if (parent == head->Right)
+			{
+				head->Right = added;
+			}
+		}
+		self->Size++;
+		result->Node = added;
+		result->Inserted = 1;
+		return result;
+	}
+
+	/// <summary>
+	/// Steps a map iterator to the next key in order; the head (end) stays where it is.
+	/// </summary>
+	internal static unsafe void hif(std.zd* self)
+	{
+		std.yt* node = self->Node;
+		if (node->IsNil != 0)
+		{
+			return;
+		}
+		if (node->Right->IsNil == 0)
+		{
+			node = node->Right;
+			while (node->Left->IsNil == 0)
+			{
+				node = node->Left;
+			}
+		}
+		else
+		{
+			std.yt* parent;
+			while ((parent = node->Parent)->IsNil == 0 && node == parent->Right)
+			{
+				node = parent;
+			}
+			node = parent;
+		}
+		self->Node = node;
+	}
+
+	internal static unsafe void hng(std.zd* self)
+	{
+		self->Node = null;
+	}
+
+	/// <summary>
+	/// shared_ptr copy construction: one more owner.
+	/// </summary>
+	internal static unsafe void iyc(std.aht* self, std.aht* other)
+	{
+		*self = *other;
+		if (self->Rep != null)
+		{
+			Interlocked.Increment(ref self->Rep->Uses);
+		}
+	}
+
+	// One owner less: the last one destroys the object, the last weak one frees the block.
+	private static unsafe void ReleaseShared(std._Ref_count_base* rep)
+	{
+		if (rep == null || Interlocked.Decrement(ref rep->Uses) != 0)
+		{
+			return;
+		}
+		rep->Destroy(rep->Object);
+		if (Interlocked.Decrement(ref rep->Weaks) == 0)
+		{
+			delete(rep);
+		}
+	}
+
+	// Uninitialised copies and moves: each element built in place from its source. A moved-from
+	// range is destroyed by the caller afterwards, so moves copy too.
+	internal static unsafe _filteriteminfo* gvo(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.jz* al, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (; first != last; first++, dest++)
+		{
+			gwv(dest, first);
+		}
+		return dest;
+	}
+
+	internal static unsafe _toningiteminfo* gvp(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ke* al, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (; first != last; first++, dest++)
+		{
+			gww(dest, first);
+		}
+		return dest;
+	}
+
+	internal static unsafe _position* gvq(_position* first, _position* last, _position* dest, std.kj* al, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (; first != last; first++, dest++)
+		{
+			*dest = *first;
+		}
+		return dest;
+	}
+
+	internal static unsafe _position* hyl(_position* first, _position* last, _position* dest, std.kj* al, _position* valueType, std._Nonscalar_ptr_iterator_tag tag) => gvq(first, last, dest, al, tag);
+	internal static unsafe _filteriteminfo* UninitCopyFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => gvo(first, last, dest, null, tag);
+	internal static unsafe _toningiteminfo* UninitCopyToningItemsTagged(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => gvp(first, last, dest, null, tag);
+	internal static unsafe _filteriteminfo* MoveFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => gvo(first, last, dest, null, tag);
+	internal static unsafe _toningiteminfo* MoveToningItemsTagged(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => gvp(first, last, dest, null, tag);
+
+	internal static unsafe _wbiteminfo* MoveWbItemsTagged(_wbiteminfo* first, _wbiteminfo* last, _wbiteminfo* dest, std.WbAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (; first != last; first++, dest++)
+		{
+			imr(dest, first);
+		}
+		return dest;
+	}
+
+	internal static unsafe _adliteminfo* inm(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.lb* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (; first != last; first++, dest++)
+		{
+			ims(dest, first);
+		}
+		return dest;
+	}
+
+	internal static unsafe _wbiteminfo* MoveWbItemsForwardTagged(_wbiteminfo* first, _wbiteminfo* last, _wbiteminfo* dest, std.WbAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => MoveWbItemsTagged(first, last, dest, al, 0L, tag);
+	internal static unsafe _adliteminfo* MoveAdjItemsTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => inm(first, last, dest, null, 0ul, tag);
+	internal static unsafe _adliteminfo* MoveAdjItemsForwardTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => inm(first, last, dest, null, 0ul, tag);
+
+	internal static unsafe _pcuparameters* hqn(_pcuparameters* first, _pcuparameters* last, _pcuparameters* dest, std.za* al, _pcuparameters* valueType, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (; first != last; first++, dest++)
+		{
+			gjm(dest, first);
+		}
+		return dest;
+	}
+
+	internal static unsafe Block16L* jgp(Block16L* first, Block16L* last, Block16L* dest, std.ahl* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (; first != last; first++, dest++)
+		{
+			iyc((std.aht*)dest, (std.aht*)first);
+		}
+		return dest;
+	}
+
+	// Value-initialise count elements: value 0 and an empty caption.
+	internal static unsafe void DestroyFilterItemsTagged(_filteriteminfo* first, ulong count, std.FilterAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (ulong i = 0; i < count; i++)
+		{
+			first[i] = default;
+		}
+	}
+
+	internal static unsafe void DestroyToningItemsTagged(_toningiteminfo* first, ulong count, std.ToningAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		for (ulong i = 0; i < count; i++)
+		{
+			first[i] = default;
+		}
+	}
+}
