@@ -7,6 +7,8 @@ namespace pcu
 	internal struct CPCPicconDB
 	{
 		public std.xk Items;
+		// 1 when the Optional Picture Controls (built-in ids 10 and 11) are installed.
+		public int OptionalInstalled;
 
 		// One stored picture control (40 bytes). Parameters and Thumbnail belong to the entry.
 		internal unsafe struct _picconitem

@@ -9,6 +9,18 @@ namespace pcu
 		public CPicConLUTManager* LUTManager;
 		public CPreviewAdjustmentManager* PreviewAdjustmentManager;
 		public CImageManager* ImageManager;
+		// The progress cells of the managed face (loading, rendering), 0..100; it owns them.
+		public int* ProgressLoading;
+		public int* ProgressRendering;
+		// The picture-control version chosen: 1 (NCP), 2 (NP2), 0 before a product is chosen.
+		public int Version;
+		// The picture-control version recorded in the loaded image, 0 for none (the image part
+		// sets it).
+		public int RecordedVersion;
+		// The current parameters: the working copy of the current entry (its id in
+		// PictureControlID) with the edits not saved yet, its custom curve included; null when no
+		// entry is current. Read it through GetCurrentParameters / GetStoredParameters.
+		public _pcuparameters* Current;
 	}
 }
 
@@ -35,6 +47,7 @@ internal partial class Module1
 		}
 		delete(self->PicConManager);
 		delete(self->PreviewAdjustmentManager);
+		ReleaseCurrent(self);
 		DeleteCriticalSection(&self->Mutex.Section);
 		self->ImageManager = null;
 		self->PicconDB = null;

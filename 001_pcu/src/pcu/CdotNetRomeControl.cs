@@ -5,6 +5,8 @@ using System.Runtime.InteropServices;
 using System.Runtime.ConstrainedExecution;
 using System.Security.Permissions;
 using System.Runtime.Versioning;
+using System.Collections.Generic;
+using NativeMethods = Module1;
 
 namespace pcu
 {
@@ -281,7 +283,19 @@ namespace pcu
 
        // The members below are the engine API that the application calls. Their bodies are
        // written by the engine work (store, tone curve, image, files).
-       public CdotNetRomeControl() { throw new NotImplementedException(); }
+       /// <summary>
+       /// The progress cells and the frame come from the native allocator; the engine comes up
+       /// with its picture-control store and no image.
+       /// </summary>
+       public unsafe CdotNetRomeControl()
+       {
+           m_ProgressLoading = (int*)NativeMethods.@new(4ul);
+           m_ProgressRendering = (int*)NativeMethods.@new(4ul);
+           *m_ProgressLoading = 0;
+           *m_ProgressRendering = 0;
+           romeFrame = (CPCRomeFrame*)NativeMethods.@new((ulong)sizeof(CPCRomeFrame));
+           NativeMethods.ConstructRomeFrame(romeFrame, m_ProgressLoading, m_ProgressRendering);
+       }
        ~CdotNetRomeControl() { Dispose(false); }
        public PCURESULT GetPreviewBitmapSize(double ratio, ref int width, ref int height) { throw new NotImplementedException(); }
        public System.Drawing.Bitmap GetPreviewBitmap(double ratio, int left, int top, int width, int height) { throw new NotImplementedException(); }
@@ -293,13 +307,69 @@ namespace pcu
        public MANAGED_HISTOGRAM_DATA GetHistogramData() { throw new NotImplementedException(); }
        public PCURESULT GetPixelData(int x, int y, out MANAGED_PIXEL_DATA pix) { throw new NotImplementedException(); }
        public MANGAGE_ADJUSTMENT_PREVIEW_DATA GetAdjustmentPreview() { throw new NotImplementedException(); }
-       public MANAGED_PCU_PARAMETERS GetPicconParameters() { throw new NotImplementedException(); }
-       public PCURESULT GetIsCurrentPicconDirty(ref bool dirty) { throw new NotImplementedException(); }
-       public System.Collections.Generic.List<MANAGED_PCU_PARAMETERS> GetStoredPictureControlList() { throw new NotImplementedException(); }
+       /// <summary>
+       /// The current picture control with its unsaved edits; isValidParameters is false when
+       /// none is current.
+       /// </summary>
+       public unsafe MANAGED_PCU_PARAMETERS GetPicconParameters()
+       {
+           _pcuparameters p;
+           if (NativeMethods.GetCurrentParameters(romeFrame, &p) != 0)
+           {
+               return new MANAGED_PCU_PARAMETERS();
+           }
+           MANAGED_PCU_PARAMETERS result = ToManaged(&p, IntPtr.Zero);
+           NativeMethods.ReleaseParameters(&p, 0u);
+           return result;
+       }
+
+       public unsafe PCURESULT GetIsCurrentPicconDirty(ref bool dirty)
+       {
+           fixed (bool* d = &dirty)
+           {
+               return (PCURESULT)NativeMethods.GetIsCurrentPicconDirty(romeFrame, d);
+           }
+       }
+
+       /// <summary>
+       /// Every stored picture control once for version 1 and once for version 2; null after
+       /// Dispose.
+       /// </summary>
+       public unsafe List<MANAGED_PCU_PARAMETERS> GetStoredPictureControlList()
+       {
+           std.xk list;
+           if (NativeMethods.GetStoredPictureControlList(romeFrame, &list) != 0)
+           {
+               return null;
+           }
+           List<MANAGED_PCU_PARAMETERS> result = new List<MANAGED_PCU_PARAMETERS>();
+           for (std.yi* node = list.Head->Next; node != list.Head; node = node->Next)
+           {
+               result.Add(ToManaged(node->Value.Parameters, node->Value.Thumbnail));
+           }
+           NativeMethods.hbr(&list);
+           return result;
+       }
        public PCURESULT CreateThumbnail(int id, string imagePath, int size) { throw new NotImplementedException(); }
-       public PCURESULT SaveAsNew(int version, out int newId) { throw new NotImplementedException(); }
-       public PCURESULT SetName(string name) { throw new NotImplementedException(); }
-       public PCURESULT SetComment(string comment) { throw new NotImplementedException(); }
+       public unsafe PCURESULT SaveAsNew(int version, out int newId)
+       {
+           int id = 0;
+           PCURESULT result = (PCURESULT)NativeMethods.SaveAsNew(romeFrame, version, &id);
+           newId = id;
+           return result;
+       }
+
+       public PCURESULT SetName(string name) { return SetPicconText(name, false); }
+       public PCURESULT SetComment(string comment) { return SetPicconText(comment, true); }
+
+       private unsafe PCURESULT SetPicconText(string value, bool comment)
+       {
+           std.ef text = default;
+           NativeMethods.SetEfText(&text, value);
+           PCURESULT result = (PCURESULT)NativeMethods.SetPicconText(romeFrame, &text, comment);
+           NativeMethods.ClearEf(&text);
+           return result;
+       }
        public PCURESULT ImportPicconFile(string path) { throw new NotImplementedException(); }
        public PCURESULT ExportPicconFile(int id, int version, string comment, string path) { throw new NotImplementedException(); }
        public PCURESULT GetPicconParametersFromFile(string path, ref MANAGED_PCU_PARAMETERS param) { throw new NotImplementedException(); }
@@ -308,6 +378,90 @@ namespace pcu
        public PCURESULT ModifyLUTViewPointValues(double oldX, double oldY, double newX, double newY, ref int index) { throw new NotImplementedException(); }
        public PCURESULT ImportLUTFile(string path, ref int numOfAnchorPoints) { throw new NotImplementedException(); }
        public PCURESULT ExportLUTFile(string path) { throw new NotImplementedException(); }
+
+       /// <summary>
+       /// The managed copy of a native record; thumbnail is the GCHandle of the entry's thumbnail
+       /// (0 for none).
+       /// </summary>
+       private static unsafe MANAGED_PCU_PARAMETERS ToManaged(_pcuparameters* p, IntPtr thumbnail)
+       {
+           List<MANAGED_FILTER_ITEMINFO> filters = new List<MANAGED_FILTER_ITEMINFO>();
+           for (ulong i = 0; i < (ulong)(p->FilterList.Last - p->FilterList.First); i++)
+           {
+               _filteriteminfo* f = NativeMethods.FilterItemAt(&p->FilterList, i);
+               filters.Add(new MANAGED_FILTER_ITEMINFO { FilterType = f->FilterType, caption = NativeMethods.EfText(&f->caption) });
+           }
+           List<MANAGED_TONING_ITEMINFO> tonings = new List<MANAGED_TONING_ITEMINFO>();
+           for (ulong i = 0; i < (ulong)(p->ToningList.Last - p->ToningList.First); i++)
+           {
+               _toningiteminfo* t = NativeMethods.ToningItemAt(&p->ToningList, i);
+               tonings.Add(new MANAGED_TONING_ITEMINFO { ToningType = t->ToningType, caption = NativeMethods.EfText(&t->caption) });
+           }
+           return new MANAGED_PCU_PARAMETERS
+           {
+               isValidParameters = p->isValidParameters != 0,
+               isSelectable = p->isSelectable != 0,
+               UsingCustomCurve = p->UsingCustomCurve != 0,
+               IsDetailAdjustApplied = p->IsDetailAdjustApplied != 0,
+               BasePicconID = NativeMethods.MapPicconToCode(null, p->BasePicconID),
+               PictureControlID = p->PictureControlID,
+               Process = p->Process,
+               ModifiedPictureControlVersion = p->ModifiedPictureControlVersion,
+               RecordedPictureControlVersion = p->RecordedPictureControlVersion,
+               Name = NativeMethods.EfText(&p->Name),
+               Comment = NativeMethods.EfText(&p->Comment),
+               Copyright = NativeMethods.EfText(&p->Copyright),
+               Thumbnail = thumbnail == IntPtr.Zero ? null : (System.Drawing.Bitmap)GCHandle.FromIntPtr(thumbnail).Target,
+               CanSetQuickAdjust = p->CanSetQuickAdjust != 0,
+               QuickAdjust_min = p->QuickAdjust.Min,
+               QuickAdjust_max = p->QuickAdjust.Max,
+               QuickAdjust_step = p->QuickAdjust.Step,
+               Sharpening = p->Sharpening.Value,
+               Sharpening_min = p->Sharpening.Min,
+               Sharpening_max = p->Sharpening.Max,
+               Sharpening_step = p->Sharpening.Step,
+               IsAutoSharpeningEnabled = p->IsAutoSharpeningEnabled != 0,
+               CanSetClarity = p->CanSetClarity != 0,
+               Clarity = p->Clarity.Value,
+               Clarity_min = p->Clarity.Min,
+               Clarity_max = p->Clarity.Max,
+               Clarity_step = p->Clarity.Step,
+               IsAutoClarityEnabled = p->IsAutoClarityEnabled != 0,
+               CanSetContrast = p->CanSetContrast != 0,
+               Contrast = p->Contrast.Value,
+               Contrast_min = p->Contrast.Min,
+               Contrast_max = p->Contrast.Max,
+               Contrast_step = p->Contrast.Step,
+               IsAutoContrastEnabled = p->IsAutoContrastEnabled != 0,
+               CanSetBrightness = p->CanSetBrightness != 0,
+               Brightness = p->Brightness.Value,
+               Brightness_min = p->Brightness.Min,
+               Brightness_max = p->Brightness.Max,
+               Brightness_step = p->Brightness.Step,
+               CanSetSaturation = p->CanSetSaturation != 0,
+               Saturation = p->Saturation.Value,
+               Saturation_min = p->Saturation.Min,
+               Saturation_max = p->Saturation.Max,
+               Saturation_step = p->Saturation.Step,
+               IsAutoSaturationEnabled = p->IsAutoSaturationEnabled != 0,
+               CanSetHue = p->CanSetHue != 0,
+               Hue = p->Hue.Value,
+               Hue_min = p->Hue.Min,
+               Hue_max = p->Hue.Max,
+               Hue_step = p->Hue.Step,
+               CanSetFilter = p->CanSetFilter != 0,
+               FilterList = filters,
+               FilterType = p->FilterType,
+               CanSetToning = p->CanSetToning != 0,
+               ToningList = tonings,
+               ToningType = p->ToningType,
+               CanSetToningSaturation = p->CanSetToningSaturation != 0,
+               ToningSaturation = p->ToningSaturation.Value,
+               ToningSaturation_min = p->ToningSaturation.Min,
+               ToningSaturation_max = p->ToningSaturation.Max,
+               ToningSaturation_step = p->ToningSaturation.Step,
+           };
+       }
 
        [HandleProcessCorruptedStateExceptions]
        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
@@ -350,8 +504,9 @@ namespace pcu
            {
                // The engine teardown has to run before the memory is deleted. Reversing the two
                // calls would make DestroyRomeFrame work on freed memory.
-               NativeMethods.DestroyRomeFrame(_cPCRomeFrame);
+               NativeMethods.DestroyRomeFrame(_cPCRomeFrame, 0u);
                NativeMethods.delete((void*)_cPCRomeFrame);
+               this.romeFrame = null;
            }
        }
    }

@@ -1,0 +1,28 @@
+using pcu;
+
+// The native calls of the tone curve, the preview adjustments and CallIfas, which other parts of
+// the engine write: until then each does nothing and reports an error (-1).
+internal partial class Module1
+{
+	internal static unsafe int ResetLUT(CPCRomeFrame* self) => -1;
+	internal static unsafe int SetLUTEnabled(CPCRomeFrame* self, bool val) => -1;
+	internal static unsafe int SetLUTContrastAuto(CPCRomeFrame* self, bool val) => -1;
+	internal static unsafe int DeleteLUTViewPointValues(CPCRomeFrame* self, double x, double y, bool val) => -1;
+	internal static unsafe int SetLUTBlackLevel(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetLUTBlackOutLevel(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetLUTWhiteLevel(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetLUTWhiteOutLevel(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetLUTGammaLevel(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetLUTGamma(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetAdjustmentEnableExposure(CPCRomeFrame* self, bool val) => -1;
+	internal static unsafe int SetAdjustmentExposure(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetAdjustmentEnableWhiteBalance(CPCRomeFrame* self, bool val) => -1;
+	internal static unsafe int SetAdjustmentWhiteBalanceType(CPCRomeFrame* self, int val) => -1;
+	internal static unsafe int SetAdjustmentWhiteBalanceTemperature(CPCRomeFrame* self, int val) => -1;
+	internal static unsafe int SetAdjustmentWhiteBalanceTint(CPCRomeFrame* self, double val) => -1;
+	internal static unsafe int SetAdjustmentEnableADL(CPCRomeFrame* self, bool val) => -1;
+	internal static unsafe int SetAdjustmentADL(CPCRomeFrame* self, int val) => -1;
+	internal static unsafe int SetAdjustmentEnableRotation(CPCRomeFrame* self, bool val) => -1;
+	internal static unsafe int SetAdjustmentRotation(CPCRomeFrame* self, int val) => -1;
+	internal static unsafe int CallIfas(CPCRomeFrame* self) => -1;
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using pcu;
+
+// The engine's own layout of a picture-control file (.NCP, .NP2 and the store's files): the
+// header line, then KEY=value lines (UTF-8, numbers in invariant culture, texts with \, CR and LF
+// escaped as \\, \r, \n). BASE is the base code (1 STANDARD ... 1613 MONOCHROME), POINTS the
+// curve anchors "x,y;x,y", THUMBNAIL a base64 PNG (optional).
+internal partial class Module1
+{
+	internal const string PicconFileHeader = "PCU2 PICTURE CONTROL 1";
+	private static readonly string[] ValueKeys = { "QUICKADJUST", "SHARPENING", "CLARITY", "CONTRAST", "BRIGHTNESS", "SATURATION", "HUE", "TONINGSATURATION" };
+	private static readonly string[] AutoKeys = { "SHARPENINGAUTO", "CLARITYAUTO", "CONTRASTAUTO", "SATURATIONAUTO" };
+	// The curve's six numbers lie one after another from BlackLevel on.
+	private static readonly string[] CurveKeys = { "BLACKLEVEL", "BLACKOUTLEVEL", "WHITELEVEL", "WHITEOUTLEVEL", "GAMMA", "GAMMALEVEL" };
+
+	/// <summary>
+	/// Writes p as a file of the version with the comment; -1 when the path can't be written.
+	/// </summary>
+	internal static unsafe int WritePicconFile(_pcuparameters* p, int version, string comment, IntPtr thumbnail, string path)
+	{
+		CultureInfo c = CultureInfo.InvariantCulture;
+		StringBuilder s = new StringBuilder(PicconFileHeader + "\n");
+		s.Append("VERSION=" + version + "\nBASE=" + MapPicconToCode(null, p->BasePicconID) + "\nNAME=" + Escape(EfText(&p->Name)));
+		s.Append("\nCOMMENT=" + Escape(comment) + "\nCOPYRIGHT=" + Escape(EfText(&p->Copyright)) + "\nPROCESS=" + p->Process);
+		s.Append("\nDETAIL=" + p->IsDetailAdjustApplied + "\nFILTER=" + p->FilterType + "\nTONING=" + p->ToningType + "\nCUSTOMCURVE=" + p->UsingCustomCurve);
+		for (int i = 0; i < ValueKeys.Length; i++)
+		{
+			s.Append("\n" + ValueKeys[i] + "=" + (&p->QuickAdjust)[i].Value.ToString("R", c));
+		}
+		for (int i = 0; i < AutoKeys.Length; i++)
+		{
+			s.Append("\n" + AutoKeys[i] + "=" + (&p->IsAutoSharpeningEnabled)[i]);
+		}
+		for (int i = 0; i < CurveKeys.Length; i++)
+		{
+			s.Append("\n" + CurveKeys[i] + "=" + (&p->BlackLevel)[i].ToString("R", c));
+		}
+		s.Append("\nPOINTS=");
+		for (_position* a = p->CurvePoints.First; a < p->CurvePoints.Last; a++)
+		{
+			s.Append((a == p->CurvePoints.First ? "" : ";") + a->x.ToString("R", c) + "," + a->y.ToString("R", c));
+		}
+		try
+		{
+			if (thumbnail != IntPtr.Zero)
+			{
+				MemoryStream png = new MemoryStream();
+				((Bitmap)GCHandle.FromIntPtr(thumbnail).Target).Save(png, ImageFormat.Png);
+				s.Append("\nTHUMBNAIL=" + Convert.ToBase64String(png.ToArray()));
+			}
+			File.WriteAllText(path, s.Append("\n").ToString(), new UTF8Encoding(false));
+			return 0;
+		}
+		catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
+		{
+			return -1;
+		}
+	}
+
+	/// <summary>
+	/// Reads a file into p (an empty record) with its version and thumbnail (a GCHandle or 0);
+	/// -2 (PCU_RETURN_ERR_FILELOADFAILED), p left empty, for a file it can't read or in another
+	/// layout.
+	/// </summary>
+	internal static unsafe int ReadPicconFile(CPCPicconDB* db, string path, _pcuparameters* p, int* version, IntPtr* thumbnail)
+	{
+		*p = default;
+		*thumbnail = IntPtr.Zero;
+		try
+		{
+			string[] lines = File.ReadAllLines(path, Encoding.UTF8);
+			Dictionary<string, string> v = new Dictionary<string, string>();
+			for (int i = 1; i < lines.Length; i++)
+			{
+				int eq = lines[i].IndexOf('=');
+				v[eq < 0 ? lines[i] : lines[i].Substring(0, eq)] = eq < 0 ? "" : lines[i].Substring(eq + 1);
+			}
+			int baseId = Array.FindIndex(BuiltInPiccons, id => MapPicconToCode(null, id) == int.Parse(v["BASE"], CultureInfo.InvariantCulture));
+			*version = int.Parse(v["VERSION"], CultureInfo.InvariantCulture);
+			if (lines.Length == 0 || lines[0] != PicconFileHeader || baseId < 0 || *version != 1 && *version != 2)
+			{
+				return -2;
+			}
+			_pcuparameters* read = NewParameters(BuiltInPiccons[baseId]);
+			*p = *read;
+			delete(read);
+			SetEfText(&p->Name, Regex.Unescape(v["NAME"]));
+			SetEfText(&p->Comment, Regex.Unescape(v["COMMENT"]));
+			SetEfText(&p->Copyright, Regex.Unescape(v["COPYRIGHT"]));
+			p->Process = int.Parse(v["PROCESS"], CultureInfo.InvariantCulture);
+			p->IsDetailAdjustApplied = byte.Parse(v["DETAIL"], CultureInfo.InvariantCulture);
+			p->FilterType = int.Parse(v["FILTER"], CultureInfo.InvariantCulture);
+			p->ToningType = int.Parse(v["TONING"], CultureInfo.InvariantCulture);
+			p->UsingCustomCurve = byte.Parse(v["CUSTOMCURVE"], CultureInfo.InvariantCulture);
+			for (int i = 0; i < ValueKeys.Length; i++)
+			{
+				(&p->QuickAdjust)[i].Value = double.Parse(v[ValueKeys[i]], CultureInfo.InvariantCulture);
+			}
+			for (int i = 0; i < AutoKeys.Length; i++)
+			{
+				(&p->IsAutoSharpeningEnabled)[i] = byte.Parse(v[AutoKeys[i]], CultureInfo.InvariantCulture);
+			}
+			for (int i = 0; i < CurveKeys.Length; i++)
+			{
+				(&p->BlackLevel)[i] = double.Parse(v[CurveKeys[i]], CultureInfo.InvariantCulture);
+			}
+			string[] points = v["POINTS"] == "" ? new string[0] : v["POINTS"].Split(';');
+			ClearJa(&p->CurvePoints);
+			std.kj al = default;
+			p->CurvePoints.First = AllocatePositions(&al, (ulong)points.Length);
+			p->CurvePoints.Last = p->CurvePoints.End = p->CurvePoints.First + points.Length;
+			for (int i = 0; i < points.Length; i++)
+			{
+				string[] xy = points[i].Split(',');
+				p->CurvePoints.First[i] = new _position { x = double.Parse(xy[0], CultureInfo.InvariantCulture), y = double.Parse(xy[1], CultureInfo.InvariantCulture) };
+			}
+			if (v.ContainsKey("THUMBNAIL"))
+			{
+				using (Bitmap b = new Bitmap(new MemoryStream(Convert.FromBase64String(v["THUMBNAIL"]))))
+				{
+					*thumbnail = GCHandle.ToIntPtr(GCHandle.Alloc(new Bitmap(b)));
+				}
+			}
+			return 0;
+		}
+		catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException
+			|| e is KeyNotFoundException || e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
+		{
+			gjj(p);
+			*p = default;
+			return -2;
+		}
+	}
+
+	private static string Escape(string text)
+	{
+		return (text ?? "").Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n");
+	}
+}
