@@ -370,9 +370,35 @@ namespace pcu
            NativeMethods.ClearEf(&text);
            return result;
        }
-       public PCURESULT ImportPicconFile(string path) { throw new NotImplementedException(); }
-       public PCURESULT ExportPicconFile(int id, int version, string comment, string path) { throw new NotImplementedException(); }
-       public PCURESULT GetPicconParametersFromFile(string path, ref MANAGED_PCU_PARAMETERS param) { throw new NotImplementedException(); }
+       public unsafe PCURESULT ImportPicconFile(string path)
+       {
+           return (PCURESULT)NativeMethods.ImportPicconFile(romeFrame, path);
+       }
+
+       public unsafe PCURESULT ExportPicconFile(int id, int version, string comment, string path)
+       {
+           return (PCURESULT)NativeMethods.ExportPicconFile(romeFrame, id, version, comment, path);
+       }
+
+       /// <summary>
+       /// param is left as it is for a file the engine can't read.
+       /// </summary>
+       public unsafe PCURESULT GetPicconParametersFromFile(string path, ref MANAGED_PCU_PARAMETERS param)
+       {
+           _pcuparameters p;
+           IntPtr thumbnail;
+           PCURESULT result = (PCURESULT)NativeMethods.GetPicconParametersFromFile(romeFrame, path, &p, &thumbnail);
+           if (result == PCURESULT.PCU_SUCCESS)
+           {
+               param = ToManaged(&p, thumbnail);
+               NativeMethods.ReleaseParameters(&p, 0u);
+               if (thumbnail != IntPtr.Zero)
+               {
+                   GCHandle.FromIntPtr(thumbnail).Free();
+               }
+           }
+           return result;
+       }
        public MANAGED_LUT_PARAMETERS GetLUTParameters() { throw new NotImplementedException(); }
        public PCURESULT AddLUTViewPointValues(double x, double y, ref int index) { throw new NotImplementedException(); }
        public PCURESULT ModifyLUTViewPointValues(double oldX, double oldY, double newX, double newY, ref int index) { throw new NotImplementedException(); }

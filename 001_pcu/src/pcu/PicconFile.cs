@@ -145,3 +145,100 @@ internal partial class Module1
 		return (text ?? "").Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n");
 	}
 }
+
+internal partial class Module1
+{
+	/// <summary>
+	/// Writes entry id to path as a file of the version asked (a built-in entry takes any), with
+	/// the comment (null: the entry's own); -1 for an unknown id or a path it can't write.
+	/// </summary>
+	internal static unsafe int ExportPicconFile(CPCRomeFrame* self, int id, int version, string comment, string path)
+	{
+		if (self == null)
+		{
+			return -1;
+		}
+		pcu.CPcuAutoLock autoLock;
+		AcquireAutoLock(&autoLock, &self->Mutex);
+		try
+		{
+			CPCPicconDB._picconitem* item = FindPicconEntry(self->PicconDB, id);
+			if (item == null)
+			{
+				return -1;
+			}
+			return WritePicconFile(item->Parameters, version, comment ?? EfText(&item->Parameters->Comment), item->Thumbnail, path);
+		}
+		finally
+		{
+			ReleaseAutoLock(&autoLock);
+		}
+	}
+
+	/// <summary>
+	/// Adds the picture control of a file as a new custom entry of the file's version with the
+	/// next CreatedNumber, and writes it to the store; -2 (PCU_RETURN_ERR_FILELOADFAILED) for a
+	/// file it can't read, -3 (PCU_RETURN_INVALID_DATA) when its base is an Optional Picture
+	/// Control that is not installed.
+	/// </summary>
+	internal static unsafe int ImportPicconFile(CPCRomeFrame* self, string path)
+	{
+		if (self == null)
+		{
+			return -1;
+		}
+		pcu.CPcuAutoLock autoLock;
+		AcquireAutoLock(&autoLock, &self->Mutex);
+		try
+		{
+			CPCPicconDB* db = self->PicconDB;
+			_pcuparameters* p = AllocateParameters((std.za*)null, 1ul);
+			int version;
+			IntPtr thumbnail;
+			int result = ReadPicconFile(db, path, p, &version, &thumbnail);
+			if (result == 0 && IsSpecialPiconBase(db, p->BasePicconID) && db->OptionalInstalled == 0)
+			{
+				gjj(p);
+				if (thumbnail != IntPtr.Zero)
+				{
+					GCHandle.FromIntPtr(thumbnail).Free();
+				}
+				result = -3;
+			}
+			if (result != 0)
+			{
+				delete(p);
+				return result;
+			}
+			int id = NewPicconId(db, version);
+			p->PictureControlID = id;
+			return SavePicconItem(db, AddPicconItem(db, id, p, thumbnail));
+		}
+		finally
+		{
+			ReleaseAutoLock(&autoLock);
+		}
+	}
+
+	/// <summary>
+	/// Reads a file into dest (release it with ReleaseParameters(dest, 0)) as the version it
+	/// holds, with its thumbnail's GCHandle or 0; isValidParameters is 0 when its Optional Picture
+	/// Control is not installed. It touches nothing of the frame that changes, so it takes no
+	/// lock.
+	/// </summary>
+	internal static unsafe int GetPicconParametersFromFile(CPCRomeFrame* self, string path, _pcuparameters* dest, IntPtr* thumbnail)
+	{
+		if (self == null)
+		{
+			return -1;
+		}
+		int version;
+		int result = ReadPicconFile(self->PicconDB, path, dest, &version, thumbnail);
+		if (result == 0)
+		{
+			PrepareParameters(self->PicconDB, dest, version);
+			dest->isValidParameters = (byte)(IsSpecialPiconBase(self->PicconDB, dest->BasePicconID) && self->PicconDB->OptionalInstalled == 0 ? 0 : 1);
+		}
+		return result;
+	}
+}

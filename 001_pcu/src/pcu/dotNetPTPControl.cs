@@ -6,7 +6,10 @@ namespace pcu
         public dotNetPTPControl()
         {
         }
-        public uint GetCount() { throw new System.NotImplementedException(); }
+        /// <summary>
+        /// The number of cameras connected to the camera link.
+        /// </summary>
+        public uint GetCount() { return Module1.GetPtpDeviceCount(); }
         private void mas()
         {
         }
