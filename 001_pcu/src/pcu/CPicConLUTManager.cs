@@ -3,7 +3,6 @@ namespace pcu
 	// A tone curve: anchors, input/output levels and gamma.
 	internal struct _lutparameters
 	{
-		public byte isValidParameters;
 		public std.ja Points;
 		public double BlackLevel;
 		public double BlackOutLevel;
@@ -24,20 +23,26 @@ namespace pcu
 internal partial class Module1
 {
 	/// <summary>
-	/// Makes param the current curve: its values and a copy of its anchors.
+	/// Makes param the current curve.
 	/// </summary>
 	internal static unsafe void meu(pcu.CPicConLUTManager* self, pcu._lutparameters* param)
 	{
-		if (param == &self->Current)
+		if (param != &self->Current)
 		{
-			return;
+			ClearJa(&self->Current.Points);
+			CopyCurve(&self->Current, param);
 		}
-		ClearJa(&self->Current.Points);
-		self->Current = *param;
+	}
+
+	/// <summary>
+	/// Copy constructor of a curve: the values and a copy of the anchors.
+	/// </summary>
+	internal static unsafe void CopyCurve(pcu._lutparameters* self, pcu._lutparameters* other)
+	{
+		*self = *other;
 		std.kj al = default;
-		ulong count = (ulong)(param->Points.Last - param->Points.First);
-		self->Current.Points.First = AllocatePositions(&al, count);
-		self->Current.Points.Last = CopyPositions(param->Points.First, param->Points.Last, self->Current.Points.First, &al);
-		self->Current.Points.End = self->Current.Points.Last;
+		self->Points.First = AllocatePositions(&al, (ulong)(other->Points.Last - other->Points.First));
+		self->Points.Last = CopyPositions(other->Points.First, other->Points.Last, self->Points.First, &al);
+		self->Points.End = self->Points.Last;
 	}
 }

@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 namespace pcu
 {
 	// The choice lists of a picture control and of the preview adjustments: the value a combo

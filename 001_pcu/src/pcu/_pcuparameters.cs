@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 namespace pcu
 {
 	// One adjustable value of a picture control with its range.
@@ -46,13 +44,7 @@ namespace pcu
 		public std.Block24B FilterList;
 		public std.Block24D ToningList;
 		// The custom curve stored with the picture control.
-		public std.ja CurvePoints;
-		public double BlackLevel;
-		public double BlackOutLevel;
-		public double WhiteLevel;
-		public double WhiteOutLevel;
-		public double Gamma;
-		public double GammaLevel;
+		public _lutparameters Curve;
 	}
 }
 
@@ -60,7 +52,7 @@ internal partial class Module1
 {
 	/// <summary>
 	/// Copy constructor: the plain values byte for byte, then fresh copies of the strings, the
-	/// filter and toning lists and the curve points.
+	/// filter and toning lists and the curve.
 	/// </summary>
 	internal static unsafe void gjm(pcu._pcuparameters* self, pcu._pcuparameters* other)
 	{
@@ -81,11 +73,7 @@ internal partial class Module1
 		self->ToningList.First = AllocateToningItems(&toningAl, count);
 		self->ToningList.Last = CopyToningItems(other->ToningList.First, other->ToningList.Last, self->ToningList.First, &toningAl);
 		self->ToningList.End = self->ToningList.Last;
-		std.kj positionAl = default;
-		count = (ulong)(other->CurvePoints.Last - other->CurvePoints.First);
-		self->CurvePoints.First = AllocatePositions(&positionAl, count);
-		self->CurvePoints.Last = CopyPositions(other->CurvePoints.First, other->CurvePoints.Last, self->CurvePoints.First, &positionAl);
-		self->CurvePoints.End = self->CurvePoints.Last;
+		CopyCurve(&self->Curve, &other->Curve);
 	}
 
 	/// <summary>
@@ -98,6 +86,6 @@ internal partial class Module1
 		ClearEf(&self->Copyright);
 		ClearIy(&self->FilterList);
 		ClearIz(&self->ToningList);
-		ClearJa(&self->CurvePoints);
+		ClearJa(&self->Curve.Points);
 	}
 }
