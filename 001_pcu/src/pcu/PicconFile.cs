@@ -41,12 +41,12 @@ internal partial class Module1
 		}
 		for (int i = 0; i < CurveKeys.Length; i++)
 		{
-			s.Append("\n" + CurveKeys[i] + "=" + (&p->BlackLevel)[i].ToString("R", c));
+			s.Append("\n" + CurveKeys[i] + "=" + (&p->Curve.BlackLevel)[i].ToString("R", c));
 		}
 		s.Append("\nPOINTS=");
-		for (_position* a = p->CurvePoints.First; a < p->CurvePoints.Last; a++)
+		for (_position* a = p->Curve.Points.First; a < p->Curve.Points.Last; a++)
 		{
-			s.Append((a == p->CurvePoints.First ? "" : ";") + a->x.ToString("R", c) + "," + a->y.ToString("R", c));
+			s.Append((a == p->Curve.Points.First ? "" : ";") + a->x.ToString("R", c) + "," + a->y.ToString("R", c));
 		}
 		try
 		{
@@ -110,17 +110,17 @@ internal partial class Module1
 			}
 			for (int i = 0; i < CurveKeys.Length; i++)
 			{
-				(&p->BlackLevel)[i] = double.Parse(v[CurveKeys[i]], CultureInfo.InvariantCulture);
+				(&p->Curve.BlackLevel)[i] = double.Parse(v[CurveKeys[i]], CultureInfo.InvariantCulture);
 			}
 			string[] points = v["POINTS"] == "" ? new string[0] : v["POINTS"].Split(';');
-			ClearJa(&p->CurvePoints);
+			ClearJa(&p->Curve.Points);
 			std.kj al = default;
-			p->CurvePoints.First = AllocatePositions(&al, (ulong)points.Length);
-			p->CurvePoints.Last = p->CurvePoints.End = p->CurvePoints.First + points.Length;
+			p->Curve.Points.First = AllocatePositions(&al, (ulong)points.Length);
+			p->Curve.Points.Last = p->Curve.Points.End = p->Curve.Points.First + points.Length;
 			for (int i = 0; i < points.Length; i++)
 			{
 				string[] xy = points[i].Split(',');
-				p->CurvePoints.First[i] = new _position { x = double.Parse(xy[0], CultureInfo.InvariantCulture), y = double.Parse(xy[1], CultureInfo.InvariantCulture) };
+				p->Curve.Points.First[i] = new _position { x = double.Parse(xy[0], CultureInfo.InvariantCulture), y = double.Parse(xy[1], CultureInfo.InvariantCulture) };
 			}
 			if (v.ContainsKey("THUMBNAIL"))
 			{

@@ -174,16 +174,16 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ResetCurve(_pcuparameters* p)
 	{
-		ClearJa(&p->CurvePoints);
+		ClearJa(&p->Curve.Points);
 		std.kj al = default;
-		p->CurvePoints.First = AllocatePositions(&al, 2ul);
-		p->CurvePoints.Last = p->CurvePoints.End = p->CurvePoints.First + 2;
-		p->CurvePoints.First[0] = default;
-		p->CurvePoints.First[1] = new _position { x = 1, y = 1 };
+		p->Curve.Points.First = AllocatePositions(&al, 2ul);
+		p->Curve.Points.Last = p->Curve.Points.End = p->Curve.Points.First + 2;
+		p->Curve.Points.First[0] = default;
+		p->Curve.Points.First[1] = new _position { x = 1, y = 1 };
 		p->UsingCustomCurve = 0;
-		p->BlackLevel = p->BlackOutLevel = 0;
-		p->WhiteLevel = p->WhiteOutLevel = p->Gamma = 1;
-		p->GammaLevel = 0.5;
+		p->Curve.BlackLevel = p->Curve.BlackOutLevel = 0;
+		p->Curve.WhiteLevel = p->Curve.WhiteOutLevel = p->Curve.Gamma = 1;
+		p->Curve.GammaLevel = 0.5;
 	}
 
 	/// <summary>
@@ -277,19 +277,19 @@ internal partial class Module1
 				return false;
 			}
 		}
-		long n = a->CurvePoints.Last - a->CurvePoints.First;
+		long n = a->Curve.Points.Last - a->Curve.Points.First;
 		if (a->Process != b->Process || a->FilterType != b->FilterType || a->ToningType != b->ToningType
 			|| a->IsAutoSharpeningEnabled != b->IsAutoSharpeningEnabled || a->IsAutoClarityEnabled != b->IsAutoClarityEnabled
 			|| a->IsAutoContrastEnabled != b->IsAutoContrastEnabled || a->IsAutoSaturationEnabled != b->IsAutoSaturationEnabled
-			|| a->UsingCustomCurve != b->UsingCustomCurve || a->BlackLevel != b->BlackLevel || a->BlackOutLevel != b->BlackOutLevel
-			|| a->WhiteLevel != b->WhiteLevel || a->WhiteOutLevel != b->WhiteOutLevel || a->Gamma != b->Gamma
-			|| a->GammaLevel != b->GammaLevel || n != b->CurvePoints.Last - b->CurvePoints.First)
+			|| a->UsingCustomCurve != b->UsingCustomCurve || a->Curve.BlackLevel != b->Curve.BlackLevel || a->Curve.BlackOutLevel != b->Curve.BlackOutLevel
+			|| a->Curve.WhiteLevel != b->Curve.WhiteLevel || a->Curve.WhiteOutLevel != b->Curve.WhiteOutLevel || a->Curve.Gamma != b->Curve.Gamma
+			|| a->Curve.GammaLevel != b->Curve.GammaLevel || n != b->Curve.Points.Last - b->Curve.Points.First)
 		{
 			return false;
 		}
 		for (long i = 0; i < n; i++)
 		{
-			if (a->CurvePoints.First[i].x != b->CurvePoints.First[i].x || a->CurvePoints.First[i].y != b->CurvePoints.First[i].y)
+			if (a->Curve.Points.First[i].x != b->Curve.Points.First[i].x || a->Curve.Points.First[i].y != b->Curve.Points.First[i].y)
 			{
 				return false;
 			}
