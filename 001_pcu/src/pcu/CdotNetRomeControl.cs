@@ -399,11 +399,62 @@ namespace pcu
            }
            return result;
        }
-       public MANAGED_LUT_PARAMETERS GetLUTParameters() { throw new NotImplementedException(); }
-       public PCURESULT AddLUTViewPointValues(double x, double y, ref int index) { throw new NotImplementedException(); }
-       public PCURESULT ModifyLUTViewPointValues(double oldX, double oldY, double newX, double newY, ref int index) { throw new NotImplementedException(); }
-       public PCURESULT ImportLUTFile(string path, ref int numOfAnchorPoints) { throw new NotImplementedException(); }
-       public PCURESULT ExportLUTFile(string path) { throw new NotImplementedException(); }
+       /// <summary>
+       /// The current entry's curve: anchors, levels, gamma and its LUT (256 entries, 0..255);
+       /// isValidParameters is false when no entry is current.
+       /// </summary>
+       public unsafe MANAGED_LUT_PARAMETERS GetLUTParameters()
+       {
+           _pcuparameters p;
+           if (NativeMethods.GetCurrentParameters(romeFrame, &p) != 0)
+           {
+               return new MANAGED_LUT_PARAMETERS();
+           }
+           _lutparameters* c = &p.Curve;
+           PCUPoint[] points = new PCUPoint[c->Points.Last - c->Points.First];
+           for (int i = 0; i < points.Length; i++)
+           {
+               _position* a = NativeMethods.GetPositionAt(&c->Points, (ulong)i);
+               points[i] = new PCUPoint((float)a->x, (float)a->y);
+           }
+           int[] lut = new int[256];
+           fixed (int* l = lut)
+           {
+               NativeMethods.ComputeLut(c, l);
+           }
+           MANAGED_LUT_PARAMETERS result = new MANAGED_LUT_PARAMETERS { isValidParameters = true, BlackLevel = c->BlackLevel, BlackOutLevel = c->BlackOutLevel, WhiteLevel = c->WhiteLevel, WhiteOutLevel = c->WhiteOutLevel, Gamma = c->Gamma, GammaLevel = c->GammaLevel, Points = points, LUT = lut };
+           NativeMethods.ReleaseParameters(&p, 0u);
+           return result;
+       }
+
+       public unsafe PCURESULT AddLUTViewPointValues(double x, double y, ref int index)
+       {
+           fixed (int* i = &index)
+           {
+               return (PCURESULT)NativeMethods.AddLUTViewPointValues(romeFrame, x, y, i);
+           }
+       }
+
+       public unsafe PCURESULT ModifyLUTViewPointValues(double oldX, double oldY, double newX, double newY, ref int index)
+       {
+           fixed (int* i = &index)
+           {
+               return (PCURESULT)NativeMethods.ModifyLUTViewPointValues(romeFrame, oldX, oldY, newX, newY, i);
+           }
+       }
+
+       public unsafe PCURESULT ImportLUTFile(string path, ref int numOfAnchorPoints)
+       {
+           fixed (int* n = &numOfAnchorPoints)
+           {
+               return (PCURESULT)NativeMethods.ImportLUTFile(romeFrame, path, n);
+           }
+       }
+
+       public unsafe PCURESULT ExportLUTFile(string path)
+       {
+           return (PCURESULT)NativeMethods.ExportLUTFile(romeFrame, path);
+       }
 
        /// <summary>
        /// The managed copy of a native record; thumbnail is the GCHandle of the entry's thumbnail

@@ -39,15 +39,7 @@ internal partial class Module1
 		{
 			s.Append("\n" + AutoKeys[i] + "=" + (&p->IsAutoSharpeningEnabled)[i]);
 		}
-		for (int i = 0; i < CurveKeys.Length; i++)
-		{
-			s.Append("\n" + CurveKeys[i] + "=" + (&p->Curve.BlackLevel)[i].ToString("R", c));
-		}
-		s.Append("\nPOINTS=");
-		for (_position* a = p->Curve.Points.First; a < p->Curve.Points.Last; a++)
-		{
-			s.Append((a == p->Curve.Points.First ? "" : ";") + a->x.ToString("R", c) + "," + a->y.ToString("R", c));
-		}
+		AppendCurve(s, &p->Curve);
 		try
 		{
 			if (thumbnail != IntPtr.Zero)
@@ -77,12 +69,7 @@ internal partial class Module1
 		try
 		{
 			string[] lines = File.ReadAllLines(path, Encoding.UTF8);
-			Dictionary<string, string> v = new Dictionary<string, string>();
-			for (int i = 1; i < lines.Length; i++)
-			{
-				int eq = lines[i].IndexOf('=');
-				v[eq < 0 ? lines[i] : lines[i].Substring(0, eq)] = eq < 0 ? "" : lines[i].Substring(eq + 1);
-			}
+			Dictionary<string, string> v = ReadFileValues(lines);
 			int baseId = Array.FindIndex(BuiltInPiccons, id => MapPicconToCode(null, id) == int.Parse(v["BASE"], CultureInfo.InvariantCulture));
 			*version = int.Parse(v["VERSION"], CultureInfo.InvariantCulture);
 			if (lines.Length == 0 || lines[0] != PicconFileHeader || baseId < 0 || *version != 1 && *version != 2)
@@ -108,20 +95,7 @@ internal partial class Module1
 			{
 				(&p->IsAutoSharpeningEnabled)[i] = byte.Parse(v[AutoKeys[i]], CultureInfo.InvariantCulture);
 			}
-			for (int i = 0; i < CurveKeys.Length; i++)
-			{
-				(&p->Curve.BlackLevel)[i] = double.Parse(v[CurveKeys[i]], CultureInfo.InvariantCulture);
-			}
-			string[] points = v["POINTS"] == "" ? new string[0] : v["POINTS"].Split(';');
-			ClearJa(&p->Curve.Points);
-			std.kj al = default;
-			p->Curve.Points.First = AllocatePositions(&al, (ulong)points.Length);
-			p->Curve.Points.Last = p->Curve.Points.End = p->Curve.Points.First + points.Length;
-			for (int i = 0; i < points.Length; i++)
-			{
-				string[] xy = points[i].Split(',');
-				p->Curve.Points.First[i] = new _position { x = double.Parse(xy[0], CultureInfo.InvariantCulture), y = double.Parse(xy[1], CultureInfo.InvariantCulture) };
-			}
+			ReadCurve(v, &p->Curve);
 			if (v.ContainsKey("THUMBNAIL"))
 			{
 				using (Bitmap b = new Bitmap(new MemoryStream(Convert.FromBase64String(v["THUMBNAIL"]))))
@@ -143,6 +117,59 @@ internal partial class Module1
 	private static string Escape(string text)
 	{
 		return (text ?? "").Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n");
+	}
+
+	/// <summary>
+	/// The KEY=value lines after the header line.
+	/// </summary>
+	internal static Dictionary<string, string> ReadFileValues(string[] lines)
+	{
+		Dictionary<string, string> v = new Dictionary<string, string>();
+		for (int i = 1; i < lines.Length; i++)
+		{
+			int eq = lines[i].IndexOf('=');
+			v[eq < 0 ? lines[i] : lines[i].Substring(0, eq)] = eq < 0 ? "" : lines[i].Substring(eq + 1);
+		}
+		return v;
+	}
+
+	/// <summary>
+	/// The curve's lines: its six numbers, then POINTS.
+	/// </summary>
+	internal static unsafe void AppendCurve(StringBuilder s, _lutparameters* curve)
+	{
+		CultureInfo c = CultureInfo.InvariantCulture;
+		for (int i = 0; i < CurveKeys.Length; i++)
+		{
+			s.Append("\n" + CurveKeys[i] + "=" + (&curve->BlackLevel)[i].ToString("R", c));
+		}
+		s.Append("\nPOINTS=");
+		for (_position* a = curve->Points.First; a < curve->Points.Last; a++)
+		{
+			s.Append((a == curve->Points.First ? "" : ";") + a->x.ToString("R", c) + "," + a->y.ToString("R", c));
+		}
+	}
+
+	/// <summary>
+	/// Reads the curve's lines into curve, its anchors replaced; throws as the parsing does for
+	/// a missing or malformed value.
+	/// </summary>
+	internal static unsafe void ReadCurve(Dictionary<string, string> v, _lutparameters* curve)
+	{
+		for (int i = 0; i < CurveKeys.Length; i++)
+		{
+			(&curve->BlackLevel)[i] = double.Parse(v[CurveKeys[i]], CultureInfo.InvariantCulture);
+		}
+		string[] points = v["POINTS"] == "" ? new string[0] : v["POINTS"].Split(';');
+		ClearJa(&curve->Points);
+		std.kj al = default;
+		curve->Points.First = AllocatePositions(&al, (ulong)points.Length);
+		curve->Points.Last = curve->Points.End = curve->Points.First + points.Length;
+		for (int i = 0; i < points.Length; i++)
+		{
+			string[] xy = points[i].Split(',');
+			curve->Points.First[i] = new _position { x = double.Parse(xy[0], CultureInfo.InvariantCulture), y = double.Parse(xy[1], CultureInfo.InvariantCulture) };
+		}
 	}
 }
 
