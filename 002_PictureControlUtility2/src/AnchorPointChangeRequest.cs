@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using pcu = PictureControlUtility2;
 using PictureControlUtility2;
 
 

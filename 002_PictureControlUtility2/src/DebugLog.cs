@@ -1,4 +1,3 @@
-using pcu = PictureControlUtility2;
 
 namespace PictureControlUtility2
 {

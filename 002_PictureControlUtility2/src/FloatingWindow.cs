@@ -9,7 +9,7 @@ using static PictureControlUtility2.PCUHelper;
 using WF = System.Windows.Forms;
 using System.Windows.Shell;
 
-namespace PictureControlUtility2
+namespace PictureControlUtility2.View
 {
     /// <summary>
     /// A panel that moves its FloatPanel between DockPanel and its own borderless owned window,

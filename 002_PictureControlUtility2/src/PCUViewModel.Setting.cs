@@ -85,8 +85,8 @@ namespace PictureControlUtility2
             }
             else if (e.PropertyName == "PreviewDoubledModeCompareTarget")
             {
-                // In RightLeftCompare mode, a change of compare target does not re-render.
-                if (this.Properties.PreviewMode != PreviewMode.RightLeftCompare)
+                // In Single mode, a change of compare target does not re-render.
+                if (this.Properties.PreviewMode != MainWindowPreviewPanel.PreviewMode.Single)
                 {
                     m_threadControl.AddTask(ThreadControl.JobType.GetPreviewBitmap);
                 }

@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using PictureControlUtility2.Model.Command;
+using NumParameter = PictureControlUtility2.AdjustSliderValue;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -465,8 +465,8 @@ namespace PictureControlUtility2
         }
         
         System.Drawing.Bitmap CreatePreviewBitmapOriginal(int left, int top, int width, int height){
-            // The 3:2 compare mode has no original pane, so nothing is rendered.
-            if(vm.Properties.PreviewMode == PCUViewModel_Properties.PreviewModeType.Preview3to2Compare){
+            // Single mode has no original pane, so nothing is rendered.
+            if(vm.Properties.PreviewMode == MainWindowPreviewPanel.PreviewMode.Single){
                 return null;
             }
             Bitmap bitmap = null;
@@ -497,7 +497,7 @@ namespace PictureControlUtility2
         }
         
         public void GetPreviewBitmapOriginal(){
-            if (vm.Properties.PreviewMode == PCUViewModel_Properties.PreviewModeType.Preview3to2Compare){
+            if (vm.Properties.PreviewMode == MainWindowPreviewPanel.PreviewMode.Single){
                 return;
             }
             double ratio = CalcZoomRatio();

@@ -1,4 +1,4 @@
-using PCEngine;
+using pcu;
 using System;
 using System.Windows;
 using System.Windows.Controls;

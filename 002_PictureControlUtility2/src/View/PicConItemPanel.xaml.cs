@@ -1,5 +1,4 @@
-using PCUControlLibrary.BindingValues;
-using PictureControlUtility2.CustomControl;
+using PictureControlUtility2.View.CustomControl;
 using System;
 using System.Linq;
 using System.Windows;
