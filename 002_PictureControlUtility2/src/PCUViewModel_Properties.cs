@@ -1229,7 +1229,7 @@ namespace PictureControlUtility2
             {
                 if (this._selectedPictureControlIDList != value) {
                     this._selectedPictureControlIDList = value;
-                    this.RaisePropertyChanged("SelectedPictureControlList");
+                    this.RaisePropertyChanged("SelectedPictureControlIDList");
                 }
             }
         }
@@ -1919,7 +1919,7 @@ namespace PictureControlUtility2
                 if (this._needsRecoverPreviewAdjustment != value)
                 {
                     this._needsRecoverPreviewAdjustment = value;
-                    this.RaisePropertyChanged("IsLoadingWithBootArg");
+                    this.RaisePropertyChanged("NeedsRecoverPreviewAdjustment");
                 }
                 return;
             }

@@ -101,7 +101,7 @@ namespace PictureControlUtility2.View
 
         public ListSortDirection? PicconSortDirection
         {
-            get { return (ListSortDirection)GetValue(PicconSortDirectionProperty); }
+            get { return (ListSortDirection?)GetValue(PicconSortDirectionProperty); }
             set { SetValue(PicconSortDirectionProperty, value); }
         }
 
