@@ -17,6 +17,8 @@ namespace PictureControlUtility2
 
         public List<ProductInfo> GetAllProductList()
         {
+            // GetLang reads pl.nlf, which fills the list, on its first call.
+            App.GetLang();
             return App.GetProductListString().Select(ParseProduct).Where(p => p != null).ToList();
         }
 
