@@ -610,6 +610,19 @@ internal partial class Module1
 
 	internal unsafe static void ResetPreviewAdjustments(pcu.CPreviewAdjustmentManager* c)
 	{
+		// Back to the image as shot: no exposure change, the white balance as shot (0) at its
+		// temperature, Active D-Lighting unchanged (0), no turn. White balance and Active
+		// D-Lighting apply once enabled; exposure and rotation are on.
+		c->ExposureEnabled = 1;
+		c->Exposure = 0.0;
+		c->WhiteBalanceEnabled = 0;
+		c->WhiteBalanceType = 0;
+		c->WhiteBalanceTemperature = Module1.Kelvin(Module1.WbTemperatureFromValue(c, 0));
+		c->WhiteBalanceTint = 0.0;
+		c->ADLEnabled = 0;
+		c->ADL = 0;
+		c->RotationEnabled = 1;
+		c->Rotation = 0;
 	}
 
 	internal unsafe static bellerio.wb_adjustment_definitions.method_type WbMethodFromValue(pcu.CPreviewAdjustmentManager* c, int val)

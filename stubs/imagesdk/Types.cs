@@ -5,7 +5,7 @@ global using INikonImage = IBellerioImage;
 global using INikonImageAdjustment_ExposureSettings = IBellerioImageAdjustment_ExposureSettings;
 global using nikon_render_data = pcu.CPCURenderedData;
 
-internal struct IBellerioImage { }
+internal partial struct IBellerioImage { }
 internal struct IBellerioImageAdjustment_ExposureSettings { }
 internal struct INikonImageLoadService { }
 internal struct INikonImageRenderService { }
