@@ -175,7 +175,8 @@ internal partial class Module1
 					break;
 				}
 				g.RotateTransform(self->Rotation);
-				g.DrawImage(source, new[] { new PointF(0, 0), new PointF(w, 0), new PointF(0, h) }, new RectangleF(0, 0, source.Width, source.Height), GraphicsUnit.Pixel, attributes);
+				g.ScaleTransform((float)scale, (float)scale);
+				g.DrawImage(source, new Rectangle(0, 0, source.Width, source.Height), 0, 0, source.Width, source.Height, GraphicsUnit.Pixel, attributes);
 			}
 			BitmapData bits = target.LockBits(new Rectangle(0, 0, data->Width, data->Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 			for (int y = 0; y < data->Height; y++)

@@ -34,7 +34,7 @@ internal partial class Module1
 			delete(self->LUTManager);
 		}
 		delete(self->PicConManager);
-		delete(self->PreviewAdjustmentManager);
+		DestroyPreviewAdjustmentManager(self->PreviewAdjustmentManager);
 		DeleteCriticalSection(&self->Mutex.Section);
 		self->ImageManager = null;
 		self->PicconDB = null;

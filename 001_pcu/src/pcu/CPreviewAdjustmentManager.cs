@@ -23,6 +23,10 @@ namespace pcu
 		public byte RotationEnabled;
 		// Clockwise: 0, 90, 180 or 270.
 		public int Rotation;
+		// The white-balance types and Active D-Lighting levels offered, captions being resource
+		// keys: IDS_PCU_WB_<METHOD> (a preset: IDS_PCU_WB_PRESET_<K>K) and IDS_PCU_ADL_<LEVEL>.
+		public std.Block24E WhiteBalanceItems;
+		public std.Block24A ADLItems;
 	}
 }
 
@@ -41,7 +45,34 @@ internal partial class Module1
 		*self = default;
 		self->ADLUnchangedValue = 1;
 		ResetPreviewAdjustments(self);
+		std.Block24E* wb = &self->WhiteBalanceItems;
+		wb->First = wb->Last = AllocateWbItems(null, 17);
+		wb->End = wb->First + 17;
+		for (int v = 0; v <= 16; v++, wb->Last++)
+		{
+			bellerio.wb_adjustment_definitions.method_type method = WbMethodFromValue(self, v);
+			wb->Last->WhiteBalanceType = v;
+			SetCaption(&wb->Last->caption, "IDS_PCU_WB_" + method.ToString().ToUpperInvariant() + (method == bellerio.wb_adjustment_definitions.method_type.preset ? "_" + Kelvin(WbTemperatureFromValue(self, v)) + "K" : ""));
+		}
+		std.Block24A* adl = &self->ADLItems;
+		adl->First = adl->Last = AllocateAdjItems(null, (ulong)ADLNames.Length);
+		adl->End = adl->First + ADLNames.Length;
+		for (int v = 0; v < ADLNames.Length; v++, adl->Last++)
+		{
+			adl->Last->ADL = v;
+			SetCaption(&adl->Last->caption, "IDS_PCU_ADL_" + ADLNames[v]);
+		}
 		return self;
+	}
+
+	internal static unsafe void DestroyPreviewAdjustmentManager(pcu.CPreviewAdjustmentManager* self)
+	{
+		if (self != null)
+		{
+			gos(&self->WhiteBalanceItems);
+			got(&self->ADLItems);
+			delete(self);
+		}
 	}
 
 	/// <summary>
@@ -52,32 +83,25 @@ internal partial class Module1
 		return int.Parse(type.ToString().Substring(4, 4));
 	}
 
-	internal static unsafe int SetAdjustmentEnableExposure(pcu.CPCRomeFrame* self, bool val)
+	// Sets one preview adjustment value under the frame's lock.
+	private static unsafe int SetPreviewValue<T>(pcu.CPCRomeFrame* self, T* field, T value) where T : unmanaged
 	{
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->ExposureEnabled = (byte)(val ? 1 : 0);
+		*field = value;
 		ReleaseAutoLock(&autoLock);
 		return 0;
 	}
 
-	internal static unsafe int SetAdjustmentExposure(pcu.CPCRomeFrame* self, double val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->Exposure = Math.Max(ExposureMin, Math.Min(ExposureMax, val));
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
-
-	internal static unsafe int SetAdjustmentEnableWhiteBalance(pcu.CPCRomeFrame* self, bool val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->WhiteBalanceEnabled = (byte)(val ? 1 : 0);
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
+	internal static unsafe int SetAdjustmentEnableExposure(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->ExposureEnabled, (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentExposure(pcu.CPCRomeFrame* self, double val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->Exposure, Math.Max(ExposureMin, Math.Min(ExposureMax, val)));
+	internal static unsafe int SetAdjustmentEnableWhiteBalance(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->WhiteBalanceEnabled, (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentWhiteBalanceTemperature(pcu.CPCRomeFrame* self, int val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->WhiteBalanceTemperature, Math.Max(TemperatureMin, Math.Min(TemperatureMax, val)));
+	internal static unsafe int SetAdjustmentWhiteBalanceTint(pcu.CPCRomeFrame* self, double val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->WhiteBalanceTint, Math.Max(TintMin, Math.Min(TintMax, val)));
+	internal static unsafe int SetAdjustmentEnableADL(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->ADLEnabled, (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentADL(pcu.CPCRomeFrame* self, int val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->ADL, val);
+	internal static unsafe int SetAdjustmentEnableRotation(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->RotationEnabled, (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentRotation(pcu.CPCRomeFrame* self, int val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->Rotation, val);
 
 	/// <summary>
 	/// Choosing a type moves the temperature to the type's own and the tint to 0.
@@ -90,60 +114,6 @@ internal partial class Module1
 		pa->WhiteBalanceType = val;
 		pa->WhiteBalanceTemperature = Kelvin(WbTemperatureFromValue(pa, val));
 		pa->WhiteBalanceTint = 0.0;
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
-
-	internal static unsafe int SetAdjustmentWhiteBalanceTemperature(pcu.CPCRomeFrame* self, int val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->WhiteBalanceTemperature = Math.Max(TemperatureMin, Math.Min(TemperatureMax, val));
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
-
-	internal static unsafe int SetAdjustmentWhiteBalanceTint(pcu.CPCRomeFrame* self, double val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->WhiteBalanceTint = Math.Max(TintMin, Math.Min(TintMax, val));
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
-
-	internal static unsafe int SetAdjustmentEnableADL(pcu.CPCRomeFrame* self, bool val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->ADLEnabled = (byte)(val ? 1 : 0);
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
-
-	internal static unsafe int SetAdjustmentADL(pcu.CPCRomeFrame* self, int val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->ADL = val;
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
-
-	internal static unsafe int SetAdjustmentEnableRotation(pcu.CPCRomeFrame* self, bool val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->RotationEnabled = (byte)(val ? 1 : 0);
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
-
-	internal static unsafe int SetAdjustmentRotation(pcu.CPCRomeFrame* self, int val)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		self->PreviewAdjustmentManager->Rotation = val;
 		ReleaseAutoLock(&autoLock);
 		return 0;
 	}
@@ -169,9 +139,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Never null. Valid once an image is loaded. The white-balance and Active D-Lighting lists
-	/// carry resource keys as captions: IDS_PCU_WB_<METHOD> (a preset: IDS_PCU_WB_PRESET_<K>K) and
-	/// IDS_PCU_ADL_<LEVEL>.
+	/// Never null; valid once an image is loaded.
 	/// </summary>
 	internal static unsafe pcu.MANGAGE_ADJUSTMENT_PREVIEW_DATA GetAdjustmentPreview(pcu.CPCRomeFrame* self)
 	{
@@ -180,35 +148,16 @@ internal partial class Module1
 		try
 		{
 			pcu.CPreviewAdjustmentManager* pa = self->PreviewAdjustmentManager;
-			std.Block24E wb = default;
-			wb.First = wb.Last = AllocateWbItems(null, 17);
-			wb.End = wb.First + 17;
-			for (int v = 0; v <= 16; v++, wb.Last++)
-			{
-				bellerio.wb_adjustment_definitions.method_type method = WbMethodFromValue(pa, v);
-				wb.Last->WhiteBalanceType = v;
-				SetCaption(&wb.Last->caption, "IDS_PCU_WB_" + method.ToString().ToUpperInvariant() + (method == bellerio.wb_adjustment_definitions.method_type.preset ? "_" + Kelvin(WbTemperatureFromValue(pa, v)) + "K" : ""));
-			}
-			std.Block24A adl = default;
-			adl.First = adl.Last = AllocateAdjItems(null, (ulong)ADLNames.Length);
-			adl.End = adl.First + ADLNames.Length;
-			for (int v = 0; v < ADLNames.Length; v++, adl.Last++)
-			{
-				adl.Last->ADL = v;
-				SetCaption(&adl.Last->caption, "IDS_PCU_ADL_" + ADLNames[v]);
-			}
 			List<pcu.MANAGED_WB_ITEMINFO> wbList = new List<pcu.MANAGED_WB_ITEMINFO>();
-			for (pcu._wbiteminfo* p = wb.First; p < wb.Last; p++)
+			for (pcu._wbiteminfo* p = pa->WhiteBalanceItems.First; p < pa->WhiteBalanceItems.Last; p++)
 			{
 				wbList.Add(new pcu.MANAGED_WB_ITEMINFO { WhiteBalanceType = p->WhiteBalanceType, caption = new string(p->caption.Data) });
 			}
 			List<pcu.MANAGED_ADL_ITEMINFO> adlList = new List<pcu.MANAGED_ADL_ITEMINFO>();
-			for (pcu._adliteminfo* p = adl.First; p < adl.Last; p++)
+			for (pcu._adliteminfo* p = pa->ADLItems.First; p < pa->ADLItems.Last; p++)
 			{
 				adlList.Add(new pcu.MANAGED_ADL_ITEMINFO { ADL = p->ADL, caption = new string(p->caption.Data) });
 			}
-			gos(&wb);
-			got(&adl);
 			bool loaded = self->ImageManager->Image != null;
 			return new pcu.MANGAGE_ADJUSTMENT_PREVIEW_DATA
 			{
