@@ -3,7 +3,8 @@
 // reads it) and renders it scaled, turned and cropped as asked, as 16-bit RGB. It has no colour
 // science: the adjustments handed to an image (exposure, white balance, picture control, Active
 // D-Lighting) are kept with it and change no pixel. It reads no maker data, so every image tells
-// that it is unedited, has no sidecar file, was not shot in D2X mode and had Active D-Lighting off.
+// that it is unedited, has no sidecar file, was not shot in D2X mode, had Active D-Lighting off and
+// records no picture control version.
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -20,6 +21,7 @@ internal unsafe partial struct IBellerioImage
 	public byte SidecarPresent;
 	public byte D2XMode;
 	public int ActiveDLighting;
+	public int PictureControlVersion;
 	public byte ExposureEnabled;
 	public double Exposure;
 	public byte WhiteBalanceEnabled;
@@ -37,11 +39,11 @@ internal partial class Module1
 	/// <summary>
 	/// 0 when the file decodes, -1 otherwise; never throws.
 	/// </summary>
-	internal static unsafe int ImageSdkCanLoad(char* path)
+	internal static unsafe int ImageSdkCanLoad(string path)
 	{
 		try
 		{
-			using (FileStream stream = File.OpenRead(new string(path)))
+			using (FileStream stream = File.OpenRead(path))
 			using (Image.FromStream(stream))
 			{
 				return 0;
@@ -57,13 +59,13 @@ internal partial class Module1
 	/// Reads and decodes the file, writing the part read so far (0..100) to *progress; null when
 	/// it cannot be read or decoded.
 	/// </summary>
-	internal static unsafe INikonImage* ImageSdkLoad(char* path, int* progress)
+	internal static unsafe INikonImage* ImageSdkLoad(string path, int* progress)
 	{
 		Bitmap bitmap;
 		try
 		{
 			byte[] bytes;
-			using (FileStream stream = File.OpenRead(new string(path)))
+			using (FileStream stream = File.OpenRead(path))
 			{
 				bytes = new byte[stream.Length];
 				for (int read = 0, n = 1; read < bytes.Length && n > 0; read += n)

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Drawing;
 using System.Runtime.InteropServices;
 
 namespace pcu
@@ -12,11 +10,6 @@ namespace pcu
 		public INikonImage* Image;
 		// The last rendered preview crop, null before the first.
 		public CPCURenderedData* Rendered;
-		// The loading and rendering progress cells (0..100), owned by CdotNetRomeControl.
-		public int* ProgressLoading;
-		public int* ProgressRendering;
-		// GCHandle of a Dictionary<int, Bitmap>: the thumbnail made for each picture control id.
-		public IntPtr Thumbnails;
 		// GCHandle of the monitor colour profile path, 0 when none was set.
 		public IntPtr MonitorProfile;
 	}
@@ -24,16 +17,6 @@ namespace pcu
 
 internal partial class Module1
 {
-	internal static unsafe pcu.CImageManager* CreateImageManager(int* progressLoading, int* progressRendering)
-	{
-		pcu.CImageManager* self = (pcu.CImageManager*)@new((ulong)sizeof(pcu.CImageManager));
-		*self = default;
-		self->ProgressLoading = progressLoading;
-		self->ProgressRendering = progressRendering;
-		self->Thumbnails = GCHandle.ToIntPtr(GCHandle.Alloc(new Dictionary<int, Bitmap>()));
-		return self;
-	}
-
 	internal static unsafe void ise(pcu.CImageManager* self)
 	{
 		if (self->Image != null)
@@ -46,12 +29,11 @@ internal partial class Module1
 			DestroyRenderedData(self->Rendered, 1u);
 			self->Rendered = null;
 		}
-		GCHandle.FromIntPtr(self->Thumbnails).Free();
 		if (self->MonitorProfile != IntPtr.Zero)
 		{
 			GCHandle.FromIntPtr(self->MonitorProfile).Free();
+			self->MonitorProfile = IntPtr.Zero;
 		}
-		self->Thumbnails = self->MonitorProfile = IntPtr.Zero;
 	}
 
 	/// <summary>

@@ -1,22 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 
-// The image part of the engine: loading, preview rendering, histogram, pixel values, thumbnails.
-// Each function works under the frame's lock.
+// The image part of the rome frame: loading, preview rendering, histogram, pixel values and
+// thumbnails. Each call works under the frame's lock; a null frame (after Dispose) is an error.
 internal partial class Module1
 {
-	/// <summary>
-	/// Makes the image manager and the preview adjustments of a new frame; the two progress cells
-	/// stay owned by the caller.
-	/// </summary>
-	internal static unsafe void InitializeImageParts(pcu.CPCRomeFrame* self, int* progressLoading, int* progressRendering)
-	{
-		self->ImageManager = CreateImageManager(progressLoading, progressRendering);
-		self->PreviewAdjustmentManager = CreatePreviewAdjustmentManager();
-	}
-
 	/// <summary>
 	/// Nothing in the program tells more of it than that it runs once at start and that its result
 	/// is not looked at.
@@ -26,7 +15,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe int CanLoadImageFile(pcu.CPCRomeFrame* self, char* path)
+	internal static unsafe int CanLoadImageFile(pcu.CPCRomeFrame* self, string path)
 	{
 		return ImageSdkCanLoad(path) == 0 ? 0 : (int)pcu.PCURESULT.PCU_RETURN_ERR_FILELOADFAILED;
 	}
@@ -35,18 +24,22 @@ internal partial class Module1
 	/// Loads the image in place of the one loaded, tells what the image records of itself and
 	/// resets the preview adjustments to the image's own.
 	/// </summary>
-	internal static unsafe int LoadImageFile(pcu.CPCRomeFrame* self, char* path, bool* isEdited, bool* isADLApplied, bool* isSidecarFilePresent)
+	internal static unsafe int LoadImageFile(pcu.CPCRomeFrame* self, string path, bool* isEdited, bool* isADLApplied, bool* isSidecarFilePresent)
 	{
+		if (self == null)
+		{
+			return -1;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
 		{
-			pcu.CImageManager* im = self->ImageManager;
-			INikonImage* image = ImageSdkLoad(path, im->ProgressLoading);
+			INikonImage* image = ImageSdkLoad(path, self->ProgressLoading);
 			if (image == null)
 			{
 				return (int)pcu.PCURESULT.PCU_RETURN_ERR_FILELOADFAILED;
 			}
+			pcu.CImageManager* im = self->ImageManager;
 			if (im->Image != null)
 			{
 				ImageSdkRelease(im->Image);
@@ -55,6 +48,7 @@ internal partial class Module1
 			*isEdited = image->Edited != 0;
 			*isADLApplied = image->ActiveDLighting > 1;
 			*isSidecarFilePresent = image->SidecarPresent != 0;
+			self->RecordedVersion = image->PictureControlVersion;
 			pcu.CPreviewAdjustmentManager* pa = self->PreviewAdjustmentManager;
 			SetExposureSettings(pa, GetExposureAdjustment(image));
 			pa->ADLUnchangedValue = image->ActiveDLighting;
@@ -69,6 +63,10 @@ internal partial class Module1
 
 	internal static unsafe int GetIsD2XModeCameraImage(pcu.CPCRomeFrame* self, bool* isD2X)
 	{
+		if (self == null)
+		{
+			return -1;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		INikonImage* image = self->ImageManager->Image;
@@ -83,6 +81,10 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe int GetPreviewBitmapSize(pcu.CPCRomeFrame* self, double ratio, int* width, int* height)
 	{
+		if (self == null)
+		{
+			return -1;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
@@ -90,7 +92,7 @@ internal partial class Module1
 			INikonImage* image = self->ImageManager->Image;
 			if (image == null)
 			{
-				return (int)pcu.PCURESULT.PCU_RETURN_ERR_FAILED;
+				return -1;
 			}
 			PreviewScale(image, PreviewRotation(self->PreviewAdjustmentManager), ratio, width, height);
 			return 0;
@@ -102,13 +104,32 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Renders the crop (left, top, width, height) of the preview at ratio (0: fitted into width x
-	/// height) with the preview adjustments and the picture control parameters (null: the
-	/// camera's own), clipped at the image's edges, and keeps it as the last rendered preview.
-	/// Null with no image or nothing inside.
+	/// The preview with the current edits.
 	/// </summary>
-	internal static unsafe Bitmap GetPreviewBitmap(pcu.CPCRomeFrame* self, double ratio, int left, int top, int width, int height, pcu._pcuparameters* parameters)
+	internal static unsafe Bitmap GetPreviewBitmap(pcu.CPCRomeFrame* self, double ratio, int left, int top, int width, int height)
 	{
+		return RenderPreview(self, ratio, left, top, width, height, true, 0);
+	}
+
+	/// <summary>
+	/// The preview with the stored values of entry id; id 0: the camera's own settings.
+	/// </summary>
+	internal static unsafe Bitmap GetPreviewBitmap(pcu.CPCRomeFrame* self, double ratio, int left, int top, int width, int height, int id)
+	{
+		return RenderPreview(self, ratio, left, top, width, height, false, id);
+	}
+
+	/// <summary>
+	/// Renders the crop (left, top, width, height) of the preview at ratio (0: fitted into width x
+	/// height) with the preview adjustments and the picture control, clipped at the image's
+	/// edges, and keeps it as the last rendered preview. Null with no image or nothing inside.
+	/// </summary>
+	private static unsafe Bitmap RenderPreview(pcu.CPCRomeFrame* self, double ratio, int left, int top, int width, int height, bool current, int id)
+	{
+		if (self == null)
+		{
+			return null;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
@@ -119,10 +140,11 @@ internal partial class Module1
 				return null;
 			}
 			pcu.CPreviewAdjustmentManager* pa = self->PreviewAdjustmentManager;
+			pcu.CPCPicconDB._picconitem* item = current || id == 0 ? null : FindPicconEntry(self->PicconDB, id);
+			HandOnPreviewAdjustments(pa, im->Image, current ? self->Current : item == null ? null : item->Parameters);
 			int fullWidth = width, fullHeight = height;
 			double scale = PreviewScale(im->Image, PreviewRotation(pa), ratio, &fullWidth, &fullHeight);
-			HandOnPreviewAdjustments(pa, im->Image, parameters);
-			pcu.CPCURenderedData* data = RenderImage(im->Image, PreviewRotation(pa), scale, left, top, width, height, im->ProgressRendering);
+			pcu.CPCURenderedData* data = RenderImage(im->Image, PreviewRotation(pa), scale, left, top, width, height, self->ProgressRendering);
 			if (data == null)
 			{
 				return null;
@@ -145,6 +167,10 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe pcu.MANAGED_HISTOGRAM_DATA GetHistogramData(pcu.CPCRomeFrame* self)
 	{
+		if (self == null)
+		{
+			return null;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
@@ -163,44 +189,60 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe int GetPixelData(pcu.CPCRomeFrame* self, int x, int y, out pcu.MANAGED_PIXEL_DATA pix)
 	{
+		pix = null;
+		if (self == null)
+		{
+			return -1;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		pcu.CPCURenderedData* data = self->ImageManager->Rendered;
-		pix = null;
 		if (data != null && x >= 0 && y >= 0 && x < data->Width && y < data->Height)
 		{
 			ushort* p = RenderedPixel(data, x, y);
 			pix = new pcu.MANAGED_PIXEL_DATA { red = p[0], green = p[1], blue = p[2] };
 		}
 		ReleaseAutoLock(&autoLock);
-		return pix == null ? (int)pcu.PCURESULT.PCU_RETURN_ERR_FAILED : 0;
+		return pix == null ? -1 : 0;
 	}
 
 	/// <summary>
-	/// Renders the image at path with the picture control parameters, its longest side size, and
-	/// keeps it as the thumbnail of id.
+	/// Renders the image at path with the stored values of entry id, its longest side size, and
+	/// keeps it as the entry's thumbnail (a custom entry is saved with it).
 	/// </summary>
-	internal static unsafe int CreateThumbnail(pcu.CPCRomeFrame* self, int id, pcu._pcuparameters* parameters, char* path, int size)
+	internal static unsafe int CreateThumbnail(pcu.CPCRomeFrame* self, int id, string path, int size)
 	{
+		if (self == null)
+		{
+			return -1;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
 		{
+			pcu.CPCPicconDB._picconitem* item = FindPicconEntry(self->PicconDB, id);
+			if (item == null)
+			{
+				return -1;
+			}
 			int progress;
 			INikonImage* image = ImageSdkLoad(path, &progress);
 			if (image == null)
 			{
 				return (int)pcu.PCURESULT.PCU_RETURN_ERR_FILELOADFAILED;
 			}
-			ImageSdkSetPictureControl(GetPictureControlAdjustment(image), parameters, 0);
+			ImageSdkSetPictureControl(GetPictureControlAdjustment(image), item->Parameters, 0);
 			int width = size, height = size;
 			double scale = PreviewScale(image, 0, 0.0, &width, &height);
 			pcu.CPCURenderedData* data = RenderImage(image, 0, scale, 0, 0, width, height, &progress);
 			ImageSdkRelease(image);
-			Dictionary<int, Bitmap> thumbnails = (Dictionary<int, Bitmap>)GCHandle.FromIntPtr(self->ImageManager->Thumbnails).Target;
-			thumbnails[id] = BitmapFromRenderedData(data);
+			if (item->Thumbnail != IntPtr.Zero)
+			{
+				GCHandle.FromIntPtr(item->Thumbnail).Free();
+			}
+			item->Thumbnail = GCHandle.ToIntPtr(GCHandle.Alloc(BitmapFromRenderedData(data)));
 			DestroyRenderedData(data, 1u);
-			return 0;
+			return PicconKindFromId(self->PicconDB, id) > 0 ? SavePicconItem(self->PicconDB, item) : 0;
 		}
 		finally
 		{
@@ -209,23 +251,14 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The thumbnail CreateThumbnail made for id, null when none was made.
-	/// </summary>
-	internal static unsafe Bitmap GetThumbnail(pcu.CPCRomeFrame* self, int id)
-	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		Dictionary<int, Bitmap> thumbnails = (Dictionary<int, Bitmap>)GCHandle.FromIntPtr(self->ImageManager->Thumbnails).Target;
-		thumbnails.TryGetValue(id, out Bitmap thumbnail);
-		ReleaseAutoLock(&autoLock);
-		return thumbnail;
-	}
-
-	/// <summary>
 	/// Kept for the renderer's colour management (the stand-in renderer has none).
 	/// </summary>
-	internal static unsafe int SetMonitorColorProfilePath(pcu.CPCRomeFrame* self, char* path)
+	internal static unsafe int SetMonitorColorProfilePath(pcu.CPCRomeFrame* self, string path)
 	{
+		if (self == null)
+		{
+			return -1;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		pcu.CImageManager* im = self->ImageManager;
@@ -233,7 +266,7 @@ internal partial class Module1
 		{
 			GCHandle.FromIntPtr(im->MonitorProfile).Free();
 		}
-		im->MonitorProfile = GCHandle.ToIntPtr(GCHandle.Alloc(new string(path)));
+		im->MonitorProfile = GCHandle.ToIntPtr(GCHandle.Alloc(path));
 		ReleaseAutoLock(&autoLock);
 		return 0;
 	}

@@ -83,40 +83,46 @@ internal partial class Module1
 		return int.Parse(type.ToString().Substring(4, 4));
 	}
 
-	// Sets one preview adjustment value under the frame's lock.
-	private static unsafe int SetPreviewValue<T>(pcu.CPCRomeFrame* self, T* field, T value) where T : unmanaged
+	// Changes the preview adjustments under the frame's lock; -1 for no frame (after Dispose).
+	private static unsafe int ChangePreviewAdjustments(pcu.CPCRomeFrame* self, Action<IntPtr> change)
 	{
+		if (self == null)
+		{
+			return -1;
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
-		*field = value;
-		ReleaseAutoLock(&autoLock);
-		return 0;
+		try
+		{
+			change((IntPtr)self->PreviewAdjustmentManager);
+			return 0;
+		}
+		finally
+		{
+			ReleaseAutoLock(&autoLock);
+		}
 	}
 
-	internal static unsafe int SetAdjustmentEnableExposure(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->ExposureEnabled, (byte)(val ? 1 : 0));
-	internal static unsafe int SetAdjustmentExposure(pcu.CPCRomeFrame* self, double val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->Exposure, Math.Max(ExposureMin, Math.Min(ExposureMax, val)));
-	internal static unsafe int SetAdjustmentEnableWhiteBalance(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->WhiteBalanceEnabled, (byte)(val ? 1 : 0));
-	internal static unsafe int SetAdjustmentWhiteBalanceTemperature(pcu.CPCRomeFrame* self, int val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->WhiteBalanceTemperature, Math.Max(TemperatureMin, Math.Min(TemperatureMax, val)));
-	internal static unsafe int SetAdjustmentWhiteBalanceTint(pcu.CPCRomeFrame* self, double val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->WhiteBalanceTint, Math.Max(TintMin, Math.Min(TintMax, val)));
-	internal static unsafe int SetAdjustmentEnableADL(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->ADLEnabled, (byte)(val ? 1 : 0));
-	internal static unsafe int SetAdjustmentADL(pcu.CPCRomeFrame* self, int val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->ADL, val);
-	internal static unsafe int SetAdjustmentEnableRotation(pcu.CPCRomeFrame* self, bool val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->RotationEnabled, (byte)(val ? 1 : 0));
-	internal static unsafe int SetAdjustmentRotation(pcu.CPCRomeFrame* self, int val) => SetPreviewValue(self, &self->PreviewAdjustmentManager->Rotation, val);
+	internal static unsafe int SetAdjustmentEnableExposure(pcu.CPCRomeFrame* self, bool val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->ExposureEnabled = (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentExposure(pcu.CPCRomeFrame* self, double val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->Exposure = Math.Max(ExposureMin, Math.Min(ExposureMax, val)));
+	internal static unsafe int SetAdjustmentEnableWhiteBalance(pcu.CPCRomeFrame* self, bool val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->WhiteBalanceEnabled = (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentWhiteBalanceTemperature(pcu.CPCRomeFrame* self, int val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->WhiteBalanceTemperature = Math.Max(TemperatureMin, Math.Min(TemperatureMax, val)));
+	internal static unsafe int SetAdjustmentWhiteBalanceTint(pcu.CPCRomeFrame* self, double val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->WhiteBalanceTint = Math.Max(TintMin, Math.Min(TintMax, val)));
+	internal static unsafe int SetAdjustmentEnableADL(pcu.CPCRomeFrame* self, bool val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->ADLEnabled = (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentADL(pcu.CPCRomeFrame* self, int val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->ADL = val);
+	internal static unsafe int SetAdjustmentEnableRotation(pcu.CPCRomeFrame* self, bool val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->RotationEnabled = (byte)(val ? 1 : 0));
+	internal static unsafe int SetAdjustmentRotation(pcu.CPCRomeFrame* self, int val) => ChangePreviewAdjustments(self, pa => ((pcu.CPreviewAdjustmentManager*)pa)->Rotation = val);
 
 	/// <summary>
 	/// Choosing a type moves the temperature to the type's own and the tint to 0.
 	/// </summary>
-	internal static unsafe int SetAdjustmentWhiteBalanceType(pcu.CPCRomeFrame* self, int val)
+	internal static unsafe int SetAdjustmentWhiteBalanceType(pcu.CPCRomeFrame* self, int val) => ChangePreviewAdjustments(self, p =>
 	{
-		pcu.CPcuAutoLock autoLock;
-		AcquireAutoLock(&autoLock, &self->Mutex);
-		pcu.CPreviewAdjustmentManager* pa = self->PreviewAdjustmentManager;
+		pcu.CPreviewAdjustmentManager* pa = (pcu.CPreviewAdjustmentManager*)p;
 		pa->WhiteBalanceType = val;
 		pa->WhiteBalanceTemperature = Kelvin(WbTemperatureFromValue(pa, val));
 		pa->WhiteBalanceTint = 0.0;
-		ReleaseAutoLock(&autoLock);
-		return 0;
-	}
+	});
 
 	/// <summary>
 	/// The clockwise turn the preview is rendered with.
@@ -143,6 +149,10 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe pcu.MANGAGE_ADJUSTMENT_PREVIEW_DATA GetAdjustmentPreview(pcu.CPCRomeFrame* self)
 	{
+		if (self == null)
+		{
+			return new pcu.MANGAGE_ADJUSTMENT_PREVIEW_DATA();
+		}
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
