@@ -204,7 +204,8 @@ namespace PictureControlUtility2
                     //新しくMainWindowを作成する
                     AppMainWindow = new MainWindow();
 
-                    FilePathProcess(e.Args);
+                    // The /CCP2: switch is not a file.
+                    FilePathProcess(e.Args.Skip(launchMode == "" ? 0 : 1).ToArray());
 
                     DebugLog.WriteLine("Main Window object created.");
 

@@ -59,7 +59,9 @@ namespace PictureControlUtility2
             while (this.Properties.PictureControlList.Count == 0)
             {
                 // Polls every 10 ms with no timeout, so the loop keeps spinning while the list
-                // stays empty.
+                // stays empty. The dispatcher is pumped on each pass, because the worker fills the
+                // list through this (UI) thread and waits for it.
+                System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { }));
                 System.Threading.Thread.Sleep(10);
             }
 
