@@ -154,11 +154,12 @@ namespace PictureControlUtility2
         }
 
         /// <summary>
-        /// EndThread is awaited so the worker stops before preferences are written.
-        /// Environment.Exit then ends the process at once.
+        /// Unsaved changes are offered for saving first. EndThread is awaited so the worker stops
+        /// before preferences are written. Environment.Exit then ends the process at once.
         /// </summary>
         private async void CloseAppCommandExecute(object o)
         {
+            ConfirmSave();
             await m_threadControl.EndThread();
 
             PreferenceManager pm = new PreferenceManager();
