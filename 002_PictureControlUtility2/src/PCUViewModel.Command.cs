@@ -2180,7 +2180,11 @@ namespace PictureControlUtility2
 
         private void PreviewCompareCommandExecute(object o)
         {
+            // The parameter names a PreviewMode ("DoubleHorizontal", "DoubleVertical"); choosing
+            // the mode already shown returns to Single.
             string p = (string)o;
+            var mode = (MainWindowPreviewPanel.PreviewMode)Enum.Parse(typeof(MainWindowPreviewPanel.PreviewMode), p);
+            this.Properties.PreviewMode = (this.Properties.PreviewMode == mode) ? MainWindowPreviewPanel.PreviewMode.Single : mode;
         }
 
         private bool PreviewCompareCommandCanExecute(object o)

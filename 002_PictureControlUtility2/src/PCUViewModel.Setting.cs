@@ -94,6 +94,9 @@ namespace PictureControlUtility2
             else if (e.PropertyName == "PreviewZoomRatio")
             {
                 m_threadControl.AddTask(ThreadControl.JobType.UpdatePreviewZoomRatio);
+                // The zoom flags read the ratio, so they change with it.
+                foreach (string name in new[] { "IsZoomAuto", "IsZoom50", "IsZoom100", "IsZoom200", "IsZoom400" })
+                    this.Properties.RaisePropertyChanged(name);
             }
             else if (e.PropertyName == "ImageCenterRatio" || e.PropertyName == "AdjustedImagePreviewSize")
             {

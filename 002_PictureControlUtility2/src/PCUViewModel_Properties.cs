@@ -961,8 +961,8 @@ namespace PictureControlUtility2
             {
                 // PreviewZoomRatio is truncated to int and matched against 0 to 4: 0 auto, 1 50%,
                 // 2 100%, 3 200%, 4 400%, across these five properties. Any other index leaves all
-                // five false. These flags have no setter, and nothing in this class raises them
-                // when the ratio changes.
+                // five false. These flags have no setter; the view model raises them when the
+                // ratio changes (PCUViewModel.OnRenderingParameterChanged).
                 return (int)this.PreviewAdjustment.PreviewZoomRatio == 0;
             }
         }

@@ -367,6 +367,15 @@ namespace PictureControlUtility2.View
         private FullScreenWindow fullScreenWindow = null;
 
         /// <summary>
+        /// The button is bound two-way to Properties.FullScreenMode. A click raises Checked before
+        /// the binding writes the flag, so the handler runs once the flag is set.
+        /// </summary>
+        private void button_Fullscreen_Toggled(object sender, RoutedEventArgs e)
+        {
+            Dispatcher.BeginInvoke(new Action(() => button_Fullscreen_Checked(sender, e)));
+        }
+
+        /// <summary>
         /// Handles both Checked and Unchecked, branching on the view model flag and not on the
         /// button state.
         /// </summary>
@@ -388,7 +397,7 @@ namespace PictureControlUtility2.View
             }
             else
             {
-                fullScreenWindow.CloseFullScreen();
+                fullScreenWindow?.CloseFullScreen();
                 fullScreenWindow = null;
             }
         }
