@@ -1336,6 +1336,20 @@ namespace PictureControlUtility2
         }
 
         /// <summary>
+        /// The list entry of the current ID decides which adjustment controls show: the filter and
+        /// toning controls for a monochrome entry, the colour controls otherwise.
+        /// </summary>
+        public bool IsControlsForMonochromeVisible
+        {
+            get { return this.PictureControlList.Any(p => p.PicconID == this.CurrentPictureControlID && p.IsMonochrome); }
+        }
+
+        public bool IsControlsForColorVisible
+        {
+            get { return !this.IsControlsForMonochromeVisible; }
+        }
+
+        /// <summary>
         /// 機種変更が可能かどうかの変更プロパティです。
         /// </summary>
         private bool _canChangeProduct = true;
