@@ -59,7 +59,9 @@ namespace PictureControlUtility2
             while (this.Properties.PictureControlList.Count == 0)
             {
                 // Polls every 10 ms with no timeout, so the loop keeps spinning while the list
-                // stays empty.
+                // stays empty. The dispatcher is pumped on each pass, because the worker fills the
+                // list through this (UI) thread and waits for it.
+                System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { }));
                 System.Threading.Thread.Sleep(10);
             }
 
@@ -152,11 +154,12 @@ namespace PictureControlUtility2
         }
 
         /// <summary>
-        /// EndThread is awaited so the worker stops before preferences are written.
-        /// Environment.Exit then ends the process at once.
+        /// Unsaved changes are offered for saving first. EndThread is awaited so the worker stops
+        /// before preferences are written. Environment.Exit then ends the process at once.
         /// </summary>
         private async void CloseAppCommandExecute(object o)
         {
+            ConfirmSave();
             await m_threadControl.EndThread();
 
             PreferenceManager pm = new PreferenceManager();
@@ -2177,7 +2180,11 @@ namespace PictureControlUtility2
 
         private void PreviewCompareCommandExecute(object o)
         {
+            // The parameter names a PreviewMode ("DoubleHorizontal", "DoubleVertical"); choosing
+            // the mode already shown returns to Single.
             string p = (string)o;
+            var mode = (MainWindowPreviewPanel.PreviewMode)Enum.Parse(typeof(MainWindowPreviewPanel.PreviewMode), p);
+            this.Properties.PreviewMode = (this.Properties.PreviewMode == mode) ? MainWindowPreviewPanel.PreviewMode.Single : mode;
         }
 
         private bool PreviewCompareCommandCanExecute(object o)

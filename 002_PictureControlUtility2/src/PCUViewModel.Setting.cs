@@ -85,8 +85,8 @@ namespace PictureControlUtility2
             }
             else if (e.PropertyName == "PreviewDoubledModeCompareTarget")
             {
-                // In RightLeftCompare mode, a change of compare target does not re-render.
-                if (this.Properties.PreviewMode != PreviewMode.RightLeftCompare)
+                // In Single mode, a change of compare target does not re-render.
+                if (this.Properties.PreviewMode != MainWindowPreviewPanel.PreviewMode.Single)
                 {
                     m_threadControl.AddTask(ThreadControl.JobType.GetPreviewBitmap);
                 }
@@ -94,6 +94,9 @@ namespace PictureControlUtility2
             else if (e.PropertyName == "PreviewZoomRatio")
             {
                 m_threadControl.AddTask(ThreadControl.JobType.UpdatePreviewZoomRatio);
+                // The zoom flags read the ratio, so they change with it.
+                foreach (string name in new[] { "IsZoomAuto", "IsZoom50", "IsZoom100", "IsZoom200", "IsZoom400" })
+                    this.Properties.RaisePropertyChanged(name);
             }
             else if (e.PropertyName == "ImageCenterRatio" || e.PropertyName == "AdjustedImagePreviewSize")
             {

@@ -961,8 +961,8 @@ namespace PictureControlUtility2
             {
                 // PreviewZoomRatio is truncated to int and matched against 0 to 4: 0 auto, 1 50%,
                 // 2 100%, 3 200%, 4 400%, across these five properties. Any other index leaves all
-                // five false. These flags have no setter, and nothing in this class raises them
-                // when the ratio changes.
+                // five false. These flags have no setter; the view model raises them when the
+                // ratio changes (PCUViewModel.OnRenderingParameterChanged).
                 return (int)this.PreviewAdjustment.PreviewZoomRatio == 0;
             }
         }
@@ -1229,7 +1229,7 @@ namespace PictureControlUtility2
             {
                 if (this._selectedPictureControlIDList != value) {
                     this._selectedPictureControlIDList = value;
-                    this.RaisePropertyChanged("SelectedPictureControlList");
+                    this.RaisePropertyChanged("SelectedPictureControlIDList");
                 }
             }
         }
@@ -1333,6 +1333,20 @@ namespace PictureControlUtility2
                     this.RaisePropertyChanged("IsAdjustmentControlEnabled");
                 }
             }
+        }
+
+        /// <summary>
+        /// The list entry of the current ID decides which adjustment controls show: the filter and
+        /// toning controls for a monochrome entry, the colour controls otherwise.
+        /// </summary>
+        public bool IsControlsForMonochromeVisible
+        {
+            get { return this.PictureControlList.Any(p => p.PicconID == this.CurrentPictureControlID && p.IsMonochrome); }
+        }
+
+        public bool IsControlsForColorVisible
+        {
+            get { return !this.IsControlsForMonochromeVisible; }
         }
 
         /// <summary>
@@ -1919,7 +1933,7 @@ namespace PictureControlUtility2
                 if (this._needsRecoverPreviewAdjustment != value)
                 {
                     this._needsRecoverPreviewAdjustment = value;
-                    this.RaisePropertyChanged("IsLoadingWithBootArg");
+                    this.RaisePropertyChanged("NeedsRecoverPreviewAdjustment");
                 }
                 return;
             }
