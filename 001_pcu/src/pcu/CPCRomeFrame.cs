@@ -46,7 +46,7 @@ internal partial class Module1
 			delete(self->LUTManager);
 		}
 		delete(self->PicConManager);
-		delete(self->PreviewAdjustmentManager);
+		DestroyPreviewAdjustmentManager(self->PreviewAdjustmentManager);
 		ReleaseCurrent(self);
 		DeleteCriticalSection(&self->Mutex.Section);
 		self->ImageManager = null;

@@ -297,16 +297,55 @@ namespace pcu
            NativeMethods.ConstructRomeFrame(romeFrame, m_ProgressLoading, m_ProgressRendering);
        }
        ~CdotNetRomeControl() { Dispose(false); }
-       public PCURESULT GetPreviewBitmapSize(double ratio, ref int width, ref int height) { throw new NotImplementedException(); }
-       public System.Drawing.Bitmap GetPreviewBitmap(double ratio, int left, int top, int width, int height) { throw new NotImplementedException(); }
-       public System.Drawing.Bitmap GetPreviewBitmap(double ratio, int left, int top, int width, int height, int id) { throw new NotImplementedException(); }
-       public PCURESULT CanLoadImageFile(string path) { throw new NotImplementedException(); }
-       public PCURESULT LoadImageFile(string path, ref bool isEdited, ref bool isADLApplied, ref bool isSidecarFilePresent) { throw new NotImplementedException(); }
-       public PCURESULT GetIsD2XModeCameraImage(ref bool isD2X) { throw new NotImplementedException(); }
-       public PCURESULT SetMonitorColorProfilePath(string iccPath) { throw new NotImplementedException(); }
-       public MANAGED_HISTOGRAM_DATA GetHistogramData() { throw new NotImplementedException(); }
-       public PCURESULT GetPixelData(int x, int y, out MANAGED_PIXEL_DATA pix) { throw new NotImplementedException(); }
-       public MANGAGE_ADJUSTMENT_PREVIEW_DATA GetAdjustmentPreview() { throw new NotImplementedException(); }
+       public unsafe PCURESULT GetPreviewBitmapSize(double ratio, ref int width, ref int height)
+       {
+           fixed (int* w = &width, h = &height)
+           {
+               return (PCURESULT)NativeMethods.GetPreviewBitmapSize(romeFrame, ratio, w, h);
+           }
+       }
+       public unsafe System.Drawing.Bitmap GetPreviewBitmap(double ratio, int left, int top, int width, int height)
+       {
+           return NativeMethods.GetPreviewBitmap(romeFrame, ratio, left, top, width, height);
+       }
+       public unsafe System.Drawing.Bitmap GetPreviewBitmap(double ratio, int left, int top, int width, int height, int id)
+       {
+           return NativeMethods.GetPreviewBitmap(romeFrame, ratio, left, top, width, height, id);
+       }
+       public unsafe PCURESULT CanLoadImageFile(string path)
+       {
+           return (PCURESULT)NativeMethods.CanLoadImageFile(romeFrame, path);
+       }
+       public unsafe PCURESULT LoadImageFile(string path, ref bool isEdited, ref bool isADLApplied, ref bool isSidecarFilePresent)
+       {
+           fixed (bool* edited = &isEdited, adl = &isADLApplied, sidecar = &isSidecarFilePresent)
+           {
+               return (PCURESULT)NativeMethods.LoadImageFile(romeFrame, path, edited, adl, sidecar);
+           }
+       }
+       public unsafe PCURESULT GetIsD2XModeCameraImage(ref bool isD2X)
+       {
+           fixed (bool* d2x = &isD2X)
+           {
+               return (PCURESULT)NativeMethods.GetIsD2XModeCameraImage(romeFrame, d2x);
+           }
+       }
+       public unsafe PCURESULT SetMonitorColorProfilePath(string iccPath)
+       {
+           return (PCURESULT)NativeMethods.SetMonitorColorProfilePath(romeFrame, iccPath);
+       }
+       public unsafe MANAGED_HISTOGRAM_DATA GetHistogramData()
+       {
+           return NativeMethods.GetHistogramData(romeFrame);
+       }
+       public unsafe PCURESULT GetPixelData(int x, int y, out MANAGED_PIXEL_DATA pix)
+       {
+           return (PCURESULT)NativeMethods.GetPixelData(romeFrame, x, y, out pix);
+       }
+       public unsafe MANGAGE_ADJUSTMENT_PREVIEW_DATA GetAdjustmentPreview()
+       {
+           return NativeMethods.GetAdjustmentPreview(romeFrame);
+       }
        /// <summary>
        /// The current picture control with its unsaved edits; isValidParameters is false when
        /// none is current.
@@ -350,7 +389,10 @@ namespace pcu
            NativeMethods.hbr(&list);
            return result;
        }
-       public PCURESULT CreateThumbnail(int id, string imagePath, int size) { throw new NotImplementedException(); }
+       public unsafe PCURESULT CreateThumbnail(int id, string imagePath, int size)
+       {
+           return (PCURESULT)NativeMethods.CreateThumbnail(romeFrame, id, imagePath, size);
+       }
        public unsafe PCURESULT SaveAsNew(int version, out int newId)
        {
            int id = 0;

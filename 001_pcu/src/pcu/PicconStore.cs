@@ -60,7 +60,7 @@ internal partial class Module1
 		self->PicConManager = NewZeroed<CPicConManager>();
 		self->PicConManager->Enabled = 1;
 		self->LUTManager = NewZeroed<CPicConLUTManager>();
-		self->PreviewAdjustmentManager = NewZeroed<CPreviewAdjustmentManager>();
+		self->PreviewAdjustmentManager = CreatePreviewAdjustmentManager();
 		self->ImageManager = NewZeroed<CImageManager>();
 		self->PicconDB = NewZeroed<CPCPicconDB>();
 		LoadPicconDB(self->PicconDB);
