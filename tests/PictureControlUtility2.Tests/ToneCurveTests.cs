@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using pcu;
@@ -102,5 +103,31 @@ public class ToneCurveTests
 		File.WriteAllText(picture, File.ReadAllText(path).Split(new[] { "POINTS=" }, 0)[0] + "POINTS=0,0\n");
 		Assert.Equal(PCURESULT.PCU_RETURN_ERR_FILELOADFAILED, other.ImportLUTFile(picture, ref count));
 		Assert.Equal(after.LUT, other.GetLUTParameters().LUT);
+	}
+
+	[Fact]
+	public void AutoContrastAndTheHistogramAfterTheCurveFollowThePreview()
+	{
+		var rome = PicconStoreTests.Engine(2);
+		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.SetLUTContrastAuto(false));
+		string image = Path.ChangeExtension(Path.GetTempFileName(), ".png");
+		using (Bitmap bitmap = new Bitmap(40, 20))
+		using (Graphics g = Graphics.FromImage(bitmap))
+		{
+			g.Clear(Color.FromArgb(64, 64, 64));
+			g.FillRectangle(new SolidBrush(Color.FromArgb(192, 192, 192)), 20, 0, 20, 20);
+			bitmap.Save(image);
+		}
+		bool edited = false, adl = false, sidecar = false;
+		rome.LoadImageFile(image, ref edited, ref adl, ref sidecar);
+		rome.GetPreviewBitmap(1, 0, 0, 40, 20).Dispose();
+		Assert.Equal(rome.GetHistogramData().CustomCurvePre, rome.GetHistogramData().CustomCurvePost);
+
+		Assert.Equal(PCURESULT.PCU_SUCCESS, rome.SetLUTContrastAuto(false));
+		rome.SetLUTEnabled(true);
+		var lut = rome.GetLUTParameters();
+		Assert.Equal(new[] { 64 / 255.0, 192 / 255.0 }, new[] { lut.BlackLevel, lut.WhiteLevel });
+		var histogram = rome.GetHistogramData();
+		Assert.Equal(new[] { 400u, 400u, 400u, 400u }, new[] { histogram.CustomCurvePre[64], histogram.CustomCurvePre[192], histogram.CustomCurvePost[0], histogram.CustomCurvePost[255] });
 	}
 }

@@ -163,7 +163,8 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// From the last rendered preview; null before the first.
+	/// From the last rendered preview, CustomCurvePost through the current curve; null before the
+	/// first.
 	/// </summary>
 	internal static unsafe pcu.MANAGED_HISTOGRAM_DATA GetHistogramData(pcu.CPCRomeFrame* self)
 	{
@@ -176,7 +177,7 @@ internal partial class Module1
 		try
 		{
 			pcu.CPCURenderedData* data = self->ImageManager->Rendered;
-			return data == null ? null : GetRenderedHistogram(data);
+			return data == null ? null : MapHistogramThroughCurve(self, GetRenderedHistogram(data));
 		}
 		finally
 		{

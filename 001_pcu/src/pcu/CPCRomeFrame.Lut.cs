@@ -30,9 +30,15 @@ internal partial class Module1
 	internal static unsafe int DeleteLUTViewPointValues(CPCRomeFrame* self, double x, double y, bool val) => EditCurve(self, 10, x, y, 0, 0, null);
 
 	/// <summary>
+	/// Auto contrast from the last rendered preview (-1 before the first); the caller always
+	/// passes false, which changes nothing here.
+	/// </summary>
+	internal static unsafe int SetLUTContrastAuto(CPCRomeFrame* self, bool val) => EditCurve(self, 12, 0, 0, 0, 0, null);
+
+	/// <summary>
 	/// which: 0 back to the identity curve (the custom curve stays on or off), 1 on/off, 2-5 the
 	/// black input, black output, white input, white output level, 6 the gamma level, 7 gamma,
-	/// 8 add, 9 move, 10 delete an anchor, 11 the curve read (taken over, on).
+	/// 8 add, 9 move, 10 delete an anchor, 11 the curve read (taken over, on), 12 auto contrast.
 	/// </summary>
 	private static unsafe int EditCurve(CPCRomeFrame* self, int which, double a, double b, double c, double d, int* index, _lutparameters* read = null)
 	{
@@ -79,6 +85,8 @@ internal partial class Module1
 					*curve = *read;
 					p->UsingCustomCurve = 1;
 					break;
+				case 12:
+					return AutoContrastCurve(curve, self->ImageManager->Rendered);
 				default:
 					SetCurveLevel(curve, which - 2, a);
 					break;
@@ -89,6 +97,26 @@ internal partial class Module1
 		{
 			ReleaseAutoLock(&autoLock);
 		}
+	}
+
+	/// <summary>
+	/// CustomCurvePost: the bins of CustomCurvePre moved through the current curve's LUT while the
+	/// custom curve is on. The caller holds the frame's lock.
+	/// </summary>
+	internal static unsafe MANAGED_HISTOGRAM_DATA MapHistogramThroughCurve(CPCRomeFrame* self, MANAGED_HISTOGRAM_DATA h)
+	{
+		_pcuparameters* p = self->Current;
+		if (p != null && p->UsingCustomCurve != 0)
+		{
+			int* lut = stackalloc int[256];
+			ComputeLut(&p->Curve, lut);
+			h.CustomCurvePost = new uint[256];
+			for (int i = 0; i < 256; i++)
+			{
+				h.CustomCurvePost[lut[i]] += h.CustomCurvePre[i];
+			}
+		}
+		return h;
 	}
 
 	/// <summary>

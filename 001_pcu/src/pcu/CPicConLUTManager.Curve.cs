@@ -73,7 +73,7 @@ internal partial class Module1
 		{
 			double t = range > 0.0 ? (LutCurveValue(c->Points.First, n, i / 255.0) - c->BlackOutLevel) / range : 0.0;
 			t = Math.Pow(Math.Min(1.0, Math.Max(0.0, t)), 1.0 / c->Gamma);
-			lut[i] = (int)Math.Round((c->BlackOutLevel + range * t) * 255.0);
+			lut[i] = (int)Math.Min(255.0, Math.Max(0.0, Math.Round((c->BlackOutLevel + range * t) * 255.0)));
 		}
 	}
 
@@ -95,6 +95,39 @@ internal partial class Module1
 			double* v = axis == 0 ? &p->x : &p->y;
 			*v = levels[axis] + (*v - low) * scale;
 		}
+	}
+
+	/// <summary>
+	/// Auto contrast: the black and white input levels go to the brightness levels where the
+	/// darkest and the lightest 0.5% of the rendered preview begin; -1 (nothing changed) before
+	/// the first render or for a picture of one brightness.
+	/// </summary>
+	internal static unsafe int AutoContrastCurve(_lutparameters* c, CPCURenderedData* rendered)
+	{
+		if (rendered == null)
+		{
+			return -1;
+		}
+		uint[] h = GetRenderedHistogram(rendered).Brightness;
+		ulong clip = (ulong)rendered->Width * (ulong)rendered->Height / 200ul;
+		int black = 0, white = 255;
+		ulong sum = h[0];
+		while (black < 255 && sum <= clip)
+		{
+			sum += h[++black];
+		}
+		sum = h[255];
+		while (white > 0 && sum <= clip)
+		{
+			sum += h[--white];
+		}
+		if (black >= white)
+		{
+			return -1;
+		}
+		SetCurveLevel(c, 0, black / 255.0);
+		SetCurveLevel(c, 2, white / 255.0);
+		return 0;
 	}
 
 	/// <summary>
