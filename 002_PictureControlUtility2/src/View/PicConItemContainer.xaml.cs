@@ -799,6 +799,9 @@ namespace PictureControlUtility2.View
                 collectionView.SortDescriptions.Add(new SortDescription("CreatedNumber", (ListSortDirection)PicconSortDirection));
             }
 
+            // A new source or sort drops the item containers; UpdateList reads every one of them,
+            // and the list makes them again only on a layout pass.
+            picconListBox.UpdateLayout();
             UpdateList();
             UpdateButtonLabel();
         }

@@ -1375,10 +1375,6 @@ namespace PictureControlUtility2.View
             }
         }
 
-        private void MenuButton_Clicked(object sender, RoutedEventArgs e)
-        {
-        }
-
         /// <summary>
         /// カスタムカーブのLUTを生成して、トーンカーブの表示を更新
         /// </summary>
