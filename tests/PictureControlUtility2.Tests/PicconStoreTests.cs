@@ -142,6 +142,14 @@ public class PicconStoreTests
 		Assert.Equal(new[] { 3.0, 4.0, 1.0, 1.0 }, new[] { p.Hue, p.Sharpening, p.Contrast, p.Saturation });
 		rome.SetQuickAdjust(0);
 		Assert.Equal(3.0, rome.GetPicconParameters().Sharpening);
+
+		// Saved with quick adjust on: the app's reset of quick adjust to 0 leaves the entry unmodified.
+		rome.SetQuickAdjust(1);
+		NewEntry(rome, "Quick");
+		rome.SetQuickAdjust(0);
+		bool dirty = true;
+		rome.GetIsCurrentPicconDirty(ref dirty);
+		Assert.Equal(new object[] { false, 4.0 }, new object[] { dirty, rome.GetPicconParameters().Sharpening });
 	}
 
 	[Fact]

@@ -267,10 +267,12 @@ internal partial class Module1
 		p->isSelectable = (byte)(missing || version == 1 && (p->BasePicconID == FlatId || PicconKindFromId(db, p->PictureControlID) == 2) ? 0 : 1);
 	}
 
-	// Whether a and b hold the same picture control values and curve (names aside).
+	// Whether a and b hold the same picture control values and curve (names aside). Quick adjust
+	// is left out: the app sets it back to 0 on every selection, and its effect lies in the values
+	// it moves.
 	private static unsafe bool SameValues(_pcuparameters* a, _pcuparameters* b)
 	{
-		for (int i = 0; i < 8; i++)
+		for (int i = 1; i < 8; i++)
 		{
 			if ((&a->QuickAdjust)[i].Value != (&b->QuickAdjust)[i].Value)
 			{

@@ -23,8 +23,9 @@ namespace PictureControlUtility2.View
         {
             PCUViewModel vm = this.DataContext as PCUViewModel;
             NameTextBox.Text = vm.Properties.PictureControlParameters.Name ?? "";
-            CommentTextBox.Text = vm.Properties.PictureControlParameters.Comment ?? "";
             CommentTextBox.IsEnabled = vm.Properties.CurrentPicConVersion != 1;
+            // A built-in entry's Comment is its description, not a comment of its own.
+            CommentTextBox.Text = CommentTextBox.IsEnabled && vm.Properties.PictureControlParameters.IsCustomPiccon ? vm.Properties.PictureControlParameters.Comment ?? "" : "";
             NameTextBox.SelectAll();
             NameTextBox.Focus();
         }
