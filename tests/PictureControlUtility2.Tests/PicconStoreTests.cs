@@ -110,13 +110,15 @@ public class PicconStoreTests
 	}
 
 	[Fact]
-	public void NoCurrentEntryForMultiSelectionAndStandardForZero()
+	public void MultiSelectionKeepsTheCurrentEntryAndZeroIsStandard()
 	{
 		var rome = Engine(-1);
 		Assert.False(rome.GetPicconParameters().isValidParameters);
 		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.SetHue(1));
 		Assert.Equal(PCURESULT.PCU_SUCCESS, rome.SetPictureControl(0));
-		Assert.Equal(1, rome.GetPicconParameters().BasePicconID);
+		rome.SetHue(1);
+		Assert.Equal(PCURESULT.PCU_SUCCESS, rome.SetPictureControl(-1));
+		Assert.Equal(new object[] { 1, 0.0 }, new object[] { rome.GetPicconParameters().BasePicconID, rome.GetPicconParameters().Hue });
 		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.SetPictureControl(0x02FFFFFF));
 	}
 

@@ -402,8 +402,9 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Makes entry val current (-1: none). Built-in ids go by their base code (0 reaches
-	/// STANDARD).
+	/// Makes entry val current. -1 (a multi-selection) keeps the current entry, back at its stored
+	/// values: the app's exports of a multi-selection need valid parameters, and its unsaved edits
+	/// were offered for saving before. Built-in ids go by their base code (0 reaches STANDARD).
 	/// </summary>
 	internal static unsafe int SetPictureControl(CPCRomeFrame* self, int val)
 	{
@@ -415,10 +416,10 @@ internal partial class Module1
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
 		{
-			CPCPicconDB._picconitem* item = FindPicconEntry(self->PicconDB, val);
-			if (val == -1)
+			CPCPicconDB._picconitem* item = FindPicconEntry(self->PicconDB, val != -1 || self->Current == null ? val : self->Current->PictureControlID);
+			if (val == -1 && item == null)
 			{
-				ReleaseCurrent(self);
+				return 0;
 			}
 			else if (item == null)
 			{
