@@ -74,7 +74,7 @@ public class PicconStoreTests
 
 		var entry = new CdotNetRomeControl().GetStoredPictureControlList().Single(p => p.PictureControlID == id && p.ModifiedPictureControlVersion == 2);
 		Assert.Equal(new object[] { "Mono", "grainy", 1613 }, new object[] { entry.Name, entry.Comment, entry.BasePicconID });
-		Assert.False(new CdotNetRomeControl().GetStoredPictureControlList().Single(p => p.PictureControlID == id && p.ModifiedPictureControlVersion == 1).isSelectable);
+		Assert.True(new CdotNetRomeControl().GetStoredPictureControlList().Single(p => p.PictureControlID == id && p.ModifiedPictureControlVersion == 1).isSelectable);
 	}
 
 	[Fact]

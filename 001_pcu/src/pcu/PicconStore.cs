@@ -246,7 +246,9 @@ internal partial class Module1
 	/// <summary>
 	/// Sets what depends on the version shown and on the base: each value's range and step (0.25
 	/// in version 2, else 1), which values can be set, and whether the entry can be chosen (not
-	/// when its Optional Picture Control is not installed, nor FLAT or an NP2 entry in version 1).
+	/// when its Optional Picture Control is not installed, nor FLAT in version 1). An NP2 entry can
+	/// be chosen in version 1: the app keeps the product from changing only for FLAT (and D2X),
+	/// and saves an entry of the other version as a new one.
 	/// </summary>
 	internal static unsafe void PrepareParameters(CPCPicconDB* db, _pcuparameters* p, int version)
 	{
@@ -264,7 +266,7 @@ internal partial class Module1
 		p->CanSetSaturation = p->CanSetHue = (byte)(1 - mono);
 		p->CanSetFilter = p->CanSetToning = p->CanSetToningSaturation = mono;
 		bool missing = IsSpecialPiconBase(db, p->BasePicconID) && db->OptionalInstalled == 0;
-		p->isSelectable = (byte)(missing || version == 1 && (p->BasePicconID == FlatId || PicconKindFromId(db, p->PictureControlID) == 2) ? 0 : 1);
+		p->isSelectable = (byte)(missing || version == 1 && p->BasePicconID == FlatId ? 0 : 1);
 	}
 
 	// Whether a and b hold the same picture control values and curve (names aside). Quick adjust
