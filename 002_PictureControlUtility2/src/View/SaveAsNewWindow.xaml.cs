@@ -24,8 +24,8 @@ namespace PictureControlUtility2.View
             PCUViewModel vm = this.DataContext as PCUViewModel;
             NameTextBox.Text = vm.Properties.PictureControlParameters.Name ?? "";
             CommentTextBox.IsEnabled = vm.Properties.CurrentPicConVersion != 1;
-            // A built-in entry's Comment is its description, not a comment of its own.
-            CommentTextBox.Text = CommentTextBox.IsEnabled && vm.Properties.PictureControlParameters.IsCustomPiccon ? vm.Properties.PictureControlParameters.Comment ?? "" : "";
+            // As in the export dialog: no comment is kept while the box is off.
+            CommentTextBox.Text = CommentTextBox.IsEnabled ? vm.Properties.PictureControlParameters.Comment ?? "" : "";
             NameTextBox.SelectAll();
             NameTextBox.Focus();
         }
