@@ -74,7 +74,7 @@ public class PicconStoreTests
 
 		var entry = new CdotNetRomeControl().GetStoredPictureControlList().Single(p => p.PictureControlID == id && p.ModifiedPictureControlVersion == 2);
 		Assert.Equal(new object[] { "Mono", "grainy", 1613 }, new object[] { entry.Name, entry.Comment, entry.BasePicconID });
-		Assert.False(new CdotNetRomeControl().GetStoredPictureControlList().Single(p => p.PictureControlID == id && p.ModifiedPictureControlVersion == 1).isSelectable);
+		Assert.True(new CdotNetRomeControl().GetStoredPictureControlList().Single(p => p.PictureControlID == id && p.ModifiedPictureControlVersion == 1).isSelectable);
 	}
 
 	[Fact]
@@ -110,13 +110,15 @@ public class PicconStoreTests
 	}
 
 	[Fact]
-	public void NoCurrentEntryForMultiSelectionAndStandardForZero()
+	public void MultiSelectionKeepsTheCurrentEntryAndZeroIsStandard()
 	{
 		var rome = Engine(-1);
 		Assert.False(rome.GetPicconParameters().isValidParameters);
 		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.SetHue(1));
 		Assert.Equal(PCURESULT.PCU_SUCCESS, rome.SetPictureControl(0));
-		Assert.Equal(1, rome.GetPicconParameters().BasePicconID);
+		rome.SetHue(1);
+		Assert.Equal(PCURESULT.PCU_SUCCESS, rome.SetPictureControl(-1));
+		Assert.Equal(new object[] { 1, 0.0 }, new object[] { rome.GetPicconParameters().BasePicconID, rome.GetPicconParameters().Hue });
 		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.SetPictureControl(0x02FFFFFF));
 	}
 
@@ -142,6 +144,14 @@ public class PicconStoreTests
 		Assert.Equal(new[] { 3.0, 4.0, 1.0, 1.0 }, new[] { p.Hue, p.Sharpening, p.Contrast, p.Saturation });
 		rome.SetQuickAdjust(0);
 		Assert.Equal(3.0, rome.GetPicconParameters().Sharpening);
+
+		// Saved with quick adjust on: the app's reset of quick adjust to 0 leaves the entry unmodified.
+		rome.SetQuickAdjust(1);
+		NewEntry(rome, "Quick");
+		rome.SetQuickAdjust(0);
+		bool dirty = true;
+		rome.GetIsCurrentPicconDirty(ref dirty);
+		Assert.Equal(new object[] { false, 4.0 }, new object[] { dirty, rome.GetPicconParameters().Sharpening });
 	}
 
 	[Fact]

@@ -246,7 +246,9 @@ internal partial class Module1
 	/// <summary>
 	/// Sets what depends on the version shown and on the base: each value's range and step (0.25
 	/// in version 2, else 1), which values can be set, and whether the entry can be chosen (not
-	/// when its Optional Picture Control is not installed, nor FLAT or an NP2 entry in version 1).
+	/// when its Optional Picture Control is not installed, nor FLAT in version 1). An NP2 entry can
+	/// be chosen in version 1: the app keeps the product from changing only for FLAT (and D2X),
+	/// and saves an entry of the other version as a new one.
 	/// </summary>
 	internal static unsafe void PrepareParameters(CPCPicconDB* db, _pcuparameters* p, int version)
 	{
@@ -264,13 +266,15 @@ internal partial class Module1
 		p->CanSetSaturation = p->CanSetHue = (byte)(1 - mono);
 		p->CanSetFilter = p->CanSetToning = p->CanSetToningSaturation = mono;
 		bool missing = IsSpecialPiconBase(db, p->BasePicconID) && db->OptionalInstalled == 0;
-		p->isSelectable = (byte)(missing || version == 1 && (p->BasePicconID == FlatId || PicconKindFromId(db, p->PictureControlID) == 2) ? 0 : 1);
+		p->isSelectable = (byte)(missing || version == 1 && p->BasePicconID == FlatId ? 0 : 1);
 	}
 
-	// Whether a and b hold the same picture control values and curve (names aside).
+	// Whether a and b hold the same picture control values and curve (names aside). Quick adjust
+	// is left out: the app sets it back to 0 on every selection, and its effect lies in the values
+	// it moves.
 	private static unsafe bool SameValues(_pcuparameters* a, _pcuparameters* b)
 	{
-		for (int i = 0; i < 8; i++)
+		for (int i = 1; i < 8; i++)
 		{
 			if ((&a->QuickAdjust)[i].Value != (&b->QuickAdjust)[i].Value)
 			{
@@ -400,8 +404,9 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Makes entry val current (-1: none). Built-in ids go by their base code (0 reaches
-	/// STANDARD).
+	/// Makes entry val current. -1 (a multi-selection) keeps the current entry, back at its stored
+	/// values: the app's exports of a multi-selection need valid parameters, and its unsaved edits
+	/// were offered for saving before. Built-in ids go by their base code (0 reaches STANDARD).
 	/// </summary>
 	internal static unsafe int SetPictureControl(CPCRomeFrame* self, int val)
 	{
@@ -413,10 +418,10 @@ internal partial class Module1
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
 		{
-			CPCPicconDB._picconitem* item = FindPicconEntry(self->PicconDB, val);
-			if (val == -1)
+			CPCPicconDB._picconitem* item = FindPicconEntry(self->PicconDB, val != -1 || self->Current == null ? val : self->Current->PictureControlID);
+			if (val == -1 && item == null)
 			{
-				ReleaseCurrent(self);
+				return 0;
 			}
 			else if (item == null)
 			{

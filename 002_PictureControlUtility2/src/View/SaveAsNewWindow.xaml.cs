@@ -23,8 +23,9 @@ namespace PictureControlUtility2.View
         {
             PCUViewModel vm = this.DataContext as PCUViewModel;
             NameTextBox.Text = vm.Properties.PictureControlParameters.Name ?? "";
-            CommentTextBox.Text = vm.Properties.PictureControlParameters.Comment ?? "";
             CommentTextBox.IsEnabled = vm.Properties.CurrentPicConVersion != 1;
+            // As in the export dialog: no comment is kept while the box is off.
+            CommentTextBox.Text = CommentTextBox.IsEnabled ? vm.Properties.PictureControlParameters.Comment ?? "" : "";
             NameTextBox.SelectAll();
             NameTextBox.Focus();
         }
