@@ -74,14 +74,18 @@ public class ImageTests : IDisposable
 			Assert.Equal(new Size(10, 15), crop.Size);
 			Assert.Equal(Color.Blue.ToArgb(), crop.GetPixel(3, 3).ToArgb());
 		}
+		// A compare render (the camera's own settings, here the red half) is not the preview the
+		// histogram and the pixel values are read from.
+		rome.GetPreviewBitmap(1, 0, 0, 10, 10, 0).Dispose();
 		MANAGED_HISTOGRAM_DATA histogram = rome.GetHistogramData();
 		Assert.Equal(150u, histogram.B[255]);
 		Assert.Equal(150u, histogram.R[0]);
 		Assert.Equal(450L, histogram.All.Sum(n => (long)n));
 		Assert.Equal(150u, histogram.Brightness[29]);
-		Assert.Equal(PCURESULT.PCU_SUCCESS, rome.GetPixelData(9, 14, out MANAGED_PIXEL_DATA pix));
+		// Pixels are asked for in the coordinates of the whole preview.
+		Assert.Equal(PCURESULT.PCU_SUCCESS, rome.GetPixelData(39, 19, out MANAGED_PIXEL_DATA pix));
 		Assert.Equal((0, 0, 65535), (pix.red, pix.green, pix.blue));
-		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.GetPixelData(10, 0, out pix));
+		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.GetPixelData(29, 5, out pix));
 		Assert.Null(pix);
 	}
 

@@ -73,6 +73,8 @@ internal partial class Module1
 		}
 		*progress = 0;
 		pcu.CPCURenderedData* data = CreateRenderedData(right - left, bottom - top);
+		data->Left = left;
+		data->Top = top;
 		ImageSdkRender(image, scale, left, top, data);
 		*progress = 100;
 		return data;

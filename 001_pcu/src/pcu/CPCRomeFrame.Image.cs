@@ -122,7 +122,8 @@ internal partial class Module1
 	/// <summary>
 	/// Renders the crop (left, top, width, height) of the preview at ratio (0: fitted into width x
 	/// height) with the preview adjustments and the picture control, clipped at the image's
-	/// edges, and keeps it as the last rendered preview. Null with no image or nothing inside.
+	/// edges; a render with the current edits is kept as the last rendered preview (a compare
+	/// render is not). Null with no image or nothing inside.
 	/// </summary>
 	private static unsafe Bitmap RenderPreview(pcu.CPCRomeFrame* self, double ratio, int left, int top, int width, int height, bool current, int id)
 	{
@@ -149,12 +150,18 @@ internal partial class Module1
 			{
 				return null;
 			}
+			Bitmap bitmap = BitmapFromRenderedData(data);
+			if (!current)
+			{
+				DestroyRenderedData(data, 1u);
+				return bitmap;
+			}
 			if (im->Rendered != null)
 			{
 				DestroyRenderedData(im->Rendered, 1u);
 			}
 			im->Rendered = data;
-			return BitmapFromRenderedData(data);
+			return bitmap;
 		}
 		finally
 		{
@@ -186,7 +193,8 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The 16-bit values at (x, y) of the last rendered crop; null and an error outside it.
+	/// The 16-bit values at (x, y) of the preview (the coordinates of the whole preview, as the
+	/// view shows it) from the last rendered crop; null and an error outside it.
 	/// </summary>
 	internal static unsafe int GetPixelData(pcu.CPCRomeFrame* self, int x, int y, out pcu.MANAGED_PIXEL_DATA pix)
 	{
@@ -198,6 +206,11 @@ internal partial class Module1
 		pcu.CPcuAutoLock autoLock;
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		pcu.CPCURenderedData* data = self->ImageManager->Rendered;
+		if (data != null)
+		{
+			x -= data->Left;
+			y -= data->Top;
+		}
 		if (data != null && x >= 0 && y >= 0 && x < data->Width && y < data->Height)
 		{
 			ushort* p = RenderedPixel(data, x, y);

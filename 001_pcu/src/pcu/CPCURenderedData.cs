@@ -3,7 +3,8 @@ using System.Drawing.Imaging;
 
 namespace pcu
 {
-	// A rendered picture: size, row length in bytes, bits per pixel and the pixels.
+	// A rendered picture: size, row length in bytes, bits per pixel and the pixels; Left and Top:
+	// where it lies in the whole preview it was cropped from.
 	internal unsafe struct CPCURenderedData
 	{
 		public int Width;
@@ -11,6 +12,8 @@ namespace pcu
 		public int Stride;
 		public int BitsPerPixel;
 		public byte* Bits;
+		public int Left;
+		public int Top;
 	}
 }
 
