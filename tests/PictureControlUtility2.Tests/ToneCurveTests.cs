@@ -65,15 +65,30 @@ public class ToneCurveTests
 
 		rome.SetLUTGamma(2);
 		lut = rome.GetLUTParameters();
-		Assert.Equal(0.25, lut.GammaLevel);
+		Assert.Equal(2.0, lut.GammaLevel);
 		Assert.True(lut.LUT[102] > 180);
-		rome.SetLUTGammaLevel(0.5);
-		Assert.Equal(1.0, rome.GetLUTParameters().Gamma);
+		// The gamma slider's level is the gamma itself: set back, it gives the same gamma.
+		rome.SetLUTGammaLevel(0.07);
+		Assert.Equal(0.07, rome.GetLUTParameters().Gamma);
 
 		rome.ResetLUT();
 		lut = rome.GetLUTParameters();
 		Assert.Equal(new object[] { 0.0, 1.0, 2 }, new object[] { lut.BlackLevel, lut.WhiteLevel, lut.Points.Length });
 		Assert.Equal(Enumerable.Range(0, 256), lut.LUT);
+	}
+
+	[Fact]
+	public void TheViewModelsCurveAnnouncesItsAnchorsOnlyWhenTheyMove()
+	{
+		// Its announcement queues a curve refresh that reads the anchors again: the same anchors
+		// must end that, or refresh and render would run for ever.
+		var curve = new PictureControlUtility2.LUTParameters();
+		var names = new System.Collections.Generic.List<string>();
+		curve.PropertyChanged += (s, e) => names.Add(e.PropertyName);
+		curve.AnchorPointList = new[] { new PCUPoint(0, 0), new PCUPoint(1, 1) }.ToList();
+		curve.AnchorPointList = new[] { new PCUPoint(0, 0), new PCUPoint(1, 1) }.ToList();
+		curve.AnchorPointList = new[] { new PCUPoint(0, 0), new PCUPoint(0.5f, 0.6f), new PCUPoint(1, 1) }.ToList();
+		Assert.Equal(new[] { "AnchorPointList", "AnchorPointList" }, names);
 	}
 
 	[Fact]

@@ -131,17 +131,18 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The gamma level is where mid-grey falls between the black and white points, 0..1:
-	/// 0.5^gamma, 0.5 for gamma 1. Gamma follows from a level within its range, 0.05..6.
+	/// The gamma level is the tone-curve gamma slider's value, on the gamma's own scale (the
+	/// slider runs 0.05..6, as the gamma box does): gamma follows from a level within that range,
+	/// exactly, so a level read back and set again leaves the curve as it was.
 	/// </summary>
 	internal static double LutGammaLevel(double gamma)
 	{
-		return Math.Pow(0.5, gamma);
+		return gamma;
 	}
 
 	internal static double LutGammaFromLevel(double level)
 	{
-		return Math.Min(6.0, Math.Max(0.05, Math.Log(level) / Math.Log(0.5)));
+		return Math.Min(6.0, Math.Max(0.05, level));
 	}
 
 	/// <summary>

@@ -183,7 +183,7 @@ internal partial class Module1
 		p->UsingCustomCurve = 0;
 		p->Curve.BlackLevel = p->Curve.BlackOutLevel = 0;
 		p->Curve.WhiteLevel = p->Curve.WhiteOutLevel = p->Curve.Gamma = 1;
-		p->Curve.GammaLevel = 0.5;
+		p->Curve.GammaLevel = 1;
 	}
 
 	/// <summary>
