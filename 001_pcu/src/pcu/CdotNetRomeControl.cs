@@ -281,8 +281,8 @@ namespace pcu
            return (PCURESULT)NativeMethods.CallIfas(romeFrame);
        }
 
-       // The members below are the engine API that the application calls. Their bodies are
-       // written by the engine work (store, tone curve, image, files).
+       // The members below hand the application's calls on to the frame's native functions and
+       // turn the native records they fill into the managed types.
        /// <summary>
        /// The progress cells and the frame come from the native allocator; the engine comes up
        /// with its picture-control store and no image.
