@@ -331,25 +331,25 @@ namespace PictureControlUtility2
         /// <summary>
         /// ヒストグラムビューを拡張表示するかを判定するフラグの管理プロパティです。
         /// </summary>
-        private bool _isHistogramExpanded = false;
+        private bool _isHistogramExpanded = true;
 
 
         /// <summary>
         /// 調整ビューを拡張表示するかを判定するフラグの管理プロパティです。
         /// </summary>
-        private bool _isAdjustmentExpanded = false;
+        private bool _isAdjustmentExpanded = true;
 
 
         /// <summary>
         /// トーンカーブビューを拡張表示するかを判定するフラグの管理プロパティです。
         /// </summary>
-        private bool _isToneCurveExpanded = false;
+        private bool _isToneCurveExpanded = true;
 
 
         /// <summary>
         /// シェアビューを拡張表示するかを判定するフラグの管理プロパティです。
         /// </summary>
-        private bool _isShareExpanded = false;
+        private bool _isShareExpanded = true;
 
         # endregion
 
