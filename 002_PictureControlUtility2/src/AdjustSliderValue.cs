@@ -56,14 +56,5 @@ namespace PictureControlUtility2
                 _autoCheckBoxVisibility = _autoCheckBoxVisibility
             };
         }
-
-        private void Set<T>(ref T field, T value, string name)
-        {
-            if (!Equals(field, value))
-            {
-                field = value;
-                RaisePropertyChanged(name);
-            }
-        }
     }
 }

@@ -37,14 +37,5 @@ namespace PictureControlUtility2
         /// The anchor being edited in the tone-curve view, -1 for none.
         /// </summary>
         public int ActiveAnchorIndex { get; set; } = -1;
-
-        private void Set<T>(ref T field, T value, string name)
-        {
-            if (!Equals(field, value))
-            {
-                field = value;
-                RaisePropertyChanged(name);
-            }
-        }
     }
 }

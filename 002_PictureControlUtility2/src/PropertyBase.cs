@@ -24,6 +24,18 @@ namespace PictureControlUtility2
             }
         }
         /*============================< public イベントハンドラ >====================*/
+
+        /// <summary>
+        /// Stores the value and announces name, only when the value changes.
+        /// </summary>
+        protected void Set<T>(ref T field, T value, string name)
+        {
+            if (!Equals(field, value))
+            {
+                field = value;
+                RaisePropertyChanged(name);
+            }
+        }
  
     }
 }

@@ -269,7 +269,7 @@ namespace PictureControlUtility2.View
         /// A name is valid only if non-empty and every char lies between ' ' (0x20) and '~' (0x7E),
         /// i.e. printable ASCII. "Std 1" passes; "", a tab or "é" fails.
         /// </summary>
-        private bool IsValidName(string name)
+        internal static bool IsValidName(string name)
         {
             if (name == "")
             {

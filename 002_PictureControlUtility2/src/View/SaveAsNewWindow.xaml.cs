@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -35,7 +34,7 @@ namespace PictureControlUtility2.View
         /// </summary>
         private void NameTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            OKButton.IsEnabled = NameTextBox.Text != "" && NameTextBox.Text.All(c => ' ' <= c && c <= '~');
+            OKButton.IsEnabled = PicConItemPanel.IsValidName(NameTextBox.Text);
         }
 
         private void OK_Click(object sender, RoutedEventArgs e)
