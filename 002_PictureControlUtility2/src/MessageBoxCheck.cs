@@ -57,7 +57,7 @@ namespace PictureControlUtility2
             var panel = new StackPanel() { Margin = new Thickness(12) };
             panel.Children.Add(new TextBlock()
             {
-                Text = string.Format(lang.GetLocalizedString("IDS_PCU_MSGCHECK_" + type.ToString().ToUpper()), args),
+                Text = string.Format(lang.GetLocalizedString("IDS_PCU_MSGCHECK_" + type.ToString().ToUpperInvariant()), args),
                 TextWrapping = TextWrapping.Wrap,
                 MaxWidth = 420
             });
