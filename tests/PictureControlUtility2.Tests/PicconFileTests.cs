@@ -83,5 +83,18 @@ public class PicconFileTests
 		var rome = new CdotNetRomeControl();
 		Assert.NotEqual(PCURESULT.NCC_PARAMETERS_OK, rome.ExportPicconFile(0x01FFFFFF, 1, null, TempFile()));
 		Assert.NotEqual(PCURESULT.NCC_PARAMETERS_OK, rome.ExportPicconFile(2, 1, null, Path.Combine(Path.GetTempPath(), "none", "x.NCP")));
+
+		// An import the store's folder can't be made for is an error, not a throw.
+		string file = TempFile(), home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+		rome.ExportPicconFile(2, 1, null, file);
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", TempFile());
+		try
+		{
+			Assert.NotEqual(PCURESULT.PCU_RETURN_SUCCESS, rome.ImportPicconFile(file));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+		}
 	}
 }

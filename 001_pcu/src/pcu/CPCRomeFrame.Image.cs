@@ -48,7 +48,6 @@ internal partial class Module1
 			*isEdited = image->Edited != 0;
 			*isADLApplied = image->ActiveDLighting > 1;
 			*isSidecarFilePresent = image->SidecarPresent != 0;
-			self->RecordedVersion = image->PictureControlVersion;
 			pcu.CPreviewAdjustmentManager* pa = self->PreviewAdjustmentManager;
 			SetExposureSettings(pa, GetExposureAdjustment(image));
 			pa->ADLUnchangedValue = image->ActiveDLighting;

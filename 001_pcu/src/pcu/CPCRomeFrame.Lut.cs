@@ -72,7 +72,7 @@ internal partial class Module1
 					break;
 				case 7:
 					curve->Gamma = a;
-					curve->GammaLevel = LutGammaLevel(a);
+					curve->GammaLevel = a;
 					break;
 				case 8:
 					return AddCurvePoint(curve, a, b, index);

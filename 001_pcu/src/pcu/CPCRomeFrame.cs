@@ -14,12 +14,9 @@ namespace pcu
 		public int* ProgressRendering;
 		// The picture-control version chosen: 1 (NCP), 2 (NP2), 0 before a product is chosen.
 		public int Version;
-		// The picture-control version recorded in the loaded image, 0 for none (the image part
-		// sets it).
-		public int RecordedVersion;
 		// The current parameters: the working copy of the current entry (its id in
 		// PictureControlID) with the edits not saved yet, its custom curve included; null when no
-		// entry is current. Read it through GetCurrentParameters / GetStoredParameters.
+		// entry is current. Read it through GetCurrentParameters.
 		public _pcuparameters* Current;
 	}
 }

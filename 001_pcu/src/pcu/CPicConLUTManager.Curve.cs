@@ -135,11 +135,6 @@ internal partial class Module1
 	/// slider runs 0.05..6, as the gamma box does): gamma follows from a level within that range,
 	/// exactly, so a level read back and set again leaves the curve as it was.
 	/// </summary>
-	internal static double LutGammaLevel(double gamma)
-	{
-		return gamma;
-	}
-
 	internal static double LutGammaFromLevel(double level)
 	{
 		return Math.Min(6.0, Math.Max(0.05, level));

@@ -199,9 +199,6 @@ internal partial class Module1
 	private static unsafe void SetCaption(std.ef* caption, string key)
 	{
 		*caption = default;
-		foreach (char ch in key)
-		{
-			hbf(caption, 1ul, (sbyte)ch);
-		}
+		SetEfText(caption, key);
 	}
 }

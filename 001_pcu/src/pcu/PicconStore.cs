@@ -127,7 +127,14 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe int SavePicconItem(CPCPicconDB* db, CPCPicconDB._picconitem* item)
 	{
-		Directory.CreateDirectory(PicconStoreFolder());
+		try
+		{
+			Directory.CreateDirectory(PicconStoreFolder());
+		}
+		catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+		{
+			return -1;
+		}
 		return WritePicconFile(item->Parameters, item->Version, EfText(&item->Parameters->Comment), item->Thumbnail, PicconStorePath(db, item->PicconID));
 	}
 
@@ -331,20 +338,6 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe int GetCurrentParameters(CPCRomeFrame* self, _pcuparameters* dest)
 	{
-		return GetParameters(self, 0, true, dest);
-	}
-
-	/// <summary>
-	/// Copies the stored parameters of entry id (as FindPicconEntry finds it) into dest; -1 when
-	/// there is none.
-	/// </summary>
-	internal static unsafe int GetStoredParameters(CPCRomeFrame* self, int id, _pcuparameters* dest)
-	{
-		return GetParameters(self, id, false, dest);
-	}
-
-	private static unsafe int GetParameters(CPCRomeFrame* self, int id, bool current, _pcuparameters* dest)
-	{
 		if (self == null)
 		{
 			return -1;
@@ -353,15 +346,15 @@ internal partial class Module1
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
 		{
-			CPCPicconDB._picconitem* item = current ? null : FindPicconEntry(self->PicconDB, id);
-			_pcuparameters* p = current ? self->Current : item == null ? null : item->Parameters;
+			_pcuparameters* p = self->Current;
 			if (p == null)
 			{
 				return -1;
 			}
 			gjm(dest, p);
 			PrepareParameters(self->PicconDB, dest, self->Version);
-			dest->RecordedPictureControlVersion = self->RecordedVersion;
+			INikonImage* image = self->ImageManager->Image;
+			dest->RecordedPictureControlVersion = image == null ? 0 : image->PictureControlVersion;
 			return 0;
 		}
 		finally
