@@ -400,6 +400,13 @@ namespace PictureControlUtility2.View
             // transition.
             if ((bool?)e.NewValue == true)
             {
+                // A panel saved as floating waits until the main window is shown (a /CCP2:HIDE
+                // start shows it later): the floating window needs a shown owner.
+                if (!App.AppMainWindow.IsVisible)
+                {
+                    App.AppMainWindow.ContentRendered += (s, a) => { if (floatObj.IsFloating == true && floatObj.FloatWindow == null) floatObj.Float(); };
+                    return;
+                }
                 floatObj.Float();
             }
             else if (e.OldValue != null && ((bool?)e.NewValue) == false)
