@@ -107,6 +107,9 @@ public class PicconStoreTests
 		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.SetSharpening(1));
 		Assert.False(rome.GetPicconParameters().isValidParameters);
 		Assert.Null(rome.GetStoredPictureControlList());
+		int loading = 0, rendering = 0;
+		Assert.NotEqual(PCURESULT.PCU_SUCCESS, rome.GetProgress(ref loading, ref rendering));
+		rome.Dispose();
 	}
 
 	[Fact]

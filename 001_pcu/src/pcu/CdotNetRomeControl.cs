@@ -37,11 +37,15 @@ namespace pcu
        }
 
        /// <summary>
-       /// Writes zero through both progress pointers, so both cells must still be allocated. Always
-       /// reports success.
+       /// Writes zero through both progress pointers; after Dispose, when the cells are gone, it
+       /// reports an error instead.
        /// </summary>
        public unsafe PCURESULT ClearProgress()
        {
+           if (m_ProgressLoading == null)
+           {
+               return PCURESULT.PCU_RETURN_ERR_FAILED;
+           }
            *(int*)m_ProgressLoading = 0;
            *(int*)m_ProgressRendering = 0;
            return PCURESULT.PCU_SUCCESS;
@@ -50,10 +54,14 @@ namespace pcu
 
        /// <summary>
        /// Copies both counters into the caller's variables as they are at the moment of the call.
-       /// Always reports success; no native status is checked.
+       /// Reports success; no native status is checked. After Dispose it reports an error.
        /// </summary>
        public unsafe PCURESULT GetProgress(ref int loadingProgress, ref int renderingProgress)
        {
+           if (m_ProgressLoading == null)
+           {
+               return PCURESULT.PCU_RETURN_ERR_FAILED;
+           }
            loadingProgress = *(int*)m_ProgressLoading;
            renderingProgress = *(int*)m_ProgressRendering;
            return PCURESULT.PCU_SUCCESS;
@@ -613,6 +621,7 @@ namespace pcu
            mbv();
            NativeMethods.delete((void*)m_ProgressLoading);
            NativeMethods.delete((void*)m_ProgressRendering);
+           m_ProgressLoading = m_ProgressRendering = null;
        }
 
        private unsafe void mbv()
