@@ -246,7 +246,11 @@ namespace PictureControlUtility2.View
 
             FloatWindow.Content = FloatPanel;
             FloatWindow.ShowInTaskbar = false;
-            FloatWindow.Show();
+            // A panel that is closed floats unseen: IsVisible shows the window when it turns on.
+            if (IsVisible)
+            {
+                FloatWindow.Show();
+            }
             // Toggling Topmost brings the window to the front once without leaving it always on
             // top.
             FloatWindow.Topmost = true;
@@ -442,15 +446,13 @@ namespace PictureControlUtility2.View
             FloatingWindow floatObj = obj as FloatingWindow;
             var newValue = (bool)e.NewValue;
 
-            // When floating, the whole window is hidden. When docked, the control collapses.
+            // When floating, the whole window is hidden. The control collapses either way, so a
+            // panel docked later shows as the flag says.
             if (floatObj.IsFloating == true)
             {
                 floatObj.FloatWindow.Visibility = newValue ? Visibility.Visible : Visibility.Hidden;
             }
-            else
-            {
-                floatObj.Visibility = newValue ? Visibility.Visible : Visibility.Collapsed;
-            }
+            floatObj.Visibility = newValue ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }

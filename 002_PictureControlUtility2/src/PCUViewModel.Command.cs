@@ -557,7 +557,7 @@ namespace PictureControlUtility2
             ProductInfo pi = o as ProductInfo;
             m_productListManager.AddUserProductListToRegistry(new List<ProductInfo>() { pi });
             // Re-read from the registry after the write so the bound list shows what was stored.
-            this.Properties.UserProductList = m_productListManager.GetUserProductListFromRegistry();
+            ReloadUserProductList();
         }
         private bool AddNewUserProductCommandCanExecute(object o)
         {
@@ -585,7 +585,24 @@ namespace PictureControlUtility2
             ProductInfo pi = o as ProductInfo;
             m_productListManager.DeleteUserProductFromRegistry(new List<ProductInfo>() { pi });
             // Re-read from the registry after the removal so the bound list shows what was stored.
-            this.Properties.UserProductList = m_productListManager.GetUserProductListFromRegistry();
+            ReloadUserProductList();
+        }
+
+        /// <summary>
+        /// The list read back holds the current product's own object in its place (matched by its
+        /// name, type and version): the product combo box keeps it chosen, where a new object
+        /// would leave it with none and fall back to the first camera.
+        /// </summary>
+        private void ReloadUserProductList()
+        {
+            List<ProductInfo> list = m_productListManager.GetUserProductListFromRegistry();
+            ProductInfo current = this.Properties.CurrentProduct;
+            int i = current == null ? -1 : list.FindIndex(p => p.ProductName == current.ProductName && p.ProductType == current.ProductType && p.PicconVersion == current.PicconVersion);
+            if (i >= 0)
+            {
+                list[i] = current;
+            }
+            this.Properties.UserProductList = list;
         }
 
         private bool DeleteUserProductCommandCanExecute(object o)

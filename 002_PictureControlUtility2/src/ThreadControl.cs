@@ -733,10 +733,14 @@ namespace PictureControlUtility2
         }
 
         public void Delete(){
-            // Deletes every selected ID, then refreshes the list once.
+            // Deletes every selected ID, then refreshes the list once. The current entry's unsaved
+            // edits go with it, so the list's new selection offers none for saving.
             foreach (int id in vm.Properties.SelectedPictureControlIDList)
             {
-                m_rome.DeletePiccon(id);
+                if (m_rome.DeletePiccon(id) == PCURESULT.PCU_SUCCESS && id == vm.Properties.PictureControlParameters.PicconID)
+                {
+                    vm.Properties.PictureControlParameters.IsModified = false;
+                }
             }
             GetStoredPictureControlList();
         }

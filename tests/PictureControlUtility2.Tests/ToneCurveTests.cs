@@ -78,6 +78,25 @@ public class ToneCurveTests
 	}
 
 	[Fact]
+	public void LevelsThatMeetAndPartAgainGiveTheCurveBack()
+	{
+		var rome = PicconStoreTests.Engine(2);
+		int index = 0;
+		rome.AddLUTViewPointValues(0.34f, 0.14f, ref index);
+		var before = rome.GetLUTParameters();
+		// Black input dragged onto white input, as the view allows: a step at white.
+		rome.SetLUTBlackLevel(1.0);
+		var met = rome.GetLUTParameters().LUT;
+		Assert.Equal(new[] { 0, 255 }, new[] { met[254], met[255] });
+		rome.SetLUTBlackLevel(0.0);
+		rome.SetLUTWhiteOutLevel(0.0);
+		rome.SetLUTWhiteOutLevel(1.0);
+		var after = rome.GetLUTParameters();
+		Assert.Equal(Anchors(rome), before.Points.SelectMany(p => new[] { p.X, p.Y }));
+		Assert.Equal(before.LUT, after.LUT);
+	}
+
+	[Fact]
 	public void TheViewModelsCurveAnnouncesItsAnchorsOnlyWhenTheyMove()
 	{
 		// Its announcement queues a curve refresh that reads the anchors again: the same anchors

@@ -80,7 +80,9 @@ internal partial class Module1
 	/// <summary>
 	/// Sets a level (which: 0 black input, 1 black output, 2 white input, 3 white output, the
 	/// order of the fields). The anchors move with the box along that axis, in proportion, so the
-	/// curve keeps its shape inside the new levels.
+	/// curve keeps its shape inside the new levels. A level stops 1e-6 short of its pair (the view
+	/// shows levels on a 0..255 scale, where the two read as one): the box never empties, so levels
+	/// that meet and part again give the anchors back where they were.
 	/// </summary>
 	internal static unsafe void SetCurveLevel(_lutparameters* c, int which, double val)
 	{
@@ -88,7 +90,7 @@ internal partial class Module1
 		int axis = which % 2;
 		double low = levels[axis];
 		double high = levels[2 + axis];
-		levels[which] = val;
+		levels[which] = which < 2 ? Math.Min(val, high - 1e-6) : Math.Max(val, low + 1e-6);
 		double scale = high > low ? (levels[2 + axis] - levels[axis]) / (high - low) : 0.0;
 		for (_position* p = c->Points.First; p < c->Points.Last; p++)
 		{
