@@ -429,6 +429,8 @@ namespace PictureControlUtility2.View
             sortOrderContextMenu.Placement = PlacementMode.Custom;
             sortOrderContextMenu.CustomPopupPlacementCallback = new CustomPopupPlacementCallback(sortOrderPopup);
 
+            // The key starts as "" (the default order), which checks no item: the label starts as that item's.
+            sortButton.Content = App.GetLang().GetLocalizedString("IDS_PCU_PCLIST_SORT_DEFAULT");
             UpdateButtonLabel();
         }
 

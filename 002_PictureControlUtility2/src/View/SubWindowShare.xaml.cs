@@ -60,6 +60,12 @@ namespace PictureControlUtility2.View
             this.contextMenu.Items.Add(new Separator());
             this.contextMenu.Items.Add(close);
 
+            text_app.Text = App.GetLang().GetLocalizedString("IDS_PCU_SHARING_APP");
+            text_save.Text = App.GetLang().GetLocalizedString("IDS_PCU_SHARING_SAVE");
+            text_camera.Text = App.GetLang().GetLocalizedString("IDS_PCU_SHARING_CAMERA");
+            AppMenuBootCNXD.Header = App.GetLang().GetLocalizedString("IDS_PCU_SHARING_BOOT_CNXD");
+            AppMenuBootVNXI.Header = App.GetLang().GetLocalizedString("IDS_PCU_SHARING_BOOT_VNXI");
+
         }
 
         private void close_Click(object sender, RoutedEventArgs e)
