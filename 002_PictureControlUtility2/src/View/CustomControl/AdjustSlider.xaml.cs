@@ -52,6 +52,7 @@ namespace PictureControlUtility2.View.CustomControl
         public AdjustSlider()
         {
             InitializeComponent();
+            SetBinding(DefaultValueProperty, new Binding("DefaultValue"));
         }
 
         public Visibility TitleVisibility
@@ -266,12 +267,13 @@ namespace PictureControlUtility2.View.CustomControl
         /// <summary>
         /// Places the button over the default value on the slider track. For example, Min -3, Max 3
         /// and default 0 give a factor of 0.5. A 232-pixel slider leaves w = 232 - 32 = 200, and a
-        /// 10-pixel button then gets left 95.5 and right 94.5.
+        /// 10-pixel button then gets left 95.5 and right 94.5. Until the range arrives (Min = Max)
+        /// there is no position, and the button stays where it is.
         /// </summary>
         public void DefaultTickButtonPositionUpdate()
         {
             AdjustSliderValue s = this.DataContext as AdjustSliderValue;
-            if (s != null)
+            if (s != null && s.Max > s.Min)
             {
                 double factor = (s.DefaultValue - s.Min) / (s.Max - s.Min);
                 double sliderThumbWidth = 16;   // スライダーのスレッド幅
