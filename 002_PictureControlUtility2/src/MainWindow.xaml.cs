@@ -54,6 +54,7 @@ namespace PictureControlUtility2
 
 			this.adjustControl.FloatingStatusChanging += RightPaneFloatWindow_FloatingStatusChanging;
 			this.histogramControl.FloatingStatusChanging += RightPaneFloatWindow_FloatingStatusChanging;
+			this.toneControl.FloatingStatusChanging += RightPaneFloatWindow_FloatingStatusChanging;
 
 
 			RecoverWindowState();
@@ -461,10 +462,11 @@ namespace PictureControlUtility2
 		{
 			PCUViewModel vm = this.DataContext as PCUViewModel;
 
-			// The right pane collapses only when every panel it shows is floating: both panels
-			// when the histogram is visible, otherwise only the adjustment panel.
-			if ((vm.Properties.IsHistogramVisible == true && this.histogramControl.IsFloating == true && this.adjustControl.IsFloating == true)
+			// The right pane collapses only when every panel it shows is floating: the adjustment
+			// panel and the tone curve, and the histogram too when it is visible.
+			if (((vm.Properties.IsHistogramVisible == true && this.histogramControl.IsFloating == true && this.adjustControl.IsFloating == true)
 				|| (vm.Properties.IsHistogramVisible == false && this.adjustControl.IsFloating == true))
+				&& this.toneControl.IsFloating == true)
 			{
 				// 第3ペインを表示しない
 				vm.Properties.Preferences.ThirdPaneCollapsed = true;

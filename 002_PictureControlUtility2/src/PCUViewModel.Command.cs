@@ -2007,7 +2007,7 @@ namespace PictureControlUtility2
         }
         private void PreviewChangePreviewImageCommandExecute(object o)
         {
-            // Clears any shown load error before the dialog opens, offers only .NEF files, and
+            // Clears any earlier load error before the dialog opens, offers only .NEF files, and
             // remembers the chosen file's folder for the next open.
             System.Diagnostics.Debug.WriteLine("PreviewChangePreviewImageCommandExecute");
             OpenFileDialog dialog = new OpenFileDialog();
@@ -2019,6 +2019,8 @@ namespace PictureControlUtility2
 
             PCUViewModel pm = this;
             pm.Properties.IsDisplayingLoadImageError = false;
+            pm.Properties.IsInvalidExtensionImageFile = false;
+            pm.Properties.IsInvalidImageFilePath = false;
 
             // Show open file dialog box
             bool? result = dialog.ShowDialog();

@@ -1256,7 +1256,8 @@ namespace PictureControlUtility2.View
             // The white-output band fills the top and the black-output band the bottom. The input
             // bands cover only the strip between them. For example, with a height of 200, WhiteOut
             // 0.9 and BlackOut 0.1, the top and bottom bands are 20 px each and the input bands
-            // are 160 px tall, starting at y = 20.
+            // are 160 px tall, starting at y = 20; when the output levels meet they are 0 px, never
+            // the hair below zero that rounding gives.
             whiteOutArea.Height = (1.0 - whiteOutLabel.YValue) * graphArea.ActualHeight;
             whiteOutArea.Width = graphArea.ActualWidth;
 
@@ -1265,11 +1266,11 @@ namespace PictureControlUtility2.View
             Canvas.SetTop(blackOutArea, graphArea.ActualHeight - blackOutArea.Height);
 
             blackInArea.Width = blackInLabel.XValue * graphArea.ActualWidth;
-            blackInArea.Height = graphArea.ActualHeight - (whiteOutArea.Height) - (blackOutArea.Height);
+            blackInArea.Height = Math.Max(0.0, graphArea.ActualHeight - (whiteOutArea.Height) - (blackOutArea.Height));
             Canvas.SetTop(blackInArea, whiteOutArea.Height);
 
             whiteInArea.Width = (1.0 - whiteInLabel.XValue) * graphArea.ActualWidth;
-            whiteInArea.Height = graphArea.ActualHeight - (whiteOutArea.Height) - (blackOutArea.Height);
+            whiteInArea.Height = blackInArea.Height;
             Canvas.SetLeft(whiteInArea, graphArea.ActualWidth - whiteInArea.Width);
             Canvas.SetTop(whiteInArea, whiteOutArea.Height);
         }
@@ -1656,8 +1657,8 @@ namespace PictureControlUtility2.View
                 anchorPointList.Remove(selectedPoint);
 
                 var moved = new PCUPoint(selectedPoint.X, selectedPoint.Y);
-                // Steps of 1/255 repeat until the point is clear of every other anchor, so Left
-                // and Right hop over a neighbour instead of landing on it.
+                // Left and Right repeat their 1/255 step until the point is clear of every other
+                // anchor, so they hop over a neighbour; Up and Down take their one step.
                 do
                 {
                     switch (e.Key)
@@ -1667,7 +1668,7 @@ namespace PictureControlUtility2.View
                         case Key.Down: moved.Y -= 1.0f / 255.0f; break;
                         case Key.Left: moved.X -= 1.0f / 255.0f; break;
                     }
-                } while (anchorPointList.Where(p=>Math.Abs(p.X - moved.X) < 1.0/255.0).Count() > 0);
+                } while ((e.Key == Key.Right || e.Key == Key.Left) && anchorPointList.Where(p=>Math.Abs(p.X - moved.X) < 1.0/255.0).Count() > 0);
 
                 // キーボード操作で動かす先が制限区間外だったら終わり
                 if (moved.X < 0 || 1 < moved.X || moved.Y < 0 || 1 < moved.Y)
