@@ -464,9 +464,8 @@ namespace PictureControlUtility2
 
 			// The right pane collapses only when every panel it shows is floating: the adjustment
 			// panel and the tone curve, and the histogram too when it is visible.
-			if (((vm.Properties.IsHistogramVisible == true && this.histogramControl.IsFloating == true && this.adjustControl.IsFloating == true)
-				|| (vm.Properties.IsHistogramVisible == false && this.adjustControl.IsFloating == true))
-				&& this.toneControl.IsFloating == true)
+			if (this.adjustControl.IsFloating == true && this.toneControl.IsFloating == true
+				&& (vm.Properties.IsHistogramVisible == false || this.histogramControl.IsFloating == true))
 			{
 				// 第3ペインを表示しない
 				vm.Properties.Preferences.ThirdPaneCollapsed = true;
