@@ -85,8 +85,8 @@ namespace PictureControlUtility2.View
                 // Min and max are set equal to pin the collapsed height. The resize frame is
                 // counted twice, once for the top edge and once for the bottom. For example, a
                 // closing height of 30 with a 4 px frame gives 38.
-                flw.FloatWindow.MinHeight = flw.FloatingWindowClosingHeight + SystemParameters.ResizeFrameVerticalBorderWidth * 2;
-                flw.FloatWindow.MaxHeight = flw.FloatingWindowClosingHeight + SystemParameters.ResizeFrameVerticalBorderWidth * 2;
+                flw.FloatWindow.MinHeight = flw.FloatingWindowClosingHeight + SystemParameters.ResizeFrameHorizontalBorderHeight * 2;
+                flw.FloatWindow.MaxHeight = flw.FloatingWindowClosingHeight + SystemParameters.ResizeFrameHorizontalBorderHeight * 2;
 
                 //contents will be auto-adjusted by maxheight resizing
             }

@@ -255,7 +255,7 @@ namespace PictureControlUtility2
             switch (position)
             {
                 case GuideItem.PositionMode.Top:
-                    return new Point(pos.X, pos.Y - this.ActualHeight - target.ActualHeight);
+                    return new Point(pos.X, pos.Y - this.ActualHeight);
 
                 case GuideItem.PositionMode.Right:
                     // The balloon's left edge is placed at the target's right edge, with the tops

@@ -1078,6 +1078,8 @@ namespace PictureControlUtility2
                                 path = Path.Combine(arg.TargetFolderPath, fileName2 + "." + extension);
                                 j++;
                             }
+                            if (isExitForEach)
+                                break;
                             Trace.WriteLine("path=" + path);
 
                             // A null comment is exported as an empty string.
@@ -1177,8 +1179,13 @@ namespace PictureControlUtility2
                 // ベースピクチャーコントロールは現在のバージョンで書き出す
                 int version = p.IsBasePiccon ? this.Properties.CurrentPicConVersion : p.SavedPictureControlVersion;
 
-                // A null comment is written as an empty string.
-                romeControl.ExportPicconFile(p.PicconID, version, p.Comment ?? "", drop_path);
+                // A null comment is written as an empty string. A failed write is reported and
+                // nothing is dragged.
+                if (romeControl.ExportPicconFile(p.PicconID, version, p.Comment ?? "", drop_path) != PCURESULT.NCC_PARAMETERS_OK)
+                {
+                    PCUHelper.ShowMessageBoxOnMainThread("IDS_PCU_ERROR_FILE_WRITEFAILED", "IDS_PCU_ERROR", MessageBoxImage.Error);
+                    return;
+                }
                 files.Add(drop_path);
             }
 

@@ -693,7 +693,7 @@ namespace PictureControlUtility2
                 {
                     this.PreviewMode = MainWindowPreviewPanel.PreviewMode.DoubleHorizontal;
                 }
-                else {
+                else if (!value) {
                     this.IsSingleMode = true;
                 }
 
@@ -722,7 +722,7 @@ namespace PictureControlUtility2
                 {
                     this.PreviewMode = MainWindowPreviewPanel.PreviewMode.DoubleVertical;
                 }
-                else {
+                else if (!value) {
                     this.IsSingleMode = true;
                 }
 
@@ -1317,12 +1317,9 @@ namespace PictureControlUtility2
             {
                 if (this._currentPictureControlID != value)
                 {
-                    // クリエイティブからその他PCに変更する際に、複数選択リストを更新させる必要がある
-                    if (this._currentPictureControlID != value) {
-                        this.RaisePropertyChanged("IsTextMultiSelectionEnabled");
-                    }
-
                     this._currentPictureControlID = value;
+                    // クリエイティブからその他PCに変更する際に、複数選択リストを更新させる必要がある
+                    this.RaisePropertyChanged("IsTextMultiSelectionEnabled");
                     this.RaisePropertyChanged("CurrentPictureControlID");
 
                     // These flags all read the ID, so they are raised after the write and their

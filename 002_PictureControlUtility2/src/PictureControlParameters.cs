@@ -94,10 +94,19 @@ namespace PictureControlUtility2
             get { return _modifiedPictureControlVersion; }
             set
             {
+                // Extension and every DisplayValue (through ValueFormatter) read this version.
                 if (_modifiedPictureControlVersion != value)
                 {
                     _modifiedPictureControlVersion = value;
                     RaisePropertyChanged("ModifiedPictureControlVersion");
+                    RaisePropertyChanged("Extension");
+                    RaisePropertyChanged("ValueFormatter");
+                    RaisePropertyChanged("BrightnessDisplayValue");
+                    RaisePropertyChanged("ContrastDisplayValue");
+                    RaisePropertyChanged("HueDisplayValue");
+                    RaisePropertyChanged("SaturationDisplayValue");
+                    RaisePropertyChanged("SharpeningDisplayValue");
+                    RaisePropertyChanged("ClarityDisplayValue");
                 }
             }
         }
@@ -235,8 +244,8 @@ namespace PictureControlUtility2
             get { return _picconID; }
             set
             {
-                // Besides its own change, this asks bindings to recompute IsBasePiccon and
-                // IsCustomPiccon, which read the version bits of this ID.
+                // Besides its own change, this asks bindings to recompute IsBasePiccon,
+                // IsCustomPiccon and Extension, which read the version bits of this ID.
                 if (value != _picconID)
                 {
                     _picconID = value;
@@ -244,6 +253,7 @@ namespace PictureControlUtility2
                     RaisePropertyChanged("IsBasePiccon");
                     RaisePropertyChanged("IsCustomPiccon");
                     RaisePropertyChanged("IsMonochrome");
+                    RaisePropertyChanged("Extension");
                 }
             }
         }
@@ -253,14 +263,18 @@ namespace PictureControlUtility2
             get { return _basePicconID; }
             set
             {
-                // Both name properties are computed from BasePicconID, so they are re-raised with
-                // it.
+                // The names, and the icon, short name and monochrome flag that switch on
+                // BasePicconName, are computed from BasePicconID, so they are re-raised with it.
+                // Comment is not: the view model hands every Comment change to the engine.
                 if (value != _basePicconID)
                 {
                     _basePicconID = value;
                     RaisePropertyChanged("BasePicconID");
                     RaisePropertyChanged("BasePicconName");
                     RaisePropertyChanged("BasePicconNameForDisplay");
+                    RaisePropertyChanged("IsMonochrome");
+                    RaisePropertyChanged("Icon");
+                    RaisePropertyChanged("ShortBasePicconName");
                 }
             }
         }

@@ -3,6 +3,7 @@ using NumParameter = PictureControlUtility2.AdjustSliderValue;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -526,10 +527,10 @@ namespace PictureControlUtility2 {
                 //"Auto" or "xx*" or "xx"を判定して、復元
                 if (val.Contains("*")) {
                     if (val == "*") {
-                        return new GridLength(0, GridUnitType.Star);
+                        return new GridLength(1, GridUnitType.Star);
                     }
                     else {
-                        GridLength tmp = new GridLength(Convert.ToDouble(val.Replace("*", "")), GridUnitType.Star);
+                        GridLength tmp = new GridLength(Convert.ToDouble(val.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Star);
                         return tmp;
                     }
                 }
@@ -537,7 +538,7 @@ namespace PictureControlUtility2 {
                     return GridLength.Auto;
                 }
                 else {
-                    GridLength tmp = new GridLength(Convert.ToDouble(val));
+                    GridLength tmp = new GridLength(Convert.ToDouble(val, CultureInfo.InvariantCulture));
                     return tmp;
                 }
             }

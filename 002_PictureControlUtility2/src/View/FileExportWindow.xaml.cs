@@ -74,10 +74,10 @@ namespace PictureControlUtility2.View
                 TextComment.IsEnabled = commentEnabled;
 
 
-                // Setting TextFolder above already ran the TextChanged check, so this line sets
-                // the final OK state for a multiple selection even if the folder does not exist.
+                // The file name box is unused for a multiple selection; OK still needs the folder
+                // to exist.
                 this.TextFile.IsEnabled = false;
-                this.WriteButton.IsEnabled = true;
+                Write_Button_Check();
                 return;
             }
 

@@ -203,6 +203,10 @@ namespace PictureControlUtility2.View
                 OriginalImage_ScrollViewer.ScrollToHorizontalOffset(AdjustedImage_ScrollViewer.ContentHorizontalOffset);
                 OriginalImage_ScrollViewer.ScrollToVerticalOffset(AdjustedImage_ScrollViewer.ContentVerticalOffset);
             }
+            if (viewModel == null)
+            {
+                return;
+            }
 
             // Auto zoom always re-centres, so the next manual zoom starts from the middle of the
             // picture.

@@ -39,12 +39,12 @@ namespace PictureControlUtility2.View
             var listBox = sender as ListBox;
             if (listBox != null && listBox.SelectedItems != null)
             {
-                // Results are rebuilt on every change. OK starts disabled and is enabled here, so
-                // SelectedPath is set before OK can be pressed.
+                // Results are rebuilt on every change. OK starts disabled and is enabled here while
+                // a row is selected, so SelectedPath holds a path whenever OK can be pressed.
                 SelectedPath = new List<string>();
                 IsD2XModePicconSelected = false;
                 IsOPCSelected = false;
-                OK_Button.IsEnabled = true;
+                OK_Button.IsEnabled = listBox.SelectedItems.Count > 0;
                 foreach (object[] item in listBox.SelectedItems)
                 {
                     SelectedPath.Add((string)item[2]);
