@@ -135,12 +135,11 @@ namespace PictureControlUtility2
             {
                 return;
             }
-            Task.Factory.StartNew(() => {
-                lock (lockObject)
-                {
-                    taskList.Enqueue(job);
-                }
-            });
+            // Enqueued on the caller's thread, so jobs run in the order they were added.
+            lock (lockObject)
+            {
+                taskList.Enqueue(job);
+            }
         }
 
         private void WorkerMethod()
@@ -151,13 +150,13 @@ namespace PictureControlUtility2
             {
                 lock (lockObject){
                     // Init starts the worker before assigning m_rome, so the loop idles until the
-                    // engine is set. The lock is held during the 20 ms sleep, which is why AddTask
-                    // enqueues from a pool task rather than on the caller's thread.
+                    // engine is set. The 20 ms wait releases the lock, so AddTask can enqueue
+                    // meanwhile.
                     if (taskList.Count == 0 || m_rome == null){
                         if (threadStop){
                             break;
                         }
-                        Thread.Sleep(20);
+                        Monitor.Wait(lockObject, 20);
                         continue;
                     }
                     jt = taskList.Dequeue();
@@ -265,10 +264,10 @@ namespace PictureControlUtility2
             if (vm.Properties.MousePointOnImage != null){
                 m_rome.GetPixelData((int)vm.Properties.MousePointOnImage.Value.X, (int)vm.Properties.MousePointOnImage.Value.Y, out pix);
             }
-            Task.Factory.StartNew((t) =>
+            Task.Factory.StartNew(() =>
             {
                 vm.Properties.PixelData = pix;
-            }, guiThreadTaskScheduler);
+            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);
         }
         
         public void RotatePreviewImage(){
@@ -391,7 +390,7 @@ namespace PictureControlUtility2
                                 vm.Properties.ImageFilePath = vm.Properties.LoadingImageFilePath;
                                 vm.Properties.LoadingImageFilePath = "";
                             });
-                        });
+                        }).Unwrap();
                         task.Wait();
                     }else{
                         vm.Properties.ImageFilePath = vm.Properties.LoadingImageFilePath;
@@ -419,6 +418,8 @@ namespace PictureControlUtility2
                     }
                     
                 }else{
+                    // Ends the progress polling started above.
+                    vm.Properties.IsLoadingImage = false;
                     // IsDisplayingLoadImageError stops the same failure from raising another
                     // message box. On failure, the requested path reverts to the current image.
                     if ((!isSameURI) && (!vm.Properties.IsDisplayingLoadImageError)){
@@ -513,14 +514,14 @@ namespace PictureControlUtility2
             
             var info = new { OriginalWidth = w, OriginalHeight = h, Image = PCUHelper.ConvertBitmapForWPF(preview)};
 
-            Task.Factory.StartNew((t) =>
+            Task.Factory.StartNew(() =>
             {
                 // A failed render keeps the previous comparison image.
                 if (info.Image != null)
                 {
                     vm.Properties.OriginalImage = info.Image;
                 }
-            }, guiThreadTaskScheduler);
+            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);
         }
 
 
@@ -600,14 +601,14 @@ namespace PictureControlUtility2
             
             // Waits so the adjusted image is published before the comparison image and histogram
             // are built.
-            Task.Factory.StartNew((t) =>
+            Task.Factory.StartNew(() =>
             {
                 if (Image != null)
                 {
                     vm.Properties.PreviewImageSize = new Rect(0, 0, w, h);
                     vm.Properties.AdjustedImage = Image;
                 }
-            }, guiThreadTaskScheduler).Wait();
+            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler).Wait();
 
             GetPreviewBitmapOriginal();
 
@@ -622,10 +623,10 @@ namespace PictureControlUtility2
         public void GetHistogram()
         {
             MANAGED_HISTOGRAM_DATA histData = m_rome.GetHistogramData();
-            Task.Factory.StartNew((t) =>
+            Task.Factory.StartNew(() =>
             {
                 vm.Properties.HistogramData = histData;
-            }, guiThreadTaskScheduler);
+            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);
         }
 
         public void GetPicconParameters()
@@ -636,7 +637,7 @@ namespace PictureControlUtility2
             m_rome.GetIsCurrentPicconDirty(ref dirty);
             // Engine reads happen on the worker. The view model is updated on the UI thread, and
             // the worker waits for that update so later jobs see the new values.
-            Task task = Task.Factory.StartNew((t) =>
+            Task task = Task.Factory.StartNew(() =>
             {
                 vm.Properties.PictureControlParameters.IsValidParameters = picParam.isValidParameters;
                 if (picParam.isValidParameters){
@@ -645,7 +646,7 @@ namespace PictureControlUtility2
                     vm.Properties.PictureControlParameters.IsModified = dirty;
                     vm.GetLUTParameters(LUTParam, vm.Properties.PictureControlParameters.LUTData);
                 }
-            }, guiThreadTaskScheduler);
+            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);
             task.Wait();
         }
 
@@ -674,7 +675,7 @@ namespace PictureControlUtility2
         public void GetStoredPictureControlList(){
             List<MANAGED_PCU_PARAMETERS> list = m_rome.GetStoredPictureControlList();
             // A null list leaves the current list untouched. Version 0 selects the first product.
-            Task task = Task.Factory.StartNew((t) => {
+            Task task = Task.Factory.StartNew(() => {
                 if (list != null){
                     List<PictureControlParameters> l = new List<PictureControlParameters>();
                     foreach (MANAGED_PCU_PARAMETERS i in list){
@@ -695,7 +696,7 @@ namespace PictureControlUtility2
                         }
                     }
                 }
-            }, guiThreadTaskScheduler);
+            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);
             task.Wait();
         }
 
@@ -855,9 +856,9 @@ namespace PictureControlUtility2
                     // answer but Yes (6) restores the previous product on the UI thread.
                     if(dirty && result_ver == (PCURESULT)1 && prevVersion == 1){
                         if(PCUHelper.ShowMessageBoxOnMainThread(MessageBoxCheckType.ChangeVersion) != 6) {
-                            Task.Factory.StartNew((t) => {
+                            Task.Factory.StartNew(() => {
                                 vm.Properties.CurrentProduct = vm.Properties.PreviousProduct;
-                            }, guiThreadTaskScheduler);
+                            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);
                         }
                         
                     }
@@ -1139,13 +1140,13 @@ namespace PictureControlUtility2
             MANGAGE_ADJUSTMENT_PREVIEW_DATA value = m_rome.GetAdjustmentPreview();
 
             // Posted without waiting, so the caller goes on before the view model updates.
-            Task task = Task.Factory.StartNew((t) =>
+            Task task = Task.Factory.StartNew(() =>
             {
                 if (value.isValidParameters)
                 {
                     vm.GetPreviewAdjustmentParameters(value, vm.Properties.PreviewAdjustment);
                 }
-            }, guiThreadTaskScheduler);
+            }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);
 
 
         }

@@ -566,8 +566,11 @@ namespace PictureControlUtility2.View
                 ctxMenu.Items.Add(menu_comment);
                 ctxMenu.Items.Add(menu_delete);
 
-                // The context menu is rebuilt whenever exactly one item becomes selected.
+                // The context menu is rebuilt whenever exactly one item becomes selected; its
+                // handlers are attached once.
                 this.ContextMenu = ctxMenu;
+                this.ContextMenuClosing -= PicConItemContainer_ContextMenuClosing;
+                this.ContextMenuOpening -= PicConItemContainer_ContextMenuOpening;
                 this.ContextMenuClosing += PicConItemContainer_ContextMenuClosing;
                 this.ContextMenuOpening += PicConItemContainer_ContextMenuOpening;
             }
@@ -728,7 +731,7 @@ namespace PictureControlUtility2.View
                 // disabled then.
                 menu_rename.IsEnabled = (vm.Properties.CurrentPictureControlID < 0) ? false : true;
 
-                MenuItem menu_delete = (MenuItem)base.ContextMenu.Items.GetItemAt(1);
+                MenuItem menu_delete = (MenuItem)base.ContextMenu.Items.GetItemAt(2);
                 menu_delete.IsEnabled = (vm.Properties.CurrentPictureControlID < 0) ? false : true;
             }
 
@@ -739,7 +742,7 @@ namespace PictureControlUtility2.View
 
         private void PicConItemContainer_ContextMenuClosing(object sender, ContextMenuEventArgs e)
         {
-            // A new timer starts on each close, and its Tick clears the flag.
+            // A new timer starts on each close, and its one Tick clears the flag and stops it.
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = new TimeSpan(0, 0, 0, 0, 200);
             timer.Tick += contextCloseTimer_Tick;
@@ -748,6 +751,7 @@ namespace PictureControlUtility2.View
 
         private void contextCloseTimer_Tick(object sender, EventArgs e)
         {
+            ((DispatcherTimer)sender).Stop();
             RightClickContextMenuOpening = false;
         }
 
