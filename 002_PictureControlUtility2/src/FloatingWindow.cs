@@ -192,8 +192,8 @@ namespace PictureControlUtility2.View
             }
             else
             {
-                FloatWindow.MinHeight = FloatingWindowClosingHeight + SystemParameters.ResizeFrameVerticalBorderWidth * 2;
-                FloatWindow.MaxHeight = FloatingWindowClosingHeight + SystemParameters.ResizeFrameVerticalBorderWidth * 2;
+                FloatWindow.MinHeight = FloatingWindowClosingHeight + SystemParameters.ResizeFrameHorizontalBorderHeight * 2;
+                FloatWindow.MaxHeight = FloatingWindowClosingHeight + SystemParameters.ResizeFrameHorizontalBorderHeight * 2;
             }
 
             // A position is computed only on the first float. Later floats reuse the stored rect.
