@@ -7,7 +7,7 @@ using _picconitem = pcu.CPCPicconDB._picconitem;
 
 internal partial class Module1
 {
-	internal unsafe static yt* AllocateNodeArray(zl* c, ulong _Count)
+	internal unsafe static IntMapNode* AllocateNodeArray(IntMapNodeAllocator* c, ulong _Count)
 	{
 		void* p;
 		// A zero count yields null without allocating and without calling jyz. Callers must read
@@ -28,15 +28,15 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (yt*)p;
+		return (IntMapNode*)p;
 	}
 
-	internal unsafe static void ConstructEmptyPair(dh* c, dh* A_0)
+	internal unsafe static void ConstructEmptyPair(StringIterator* c, StringIterator* A_0)
 	{
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool IsEqualToString(ef* _Left, sbyte* _Right)
+	internal unsafe static bool IsEqualToString(@string* _Left, sbyte* _Right)
 	{
 		// The result is true only when gmn reports 0. Any other result from gmn, of either sign,
 		// gives false.
@@ -47,12 +47,12 @@ internal partial class Module1
 		return false;
 	}
 
-	internal unsafe static ef* PassThroughEfFirst(ef* _Arg)
+	internal unsafe static @string* PassThroughStringFirst(@string* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static ef* PassThroughEfValue(ef* _Val)
+	internal unsafe static @string* PassThroughStringValue(@string* _Val)
 	{
 		return _Val;
 	}
@@ -62,7 +62,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static Block16I* PassThroughXsArg(Block16I* _Arg)
+	internal unsafe static IntMapPair* PassThroughIntMapPairArg(IntMapPair* _Arg)
 	{
 		return _Arg;
 	}
@@ -74,12 +74,12 @@ internal partial class Module1
 		*_Right = b;
 	}
 
-	internal unsafe static Block16I* PassThroughXsValue(Block16I* _Val)
+	internal unsafe static IntMapPair* PassThroughIntMapPairValue(IntMapPair* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void ReleaseXsSlot(yv* c, Block16I* _Ptr)
+	internal unsafe static void ReleaseIntMapPairSlot(IntMapNodeAllocatorWrap* c, IntMapPair* _Ptr)
 	{
 	}
 
@@ -88,7 +88,7 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static void CopyParametersChecked(za* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	internal unsafe static void CopyParametersChecked(ParametersAllocatorWrap* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -115,7 +115,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void CopyParametersCheckedAlt(za* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	internal unsafe static void CopyParametersCheckedAlt(ParametersAllocatorWrap* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -136,12 +136,12 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static yi** PassThroughYiRef(yi** _Val)
+	internal unsafe static PicconItemNode** PassThroughPicconItemNodeRef(PicconItemNode** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void ReleaseYiSlot(zk* c, yi** _Ptr)
+	internal unsafe static void ReleasePicconItemNodeSlot(PicconItemNodeAllocatorWrap* c, PicconItemNode** _Ptr)
 	{
 	}
 
@@ -155,35 +155,35 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static yq** PassThroughYqRef(yq** _Val)
+	internal unsafe static IntListNode** PassThroughIntListNodeRef(IntListNode** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void ReleaseYqSlot(zs* c, yq** _Ptr)
+	internal unsafe static void ReleaseIntListNodeSlot(IntListNodeAllocatorWrap* c, IntListNode** _Ptr)
 	{
 	}
 
-	internal unsafe static int* CastXsToInt(Block16I* _Val)
+	internal unsafe static int* CastIntMapPairToInt(IntMapPair* _Val)
 	{
 		return (int*)_Val;
 	}
 
-	internal unsafe static yt** PassThroughYtRef(yt** _Val)
+	internal unsafe static IntMapNode** PassThroughIntMapNodeRef(IntMapNode** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void ReleaseYtSlot(yv* c, yt** _Ptr)
+	internal unsafe static void ReleaseIntMapNodeSlot(IntMapNodeAllocatorWrap* c, IntMapNode** _Ptr)
 	{
 	}
 
-	internal unsafe static zg** PassThroughZgRef(zg** _Val)
+	internal unsafe static StringListNode** PassThroughStringListNodeRef(StringListNode** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void ReleaseZgSlot(zu* c, zg** _Ptr)
+	internal unsafe static void ReleaseStringListNodeSlot(StringListNodeAllocatorWrap* c, StringListNode** _Ptr)
 	{
 	}
 
@@ -192,22 +192,22 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static void ReleaseIntSlot(zs* c, int* _Ptr)
+	internal unsafe static void ReleaseIntSlot(IntListNodeAllocatorWrap* c, int* _Ptr)
 	{
 	}
 
-	internal unsafe static void DestroyEfAt(zu* c, ef* _Ptr)
+	internal unsafe static void DestroyStringAt(StringListNodeAllocatorWrap* c, @string* _Ptr)
 	{
 		gni(_Ptr, true, 0uL);
 	}
 
 	/// <summary>
 	/// This copies the 8-byte pointer held in h, not the object it points to. Both slots then refer
-	/// to the same yi.
+	/// to the same PicconItemNode.
 	/// </summary>
-	internal unsafe static void AssignYiPointerGuarded(zk* c, yi** _Ptr, yi** h)
+	internal unsafe static void AssignPicconItemNodePointerGuarded(PicconItemNodeAllocatorWrap* c, PicconItemNode** _Ptr, PicconItemNode** h)
 	{
-		yi** ptr = _Ptr;
+		PicconItemNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -226,9 +226,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignYqPointerGuarded(zs* c, yq** _Ptr, yq** h)
+	internal unsafe static void AssignIntListNodePointerGuarded(IntListNodeAllocatorWrap* c, IntListNode** _Ptr, IntListNode** h)
 	{
-		yq** ptr = _Ptr;
+		IntListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -268,9 +268,9 @@ internal partial class Module1
 		return (_pcuparameters*)p;
 	}
 
-	internal unsafe static void AssignZgPointerGuarded(zu* c, zg** _Ptr, zg** h)
+	internal unsafe static void AssignStringListNodePointerGuarded(StringListNodeAllocatorWrap* c, StringListNode** _Ptr, StringListNode** h)
 	{
-		zg** ptr = _Ptr;
+		StringListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -289,9 +289,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignYtPointerGuarded(yv* c, yt** _Ptr, yt** h)
+	internal unsafe static void AssignIntMapNodePointerGuarded(IntMapNodeAllocatorWrap* c, IntMapNode** _Ptr, IntMapNode** h)
 	{
-		yt** ptr = _Ptr;
+		IntMapNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -310,7 +310,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static yi* AllocateYiArray(ulong _Count, yi* __unnamed001)
+	internal unsafe static PicconItemNode* AllocatePicconItemNodeArray(ulong _Count, PicconItemNode* __unnamed001)
 	{
 		void* p;
 		if (_Count == 0)
@@ -327,10 +327,10 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (yi*)p;
+		return (PicconItemNode*)p;
 	}
 
-	internal unsafe static yq* AllocateYqArray(ulong _Count, yq* __unnamed001)
+	internal unsafe static IntListNode* AllocateIntListNodeArray(ulong _Count, IntListNode* __unnamed001)
 	{
 		void* p;
 		if (_Count == 0)
@@ -347,10 +347,10 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (yq*)p;
+		return (IntListNode*)p;
 	}
 
-	internal unsafe static zg* AllocateZgArray(ulong _Count, zg* __unnamed001)
+	internal unsafe static StringListNode* AllocateStringListNodeArray(ulong _Count, StringListNode* __unnamed001)
 	{
 		void* p;
 		if (_Count == 0)
@@ -367,10 +367,10 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (zg*)p;
+		return (StringListNode*)p;
 	}
 
-	internal unsafe static yt* AllocateYtArray(ulong _Count, yt* __unnamed001)
+	internal unsafe static IntMapNode* AllocateIntMapNodeArray(ulong _Count, IntMapNode* __unnamed001)
 	{
 		void* p;
 		if (_Count == 0)
@@ -385,87 +385,87 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (yt*)p;
+		return (IntMapNode*)p;
 	}
 
-	internal unsafe static void ConstructNilSentinel(xq* c, _Nil A_0)
+	internal unsafe static void ConstructNilSentinel(IntMap* c, _Nil A_0)
 	{
 	}
 
-	internal unsafe static xt* ResetXtObject(xt* c)
+	internal unsafe static IntMapIterator* ResetIntMapIterator(IntMapIterator* c)
 	{
-		hng((zd*)c);
+		hng((IntMapUncheckedIterator*)c);
 		return c;
 	}
 
-	internal unsafe static yq* ReadXfPointer(xf* c)
+	internal unsafe static IntListNode* ReadIntListConstIteratorPointer(IntListConstIterator* c)
 	{
-		return (yq*)(*(long*)c);
+		return (IntListNode*)(*(long*)c);
 	}
 
-	internal unsafe static ulong GetMaxCountXk(xk* c)
+	internal unsafe static ulong GetMaxCount(PicconItemList* c)
 	{
-		// This is the same limit AllocateYiArray enforces for 56-byte elements, and the two must
+		// This is the same limit AllocatePicconItemNodeArray enforces for 56-byte elements, and the two must
 		// change together.
 		return 329406144173384850uL;
 	}
 
-	internal unsafe static ulong GetMaxCountXp(xp* c)
+	internal unsafe static ulong GetMaxCount(IntList* c)
 	{
-		// This is the same limit AllocateYqArray enforces for 24-byte elements.
+		// This is the same limit AllocateIntListNodeArray enforces for 24-byte elements.
 		return 768614336404564650uL;
 	}
 
-	internal unsafe static xb* ResetXbObject(xb* c)
+	internal unsafe static IntMapConstIterator* ResetIntMapConstIterator(IntMapConstIterator* c)
 	{
-		hng((zd*)c);
+		hng((IntMapUncheckedIterator*)c);
 		return c;
 	}
 
-	internal unsafe static sbyte* ReadLgPointer(lg* c)
+	internal unsafe static sbyte* ReadStringConstIteratorPointer(StringConstIterator* c)
 	{
 		return (sbyte*)(*(long*)c);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool AreDhEqual(dh* c, dh* _Right)
+	internal unsafe static bool AreStringIteratorsEqual(StringIterator* c, StringIterator* _Right)
 	{
-		// Only the first 8 bytes are compared, so two dh values are equal when they hold the same
+		// Only the first 8 bytes are compared, so two StringIterator values are equal when they hold the same
 		// address. The text behind that address is never compared.
 		return *(long*)c == *(long*)_Right;
 	}
 
-	internal unsafe static ulong GetMaxCountZk(zk* c)
+	internal unsafe static ulong GetMaxCount(PicconItemNodeAllocatorWrap* c)
 	{
 		return 329406144173384850uL;
 	}
 
-	internal unsafe static ulong GetMaxCountZs(zs* c)
+	internal unsafe static ulong GetMaxCount(IntListNodeAllocatorWrap* c)
 	{
 		return 768614336404564650uL;
 	}
 
-	internal unsafe static sbyte* ReadDhPointer(dh* c)
+	internal unsafe static sbyte* ReadStringIteratorPointer(StringIterator* c)
 	{
 		return (sbyte*)(*(long*)c);
 	}
 
-	internal unsafe static ulong GetMaxCountZr(zr* _Al)
+	internal unsafe static ulong GetMaxCount(PicconItemNodeAllocator* _Al)
 	{
 		return 329406144173384850uL;
 	}
 
-	internal unsafe static ulong GetMaxCountZw(zw* _Al)
+	internal unsafe static ulong GetMaxCount(IntListNodeAllocator* _Al)
 	{
 		return 768614336404564650uL;
 	}
 
-	internal unsafe static ulong GetMaxCountZrFromAlloc(zr* c)
+	internal unsafe static ulong GetMaxCountFromAlloc(PicconItemNodeAllocator* c)
 	{
 		return 329406144173384850uL;
 	}
 
-	internal unsafe static ulong GetMaxCountZwFromAlloc(zw* c)
+	internal unsafe static ulong GetMaxCountFromAlloc(IntListNodeAllocator* c)
 	{
 		return 768614336404564650uL;
 	}
@@ -490,7 +490,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static void ReleaseXsNode(zl* _Al, Block16I* _Ptr)
+	internal unsafe static void ReleaseIntMapPairNode(IntMapNodeAllocator* _Al, IntMapPair* _Ptr)
 	{
 	}
 
@@ -499,7 +499,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static void CopyParametersGuardedZt(zt* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
+	internal unsafe static void CopyParametersGuarded(ParametersAllocator* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -525,7 +525,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static void CopyParametersGuardedZtAlt(zt* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
+	internal unsafe static void CopyParametersGuardedAlt(ParametersAllocator* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -546,34 +546,34 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void ReleaseYiNode(zr* _Al, yi** _Ptr)
+	internal unsafe static void ReleasePicconItemNode(PicconItemNodeAllocator* _Al, PicconItemNode** _Ptr)
 	{
 	}
 
-	internal unsafe static _Nonscalar_ptr_iterator_tag MakeEfIteratorTag(ef* A_0, ef* A_1)
+	internal unsafe static _Nonscalar_ptr_iterator_tag MakeStringIteratorTag(@string* A_0, @string* A_1)
 	{
 		return default(_Nonscalar_ptr_iterator_tag);
 	}
 
-	internal unsafe static void ReleaseYqNode(zw* _Al, yq** _Ptr)
+	internal unsafe static void ReleaseIntListNode(IntListNodeAllocator* _Al, IntListNode** _Ptr)
 	{
 	}
 
-	internal unsafe static void ReleaseYtNode(zl* _Al, yt** _Ptr)
+	internal unsafe static void ReleaseIntMapNode(IntMapNodeAllocator* _Al, IntMapNode** _Ptr)
 	{
 	}
 
-	internal unsafe static _pcuparameters* CopyParametersRange(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, za* _Al)
+	internal unsafe static _pcuparameters* CopyParametersRange(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, ParametersAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
 		return hqn(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
 	}
 
-	internal unsafe static void ReleaseZgNode(zy* _Al, zg** _Ptr)
+	internal unsafe static void ReleaseStringListNode(StringListNodeAllocator* _Al, StringListNode** _Ptr)
 	{
 	}
 
-	internal unsafe static void ReleaseIntNode(zw* _Al, int* _Ptr)
+	internal unsafe static void ReleaseIntNode(IntListNodeAllocator* _Al, int* _Ptr)
 	{
 	}
 
@@ -582,19 +582,19 @@ internal partial class Module1
 		return default(_Nonscalar_ptr_iterator_tag);
 	}
 
-	internal unsafe static void DestroyEfNode(zy* _Al, ef* _Ptr)
+	internal unsafe static void DestroyStringNode(StringListNodeAllocator* _Al, @string* _Ptr)
 	{
 		gni(_Ptr, true, 0uL);
 	}
 
-	internal unsafe static yi** PassThroughYiArg(yi** _Arg)
+	internal unsafe static PicconItemNode** PassThroughPicconItemNodeArg(PicconItemNode** _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void AssignYiNodeGuarded(zr* _Al, yi** _Ptr, yi** c)
+	internal unsafe static void AssignPicconItemNodeGuarded(PicconItemNodeAllocator* _Al, PicconItemNode** _Ptr, PicconItemNode** c)
 	{
-		yi** ptr = _Ptr;
+		PicconItemNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -613,14 +613,14 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static yq** PassThroughYqArg(yq** _Arg)
+	internal unsafe static IntListNode** PassThroughIntListNodeArg(IntListNode** _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void AssignYqNodeGuarded(zw* _Al, yq** _Ptr, yq** c)
+	internal unsafe static void AssignIntListNodeGuarded(IntListNodeAllocator* _Al, IntListNode** _Ptr, IntListNode** c)
 	{
-		yq** ptr = _Ptr;
+		IntListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -639,14 +639,14 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static zg** PassThroughZgArg(zg** _Arg)
+	internal unsafe static StringListNode** PassThroughStringListNodeArg(StringListNode** _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void AssignZgNodeGuarded(zy* _Al, zg** _Ptr, zg** c)
+	internal unsafe static void AssignStringListNodeGuarded(StringListNodeAllocator* _Al, StringListNode** _Ptr, StringListNode** c)
 	{
-		zg** ptr = _Ptr;
+		StringListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -665,14 +665,14 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static yt** PassThroughYtArg(yt** _Arg)
+	internal unsafe static IntMapNode** PassThroughIntMapNodeArg(IntMapNode** _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void AssignYtNodeGuarded(zl* _Al, yt** _Ptr, yt** c)
+	internal unsafe static void AssignIntMapNodeGuarded(IntMapNodeAllocator* _Al, IntMapNode** _Ptr, IntMapNode** c)
 	{
-		yt** ptr = _Ptr;
+		IntMapNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -691,14 +691,14 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static ulong GetMaxCountXq(xq* c)
+	internal unsafe static ulong GetMaxCount(IntMap* c)
 	{
 		// This is the same limit the 48-byte allocators enforce, and it must match them if that
 		// size changes.
 		return 384307168202282325uL;
 	}
 
-	internal unsafe static void AssignParametersGuarded(zt* c, _pcuparameters* _Ptr, _pcuparameters* _Val)
+	internal unsafe static void AssignParametersGuarded(ParametersAllocator* c, _pcuparameters* _Ptr, _pcuparameters* _Val)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -719,23 +719,23 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static xf* CopyXcToXf(xc* c, xf* h)
+	internal unsafe static IntListConstIterator* CopyToConstIterator(IntListIterator* c, IntListConstIterator* h)
 	{
 		*(long*)h = *(long*)c;
 		return h;
 	}
 
-	internal unsafe static ulong GetMaxCountYv(yv* c)
+	internal unsafe static ulong GetMaxCount(IntMapNodeAllocatorWrap* c)
 	{
 		return 384307168202282325uL;
 	}
 
-	internal unsafe static ulong GetMaxCountZl(zl* _Al)
+	internal unsafe static ulong GetMaxCount(IntMapNodeAllocator* _Al)
 	{
 		return 384307168202282325uL;
 	}
 
-	internal unsafe static ulong GetMaxCountZlFromAlloc(zl* c)
+	internal unsafe static ulong GetMaxCountFromAlloc(IntMapNodeAllocator* c)
 	{
 		return 384307168202282325uL;
 	}
@@ -744,7 +744,7 @@ internal partial class Module1
 	/// This follows the same guard as the parameter copies, with gzn doing the copy. Only a throw
 	/// from gzn leads to delete.
 	/// </summary>
-	internal unsafe static void AssignPicconItemGuarded(zk* c, _picconitem* _Ptr, _picconitem* h)
+	internal unsafe static void AssignPicconItemGuarded(PicconItemNodeAllocatorWrap* c, _picconitem* _Ptr, _picconitem* h)
 	{
 		_picconitem* ptr = _Ptr;
 		bool flag = false;
@@ -765,7 +765,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignIntGuarded(zs* c, int* _Ptr, int* h)
+	internal unsafe static void AssignIntGuarded(IntListNodeAllocatorWrap* c, int* _Ptr, int* h)
 	{
 		int* ptr = _Ptr;
 		bool flag = false;
@@ -786,12 +786,12 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static yt* ConstructXsNode(xq* c, _Nil __unnamed000, Block16I* _Val)
+	internal unsafe static IntMapNode* ConstructIntMapNode(IntMap* c, _Nil __unnamed000, IntMapPair* _Val)
 	{
-		return hqk((yg*)c, _Val);
+		return hqk((IntMapBuy*)c, _Val);
 	}
 
-	internal unsafe static xt* PassThroughXtArg(xt* _Arg)
+	internal unsafe static IntMapIterator* PassThroughIntMapIteratorArg(IntMapIterator* _Arg)
 	{
 		return _Arg;
 	}
@@ -801,16 +801,16 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static xt* PassThroughXtPtr(xt* _Arg)
+	internal unsafe static IntMapIterator* PassThroughIntMapIteratorPtr(IntMapIterator* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void ReleaseXsBlock(zl* c, Block16I* _Ptr)
+	internal unsafe static void ReleaseIntMapPairBlock(IntMapNodeAllocator* c, IntMapPair* _Ptr)
 	{
 	}
 
-	internal unsafe static void CopyParametersGuardedSlot(zt* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	internal unsafe static void CopyParametersGuardedSlot(ParametersAllocator* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -831,20 +831,20 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void ReleaseYiBlock(zr* c, yi** _Ptr)
+	internal unsafe static void ReleasePicconItemNodeBlock(PicconItemNodeAllocator* c, PicconItemNode** _Ptr)
 	{
 	}
 
-	internal unsafe static void DestroyEfBlock(zm* c, ef* _Ptr)
+	internal unsafe static void DestroyStringBlock(StringAllocatorWrap* c, @string* _Ptr)
 	{
 		gni(_Ptr, true, 0uL);
 	}
 
-	internal unsafe static void ReleaseYqBlock(zw* c, yq** _Ptr)
+	internal unsafe static void ReleaseIntListNodeBlock(IntListNodeAllocator* c, IntListNode** _Ptr)
 	{
 	}
 
-	internal unsafe static void ReleaseYtBlock(zl* c, yt** _Ptr)
+	internal unsafe static void ReleaseIntMapNodeBlock(IntMapNodeAllocator* c, IntMapNode** _Ptr)
 	{
 	}
 
@@ -853,7 +853,7 @@ internal partial class Module1
 		return _Src;
 	}
 
-	internal unsafe static _pcuparameters* CopyParametersRangeAlt(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, za* _Al)
+	internal unsafe static _pcuparameters* CopyParametersRangeAlt(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, ParametersAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
 		return hqn(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
@@ -868,27 +868,27 @@ internal partial class Module1
 		return _Dest;
 	}
 
-	internal unsafe static void ReleaseZgBlock(zy* c, zg** _Ptr)
+	internal unsafe static void ReleaseStringListNodeBlock(StringListNodeAllocator* c, StringListNode** _Ptr)
 	{
 	}
 
-	internal unsafe static void ReleaseIntBlock(zw* c, int* _Ptr)
+	internal unsafe static void ReleaseIntBlock(IntListNodeAllocator* c, int* _Ptr)
 	{
 	}
 
-	internal unsafe static void DestroyParameters(za* c, _pcuparameters* _Ptr)
+	internal unsafe static void DestroyParameters(ParametersAllocatorWrap* c, _pcuparameters* _Ptr)
 	{
 		gjj(_Ptr);
 	}
 
-	internal unsafe static void DestroyEfSlot(zy* c, ef* _Ptr)
+	internal unsafe static void DestroyStringSlot(StringListNodeAllocator* c, @string* _Ptr)
 	{
 		gni(_Ptr, true, 0uL);
 	}
 
-	internal unsafe static void AssignYiBlockGuarded(zr* c, yi** _Ptr, yi** h)
+	internal unsafe static void AssignPicconItemNodeBlockGuarded(PicconItemNodeAllocator* c, PicconItemNode** _Ptr, PicconItemNode** h)
 	{
-		yi** ptr = _Ptr;
+		PicconItemNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -907,9 +907,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignYqBlockGuarded(zw* c, yq** _Ptr, yq** h)
+	internal unsafe static void AssignIntListNodeBlockGuarded(IntListNodeAllocator* c, IntListNode** _Ptr, IntListNode** h)
 	{
-		yq** ptr = _Ptr;
+		IntListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -928,9 +928,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignZgBlockGuarded(zy* c, zg** _Ptr, zg** h)
+	internal unsafe static void AssignStringListNodeBlockGuarded(StringListNodeAllocator* c, StringListNode** _Ptr, StringListNode** h)
 	{
-		zg** ptr = _Ptr;
+		StringListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -949,9 +949,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignYtBlockGuarded(zl* c, yt** _Ptr, yt** h)
+	internal unsafe static void AssignIntMapNodeBlockGuarded(IntMapNodeAllocator* c, IntMapNode** _Ptr, IntMapNode** h)
 	{
-		yt** ptr = _Ptr;
+		IntMapNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -973,7 +973,7 @@ internal partial class Module1
 	/// <summary>
 	/// gni always runs. Bit 0 of A_0 then decides whether the storage itself is deleted.
 	/// </summary>
-	internal unsafe static void* ReleaseEfAndReturn(ef* c, uint A_0)
+	internal unsafe static void* ReleaseStringAndReturn(@string* c, uint A_0)
 	{
 		gni(c, true, 0uL);
 		if ((A_0 & 1u) != 0)
@@ -985,16 +985,16 @@ internal partial class Module1
 		return c;
 	}
 
-	internal unsafe static int* GetXfOffsetPointer(xf* c)
+	internal unsafe static int* GetIntListConstIteratorOffsetPointer(IntListConstIterator* c)
 	{
 		// This adds 16 bytes to the stored address, not 16 ints. A stored 0x1000 gives 0x1010.
 		return (int*)(void*)(*(long*)c + 16L);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool IsXfNotEqual(xf* c, xf* _Right)
+	internal unsafe static bool IsIntListConstIteratorNotEqual(IntListConstIterator* c, IntListConstIterator* _Right)
 	{
-		// This compares the stored addresses only. It is the exact negation of IsXfEqual.
+		// This compares the stored addresses only. It is the exact negation of IsIntListConstIteratorEqual.
 		if (*(long*)c != *(long*)_Right)
 		{
 			return true;
@@ -1003,12 +1003,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool IsXfEqual(xf* c, xf* _Right)
+	internal unsafe static bool IsIntListConstIteratorEqual(IntListConstIterator* c, IntListConstIterator* _Right)
 	{
 		return *(long*)c == *(long*)_Right;
 	}
 
-	internal unsafe static void AssignPicconItemNodeGuarded(zr* _Al, _picconitem* _Ptr, _picconitem* c)
+	internal unsafe static void AssignPicconItemNodeGuarded(PicconItemNodeAllocator* _Al, _picconitem* _Ptr, _picconitem* c)
 	{
 		_picconitem* ptr = _Ptr;
 		bool flag = false;
@@ -1029,7 +1029,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignIntNodeGuarded(zw* _Al, int* _Ptr, int* c)
+	internal unsafe static void AssignIntNodeGuarded(IntListNodeAllocator* _Al, int* _Ptr, int* c)
 	{
 		int* ptr = _Ptr;
 		bool flag = false;
@@ -1050,7 +1050,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void DestroyEfYx(yx* _Al, ef* _Ptr)
+	internal unsafe static void DestroyString(StringAllocator* _Al, @string* _Ptr)
 	{
 		gni(_Ptr, true, 0uL);
 	}
@@ -1060,17 +1060,17 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static void DestroyParametersZt(zt* _Al, _pcuparameters* _Ptr)
+	internal unsafe static void DestroyParameters(ParametersAllocator* _Al, _pcuparameters* _Ptr)
 	{
 		gjj(_Ptr);
 	}
 
-	internal unsafe static void DeleteYtNode(yg* c, yt* _Pnode)
+	internal unsafe static void DeleteIntMapNode(IntMapBuy* c, IntMapNode* _Pnode)
 	{
 		delete(_Pnode);
 	}
 
-	internal unsafe static void AssignPicconItemGuardedZr(zr* c, _picconitem* _Ptr, _picconitem* h)
+	internal unsafe static void AssignPicconItemGuarded(PicconItemNodeAllocator* c, _picconitem* _Ptr, _picconitem* h)
 	{
 		_picconitem* ptr = _Ptr;
 		bool flag = false;
@@ -1091,7 +1091,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignIntGuardedZw(zw* c, int* _Ptr, int* h)
+	internal unsafe static void AssignIntGuarded(IntListNodeAllocator* c, int* _Ptr, int* h)
 	{
 		int* ptr = _Ptr;
 		bool flag = false;
@@ -1112,12 +1112,12 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void DestroyEfYxSlot(yx* c, ef* _Ptr)
+	internal unsafe static void DestroyStringSlot(StringAllocator* c, @string* _Ptr)
 	{
 		gni(_Ptr, true, 0uL);
 	}
 
-	internal unsafe static void AssignParametersGuardedZa(za* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	internal unsafe static void AssignParametersGuarded(ParametersAllocatorWrap* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -1141,7 +1141,7 @@ internal partial class Module1
 	/// <summary>
 	/// gjj runs on the element in place. The storage is not freed here.
 	/// </summary>
-	internal unsafe static void DestroyParametersSlot(zt* c, _pcuparameters* _Ptr)
+	internal unsafe static void DestroyParametersSlot(ParametersAllocator* c, _pcuparameters* _Ptr)
 	{
 		gjj(_Ptr);
 	}
@@ -1151,7 +1151,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static void CopyParametersGuardedZtC(zt* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
+	internal unsafe static void CopyParametersGuardedC(ParametersAllocator* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -1172,7 +1172,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AssignParametersChecked(zt* c, _pcuparameters* _Ptr, _pcuparameters* h)
+	internal unsafe static void AssignParametersChecked(ParametersAllocator* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
 		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
@@ -1239,12 +1239,12 @@ internal partial class Module1
 		axn = true;
 	}
 
-	internal unsafe static byte* ReadAbdPointer(Block16S* c)
+	internal unsafe static byte* ReadSharedBytesPointer(SharedBytes* c)
 	{
 		return (byte*)(*(long*)c);
 	}
 
-	internal unsafe static byte* ReadAbePointer(abe* c)
+	internal unsafe static byte* ReadBytePointer(BytePtr* c)
 	{
 		return (byte*)(*(long*)c);
 	}
@@ -1332,7 +1332,7 @@ internal partial class Module1
 	/// Only the leading 8-byte pointer is copied, so h points at the same element that
 	/// GetPositionAt(c, 0) returns.
 	/// </summary>
-	internal unsafe static acg* CopyJaToAcg(ja* c, acg* h)
+	internal unsafe static PositionVectorConstIterator* GetBeginConstIterator(PositionVector* c, PositionVectorConstIterator* h)
 	{
 		*(long*)h = *(long*)c;
 		return h;
@@ -1342,12 +1342,12 @@ internal partial class Module1
 	/// Positions are 16 bytes apart, so _Pos 3 gives the stored base plus 48. _Pos is not checked,
 	/// so callers must keep it inside the range.
 	/// </summary>
-	internal unsafe static _position* GetPositionAt(ja* c, ulong _Pos)
+	internal unsafe static _position* GetPositionAt(PositionVector* c, ulong _Pos)
 	{
 		return (_position*)(*(long*)c + (long)(_Pos * 16uL));
 	}
 
-	internal unsafe static _position* ReadDgPointer(dg* c)
+	internal unsafe static _position* ReadPositionVectorIteratorPointer(PositionVectorIterator* c)
 	{
 		return (_position*)(*(long*)c);
 	}
@@ -1355,14 +1355,14 @@ internal partial class Module1
 	/// <summary>
 	/// This steps by one 16-byte position, the same stride GetPositionAt uses.
 	/// </summary>
-	internal unsafe static dg* AdvanceDg(dg* c)
+	internal unsafe static PositionVectorIterator* AdvancePositionVectorIterator(PositionVectorIterator* c)
 	{
 		*(long*)c = *(long*)c + 16;
 		return c;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool IsDgNotEqual(dg* c, dg* _Right)
+	internal unsafe static bool IsPositionVectorIteratorNotEqual(PositionVectorIterator* c, PositionVectorIterator* _Right)
 	{
 		if (*(long*)c != *(long*)_Right)
 		{
@@ -1371,17 +1371,17 @@ internal partial class Module1
 		return false;
 	}
 
-	internal unsafe static void ReleasePositionRange(ja* c, _position* A_0, _position* A_1)
+	internal unsafe static void ReleasePositionRange(PositionVector* c, _position* A_0, _position* A_1)
 	{
 	}
 
-	internal unsafe static _position* ReadDgPosition(dg* c)
+	internal unsafe static _position* ReadPositionVectorIteratorPosition(PositionVectorIterator* c)
 	{
 		return (_position*)(*(long*)c);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool IsDgEqual(dg* c, dg* _Right)
+	internal unsafe static bool IsPositionVectorIteratorEqual(PositionVectorIterator* c, PositionVectorIterator* _Right)
 	{
 		return *(long*)c == *(long*)_Right;
 	}
@@ -1389,7 +1389,7 @@ internal partial class Module1
 	/// <summary>
 	/// Only the position pointer is stored, and _Pvector is not used.
 	/// </summary>
-	internal unsafe static acg* InitializeIterator(acg* c, _position* _Parg, _Container_base0* _Pvector)
+	internal unsafe static PositionVectorConstIterator* InitializeIterator(PositionVectorConstIterator* c, _position* _Parg, _Container_base0* _Pvector)
 	{
 		*(long*)c = (long)_Parg;
 		return c;
@@ -1400,7 +1400,7 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static void NoOpDgAssign(dg* c, dg* A_0)
+	internal unsafe static void NoOpPositionVectorIteratorAssign(PositionVectorIterator* c, PositionVectorIterator* A_0)
 	{
 	}
 
@@ -1419,13 +1419,13 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static _position* CopyPositionRange(_position* _First, _position* _Last, _position* _Dest, kj* _Al)
+	internal unsafe static _position* CopyPositionRange(_position* _First, _position* _Last, _position* _Dest, PositionAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
 		return hyl(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
 	}
 
-	internal unsafe static _position* CopyPositionRangeAlt(_position* _First, _position* _Last, _position* _Dest, kj* _Al)
+	internal unsafe static _position* CopyPositionRangeAlt(_position* _First, _position* _Last, _position* _Dest, PositionAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
 		return hyl(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);

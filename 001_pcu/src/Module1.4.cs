@@ -93,7 +93,7 @@ internal partial class Module1
 		return *(int*)(void*)c == 1;
 	}
 
-	internal unsafe static pcu._filteriteminfo* FilterItemAt(std.Block24B* c, ulong _Pos)
+	internal unsafe static pcu._filteriteminfo* FilterItemAt(std.FilterItemVector* c, ulong _Pos)
 	{
 		// Entries sit 40 bytes apart, starting at the address held in the first 8 bytes of the
 		// block. Position 3 lands at start + 120. Nothing checks _Pos, so it must be below the
@@ -101,7 +101,7 @@ internal partial class Module1
 		return (pcu._filteriteminfo*)(*(long*)c + (long)(_Pos * 40UL));
 	}
 
-	internal unsafe static pcu._toningiteminfo* ToningItemAt(std.Block24D* c, ulong _Pos)
+	internal unsafe static pcu._toningiteminfo* ToningItemAt(std.ToningItemVector* c, ulong _Pos)
 	{
 		// Same 40-byte stride as FilterItemAt. _Pos is not checked.
 		return (pcu._toningiteminfo*)(*(long*)c + (long)(_Pos * 40UL));
@@ -722,7 +722,7 @@ internal partial class Module1
 	/// Copies the first 8 bytes of the block, the address of its first entry, into h. h then points
 	/// at that entry.
 	/// </summary>
-	internal unsafe static std.AdjIterator* CopyIteratorToFilterAdj(std.Block24A* c, std.AdjIterator* h)
+	internal unsafe static std.AdjIterator* CopyIteratorToFilterAdj(std.AdlItemVector* c, std.AdjIterator* h)
 	{
 		*(long*)h = *(long*)c;
 		return h;
@@ -741,13 +741,13 @@ internal partial class Module1
 		return *(long*)c != *(long*)_Right;
 	}
 
-	internal unsafe static std.WbConstIterator* CopyIteratorToWb(std.Block24E* c, std.WbConstIterator* h)
+	internal unsafe static std.WbConstIterator* CopyIteratorToWb(std.WbItemVector* c, std.WbConstIterator* h)
 	{
 		*(long*)h = *(long*)c;
 		return h;
 	}
 
-	internal unsafe static void ResetWbAllocator(std.Block24E* c, pcu._wbiteminfo* A_0, pcu._wbiteminfo* A_1)
+	internal unsafe static void ResetWbAllocator(std.WbItemVector* c, pcu._wbiteminfo* A_0, pcu._wbiteminfo* A_1)
 	{
 	}
 
@@ -756,13 +756,13 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static std.AdjConstIterator* CopyIteratorToAdjAlt(std.Block24A* c, std.AdjConstIterator* h)
+	internal unsafe static std.AdjConstIterator* CopyIteratorToAdjAlt(std.AdlItemVector* c, std.AdjConstIterator* h)
 	{
 		*(long*)h = *(long*)c;
 		return h;
 	}
 
-	internal unsafe static void ResetAdjAllocator(std.Block24A* c, pcu._adliteminfo* A_0, pcu._adliteminfo* A_1)
+	internal unsafe static void ResetAdjAllocator(std.AdlItemVector* c, pcu._adliteminfo* A_0, pcu._adliteminfo* A_1)
 	{
 	}
 
@@ -806,7 +806,7 @@ internal partial class Module1
 	/// The same cap as the allocation routines, so any size accepted here fits the
 	/// 40-byte-per-entry byte count without overflow.
 	/// </summary>
-	internal unsafe static ulong WbMaxSize(std.Block24E* c)
+	internal unsafe static ulong WbMaxSize(std.WbItemVector* c)
 	{
 		return 461168601842738790UL;
 	}
@@ -851,7 +851,7 @@ internal partial class Module1
 	/// <summary>
 	/// Same cap as WbMaxSize.
 	/// </summary>
-	internal unsafe static ulong AdjMaxSize(std.Block24A* c)
+	internal unsafe static ulong AdjMaxSize(std.AdlItemVector* c)
 	{
 		return 461168601842738790UL;
 	}

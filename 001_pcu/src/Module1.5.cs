@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-	internal static unsafe pcu._adliteminfo* CopyNonscalarAdl(pcu._adliteminfo* _First, pcu._adliteminfo* _Last, pcu._adliteminfo* _Dest, std.lb* _Al)
+	internal static unsafe pcu._adliteminfo* CopyNonscalarAdl(pcu._adliteminfo* _First, pcu._adliteminfo* _Last, pcu._adliteminfo* _Dest, std.AdlInfoAllocatorWrap* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
 		// The default nonscalar tag selects the element-by-element copy in inm, so each item is
@@ -12,12 +12,12 @@ internal partial class Module1
 		return inm(_First, _Last, _Dest, _Al, 0uL, val);
 	}
 
-	internal static unsafe pcu._adliteminfo* GetAdliteBegin(std.afa* self)
+	internal static unsafe pcu._adliteminfo* GetAdlItemBegin(std.AdlItemVectorIterator* self)
 	{
 		return *(pcu._adliteminfo**)self;
 	}
 
-	internal static unsafe pcu._wbiteminfo* GetWbiteBegin(std.aez* self)
+	internal static unsafe pcu._wbiteminfo* GetWbItemBegin(std.WbItemVectorIterator* self)
 	{
 		return *(pcu._wbiteminfo**)self;
 	}
@@ -34,12 +34,12 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe pcu._wbiteminfo* NullWbitePointer(pcu._wbiteminfo* unused)
+	internal static unsafe pcu._wbiteminfo* NullWbItemPointer(pcu._wbiteminfo* unused)
 	{
 		return null;
 	}
 
-	internal static unsafe pcu._adliteminfo* NullAdlitePointer(pcu._adliteminfo* unused)
+	internal static unsafe pcu._adliteminfo* NullAdlItemPointer(pcu._adliteminfo* unused)
 	{
 		return null;
 	}
@@ -48,7 +48,7 @@ internal partial class Module1
 	/// flag is set only after construction succeeds. The finally block deletes the slot only if imr
 	/// threw. A null _Ptr skips construction and counts as success.
 	/// </summary>
-	internal static unsafe void ConstructWbiteGuarded(std.kx* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
+	internal static unsafe void ConstructWbItemGuarded(std.WbInfoAllocatorWrap* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
 	{
 		pcu._wbiteminfo* ptr = _Ptr;
 		bool flag = false;
@@ -77,7 +77,7 @@ internal partial class Module1
 	/// This is the same guarded pattern as the wbiteminfo version, with ims doing the construction.
 	/// The cleanup in finally runs only when ims throws.
 	/// </summary>
-	internal static unsafe void ConstructAdliteGuarded(std.lb* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
+	internal static unsafe void ConstructAdlItemGuarded(std.AdlInfoAllocatorWrap* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
 	{
 		pcu._adliteminfo* ptr = _Ptr;
 		bool flag = false;
@@ -102,12 +102,12 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe pcu._wbiteminfo* IdentityWbitePointer(pcu._wbiteminfo* _Arg)
+	internal static unsafe pcu._wbiteminfo* IdentityWbItemPointer(pcu._wbiteminfo* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal static unsafe void ConstructWbiteAllocGuarded(std.le* _Al, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
+	internal static unsafe void ConstructWbItemAllocGuarded(std.WbInfoAllocator* _Al, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
 	{
 		pcu._wbiteminfo* ptr = _Ptr;
 		bool flag = false;
@@ -132,12 +132,12 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe pcu._adliteminfo* IdentityAdlitePointer(pcu._adliteminfo* _Arg)
+	internal static unsafe pcu._adliteminfo* IdentityAdlItemPointer(pcu._adliteminfo* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal static unsafe void ConstructAdliteAllocGuarded(std.lf* _Al, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
+	internal static unsafe void ConstructAdlItemAllocGuarded(std.AdlInfoAllocator* _Al, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
 	{
 		pcu._adliteminfo* ptr = _Ptr;
 		bool flag = false;
@@ -162,7 +162,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void ConstructWbiteAllocOwned(std.le* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
+	internal static unsafe void ConstructWbItemAllocOwned(std.WbInfoAllocator* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
 	{
 		pcu._wbiteminfo* ptr = _Ptr;
 		bool flag = false;
@@ -187,7 +187,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void ConstructAdliteAllocOwned(std.lf* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
+	internal static unsafe void ConstructAdlItemAllocOwned(std.AdlInfoAllocator* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
 	{
 		pcu._adliteminfo* ptr = _Ptr;
 		bool flag = false;
@@ -374,13 +374,13 @@ internal partial class Module1
 	/// <summary>
 	/// Zeroing the first 8 bytes marks the handle empty.
 	/// </summary>
-	internal static unsafe ATL._ATL_SAFE_ALLOCA_IMPL.hf* ClearAllocaHandle(ATL._ATL_SAFE_ALLOCA_IMPL.hf* self)
+	internal static unsafe ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager* ClearAllocaHandle(ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager* self)
 	{
 		*(long*)self = 0L;
 		return self;
 	}
 
-	internal static unsafe std.eq* AssignContainer(std.eq* self, std.eq* _Right)
+	internal static unsafe std.wstring* AssignContainer(std.wstring* self, std.wstring* _Right)
 	{
 		// This self-assignment check is required because the contents are cleared before copying.
 		// Without it, assigning a container to itself would empty it.
@@ -393,22 +393,22 @@ internal partial class Module1
 		return self;
 	}
 
-	internal static unsafe void ResetContainer(std.eq* self)
+	internal static unsafe void ResetContainer(std.wstring* self)
 	{
 		ivt(self, true, 0uL);
 	}
 
-	internal static unsafe INikonImage* GetImagePointer(Block16O* self)
+	internal static unsafe INikonImage* GetImagePointer(SharedImage* self)
 	{
 		return *(INikonImage**)self;
 	}
 
-	internal static unsafe INikonImageRenderService* GetRenderServicePointer(Block16Q* self)
+	internal static unsafe INikonImageRenderService* GetRenderServicePointer(SharedRenderService* self)
 	{
 		return *(INikonImageRenderService**)self;
 	}
 
-	internal static unsafe void DestroyHolder(Block24G* self)
+	internal static unsafe void DestroyHolder(RenderedDataVector* self)
 	{
 		iwh(self);
 	}
@@ -417,19 +417,19 @@ internal partial class Module1
 	/// Only the first 8 bytes (the held pointer) are copied. No reference is added, so both then
 	/// share one object.
 	/// </summary>
-	internal static unsafe std.agx* CopyHolderPointer(Block24G* self, std.agx* _Ptr)
+	internal static unsafe std.RenderedDataVectorIterator* CopyHolderPointer(RenderedDataVector* self, std.RenderedDataVectorIterator* _Ptr)
 	{
 		*(long*)_Ptr = *(long*)self;
 		return _Ptr;
 	}
 
-	internal static unsafe INikonImageLoadService* GetLoadServicePointer(Block16P* self)
+	internal static unsafe INikonImageLoadService* GetLoadServicePointer(SharedLoadService* self)
 	{
 		return *(INikonImageLoadService**)self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool HasLoadService(Block16P* self)
+	internal static unsafe bool HasLoadService(SharedLoadService* self)
 	{
 		int result;
 		// A load service is present exactly when the first pointer-sized word is nonzero.
@@ -444,7 +444,7 @@ internal partial class Module1
 		return result != 0;
 	}
 
-	internal static unsafe CBitmap* GetBitmapPointer(Block16K* self)
+	internal static unsafe CBitmap* GetBitmapPointer(SharedBitmap* self)
 	{
 		return *(CBitmap**)self;
 	}
@@ -464,163 +464,163 @@ internal partial class Module1
 		return *(char**)self;
 	}
 
-	internal static unsafe INikonDebayerService* GetDebayerServicePointer(Block16M* self)
+	internal static unsafe INikonDebayerService* GetDebayerServicePointer(SharedDebayerService* self)
 	{
 		return *(INikonDebayerService**)self;
 	}
 
-	internal static unsafe INikonStockFilterComposerService* GetStockFilterServicePointer(Block16R* self)
+	internal static unsafe INikonStockFilterComposerService* GetStockFilterServicePointer(SharedStockFilterService* self)
 	{
 		return *(INikonStockFilterComposerService**)self;
 	}
 
-	internal static unsafe INikonFilterComposer* GetFilterComposerPointer(Block16N* self)
+	internal static unsafe INikonFilterComposer* GetFilterComposerPointer(SharedFilterComposer* self)
 	{
 		return *(INikonFilterComposer**)self;
 	}
 
-	internal static unsafe Block16L* GetFirstElement(std.agx* self)
+	internal static unsafe SharedRenderedData* GetFirstElement(std.RenderedDataVectorIterator* self)
 	{
-		return *(Block16L**)self;
+		return *(SharedRenderedData**)self;
 	}
 
-	internal static unsafe std.ahh* ClearIteratorPointer(std.ahh* self)
+	internal static unsafe std.RenderedDataVectorConstIterator* ClearIteratorPointer(std.RenderedDataVectorConstIterator* self)
 	{
 		*(long*)self = 0L;
 		return self;
 	}
 
-	internal static unsafe Block16L* GetIteratorTarget(std.ahh* self)
+	internal static unsafe SharedRenderedData* GetIteratorTarget(std.RenderedDataVectorConstIterator* self)
 	{
-		return *(Block16L**)self;
+		return *(SharedRenderedData**)self;
 	}
 
 	/// <summary>
-	/// 16 is the size of one Block16L element, matching the _Count * 16 allocations. Changing the
+	/// 16 is the size of one SharedRenderedData element, matching the _Count * 16 allocations. Changing the
 	/// element layout requires changing this stride.
 	/// </summary>
-	internal static unsafe std.ahh* AdvanceIterator(std.ahh* self)
+	internal static unsafe std.RenderedDataVectorConstIterator* AdvanceIterator(std.RenderedDataVectorConstIterator* self)
 	{
 		*(long*)self += 16L;
 		return self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IteratorNotEquals(std.ahh* self, std.ahh* _Right)
+	internal static unsafe bool IteratorNotEquals(std.RenderedDataVectorConstIterator* self, std.RenderedDataVectorConstIterator* _Right)
 	{
 		return *(long*)self != *(long*)_Right;
 	}
 
-	internal static unsafe CPCURenderedData* GetRenderedDataPointer(Block16L* self)
+	internal static unsafe CPCURenderedData* GetRenderedDataPointer(SharedRenderedData* self)
 	{
 		return *(CPCURenderedData**)self;
 	}
 
-	internal static unsafe std.eq* ClearContainerRange(std.eq* self, std.eq* _Right)
+	internal static unsafe std.wstring* ClearContainerRange(std.wstring* self, std.wstring* _Right)
 	{
 		// Position 0 with count ulong.MaxValue (npos) means the whole of _Right, from start to
 		// end.
 		return ixj(self, _Right, 0uL, 18446744073709551615uL);
 	}
 
-	internal static unsafe std.jp* GetStringAllocator(std.jp* self)
+	internal static unsafe std.WideCharAllocator* GetStringAllocator(std.WideCharAllocator* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void NoOpAssignString(std.jq* self, std.jr* other)
+	internal static unsafe void NoOpAssignString(std.WStringAlloc* self, std.WideCharAllocatorWrap* other)
 	{
 	}
 
-	internal static unsafe std.jr* ReturnStringArg(std.jq* self, std.jr* _Ptr)
+	internal static unsafe std.WideCharAllocatorWrap* ReturnStringArg(std.WStringAlloc* self, std.WideCharAllocatorWrap* _Ptr)
 	{
 		return _Ptr;
 	}
 
-	internal static unsafe INikonImageRenderService* GetRenderServiceFromHolder(std.ahi* self)
+	internal static unsafe INikonImageRenderService* GetRenderServiceFromHolder(std.RenderServicePtr* self)
 	{
 		return *(INikonImageRenderService**)self;
 	}
 
-	internal static unsafe void NoOpHolderRange(Block24G* self, Block16L* first, Block16L* last)
+	internal static unsafe void NoOpHolderRange(RenderedDataVector* self, SharedRenderedData* first, SharedRenderedData* last)
 	{
 	}
 
-	internal static unsafe std.ahj* IdentityAllocator(std.ahj* self)
+	internal static unsafe std.SharedRenderedDataAllocator* IdentityAllocator(std.SharedRenderedDataAllocator* self)
 	{
 		return self;
 	}
 
-	internal static unsafe std.ahl* IdentityAllocatorRef(std.ahk* self, std.ahl* _Ptr)
+	internal static unsafe std.SharedRenderedDataAllocatorWrap* IdentityAllocatorRef(std.RenderedDataVectorAlloc* self, std.SharedRenderedDataAllocatorWrap* _Ptr)
 	{
 		return _Ptr;
 	}
 
-	internal static unsafe INikonImageLoadService* GetLoadServiceFromHolder(std.aho* self)
+	internal static unsafe INikonImageLoadService* GetLoadServiceFromHolder(std.LoadServicePtr* self)
 	{
 		return *(INikonImageLoadService**)self;
 	}
 
-	internal static unsafe INikonDebayerService* GetDebayerFromHolder(std.ahp* self)
+	internal static unsafe INikonDebayerService* GetDebayerFromHolder(std.DebayerServicePtr* self)
 	{
 		return *(INikonDebayerService**)self;
 	}
 
-	internal static unsafe INikonStockFilterComposerService* GetStockFilterFromHolder(std.ahq* self)
+	internal static unsafe INikonStockFilterComposerService* GetStockFilterFromHolder(std.StockFilterServicePtr* self)
 	{
 		return *(INikonStockFilterComposerService**)self;
 	}
 
-	internal static unsafe INikonFilterComposer* GetFilterFromHolder(std.ahr* self)
+	internal static unsafe INikonFilterComposer* GetFilterFromHolder(std.FilterComposerPtr* self)
 	{
 		return *(INikonFilterComposer**)self;
 	}
 
-	internal static unsafe std.agx* InitVectorIterator(std.agx* self, Block16L* _Parg, std._Container_base0* _Pvector)
+	internal static unsafe std.RenderedDataVectorIterator* InitVectorIterator(std.RenderedDataVectorIterator* self, SharedRenderedData* _Parg, std._Container_base0* _Pvector)
 	{
-		*(Block16L**)self = _Parg;
+		*(SharedRenderedData**)self = _Parg;
 		return self;
 	}
 
-	internal static unsafe Block16L* GetVectorPointer(std.agx* self)
+	internal static unsafe SharedRenderedData* GetVectorPointer(std.RenderedDataVectorIterator* self)
 	{
-		return *(Block16L**)self;
+		return *(SharedRenderedData**)self;
 	}
 
-	internal static unsafe std.agx* AdvanceVectorIterator(std.agx* self)
+	internal static unsafe std.RenderedDataVectorIterator* AdvanceVectorIterator(std.RenderedDataVectorIterator* self)
 	{
 		*(long*)self += 16L;
 		return self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IteratorEquals(std.ahh* self, std.ahh* _Right)
+	internal static unsafe bool IteratorEquals(std.RenderedDataVectorConstIterator* self, std.RenderedDataVectorConstIterator* _Right)
 	{
 		return *(long*)self == *(long*)_Right;
 	}
 
-	internal static unsafe CPCURenderedData* GetRenderedDataFromHandle(std.aht* self)
+	internal static unsafe CPCURenderedData* GetRenderedDataFromHandle(std.SharedRenderedDataPtr* self)
 	{
 		return *(CPCURenderedData**)self;
 	}
 
-	internal static unsafe Block16L* IdentityPointer(Block16L* _Val)
+	internal static unsafe SharedRenderedData* IdentityPointer(SharedRenderedData* _Val)
 	{
 		return _Val;
 	}
 
-	internal static unsafe std.eq* EraseAllElements(std.eq* self, std.eq* _Right)
+	internal static unsafe std.wstring* EraseAllElements(std.wstring* self, std.wstring* _Right)
 	{
 		// As with ClearContainerRange, position 0 with npos covers every element of _Right.
 		return ixj(self, _Right, 0uL, 18446744073709551615uL);
 	}
 
-	internal static unsafe std.jr* GetStringAllocatorRef(std.jr* self)
+	internal static unsafe std.WideCharAllocatorWrap* GetStringAllocatorRef(std.WideCharAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void FreeStringBuffer(std.jr* self, char* _Ptr, ulong _Count)
+	internal static unsafe void FreeStringBuffer(std.WideCharAllocatorWrap* self, char* _Ptr, ulong _Count)
 	{
 		delete(_Ptr);
 	}
@@ -629,48 +629,48 @@ internal partial class Module1
 	/// This is the same bound as the allocation check, ulong.MaxValue / 16 for 16-byte elements.
 	/// Keep the two in step.
 	/// </summary>
-	internal static unsafe ulong GetMaxHolderSize(Block24G* self)
+	internal static unsafe ulong GetMaxHolderSize(RenderedDataVector* self)
 	{
 		return 1152921504606846975uL;
 	}
 
-	internal static unsafe std.ahl* IdentityBufferAllocator(std.ahl* self)
+	internal static unsafe std.SharedRenderedDataAllocatorWrap* IdentityBufferAllocator(std.SharedRenderedDataAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void FreeElementBuffer(std.ahl* self, Block16L* _Ptr, ulong _Count)
+	internal static unsafe void FreeElementBuffer(std.SharedRenderedDataAllocatorWrap* self, SharedRenderedData* _Ptr, ulong _Count)
 	{
 		delete(_Ptr);
 	}
 
-	internal static unsafe std.ahh* InitIteratorFromPointer(std.ahh* self, Block16L* _Parg, std._Container_base0* _Pvector)
+	internal static unsafe std.RenderedDataVectorConstIterator* InitIteratorFromPointer(std.RenderedDataVectorConstIterator* self, SharedRenderedData* _Parg, std._Container_base0* _Pvector)
 	{
-		*(Block16L**)self = _Parg;
+		*(SharedRenderedData**)self = _Parg;
 		return self;
 	}
 
-	internal static unsafe void NoOpIteratorCopy(std.ahh* self, std.ahh* other)
+	internal static unsafe void NoOpIteratorCopy(std.RenderedDataVectorConstIterator* self, std.RenderedDataVectorConstIterator* other)
 	{
 	}
 
-	internal static unsafe std.lh* InitStringPointer(std.lh* self, char* _Parg, std._Container_base0* _Pstring)
+	internal static unsafe std.WStringConstIterator* InitStringPointer(std.WStringConstIterator* self, char* _Parg, std._Container_base0* _Pstring)
 	{
 		*(char**)self = _Parg;
 		return self;
 	}
 
-	internal static unsafe void FreeCharBuffer(std.jp* self, char* _Ptr, ulong unused)
+	internal static unsafe void FreeCharBuffer(std.WideCharAllocator* self, char* _Ptr, ulong unused)
 	{
 		delete(_Ptr);
 	}
 
-	internal static unsafe void FreeElementBufferAlloc(std.ahj* self, Block16L* _Ptr, ulong unused)
+	internal static unsafe void FreeElementBufferAlloc(std.SharedRenderedDataAllocator* self, SharedRenderedData* _Ptr, ulong unused)
 	{
 		delete(_Ptr);
 	}
 
-	internal static unsafe Block16L* AllocateElements(std.ahl* self, ulong _Count)
+	internal static unsafe SharedRenderedData* AllocateElements(std.SharedRenderedDataAllocatorWrap* self, ulong _Count)
 	{
 		void* result = null;
 		// A zero count skips allocation and returns null without calling jyz. Callers must accept
@@ -690,26 +690,26 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (Block16L*)result;
+		return (SharedRenderedData*)result;
 	}
 
-	internal static unsafe ulong GetMaxElementCount(std.ahl* self)
+	internal static unsafe ulong GetMaxElementCount(std.SharedRenderedDataAllocatorWrap* self)
 	{
 		return 1152921504606846975uL;
 	}
 
-	internal static unsafe std.di* InitCharPointer(std.di* self, char* _Parg, std._Container_base0* _Pstring)
+	internal static unsafe std.WStringIterator* InitCharPointer(std.WStringIterator* self, char* _Parg, std._Container_base0* _Pstring)
 	{
 		*(char**)self = _Parg;
 		return self;
 	}
 
-	internal static unsafe ulong GetMaxVectorSize(std.eq* self)
+	internal static unsafe ulong GetMaxVectorSize(std.wstring* self)
 	{
 		return 9223372036854775806uL;
 	}
 
-	internal static unsafe Block16L* AllocateElementsAlloc(std.ahj* self, ulong _Count)
+	internal static unsafe SharedRenderedData* AllocateElementsAlloc(std.SharedRenderedDataAllocator* self, ulong _Count)
 	{
 		void* result = null;
 		if (_Count != 0uL)
@@ -724,15 +724,15 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (Block16L*)result;
+		return (SharedRenderedData*)result;
 	}
 
-	internal static unsafe ulong GetMaxAllocCount(std.ahj* _Al)
+	internal static unsafe ulong GetMaxAllocCount(std.SharedRenderedDataAllocator* _Al)
 	{
 		return 1152921504606846975uL;
 	}
 
-	internal static unsafe char* AllocateWideChars(std.jr* self, ulong _Count)
+	internal static unsafe char* AllocateWideChars(std.WideCharAllocatorWrap* self, ulong _Count)
 	{
 		void* result = null;
 		if (_Count != 0uL)
@@ -752,17 +752,17 @@ internal partial class Module1
 		return (char*)result;
 	}
 
-	internal static unsafe ulong GetMaxWideCharCount(std.jr* self)
+	internal static unsafe ulong GetMaxWideCharCount(std.WideCharAllocatorWrap* self)
 	{
 		return 9223372036854775807uL;
 	}
 
-	internal static unsafe ulong GetMaxAllocElementCount(std.ahj* self)
+	internal static unsafe ulong GetMaxAllocElementCount(std.SharedRenderedDataAllocator* self)
 	{
 		return 1152921504606846975uL;
 	}
 
-	internal static unsafe char* AllocateCharBuffer(std.jp* self, ulong _Count)
+	internal static unsafe char* AllocateCharBuffer(std.WideCharAllocator* self, ulong _Count)
 	{
 		void* result = null;
 		if (_Count != 0uL)
@@ -780,12 +780,12 @@ internal partial class Module1
 		return (char*)result;
 	}
 
-	internal static unsafe ulong GetMaxCharCount(std.jp* _Al)
+	internal static unsafe ulong GetMaxCharCount(std.WideCharAllocator* _Al)
 	{
 		return 9223372036854775807uL;
 	}
 
-	internal static unsafe long ComputePointerDistance(std.di* self, std.di* _Right)
+	internal static unsafe long ComputePointerDistance(std.WStringIterator* self, std.WStringIterator* _Right)
 	{
 		// The stored pointers address 2-byte chars, so the byte difference is halved to get a char
 		// count. For example, 0x1010 - 0x1000 = 16 bytes, which is 8 chars. Both iterators must
@@ -793,23 +793,23 @@ internal partial class Module1
 		return (*(long*)self - *(long*)_Right) >> 1;
 	}
 
-	internal static unsafe ulong GetMaxStringLength(std.jp* self)
+	internal static unsafe ulong GetMaxStringLength(std.WideCharAllocator* self)
 	{
 		return 9223372036854775807uL;
 	}
 
-	internal static unsafe void NoOpStringAssign(std.di* self, std.di* other)
+	internal static unsafe void NoOpStringAssign(std.WStringIterator* self, std.WStringIterator* other)
 	{
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsNullHolder(Block16O* _Left, void* _Right)
+	internal static unsafe bool IsNullHolder(SharedImage* _Left, void* _Right)
 	{
 		return *(long*)_Left != 0L;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsNullLoadHolder(Block16P* _Left, void* unused)
+	internal static unsafe bool IsNullLoadHolder(SharedLoadService* _Left, void* unused)
 	{
 		return *(long*)_Left == 0L;
 	}
@@ -820,7 +820,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsNullImageHolder(Block16O* _Left, void* unused)
+	internal static unsafe bool IsNullImageHolder(SharedImage* _Left, void* unused)
 	{
 		return *(long*)_Left == 0L;
 	}
@@ -841,13 +841,13 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool StringNotEquals(std.ef* _Left, sbyte* _Right)
+	internal static unsafe bool StringNotEquals(std.@string* _Left, sbyte* _Right)
 	{
 		return gmn(_Left, _Right) != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsNullRenderHolder(Block16Q* _Left, void* unused)
+	internal static unsafe bool IsNullRenderHolder(SharedRenderService* _Left, void* unused)
 	{
 		return *(long*)_Left == 0L;
 	}
@@ -869,19 +869,19 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe std.eq* IdentityVector(std.eq* _Arg)
+	internal static unsafe std.wstring* IdentityVector(std.wstring* _Arg)
 	{
 		return _Arg;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NeverEqualStrings(std.jr* _Left, std.jr* _Right)
+	internal static unsafe bool NeverEqualStrings(std.WideCharAllocatorWrap* _Left, std.WideCharAllocatorWrap* _Right)
 	{
 		// Returning false here means the two are always treated as unequal.
 		return false;
 	}
 
-	internal static unsafe Block16L* IdentityElementPointer(Block16L* _Val)
+	internal static unsafe SharedRenderedData* IdentityElementPointer(SharedRenderedData* _Val)
 	{
 		return _Val;
 	}
@@ -890,7 +890,7 @@ internal partial class Module1
 	/// The slot gets a copy of the pointer value, not of the characters it points to. A null _Ptr
 	/// does nothing.
 	/// </summary>
-	internal static unsafe void ConstructStringPtrGuarded(std.jr* self, char** _Ptr, char** _Val)
+	internal static unsafe void ConstructStringPtrGuarded(std.WideCharAllocatorWrap* self, char** _Ptr, char** _Val)
 	{
 		char** ptr = _Ptr;
 		bool flag = false;
@@ -915,7 +915,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void NoOpStringPtrDestroy(std.jr* self, char** _Ptr)
+	internal static unsafe void NoOpStringPtrDestroy(std.WideCharAllocatorWrap* self, char** _Ptr)
 	{
 	}
 
@@ -924,7 +924,7 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal static unsafe Block16L* IdentityElementRef(Block16L* _Val)
+	internal static unsafe SharedRenderedData* IdentityElementRef(SharedRenderedData* _Val)
 	{
 		return _Val;
 	}
@@ -964,7 +964,7 @@ internal partial class Module1
 		*_Right = ptr;
 	}
 
-	internal static unsafe Block16L* AllocateElementArray(ulong _Count, Block16L* unused)
+	internal static unsafe SharedRenderedData* AllocateElementArray(ulong _Count, SharedRenderedData* unused)
 	{
 		void* result = null;
 		if (_Count != 0uL)
@@ -979,7 +979,7 @@ internal partial class Module1
 				return null;
 			}
 		}
-		return (Block16L*)result;
+		return (SharedRenderedData*)result;
 	}
 
 	internal static unsafe char* AllocateCharArray(ulong _Count, char* unused)
@@ -1000,50 +1000,50 @@ internal partial class Module1
 		return (char*)result;
 	}
 
-	internal static unsafe INikonImageRenderService* GetRenderServiceHandle(Block16Q* self)
+	internal static unsafe INikonImageRenderService* GetRenderServiceHandle(SharedRenderService* self)
 	{
 		return *(INikonImageRenderService**)self;
 	}
 
-	internal static unsafe INikonImageLoadService* GetLoadServiceHandle(Block16P* self)
+	internal static unsafe INikonImageLoadService* GetLoadServiceHandle(SharedLoadService* self)
 	{
 		return *(INikonImageLoadService**)self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool CharPointersEqual(std.di* self, std.di* _Right)
+	internal static unsafe bool CharPointersEqual(std.WStringIterator* self, std.WStringIterator* _Right)
 	{
 		return *(long*)self == *(long*)_Right;
 	}
 
-	internal static unsafe char* GetStringPointer(std.lh* self)
+	internal static unsafe char* GetStringPointer(std.WStringConstIterator* self)
 	{
 		return *(char**)self;
 	}
 
-	internal static unsafe char* GetCharPointer(std.di* self)
+	internal static unsafe char* GetCharPointer(std.WStringIterator* self)
 	{
 		return *(char**)self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool AlwaysEqualStrings(std.jr* _Left, std.jr* _Right)
+	internal static unsafe bool AlwaysEqualStrings(std.WideCharAllocatorWrap* _Left, std.WideCharAllocatorWrap* _Right)
 	{
 		return true;
 	}
 
-	internal static unsafe Block16L* IdentityArg(Block16L* _Arg)
+	internal static unsafe SharedRenderedData* IdentityArg(SharedRenderedData* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal static unsafe Block16L* IdentityArgPointer(Block16L* _Arg)
+	internal static unsafe SharedRenderedData* IdentityArgPointer(SharedRenderedData* _Arg)
 	{
 		return _Arg;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool AlwaysEqualAllocators(std.jp* left, std.jp* right)
+	internal static unsafe bool AlwaysEqualAllocators(std.WideCharAllocator* left, std.WideCharAllocator* right)
 	{
 		return true;
 	}
@@ -1053,7 +1053,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal static unsafe void ConstructCharPtrGuarded(std.jp* _Al, char** _Ptr, char** _Val)
+	internal static unsafe void ConstructCharPtrGuarded(std.WideCharAllocator* _Al, char** _Ptr, char** _Val)
 	{
 		char** ptr = _Ptr;
 		bool flag = false;
@@ -1078,11 +1078,11 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void NoOpCharPtrDestroy(std.jp* _Al, char** _Ptr)
+	internal static unsafe void NoOpCharPtrDestroy(std.WideCharAllocator* _Al, char** _Ptr)
 	{
 	}
 
-	internal static unsafe std._Nonscalar_ptr_iterator_tag NonscalarIteratorTagElem(Block16L* first, Block16L* last)
+	internal static unsafe std._Nonscalar_ptr_iterator_tag NonscalarIteratorTagElem(SharedRenderedData* first, SharedRenderedData* last)
 	{
 		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
 		return result;
@@ -1098,10 +1098,10 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal static unsafe Block16L* CopyElementsAlloc(Block16L* _First, Block16L* _Last, Block16L* _Dest, std.ahl* _Al)
+	internal static unsafe SharedRenderedData* CopyElementsAlloc(SharedRenderedData* _First, SharedRenderedData* _Last, SharedRenderedData* _Dest, std.SharedRenderedDataAllocatorWrap* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
-		// The nonscalar tag makes jgp copy element by element, since Block16L is copied through
+		// The nonscalar tag makes jgp copy element by element, since SharedRenderedData is copied through
 		// iyc.
 		return jgp(_First, _Last, _Dest, _Al, 0uL, val);
 	}
@@ -1133,7 +1133,7 @@ internal partial class Module1
 		return renderedData;
 	}
 
-	internal static unsafe void ConstructCharPtrCopy(std.jp* self, char** _Ptr, char** _Val)
+	internal static unsafe void ConstructCharPtrCopy(std.WideCharAllocator* self, char** _Ptr, char** _Val)
 	{
 		char** ptr = _Ptr;
 		bool flag = false;
@@ -1158,28 +1158,28 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void NoOpCharPtrClear(std.jp* self, char** _Ptr)
+	internal static unsafe void NoOpCharPtrClear(std.WideCharAllocator* self, char** _Ptr)
 	{
 	}
 
-	internal static unsafe Block16L* IdentitySourcePointer(Block16L* _Src)
+	internal static unsafe SharedRenderedData* IdentitySourcePointer(SharedRenderedData* _Src)
 	{
 		return _Src;
 	}
 
-	internal static unsafe Block16L* CopyElementsAllocFallback(Block16L* _First, Block16L* _Last, Block16L* _Dest, std.ahl* _Al)
+	internal static unsafe SharedRenderedData* CopyElementsAllocFallback(SharedRenderedData* _First, SharedRenderedData* _Last, SharedRenderedData* _Dest, std.SharedRenderedDataAllocatorWrap* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
 		return jgp(_First, _Last, _Dest, _Al, 0uL, val);
 	}
 
-	internal static unsafe Block16L** AssignElementPointer(Block16L** _Dest, Block16L* _Src)
+	internal static unsafe SharedRenderedData** AssignElementPointer(SharedRenderedData** _Dest, SharedRenderedData* _Src)
 	{
 		*_Dest = _Src;
 		return _Dest;
 	}
 
-	internal static unsafe Block16L* NullElementPointer(Block16L* unused)
+	internal static unsafe SharedRenderedData* NullElementPointer(SharedRenderedData* unused)
 	{
 		return null;
 	}
@@ -1188,9 +1188,9 @@ internal partial class Module1
 	/// iyc fills the 16-byte element. If it throws, the finally block deletes the slot before the
 	/// exception propagates.
 	/// </summary>
-	internal static unsafe void ConstructElementGuarded(std.ahl* self, Block16L* _Ptr, Block16L* _Val)
+	internal static unsafe void ConstructElementGuarded(std.SharedRenderedDataAllocatorWrap* self, SharedRenderedData* _Ptr, SharedRenderedData* _Val)
 	{
-		Block16L* ptr = _Ptr;
+		SharedRenderedData* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1200,7 +1200,7 @@ internal partial class Module1
 			}
 			else
 			{
-				iyc((std.aht*)_Ptr, (std.aht*)_Val);
+				iyc((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
 				flag = true;
 			}
 		}
@@ -1213,14 +1213,14 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe Block16L* IdentityElementSource(Block16L* _Arg)
+	internal static unsafe SharedRenderedData* IdentityElementSource(SharedRenderedData* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal static unsafe void ConstructElementGuardedAlloc(std.ahj* _Al, Block16L* _Ptr, Block16L* _Val)
+	internal static unsafe void ConstructElementGuardedAlloc(std.SharedRenderedDataAllocator* _Al, SharedRenderedData* _Ptr, SharedRenderedData* _Val)
 	{
-		Block16L* ptr = _Ptr;
+		SharedRenderedData* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1230,7 +1230,7 @@ internal partial class Module1
 			}
 			else
 			{
-				iyc((std.aht*)_Ptr, (std.aht*)_Val);
+				iyc((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
 				flag = true;
 			}
 		}
@@ -1243,9 +1243,9 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void ConstructElementRangeGuarded(std.ahj* self, Block16L* _Ptr, Block16L* _Val)
+	internal static unsafe void ConstructElementRangeGuarded(std.SharedRenderedDataAllocator* self, SharedRenderedData* _Ptr, SharedRenderedData* _Val)
 	{
-		Block16L* ptr = _Ptr;
+		SharedRenderedData* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1255,7 +1255,7 @@ internal partial class Module1
 			}
 			else
 			{
-				iyc((std.aht*)_Ptr, (std.aht*)_Val);
+				iyc((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
 				flag = true;
 			}
 		}
@@ -1268,14 +1268,14 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe Block16L* CopyElementAssign(Block16L* self, Block16L* _Right)
+	internal static unsafe SharedRenderedData* CopyElementAssign(SharedRenderedData* self, SharedRenderedData* _Right)
 	{
 		// This copy has no self-assignment check, so self and _Right may be the same element.
-		iyc((std.aht*)self, (std.aht*)_Right);
+		iyc((std.SharedRenderedDataPtr*)self, (std.SharedRenderedDataPtr*)_Right);
 		return self;
 	}
 
-	internal static unsafe std.aht* IdentityHandlePointer(std.aht* _Arg)
+	internal static unsafe std.SharedRenderedDataPtr* IdentityHandlePointer(std.SharedRenderedDataPtr* _Arg)
 	{
 		return _Arg;
 	}
@@ -1310,39 +1310,39 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe std.ajr* CopyNodeHandle(std.xw* self, std.ajr* _Ptr)
+	internal static unsafe std.StringListUncheckedIterator* CopyNodeHandle(std.StringList* self, std.StringListUncheckedIterator* _Ptr)
 	{
 		*(long*)_Ptr = *(long*)self;
 		return _Ptr;
 	}
 
-	internal static unsafe std.ajr* InitNodeHandle(std.ajr* self, std.zg* _Pnode, std.zf* _Plist)
+	internal static unsafe std.StringListUncheckedIterator* InitNodeHandle(std.StringListUncheckedIterator* self, std.StringListNode* _Pnode, std.StringListVal* _Plist)
 	{
-		*(std.zg**)self = _Pnode;
+		*(std.StringListNode**)self = _Pnode;
 		return self;
 	}
 
-	internal static unsafe std.zg* GetNodeFromHandle(std.zv* self)
+	internal static unsafe std.StringListNode* GetNodeFromHandle(std.StringListUncheckedConstIterator* self)
 	{
-		return *(std.zg**)self;
+		return *(std.StringListNode**)self;
 	}
 
-	internal static unsafe ulong GetMaxNodeCount(std.xw* self)
-	{
-		return 384307168202282325uL;
-	}
-
-	internal static unsafe ulong GetMaxListNodeCount(std.zu* self)
+	internal static unsafe ulong GetMaxNodeCount(std.StringList* self)
 	{
 		return 384307168202282325uL;
 	}
 
-	internal static unsafe ulong GetMaxMapNodeCount(std.zy* _Al)
+	internal static unsafe ulong GetMaxListNodeCount(std.StringListNodeAllocatorWrap* self)
 	{
 		return 384307168202282325uL;
 	}
 
-	internal static unsafe ulong GetMaxTreeNodeCount(std.zy* self)
+	internal static unsafe ulong GetMaxMapNodeCount(std.StringListNodeAllocator* _Al)
+	{
+		return 384307168202282325uL;
+	}
+
+	internal static unsafe ulong GetMaxNodeCount(std.StringListNodeAllocator* self)
 	{
 		return 384307168202282325uL;
 	}
@@ -1394,9 +1394,9 @@ internal partial class Module1
 		return -1;
 	}
 
-	internal static unsafe void DestroySentry(std.em.sentry* self)
+	internal static unsafe void DestroySentry(std.istream.sentry* self)
 	{
-		jmu((std.em._Sentry_base*)self);
+		jmu((std.istream._Sentry_base*)self);
 	}
 
 	internal static void ThrowLastWin32Error()

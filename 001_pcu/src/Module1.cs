@@ -423,7 +423,7 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe void ClearEf(std.ef* self)
+    internal static unsafe void ClearString(std.@string* self)
     {
         gni(self, true, 0ul);
     }
@@ -432,7 +432,7 @@ internal partial class Module1
     /// The address test skips copying an object onto itself. Without it the source could be changed
     /// while it is being read.
     /// </summary>
-    internal static unsafe std.ef* AssignEf(std.ef* self, std.ef* _Right)
+    internal static unsafe std.@string* CopyAssignString(std.@string* self, std.@string* _Right)
     {
         if (self != _Right)
         {
@@ -441,59 +441,59 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe void ClearIy(Block24B* self)
+    internal static unsafe void ClearFilterItemVector(FilterItemVector* self)
     {
         gnv(self);
     }
 
-    internal static unsafe void ClearIz(Block24D* self)
+    internal static unsafe void ClearToningItemVector(ToningItemVector* self)
     {
         goe(self);
     }
 
-    internal static unsafe void ClearJa(std.ja* self)
+    internal static unsafe void ClearPositionVector(std.PositionVector* self)
     {
         gon(self);
     }
 
-    internal static unsafe void ClearJb(Block24E* self)
+    internal static unsafe void ClearWbItemVector(WbItemVector* self)
     {
         gos(self);
     }
 
-    internal static unsafe void ClearJc(Block24A* self)
+    internal static unsafe void ClearAdlItemVector(AdlItemVector* self)
     {
         got(self);
     }
 
-    internal static unsafe IBellerioImage* GetJgImage(Block16O* self)
+    internal static unsafe IBellerioImage* GetImage(SharedImage* self)
     {
         return *(IBellerioImage**)self;
     }
 
     /// <summary>
-    /// Unlike AssignEf, there is no self-check, and the result of gnh is returned directly.
+    /// Unlike CopyAssignString, there is no self-check, and the result of gnh is returned directly.
     /// </summary>
-    internal static unsafe std.ef* MoveEf(std.ef* self, std.ef* _Right)
+    internal static unsafe std.@string* AssignWholeString(std.@string* self, std.@string* _Right)
     {
         return gnh(self, _Right, 0ul, ulong.MaxValue);
     }
 
-    internal static unsafe std.jh* GetJhSelf(std.jh* self)
+    internal static unsafe std.CharAllocator* GetSelf(std.CharAllocator* self)
     {
         return self;
     }
 
-    internal static unsafe void ReleaseJi(std.ji* self, std.jj* other)
+    internal static unsafe void ReleaseStringAlloc(std.StringAlloc* self, std.CharAllocatorWrap* other)
     {
     }
 
-    internal static unsafe std.jj* AssignJjFromJi(std.ji* self, std.jj* result)
+    internal static unsafe std.CharAllocatorWrap* GetAllocator(std.StringAlloc* self, std.CharAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe std.jj* AssignJj(std.jj* self, std.jj* result)
+    internal static unsafe std.CharAllocatorWrap* CopyCharAllocatorWrap(std.CharAllocatorWrap* self, std.CharAllocatorWrap* result)
     {
         return result;
     }
@@ -501,90 +501,90 @@ internal partial class Module1
     /// <summary>
     /// Copies the first pointer-sized field of self into result.
     /// </summary>
-    internal static unsafe std.de* CopyIyToDe(Block24B* self, std.de* result)
+    internal static unsafe std.FilterItemVectorIterator* GetBeginIterator(FilterItemVector* self, std.FilterItemVectorIterator* result)
     {
         *(void**)result = *(void**)self;
         return result;
     }
 
-    internal static unsafe std.jx* GetJxSelf(std.jx* self)
+    internal static unsafe std.FilterInfoAllocator* GetSelf(std.FilterInfoAllocator* self)
     {
         return self;
     }
 
-    internal static unsafe std.jz* AssignJzFromJy(std.jy* self, std.jz* result)
+    internal static unsafe std.FilterInfoAllocatorWrap* GetAllocator(std.FilterInfoVectorAlloc* self, std.FilterInfoAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe std.jz* AssignJz(std.jz* self, std.jz* result)
+    internal static unsafe std.FilterInfoAllocatorWrap* CopyFilterInfoAllocatorWrap(std.FilterInfoAllocatorWrap* self, std.FilterInfoAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe std.df* CopyIzToDf(Block24D* self, std.df* result)
+    internal static unsafe std.ToningItemVectorIterator* GetBeginIterator(ToningItemVector* self, std.ToningItemVectorIterator* result)
     {
         *(void**)result = *(void**)self;
         return result;
     }
 
-    internal static unsafe std.kc* GetKcSelf(std.kc* self)
+    internal static unsafe std.ToningInfoAllocator* GetSelf(std.ToningInfoAllocator* self)
     {
         return self;
     }
 
-    internal static unsafe std.ke* AssignKeFromKd(std.kd* self, std.ke* result)
+    internal static unsafe std.ToningInfoAllocatorWrap* GetAllocator(std.ToningInfoVectorAlloc* self, std.ToningInfoAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe std.ke* AssignKe(std.ke* self, std.ke* result)
+    internal static unsafe std.ToningInfoAllocatorWrap* CopyToningInfoAllocatorWrap(std.ToningInfoAllocatorWrap* self, std.ToningInfoAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe std.dg* CopyJaToDg(std.ja* self, std.dg* result)
+    internal static unsafe std.PositionVectorIterator* GetBeginIterator(std.PositionVector* self, std.PositionVectorIterator* result)
     {
         *(void**)result = *(void**)self;
         return result;
     }
 
-    internal static unsafe std.kh* GetKhSelf(std.kh* self)
+    internal static unsafe std.PositionAllocator* GetSelf(std.PositionAllocator* self)
     {
         return self;
     }
 
-    internal static unsafe std.kj* AssignKjFromKi(std.ki* self, std.kj* result)
+    internal static unsafe std.PositionAllocatorWrap* GetAllocator(std.PositionVectorAlloc* self, std.PositionAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe std.kj* AssignKj(std.kj* self, std.kj* result)
+    internal static unsafe std.PositionAllocatorWrap* CopyPositionAllocatorWrap(std.PositionAllocatorWrap* self, std.PositionAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe IBellerioImage* GetKmImage(std.km* self)
+    internal static unsafe IBellerioImage* GetImage(std.ImagePtr* self)
     {
         return *(IBellerioImage**)self;
     }
 
-    internal static unsafe std.jj* GetJjSelf(std.jj* self)
+    internal static unsafe std.CharAllocatorWrap* GetSelf(std.CharAllocatorWrap* self)
     {
         return self;
     }
 
-    internal static unsafe std.jj* AssignJjFromJh(std.jj* self, std.jh* _Right)
+    internal static unsafe std.CharAllocatorWrap* ConstructAllocatorWrap(std.CharAllocatorWrap* self, std.CharAllocator* _Right)
     {
         return self;
     }
 
-    internal static unsafe void FreeJjBuffer(std.jj* self, sbyte* _Ptr, ulong _Count)
+    internal static unsafe void FreeChars(std.CharAllocatorWrap* self, sbyte* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.jh* AssignJhAllocator(std.jh* self, std.jh* _Al)
+    internal static unsafe std.CharAllocator* AssignCharAllocator(std.CharAllocator* self, std.CharAllocator* _Al)
     {
         return self;
     }
@@ -593,22 +593,22 @@ internal partial class Module1
     /// 461168601842738790 is ulong.MaxValue / 40 rounded down. This is the largest count of 40-byte
     /// elements whose byte size still fits in a ulong.
     /// </summary>
-    internal static unsafe ulong GetIyMaxSize(Block24B* self)
+    internal static unsafe ulong GetMaxSize(FilterItemVector* self)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe std.jz* GetJzSelf(std.jz* self)
+    internal static unsafe std.FilterInfoAllocatorWrap* GetSelf(std.FilterInfoAllocatorWrap* self)
     {
         return self;
     }
 
-    internal static unsafe std.jz* AssignJzFromJx(std.jz* self, std.jx* _Right)
+    internal static unsafe std.FilterInfoAllocatorWrap* ConstructAllocatorWrap(std.FilterInfoAllocatorWrap* self, std.FilterInfoAllocator* _Right)
     {
         return self;
     }
 
-    internal static unsafe pcu._filteriteminfo* AllocateFilterItems(std.jz* self, ulong _Count)
+    internal static unsafe pcu._filteriteminfo* AllocateFilterItems(std.FilterInfoAllocatorWrap* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -631,32 +631,32 @@ internal partial class Module1
     /// <summary>
     /// _Count is not used. delete releases the whole block from its pointer alone.
     /// </summary>
-    internal static unsafe void FreeFilterItems(std.jz* self, pcu._filteriteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeFilterItems(std.FilterInfoAllocatorWrap* self, pcu._filteriteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.jx* AssignJxAllocator(std.jx* self, std.jx* _Al)
+    internal static unsafe std.FilterInfoAllocator* AssignFilterInfoAllocator(std.FilterInfoAllocator* self, std.FilterInfoAllocator* _Al)
     {
         return self;
     }
 
-    internal static unsafe ulong GetIzMaxSize(Block24D* self)
+    internal static unsafe ulong GetMaxSize(ToningItemVector* self)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe std.ke* GetKeSelf(std.ke* self)
+    internal static unsafe std.ToningInfoAllocatorWrap* GetSelf(std.ToningInfoAllocatorWrap* self)
     {
         return self;
     }
 
-    internal static unsafe std.ke* AssignKeFromKc(std.ke* self, std.kc* _Right)
+    internal static unsafe std.ToningInfoAllocatorWrap* ConstructAllocatorWrap(std.ToningInfoAllocatorWrap* self, std.ToningInfoAllocator* _Right)
     {
         return self;
     }
 
-    internal static unsafe pcu._toningiteminfo* AllocateToningItems(std.ke* self, ulong _Count)
+    internal static unsafe pcu._toningiteminfo* AllocateToningItems(std.ToningInfoAllocatorWrap* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -674,12 +674,12 @@ internal partial class Module1
         return (pcu._toningiteminfo*)block;
     }
 
-    internal static unsafe void FreeToningItems(std.ke* self, pcu._toningiteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeToningItems(std.ToningInfoAllocatorWrap* self, pcu._toningiteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.kc* AssignKcAllocator(std.kc* self, std.kc* _Al)
+    internal static unsafe std.ToningInfoAllocator* AssignToningInfoAllocator(std.ToningInfoAllocator* self, std.ToningInfoAllocator* _Al)
     {
         return self;
     }
@@ -688,26 +688,26 @@ internal partial class Module1
     /// 1152921504606846975 is ulong.MaxValue / 16 rounded down, which is 2^60 - 1. This is the
     /// limit for 16-byte position elements.
     /// </summary>
-    internal static unsafe ulong GetJaMaxSize(std.ja* self)
+    internal static unsafe ulong GetMaxSize(std.PositionVector* self)
     {
         return 1152921504606846975ul;
     }
 
-    internal static unsafe void CopyPositions(std.ja* self, pcu._position* _First, pcu._position* _Last)
+    internal static unsafe void CopyPositions(std.PositionVector* self, pcu._position* _First, pcu._position* _Last)
     {
     }
 
-    internal static unsafe std.kj* GetKjSelf(std.kj* self)
-    {
-        return self;
-    }
-
-    internal static unsafe std.kj* AssignKjFromKh(std.kj* self, std.kh* _Right)
+    internal static unsafe std.PositionAllocatorWrap* GetSelf(std.PositionAllocatorWrap* self)
     {
         return self;
     }
 
-    internal static unsafe pcu._position* AllocatePositions(std.kj* self, ulong _Count)
+    internal static unsafe std.PositionAllocatorWrap* ConstructAllocatorWrap(std.PositionAllocatorWrap* self, std.PositionAllocator* _Right)
+    {
+        return self;
+    }
+
+    internal static unsafe pcu._position* AllocatePositions(std.PositionAllocatorWrap* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -727,32 +727,32 @@ internal partial class Module1
         return (pcu._position*)block;
     }
 
-    internal static unsafe void FreePositions(std.kj* self, pcu._position* _Ptr, ulong _Count)
+    internal static unsafe void FreePositions(std.PositionAllocatorWrap* self, pcu._position* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.kh* AssignKhAllocator(std.kh* self, std.kh* _Al)
+    internal static unsafe std.PositionAllocator* AssignPositionAllocator(std.PositionAllocator* self, std.PositionAllocator* _Al)
     {
         return self;
     }
 
-    internal static unsafe std.kx* AssignKxFromKw(std.kw* self, std.kx* result)
+    internal static unsafe std.WbInfoAllocatorWrap* GetAllocator(std.WbInfoVectorAlloc* self, std.WbInfoAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe void FreeWbItems(std.kx* self, pcu._wbiteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeWbItems(std.WbInfoAllocatorWrap* self, pcu._wbiteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.lb* AssignLbFromLa(std.la* self, std.lb* result)
+    internal static unsafe std.AdlInfoAllocatorWrap* GetAllocator(std.AdlInfoVectorAlloc* self, std.AdlInfoAllocatorWrap* result)
     {
         return result;
     }
 
-    internal static unsafe void FreeAdlItems(std.lb* self, pcu._adliteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeAdlItems(std.AdlInfoAllocatorWrap* self, pcu._adliteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
@@ -760,19 +760,19 @@ internal partial class Module1
     /// <summary>
     /// Only the element pointer is stored. _Pvector is not used.
     /// </summary>
-    internal static unsafe std.de* InitDeFromFilter(std.de* self, pcu._filteriteminfo* _Parg, std._Container_base0* _Pvector)
+    internal static unsafe std.FilterItemVectorIterator* InitIterator(std.FilterItemVectorIterator* self, pcu._filteriteminfo* _Parg, std._Container_base0* _Pvector)
     {
         *(pcu._filteriteminfo**)self = _Parg;
         return self;
     }
 
-    internal static unsafe std.df* InitDfFromToning(std.df* self, pcu._toningiteminfo* _Parg, std._Container_base0* _Pvector)
+    internal static unsafe std.ToningItemVectorIterator* InitIterator(std.ToningItemVectorIterator* self, pcu._toningiteminfo* _Parg, std._Container_base0* _Pvector)
     {
         *(pcu._toningiteminfo**)self = _Parg;
         return self;
     }
 
-    internal static unsafe std.dg* InitDgFromPosition(std.dg* self, pcu._position* _Parg, std._Container_base0* _Pvector)
+    internal static unsafe std.PositionVectorIterator* InitIterator(std.PositionVectorIterator* self, pcu._position* _Parg, std._Container_base0* _Pvector)
     {
         *(pcu._position**)self = _Parg;
         return self;
@@ -781,47 +781,47 @@ internal partial class Module1
     /// <summary>
     /// This maximum is one below ulong.MaxValue.
     /// </summary>
-    internal static unsafe ulong GetEfMaxSize(std.ef* self)
+    internal static unsafe ulong GetMaxSize(std.@string* self)
     {
         return 18446744073709551614ul;
     }
 
-    internal static unsafe std.jh* AssignJhFromJh(std.jh* self, std.jh* result)
+    internal static unsafe std.CharAllocator* CopyCharAllocator(std.CharAllocator* self, std.CharAllocator* result)
     {
         return result;
     }
 
-    internal static unsafe std.jh* MoveJh(std.jh* self, std.jh* other)
+    internal static unsafe std.CharAllocator* MoveAllocator(std.CharAllocator* self, std.CharAllocator* other)
     {
         return self;
     }
 
-    internal static unsafe void FreeJhBuffer(std.jh* self, sbyte* _Ptr, ulong _Count)
+    internal static unsafe void FreeChars(std.CharAllocator* self, sbyte* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.jp* MoveJp(std.jp* self, std.jp* other)
+    internal static unsafe std.WideCharAllocator* MoveAllocator(std.WideCharAllocator* self, std.WideCharAllocator* other)
     {
         return self;
     }
 
-    internal static unsafe std.jx* AssignJx(std.jx* self, std.jx* result)
+    internal static unsafe std.FilterInfoAllocator* CopyFilterInfoAllocator(std.FilterInfoAllocator* self, std.FilterInfoAllocator* result)
     {
         return result;
     }
 
-    internal static unsafe std.jx* MoveJx(std.jx* self, std.jx* other)
+    internal static unsafe std.FilterInfoAllocator* MoveAllocator(std.FilterInfoAllocator* self, std.FilterInfoAllocator* other)
     {
         return self;
     }
 
-    internal static unsafe void FreeJxFilterItems(std.jx* self, pcu._filteriteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeFilterItems(std.FilterInfoAllocator* self, pcu._filteriteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe pcu._filteriteminfo* AllocateJxFilterItems(std.jx* self, ulong _Count)
+    internal static unsafe pcu._filteriteminfo* AllocateFilterItems(std.FilterInfoAllocator* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -839,27 +839,27 @@ internal partial class Module1
         return (pcu._filteriteminfo*)block;
     }
 
-    internal static unsafe ulong GetJzMaxSize(std.jz* self)
+    internal static unsafe ulong GetMaxSize(std.FilterInfoAllocatorWrap* self)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe std.kc* AssignKc(std.kc* self, std.kc* result)
+    internal static unsafe std.ToningInfoAllocator* CopyToningInfoAllocator(std.ToningInfoAllocator* self, std.ToningInfoAllocator* result)
     {
         return result;
     }
 
-    internal static unsafe std.kc* MoveKc(std.kc* self, std.kc* other)
+    internal static unsafe std.ToningInfoAllocator* MoveAllocator(std.ToningInfoAllocator* self, std.ToningInfoAllocator* other)
     {
         return self;
     }
 
-    internal static unsafe void FreeKcToningItems(std.kc* self, pcu._toningiteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeToningItems(std.ToningInfoAllocator* self, pcu._toningiteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe pcu._toningiteminfo* AllocateKcToningItems(std.kc* self, ulong _Count)
+    internal static unsafe pcu._toningiteminfo* AllocateToningItems(std.ToningInfoAllocator* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -877,27 +877,27 @@ internal partial class Module1
         return (pcu._toningiteminfo*)block;
     }
 
-    internal static unsafe ulong GetKeMaxSize(std.ke* self)
+    internal static unsafe ulong GetMaxSize(std.ToningInfoAllocatorWrap* self)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe std.kh* AssignKh(std.kh* self, std.kh* result)
+    internal static unsafe std.PositionAllocator* CopyPositionAllocator(std.PositionAllocator* self, std.PositionAllocator* result)
     {
         return result;
     }
 
-    internal static unsafe std.kh* MoveKh(std.kh* self, std.kh* other)
+    internal static unsafe std.PositionAllocator* MoveAllocator(std.PositionAllocator* self, std.PositionAllocator* other)
     {
         return self;
     }
 
-    internal static unsafe void FreeKhPositions(std.kh* self, pcu._position* _Ptr, ulong _Count)
+    internal static unsafe void FreePositions(std.PositionAllocator* self, pcu._position* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe pcu._position* AllocateKhPositions(std.kh* self, ulong _Count)
+    internal static unsafe pcu._position* AllocatePositions(std.PositionAllocator* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -915,27 +915,27 @@ internal partial class Module1
         return (pcu._position*)block;
     }
 
-    internal static unsafe ulong GetKjMaxSize(std.kj* self)
+    internal static unsafe ulong GetMaxSize(std.PositionAllocatorWrap* self)
     {
         return 1152921504606846975ul;
     }
 
-    internal static unsafe void FreeLeWbItems(std.le* self, pcu._wbiteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeWbItems(std.WbInfoAllocator* self, pcu._wbiteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.kx* GetKxSelf(std.kx* self)
+    internal static unsafe std.WbInfoAllocatorWrap* GetSelf(std.WbInfoAllocatorWrap* self)
     {
         return self;
     }
 
-    internal static unsafe void FreeLfAdlItems(std.lf* self, pcu._adliteminfo* _Ptr, ulong _Count)
+    internal static unsafe void FreeAdlItems(std.AdlInfoAllocator* self, pcu._adliteminfo* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe std.lb* GetLbSelf(std.lb* self)
+    internal static unsafe std.AdlInfoAllocatorWrap* GetSelf(std.AdlInfoAllocatorWrap* self)
     {
         return self;
     }
@@ -944,7 +944,7 @@ internal partial class Module1
     /// Elements are one byte each, so the count is the byte size and needs no limit check. A zero
     /// count still returns null without allocating.
     /// </summary>
-    internal static unsafe sbyte* AllocateJjBytes(std.jj* self, ulong _Count)
+    internal static unsafe sbyte* AllocateChars(std.CharAllocatorWrap* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -959,37 +959,37 @@ internal partial class Module1
         return (sbyte*)block;
     }
 
-    internal static unsafe ulong GetJjMaxSize(std.jj* self)
+    internal static unsafe ulong GetMaxSize(std.CharAllocatorWrap* self)
     {
         return ulong.MaxValue;
     }
 
-    internal static unsafe ulong GetJxAllocatorSize(std.jx* _Al)
+    internal static unsafe ulong GetAllocatorMaxSize(std.FilterInfoAllocator* _Al)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe ulong GetKcAllocatorSize(std.kc* _Al)
+    internal static unsafe ulong GetAllocatorMaxSize(std.ToningInfoAllocator* _Al)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe ulong GetKhAllocatorSize(std.kh* _Al)
+    internal static unsafe ulong GetAllocatorMaxSize(std.PositionAllocator* _Al)
     {
         return 1152921504606846975ul;
     }
 
-    internal static unsafe std.le* GetLeSelf(std.le* self)
+    internal static unsafe std.WbInfoAllocator* GetSelf(std.WbInfoAllocator* self)
     {
         return self;
     }
 
-    internal static unsafe std.lf* GetLfSelf(std.lf* self)
+    internal static unsafe std.AdlInfoAllocator* GetSelf(std.AdlInfoAllocator* self)
     {
         return self;
     }
 
-    internal static unsafe sbyte* AllocateJhBytes(std.jh* self, ulong _Count)
+    internal static unsafe sbyte* AllocateChars(std.CharAllocator* self, ulong _Count)
     {
         void* block = null;
         if (_Count != 0ul)
@@ -1004,27 +1004,27 @@ internal partial class Module1
         return (sbyte*)block;
     }
 
-    internal static unsafe ulong GetJhMaxSize(std.jh* _Al)
+    internal static unsafe ulong GetMaxSize(std.CharAllocator* _Al)
     {
         return ulong.MaxValue;
     }
 
-    internal static unsafe ulong GetJxMaxSize(std.jx* self)
+    internal static unsafe ulong GetMaxSize(std.FilterInfoAllocator* self)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe ulong GetKcMaxSize(std.kc* self)
+    internal static unsafe ulong GetMaxSize(std.ToningInfoAllocator* self)
     {
         return 461168601842738790ul;
     }
 
-    internal static unsafe ulong GetKhMaxSize(std.kh* self)
+    internal static unsafe ulong GetMaxSize(std.PositionAllocator* self)
     {
         return 1152921504606846975ul;
     }
 
-    internal static unsafe ulong GetJhMaxSizeAlt(std.jh* self)
+    internal static unsafe ulong GetMaxSizeAlt(std.CharAllocator* self)
     {
         return ulong.MaxValue;
     }
@@ -1193,7 +1193,7 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe void ReleaseHoStorage(ATL.ho* self)
+    internal static unsafe void ReleaseHeapPtr(ATL.CHeapPtr* self)
     {
         gmu(self);
     }
@@ -1223,12 +1223,12 @@ internal partial class Module1
     /// <summary>
     /// _Right is ignored. The result only reports whether the stored pointer is non-null.
     /// </summary>
-    internal static unsafe bool IsNjNotEqual(Block16K* _Left, void* _Right)
+    internal static unsafe bool IsSharedBitmapNotEqual(SharedBitmap* _Left, void* _Right)
     {
         return *(void**)_Left != null;
     }
 
-    internal static unsafe bool NeverEqualJj(std.jj* _Left, std.jj* _Right)
+    internal static unsafe bool NeverEqualAllocators(std.CharAllocatorWrap* _Left, std.CharAllocatorWrap* _Right)
     {
         return false;
     }
@@ -1238,7 +1238,7 @@ internal partial class Module1
     /// block runs the placement delete, which does nothing. A null _Ptr skips the store but still
     /// counts as constructed.
     /// </summary>
-    internal static unsafe void CopyPointerRange(std.jj* self, sbyte** _Ptr, sbyte** value)
+    internal static unsafe void CopyPointerRange(std.CharAllocatorWrap* self, sbyte** _Ptr, sbyte** value)
     {
         bool constructed = false;
         try
@@ -1258,7 +1258,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ReleasePointerRange(std.jj* self, sbyte** _Ptr)
+    internal static unsafe void ReleasePointerRange(std.CharAllocatorWrap* self, sbyte** _Ptr)
     {
     }
 
@@ -1267,7 +1267,7 @@ internal partial class Module1
         return _Val;
     }
 
-    internal static unsafe void DestroyPositions(pcu._position* _First, pcu._position* _Last, std.kj* _Al)
+    internal static unsafe void DestroyPositions(pcu._position* _First, pcu._position* _Last, std.PositionAllocatorWrap* _Al)
     {
     }
 
@@ -1343,7 +1343,7 @@ internal partial class Module1
     /// <summary>
     /// _Right is ignored. The result is true only when the stored pointer is null.
     /// </summary>
-    internal static unsafe bool IsNjEmpty(Block16K* _Left, void* _Right)
+    internal static unsafe bool IsSharedBitmapEmpty(SharedBitmap* _Left, void* _Right)
     {
         return *(void**)_Left == null;
     }
@@ -1352,12 +1352,12 @@ internal partial class Module1
     /// Always true, so memory obtained through one of these allocators may be released through
     /// another.
     /// </summary>
-    internal static unsafe bool AlwaysEqualJj(std.jj* _Left, std.jj* _Right)
+    internal static unsafe bool AlwaysEqualAllocators(std.CharAllocatorWrap* _Left, std.CharAllocatorWrap* _Right)
     {
         return true;
     }
 
-    internal static unsafe bool AlwaysEqualJh(std.jh* _Left, std.jh* _Right)
+    internal static unsafe bool AlwaysEqualAllocators(std.CharAllocator* _Left, std.CharAllocator* _Right)
     {
         return true;
     }
@@ -1367,7 +1367,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal static unsafe void CopyJhPointerRange(std.jh* _Al, sbyte** _Ptr, sbyte** value)
+    internal static unsafe void CopyCharAllocatorPointerRange(std.CharAllocator* _Al, sbyte** _Ptr, sbyte** value)
     {
         bool constructed = false;
         try
@@ -1387,7 +1387,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ReleaseJhPointerRange(std.jh* _Al, sbyte** _Ptr)
+    internal static unsafe void ReleaseCharAllocatorPointerRange(std.CharAllocator* _Al, sbyte** _Ptr)
     {
     }
 
@@ -1406,7 +1406,7 @@ internal partial class Module1
         return default(std._Nonscalar_ptr_iterator_tag);
     }
 
-    internal static unsafe void DestroyPositionsTagged(pcu._position* _First, pcu._position* _Last, std.kj* _Al, std._Nonscalar_ptr_iterator_tag tag)
+    internal static unsafe void DestroyPositionsTagged(pcu._position* _First, pcu._position* _Last, std.PositionAllocatorWrap* _Al, std._Nonscalar_ptr_iterator_tag tag)
     {
     }
 
@@ -1420,12 +1420,12 @@ internal partial class Module1
         return default(std._Nonscalar_ptr_iterator_tag);
     }
 
-    internal static unsafe CBitmap* GetNjBitmap(Block16K* self)
+    internal static unsafe CBitmap* GetBitmap(SharedBitmap* self)
     {
         return *(CBitmap**)self;
     }
 
-    internal static unsafe CBitmap* GetNlBitmap(std.nl* self)
+    internal static unsafe CBitmap* GetBitmap(std.BitmapPtr* self)
     {
         return *(CBitmap**)self;
     }

@@ -6,7 +6,7 @@ partial class Module1
 	/// The default tag carries no data; it only selects the overload of gvo that handles non-scalar
 	/// records.
 	/// </summary>
-	internal static unsafe pcu._filteriteminfo* CopyFilterItems(pcu._filteriteminfo* first, pcu._filteriteminfo* last, pcu._filteriteminfo* dest, std.jz* allocator)
+	internal static unsafe pcu._filteriteminfo* CopyFilterItems(pcu._filteriteminfo* first, pcu._filteriteminfo* last, pcu._filteriteminfo* dest, std.FilterInfoAllocatorWrap* allocator)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
 		return gvo(first, last, dest, allocator, tag);
@@ -23,7 +23,7 @@ partial class Module1
 		return source;
 	}
 
-	internal static unsafe pcu._toningiteminfo* CopyToningItems(pcu._toningiteminfo* first, pcu._toningiteminfo* last, pcu._toningiteminfo* dest, std.ke* allocator)
+	internal static unsafe pcu._toningiteminfo* CopyToningItems(pcu._toningiteminfo* first, pcu._toningiteminfo* last, pcu._toningiteminfo* dest, std.ToningInfoAllocatorWrap* allocator)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
 		return gvp(first, last, dest, allocator, tag);
@@ -40,7 +40,7 @@ partial class Module1
 		return source;
 	}
 
-	internal static unsafe pcu._position* CopyPositions(pcu._position* first, pcu._position* last, pcu._position* dest, std.kj* allocator)
+	internal static unsafe pcu._position* CopyPositions(pcu._position* first, pcu._position* last, pcu._position* dest, std.PositionAllocatorWrap* allocator)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
 		return gvq(first, last, dest, allocator, tag);
@@ -55,7 +55,7 @@ partial class Module1
 	/// <summary>
 	/// A null target means nothing is written and value is not read.
 	/// </summary>
-	internal static unsafe void ConstructStringPointer(std.jh* allocator, sbyte** target, sbyte** value)
+	internal static unsafe void ConstructStringPointer(std.CharAllocator* allocator, sbyte** target, sbyte** value)
 	{
 		if (target != null)
 		{
@@ -63,25 +63,25 @@ partial class Module1
 		}
 	}
 
-	internal static unsafe void ResetStringPointer(std.jh* allocator, sbyte** target)
+	internal static unsafe void ResetStringPointer(std.CharAllocator* allocator, sbyte** target)
 	{
 	}
 
-	internal static unsafe void DestroyPosition(std.kj* allocator, pcu._position* target)
+	internal static unsafe void DestroyPosition(std.PositionAllocatorWrap* allocator, pcu._position* target)
 	{
 	}
 
-	internal static unsafe pcu._filteriteminfo* ReadFilterItemPointer(std.de* holder)
+	internal static unsafe pcu._filteriteminfo* ReadFilterItemPointer(std.FilterItemVectorIterator* holder)
 	{
 		return *(pcu._filteriteminfo**)holder;
 	}
 
-	internal static unsafe pcu._toningiteminfo* ReadToningItemPointer(std.df* holder)
+	internal static unsafe pcu._toningiteminfo* ReadToningItemPointer(std.ToningItemVectorIterator* holder)
 	{
 		return *(pcu._toningiteminfo**)holder;
 	}
 
-	internal static unsafe pcu._position* ReadPositionPointer(std.dg* holder)
+	internal static unsafe pcu._position* ReadPositionPointer(std.PositionVectorIterator* holder)
 	{
 		return *(pcu._position**)holder;
 	}
@@ -101,14 +101,14 @@ partial class Module1
 		return default(std._Nonscalar_ptr_iterator_tag);
 	}
 
-	internal static unsafe void DeallocatePosition(std.kh* allocator, pcu._position* target)
+	internal static unsafe void DeallocatePosition(std.PositionAllocator* allocator, pcu._position* target)
 	{
 	}
 
 	/// <summary>
 	/// A null target skips gwv entirely, so value is not read either.
 	/// </summary>
-	internal static unsafe void ConstructFilterItem(std.jz* allocator, pcu._filteriteminfo* target, pcu._filteriteminfo* value)
+	internal static unsafe void ConstructFilterItem(std.FilterInfoAllocatorWrap* allocator, pcu._filteriteminfo* target, pcu._filteriteminfo* value)
 	{
 		if (target != null)
 		{
@@ -119,7 +119,7 @@ partial class Module1
 	/// <summary>
 	/// A null target skips gww entirely, so value is not read either.
 	/// </summary>
-	internal static unsafe void ConstructToningItem(std.ke* allocator, pcu._toningiteminfo* target, pcu._toningiteminfo* value)
+	internal static unsafe void ConstructToningItem(std.ToningInfoAllocatorWrap* allocator, pcu._toningiteminfo* target, pcu._toningiteminfo* value)
 	{
 		if (target != null)
 		{
@@ -127,7 +127,7 @@ partial class Module1
 		}
 	}
 
-	internal static unsafe void DestroyPositionAt(std.kh* allocator, pcu._position* target)
+	internal static unsafe void DestroyPositionAt(std.PositionAllocator* allocator, pcu._position* target)
 	{
 	}
 
@@ -136,7 +136,7 @@ partial class Module1
 		return item;
 	}
 
-	internal static unsafe void ConstructFilterItemAt(std.jx* allocator, pcu._filteriteminfo* target, pcu._filteriteminfo* value)
+	internal static unsafe void ConstructFilterItemAt(std.FilterInfoAllocator* allocator, pcu._filteriteminfo* target, pcu._filteriteminfo* value)
 	{
 		if (target != null)
 		{
@@ -149,7 +149,7 @@ partial class Module1
 		return item;
 	}
 
-	internal static unsafe void ConstructToningItemAt(std.kc* allocator, pcu._toningiteminfo* target, pcu._toningiteminfo* value)
+	internal static unsafe void ConstructToningItemAt(std.ToningInfoAllocator* allocator, pcu._toningiteminfo* target, pcu._toningiteminfo* value)
 	{
 		if (target != null)
 		{
@@ -162,7 +162,7 @@ partial class Module1
 		return item;
 	}
 
-	internal static unsafe void AssignFilterItem(std.jx* allocator, pcu._filteriteminfo* target, pcu._filteriteminfo* value)
+	internal static unsafe void AssignFilterItem(std.FilterInfoAllocator* allocator, pcu._filteriteminfo* target, pcu._filteriteminfo* value)
 	{
 		if (target != null)
 		{
@@ -170,7 +170,7 @@ partial class Module1
 		}
 	}
 
-	internal static unsafe void AssignToningItem(std.kc* allocator, pcu._toningiteminfo* target, pcu._toningiteminfo* value)
+	internal static unsafe void AssignToningItem(std.ToningInfoAllocator* allocator, pcu._toningiteminfo* target, pcu._toningiteminfo* value)
 	{
 		if (target != null)
 		{
@@ -259,9 +259,9 @@ partial class Module1
 	/// <summary>
 	/// db is passed twice: once as itself and once with its start read as the item container.
 	/// </summary>
-	internal static unsafe int FindPicconItem(pcu.CPCPicconDB* db, int ver, int baseID, std.ef* key)
+	internal static unsafe int FindPicconItem(pcu.CPCPicconDB* db, int ver, int baseID, std.@string* key)
 	{
-		return ham(db, ver, baseID, key, (std.xk*)db);
+		return ham(db, ver, baseID, key, (std.PicconItemList*)db);
 	}
 
 	/// <summary>
@@ -346,7 +346,7 @@ partial class Module1
 		return code;
 	}
 
-	internal static unsafe std.ef* AssignString(std.ef* target, std.ef* source)
+	internal static unsafe std.@string* MoveAssignString(std.@string* target, std.@string* source)
 	{
 		// On self-assignment neither gni nor hdx is called, so the string is returned untouched.
 		if (target != source)
@@ -357,84 +357,84 @@ partial class Module1
 		return target;
 	}
 
-	internal static unsafe std.ef* AppendString(std.ef* target, std.ef* source)
+	internal static unsafe std.@string* AppendString(std.@string* target, std.@string* source)
 	{
 		return hbf(target, source, 0ul, ulong.MaxValue);
 	}
 
-	internal static unsafe std.ef* AppendChar(std.ef* target, sbyte ch)
+	internal static unsafe std.@string* AppendChar(std.@string* target, sbyte ch)
 	{
 		return hbf(target, 1ul, ch);
 	}
 
-	internal static unsafe std.ef* AssignStringCopy(std.ef* target, std.ef* source)
+	internal static unsafe std.@string* AssignStringCopy(std.@string* target, std.@string* source)
 	{
 		return hbf(target, source, 0ul, ulong.MaxValue);
 	}
 
-	internal static unsafe std.xo* CopyIterator(std.xk* source, std.xo* result)
+	internal static unsafe std.PicconItemConstIterator* CopyIterator(std.PicconItemList* source, std.PicconItemConstIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe std.xa* CopyIterator(std.xk* source, std.xa* result)
+	internal static unsafe std.PicconItemUncheckedIterator* CopyIterator(std.PicconItemList* source, std.PicconItemUncheckedIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe std.xc* CopyCursor(std.xp* source, std.xc* result)
+	internal static unsafe std.IntListIterator* CopyCursor(std.IntList* source, std.IntListIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe Block16J* InsertNodeValue(std.xq* tree, Block16J* result, Block16I* value)
+	internal static unsafe IntMapInsertResult* InsertNodeValue(std.IntMap* tree, IntMapInsertResult* result, IntMapPair* value)
 	{
 		hlh(tree, result, false, value, ciy);
 		return result;
 	}
 
-	internal static unsafe std.xt* CopyNodeIterator(std.xq* source, std.xt* result)
+	internal static unsafe std.IntMapIterator* CopyNodeIterator(std.IntMap* source, std.IntMapIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe void ClearNodeList(Block24F* list)
+	internal static unsafe void ClearNodeList(StringVector* list)
 	{
 		hfq(list);
 	}
 
-	internal static unsafe std.xu* CopyListIterator(Block24F* source, std.xu* result)
+	internal static unsafe std.StringVectorIterator* CopyListIterator(StringVector* source, std.StringVectorIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe std.ef* ReadIteratorTarget(std.xu* iterator)
+	internal static unsafe std.@string* ReadIteratorTarget(std.StringVectorIterator* iterator)
 	{
-		return *(std.ef**)iterator;
+		return *(std.@string**)iterator;
 	}
 
 	/// <summary>
 	/// Each element is 32 bytes, so the stored pointer moves by 32 per step.
 	/// </summary>
-	internal static unsafe std.xu* AdvanceIterator(std.xu* iterator)
+	internal static unsafe std.StringVectorIterator* AdvanceIterator(std.StringVectorIterator* iterator)
 	{
 		*(byte**)iterator += 32;
 		return iterator;
 	}
 
-	internal static unsafe std.xu* AdvanceIteratorBy(std.xu* iterator, long offset)
+	internal static unsafe std.StringVectorIterator* AdvanceIteratorBy(std.StringVectorIterator* iterator, long offset)
 	{
 		*(byte**)iterator += offset * 32L;
 		return iterator;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool VectorIteratorNotEqual(std.xv* left, std.xv* right)
+	internal static unsafe bool VectorIteratorNotEqual(std.StringVectorConstIterator* left, std.StringVectorConstIterator* right)
 	{
 		// Only the stored element pointers are compared, so iterators over different containers
 		// can compare unequal even at matching positions.
@@ -444,29 +444,29 @@ partial class Module1
 	/// <summary>
 	/// The item lies 16 bytes past the start of the node the iterator points to.
 	/// </summary>
-	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemAddress(std.xo* iterator)
+	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemAddress(std.PicconItemConstIterator* iterator)
 	{
 		return (pcu.CPCPicconDB._picconitem*)(*(byte**)iterator + 16);
 	}
 
-	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemAtNode(std.xo* iterator)
+	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemAtNode(std.PicconItemConstIterator* iterator)
 	{
 		return (pcu.CPCPicconDB._picconitem*)(*(byte**)iterator + 16);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IteratorEquals(std.xa* left, std.xa* right)
+	internal static unsafe bool IteratorEquals(std.PicconItemUncheckedIterator* left, std.PicconItemUncheckedIterator* right)
 	{
 		return *(void**)left == *(void**)right;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IteratorNotEqual(std.xa* left, std.xa* right)
+	internal static unsafe bool IteratorNotEqual(std.PicconItemUncheckedIterator* left, std.PicconItemUncheckedIterator* right)
 	{
 		return *(void**)left != *(void**)right;
 	}
 
-	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemFromNode(std.xe* iterator)
+	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemFromNode(std.PicconItemIterator* iterator)
 	{
 		return (pcu.CPCPicconDB._picconitem*)(*(byte**)iterator + 16);
 	}
@@ -475,42 +475,42 @@ partial class Module1
 	/// The value lies 32 bytes past the start of the node, unlike the 16-byte offset used for the
 	/// list item nodes.
 	/// </summary>
-	internal static unsafe Block16I* NodeValueAddress(std.xt* iterator)
+	internal static unsafe IntMapPair* NodeValueAddress(std.IntMapIterator* iterator)
 	{
-		return (Block16I*)(*(byte**)iterator + 32);
+		return (IntMapPair*)(*(byte**)iterator + 32);
 	}
 
-	internal static unsafe std.xt* AdvanceNodeIterator(std.xt* iterator)
+	internal static unsafe std.IntMapIterator* AdvanceNodeIterator(std.IntMapIterator* iterator)
 	{
-		hif((std.zd*)iterator);
+		hif((std.IntMapUncheckedIterator*)iterator);
 		return iterator;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NodeIteratorEquals(std.xb* left, std.xb* right)
+	internal static unsafe bool NodeIteratorEquals(std.IntMapConstIterator* left, std.IntMapConstIterator* right)
 	{
 		return *(void**)left == *(void**)right;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NodeIteratorNotEqual(std.xb* left, std.xb* right)
+	internal static unsafe bool NodeIteratorNotEqual(std.IntMapConstIterator* left, std.IntMapConstIterator* right)
 	{
 		return *(void**)left != *(void**)right;
 	}
 
-	internal static unsafe std.xx* CopyTreeIterator(std.xw* source, std.xx* result)
+	internal static unsafe std.StringListIterator* CopyStringListIterator(std.StringList* source, std.StringListIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe std.ef* TreeValueAddress(std.xx* iterator)
+	internal static unsafe std.@string* StringListValueAddress(std.StringListIterator* iterator)
 	{
-		return (std.ef*)(*(byte**)iterator + 16);
+		return (std.@string*)(*(byte**)iterator + 16);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool TreeIteratorNotEqual(std.xy* left, std.xy* right)
+	internal static unsafe bool StringListIteratorNotEqual(std.StringListConstIterator* left, std.StringListConstIterator* right)
 	{
 		return *(void**)left != *(void**)right;
 	}
@@ -524,12 +524,12 @@ partial class Module1
 		return holder;
 	}
 
-	internal static unsafe IStream* ReadStreamPointer(ATL.xz* holder)
+	internal static unsafe IStream* ReadStreamPointer(ATL.CComPtrIStream* holder)
 	{
 		return *(IStream**)holder;
 	}
 
-	internal static unsafe IStream** StreamPointerAddress(ATL.xz* holder)
+	internal static unsafe IStream** StreamPointerAddress(ATL.CComPtrIStream* holder)
 	{
 		return (IStream**)holder;
 	}
@@ -540,18 +540,18 @@ partial class Module1
 		return holder;
 	}
 
-	internal static unsafe IPicture** PicturePointerAddress(ATL.ya* holder)
+	internal static unsafe IPicture** PicturePointerAddress(ATL.CComPtrIPicture* holder)
 	{
 		return (IPicture**)holder;
 	}
 
-	internal static unsafe ATL.yb* ReadPicturePointer(ATL.ya* holder)
+	internal static unsafe ATL.NoAddRefReleaseIPicture* ReadPicturePointer(ATL.CComPtrIPicture* holder)
 	{
-		return *(ATL.yb**)holder;
+		return *(ATL.NoAddRefReleaseIPicture**)holder;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool CursorEquals(std.xc* left, std.xc* right)
+	internal static unsafe bool CursorEquals(std.IntListIterator* left, std.IntListIterator* right)
 	{
 		return *(void**)left == *(void**)right;
 	}
@@ -562,12 +562,12 @@ partial class Module1
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe void ReleaseBlock(std.yd* holder)
+	internal static unsafe void ReleaseBlock(std.IntListBuy* holder)
 	{
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe void ReleaseBlock(std.ye* holder)
+	internal static unsafe void ReleaseBlock(std.IntMapCompAlloc* holder)
 	{
 		delete(*(void**)holder);
 	}
@@ -577,18 +577,18 @@ partial class Module1
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe void ReleaseBlock(std.yg* holder)
+	internal static unsafe void ReleaseBlock(std.IntMapBuy* holder)
 	{
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe std.yh* CopyIteratorTo(std.xk* source, std.yh* result)
+	internal static unsafe std.PicconItemUncheckedConstIterator* CopyIteratorTo(std.PicconItemList* source, std.PicconItemUncheckedConstIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe void DestroyIterator(std.xk* iterator)
+	internal static unsafe void DestroyIterator(std.PicconItemList* iterator)
 	{
 		hbr(iterator);
 	}
@@ -598,23 +598,23 @@ partial class Module1
 		return self;
 	}
 
-	internal static unsafe void ReleaseBlock(std.yk* holder)
+	internal static unsafe void ReleaseBlock(std.PicconItemListAlloc* holder)
 	{
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe std.yi** NodePointerAddress(std.yi* node)
+	internal static unsafe std.PicconItemNode** NodePointerAddress(std.PicconItemNode* node)
 	{
-		return (std.yi**)node;
+		return (std.PicconItemNode**)node;
 	}
 
-	internal static unsafe std.ym* CopyCursorTo(std.xp* source, std.ym* result)
+	internal static unsafe std.IntListUncheckedIterator* CopyCursorTo(std.IntList* source, std.IntListUncheckedIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe void ResetCursor(std.xp* cursor)
+	internal static unsafe void ResetCursor(std.IntList* cursor)
 	{
 		hhg(cursor);
 	}
@@ -624,50 +624,50 @@ partial class Module1
 		return self;
 	}
 
-	internal static unsafe void ReleaseBlock(std.yo* holder)
+	internal static unsafe void ReleaseBlock(std.IntListAlloc* holder)
 	{
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe std.yq** NodeBlockAddress(std.yq* node)
+	internal static unsafe std.IntListNode** NodeBlockAddress(std.IntListNode* node)
 	{
-		return (std.yq**)node;
+		return (std.IntListNode**)node;
 	}
 
-	internal static unsafe std.xt* LookupNodeByKey(std.xq* tree, std.xt* result, int* keyValue)
+	internal static unsafe std.IntMapIterator* LookupNodeByKey(std.IntMap* tree, std.IntMapIterator* result, int* keyValue)
 	{
 		*(void**)result = hhj(tree, keyValue);
 		return result;
 	}
 
-	internal static unsafe std.yt** HeadNodePointer(std.xq* tree)
+	internal static unsafe std.IntMapNode** HeadNodePointer(std.IntMap* tree)
 	{
 		// The first field of tree holds the head node pointer; the offset helpers below add 8 and
 		// 16 bytes to that same pointer.
-		return *(std.yt***)tree;
+		return *(std.IntMapNode***)tree;
 	}
 
-	internal static unsafe std.yt** SentinelPointer(std.xq* tree)
+	internal static unsafe std.IntMapNode** SentinelPointer(std.IntMap* tree)
 	{
 		// Address 16 bytes into the head node.
-		return (std.yt**)(*(byte**)tree + 16);
+		return (std.IntMapNode**)(*(byte**)tree + 16);
 	}
 
-	internal static unsafe std.yt** SizePointer(std.xq* tree)
+	internal static unsafe std.IntMapNode** SizePointer(std.IntMap* tree)
 	{
 		// Address 8 bytes into the head node.
-		return (std.yt**)(*(byte**)tree + 8);
+		return (std.IntMapNode**)(*(byte**)tree + 8);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool LessThanInt(std.yr* comparer, int* left, int* right)
+	internal static unsafe bool LessThanInt(std.IntLess* comparer, int* left, int* right)
 	{
 		// Strict comparison: equal keys give false, so two equal keys are never ordered before
 		// each other.
 		return *left < *right;
 	}
 
-	internal static unsafe std.yr* ConvertNode(std.ye* source, std.yr* result)
+	internal static unsafe std.IntLess* ConvertNode(std.IntMapCompAlloc* source, std.IntLess* result)
 	{
 		return result;
 	}
@@ -677,12 +677,12 @@ partial class Module1
 		return self;
 	}
 
-	internal static unsafe void ReleaseBlock(std.yu* holder)
+	internal static unsafe void ReleaseBlock(std.IntMapAlloc* holder)
 	{
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe std.yv* ReturnPointer(std.yu* source, std.yv* result)
+	internal static unsafe std.IntMapNodeAllocatorWrap* ReturnPointer(std.IntMapAlloc* source, std.IntMapNodeAllocatorWrap* result)
 	{
 		return result;
 	}
@@ -691,17 +691,17 @@ partial class Module1
 	/// count is not read; the whole block is freed through its start pointer, so block must be the
 	/// pointer the matching allocator returned.
 	/// </summary>
-	internal static unsafe void FreeNodeArray(std.yv* allocator, std.yt* block, ulong count)
+	internal static unsafe void FreeNodeArray(std.IntMapNodeAllocatorWrap* allocator, std.IntMapNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe std.yt** NodePointerCast(std.yt* node)
+	internal static unsafe std.IntMapNode** NodePointerCast(std.IntMapNode* node)
 	{
-		return (std.yt**)node;
+		return (std.IntMapNode**)node;
 	}
 
-	internal static unsafe std.yx* SelfReferenceYx(std.yx* self)
+	internal static unsafe std.StringAllocator* SelfReference(std.StringAllocator* self)
 	{
 		return self;
 	}
@@ -709,31 +709,31 @@ partial class Module1
 	/// <summary>
 	/// container is not read; the iterator holds only the element pointer.
 	/// </summary>
-	internal static unsafe std.xu* ConstructIteratorFromString(std.xu* iterator, std.ef* target, std._Container_base0* container)
+	internal static unsafe std.StringVectorIterator* ConstructIteratorFromString(std.StringVectorIterator* iterator, std.@string* target, std._Container_base0* container)
 	{
-		*(std.ef**)iterator = target;
+		*(std.@string**)iterator = target;
 		return iterator;
 	}
 
-	internal static unsafe std.ef* ReadVectorPointer(std.xv* iterator)
+	internal static unsafe std.@string* ReadVectorPointer(std.StringVectorConstIterator* iterator)
 	{
-		return *(std.ef**)iterator;
+		return *(std.@string**)iterator;
 	}
 
-	internal static unsafe std.xv* AdvanceVectorIterator(std.xv* iterator)
+	internal static unsafe std.StringVectorConstIterator* AdvanceVectorIterator(std.StringVectorConstIterator* iterator)
 	{
 		*(byte**)iterator += 32;
 		return iterator;
 	}
 
-	internal static unsafe std.xv* AdvanceVectorIteratorBy(std.xv* iterator, long offset)
+	internal static unsafe std.StringVectorConstIterator* AdvanceVectorIteratorBy(std.StringVectorConstIterator* iterator, long offset)
 	{
 		*(byte**)iterator += offset * 32L;
 		return iterator;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool VectorIteratorEquals(std.xv* left, std.xv* right)
+	internal static unsafe bool VectorIteratorEquals(std.StringVectorConstIterator* left, std.StringVectorConstIterator* right)
 	{
 		return *(void**)left == *(void**)right;
 	}
@@ -741,112 +741,112 @@ partial class Module1
 	/// <summary>
 	/// list is not read; the iterator holds only the node pointer.
 	/// </summary>
-	internal static unsafe std.xo* InitPicconIterator(std.xo* iterator, std.yi* node, std.yl* list)
+	internal static unsafe std.PicconItemConstIterator* InitPicconIterator(std.PicconItemConstIterator* iterator, std.PicconItemNode* node, std.PicconItemListVal* list)
 	{
-		*(std.yi**)iterator = node;
+		*(std.PicconItemNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe std.xa* InitIterator(std.xa* iterator, std.yi* node, std.yl* list)
+	internal static unsafe std.PicconItemUncheckedIterator* InitIterator(std.PicconItemUncheckedIterator* iterator, std.PicconItemNode* node, std.PicconItemListVal* list)
 	{
-		*(std.yi**)iterator = node;
+		*(std.PicconItemNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe std.xe* CopyIteratorToXe(std.xa* source, std.xe* result)
+	internal static unsafe std.PicconItemIterator* CopyIteratorToPicconItemIterator(std.PicconItemUncheckedIterator* source, std.PicconItemIterator* result)
 	{
 		*(void**)result = *(void**)source;
 		return result;
 	}
 
-	internal static unsafe pcu.CPCPicconDB._picconitem* IteratorItemAddress(std.xa* iterator)
+	internal static unsafe pcu.CPCPicconDB._picconitem* IteratorItemAddress(std.PicconItemUncheckedIterator* iterator)
 	{
 		return (pcu.CPCPicconDB._picconitem*)(*(byte**)iterator + 16);
 	}
 
-	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemOfNode(std.xe* iterator)
+	internal static unsafe pcu.CPCPicconDB._picconitem* PicconItemOfNode(std.PicconItemIterator* iterator)
 	{
 		return (pcu.CPCPicconDB._picconitem*)(*(byte**)iterator + 16);
 	}
 
-	internal static unsafe void NoOpParameters(Block24C* allocator, pcu._pcuparameters* first, pcu._pcuparameters* last)
+	internal static unsafe void NoOpParameters(ParametersVector* allocator, pcu._pcuparameters* first, pcu._pcuparameters* last)
 	{
 	}
 
-	internal static unsafe std.za* ReturnAllocator(std.yz* source, std.za* result)
+	internal static unsafe std.ParametersAllocatorWrap* ReturnAllocator(std.ParametersVectorAlloc* source, std.ParametersAllocatorWrap* result)
 	{
 		return result;
 	}
 
-	internal static unsafe std.xt* InitNodeIterator(std.xt* iterator, std.yt* node, std.yw* tree)
+	internal static unsafe std.IntMapIterator* InitNodeIterator(std.IntMapIterator* iterator, std.IntMapNode* node, std.IntMapVal* tree)
 	{
-		*(std.yt**)iterator = node;
+		*(std.IntMapNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe Block16I* NodeSentinelAddress(std.xt* iterator)
+	internal static unsafe IntMapPair* NodeSentinelAddress(std.IntMapIterator* iterator)
 	{
-		return (Block16I*)(*(byte**)iterator + 32);
+		return (IntMapPair*)(*(byte**)iterator + 32);
 	}
 
-	internal static unsafe std.xb* AdvanceTreeIterator(std.xb* iterator)
+	internal static unsafe std.IntMapConstIterator* AdvanceTreeIterator(std.IntMapConstIterator* iterator)
 	{
-		hif((std.zd*)iterator);
+		hif((std.IntMapUncheckedIterator*)iterator);
 		return iterator;
 	}
 
-	internal static unsafe std.yt* ReadTreeNodePointer(std.zd* iterator)
+	internal static unsafe std.IntMapNode* ReadTreeNodePointer(std.IntMapUncheckedIterator* iterator)
 	{
-		return *(std.yt**)iterator;
+		return *(std.IntMapNode**)iterator;
 	}
 
-	internal static unsafe void ClearTree(std.xw* tree)
+	internal static unsafe void ClearTree(std.StringList* tree)
 	{
 		hig(tree);
 	}
 
-	internal static unsafe void ReleaseBlock(std.ze* holder)
+	internal static unsafe void ReleaseBlock(std.StringListAlloc* holder)
 	{
 		delete(*(void**)holder);
 	}
 
-	internal static unsafe std.zg** TreeNodeBlockAddress(std.zg* node)
+	internal static unsafe std.StringListNode** StringListNodeBlockAddress(std.StringListNode* node)
 	{
-		return (std.zg**)node;
+		return (std.StringListNode**)node;
 	}
 
-	internal static unsafe std.xx* InitTreeIterator(std.xx* iterator, std.zg* node, std.zf* tree)
+	internal static unsafe std.StringListIterator* InitStringListIterator(std.StringListIterator* iterator, std.StringListNode* node, std.StringListVal* tree)
 	{
-		*(std.zg**)iterator = node;
+		*(std.StringListNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe std.ef* TreeValueOfNode(std.xy* iterator)
+	internal static unsafe std.@string* StringListValueOfNode(std.StringListConstIterator* iterator)
 	{
-		return (std.ef*)(*(byte**)iterator + 16);
+		return (std.@string*)(*(byte**)iterator + 16);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool TreeIteratorEquals(std.xy* left, std.xy* right)
+	internal static unsafe bool StringListIteratorEquals(std.StringListConstIterator* left, std.StringListConstIterator* right)
 	{
 		return *(void**)left == *(void**)right;
 	}
 
-	internal static unsafe ATL.xz* ClearStreamPointer(ATL.xz* holder)
+	internal static unsafe ATL.CComPtrIStream* ClearStreamPointer(ATL.CComPtrIStream* holder)
 	{
 		*(void**)holder = null;
 		return holder;
 	}
 
-	internal static unsafe ATL.ya* ClearPicturePointer(ATL.ya* holder)
+	internal static unsafe ATL.CComPtrIPicture* ClearPicturePointer(ATL.CComPtrIPicture* holder)
 	{
 		*(void**)holder = null;
 		return holder;
 	}
 
-	internal static unsafe std.xc* InitCursor(std.xc* cursor, std.yq* node, std.yp* list)
+	internal static unsafe std.IntListIterator* InitCursor(std.IntListIterator* cursor, std.IntListNode* node, std.IntListVal* list)
 	{
-		*(std.yq**)cursor = node;
+		*(std.IntListNode**)cursor = node;
 		return cursor;
 	}
 
@@ -860,27 +860,27 @@ partial class Module1
 		return value;
 	}
 
-	internal static unsafe Block16I* ValueIdentity(Block16I* value)
+	internal static unsafe IntMapPair* ValueIdentity(IntMapPair* value)
 	{
 		return value;
 	}
 
-	internal static unsafe void ReleaseNodeBlock(std.yk* allocator, std.yi* node)
+	internal static unsafe void ReleaseNodeBlock(std.PicconItemListAlloc* allocator, std.PicconItemNode* node)
 	{
 		delete((void*)node);
 	}
 
-	internal static unsafe std.zk* ReturnNodeAllocator(std.yk* source, std.zk* result)
+	internal static unsafe std.PicconItemNodeAllocatorWrap* ReturnNodeAllocator(std.PicconItemListAlloc* source, std.PicconItemNodeAllocatorWrap* result)
 	{
 		return result;
 	}
 
-	internal static unsafe void FreeNodeBlock(std.zk* allocator, std.yi* block, ulong count)
+	internal static unsafe void FreeNodeBlock(std.PicconItemNodeAllocatorWrap* allocator, std.PicconItemNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe void ReleaseNodeBlockYq(std.yo* allocator, std.yq* node)
+	internal static unsafe void ReleaseNodeBlock(std.IntListAlloc* allocator, std.IntListNode* node)
 	{
 		delete((void*)node);
 	}
@@ -888,139 +888,139 @@ partial class Module1
 	/// <summary>
 	/// The key compared by LessThanInt is read as the first int of the 16-byte value.
 	/// </summary>
-	internal static unsafe int* IntPointerCast(std.xq* tree, Block16I* value)
+	internal static unsafe int* IntPointerCast(std.IntMap* tree, IntMapPair* value)
 	{
 		return (int*)value;
 	}
 
-	internal static unsafe void ReleaseNodeArrayBlock(std.yu* allocator, std.yt* node)
+	internal static unsafe void ReleaseNodeArrayBlock(std.IntMapAlloc* allocator, std.IntMapNode* node)
 	{
 		delete((void*)node);
 	}
 
-	internal static unsafe std.yv* ReturnVectorAllocator(std.yv* self)
+	internal static unsafe std.IntMapNodeAllocatorWrap* ReturnVectorAllocator(std.IntMapNodeAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void FreeNodeArrayBlock(std.zl* allocator, std.yt* block, ulong count)
+	internal static unsafe void FreeNodeArrayBlock(std.IntMapNodeAllocator* allocator, std.IntMapNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe std.zm* ReturnStringAllocator(std.yy* source, std.zm* result)
+	internal static unsafe std.StringAllocatorWrap* ReturnStringAllocator(std.StringVectorAlloc* source, std.StringAllocatorWrap* result)
 	{
 		return result;
 	}
 
-	internal static unsafe void FreeStringBlock(std.zm* allocator, std.ef* block, ulong count)
+	internal static unsafe void FreeStringBlock(std.StringAllocatorWrap* allocator, std.@string* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe std.xv* ConstructVectorIterator(std.xv* iterator, std.ef* target, std._Container_base0* container)
+	internal static unsafe std.StringVectorConstIterator* ConstructVectorIterator(std.StringVectorConstIterator* iterator, std.@string* target, std._Container_base0* container)
 	{
-		*(std.ef**)iterator = target;
+		*(std.@string**)iterator = target;
 		return iterator;
 	}
 
-	internal static unsafe void NoOpVectorAssign(std.xv* target, std.xv* source)
+	internal static unsafe void NoOpVectorAssign(std.StringVectorConstIterator* target, std.StringVectorConstIterator* source)
 	{
 	}
 
-	internal static unsafe std.xe* InitPicconNode(std.xe* iterator, std.yi* node, std.yl* list)
+	internal static unsafe std.PicconItemIterator* InitPicconNode(std.PicconItemIterator* iterator, std.PicconItemNode* node, std.PicconItemListVal* list)
 	{
-		*(std.yi**)iterator = node;
+		*(std.PicconItemNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe std.yi* PicconNodeTarget(std.xe* iterator)
+	internal static unsafe std.PicconItemNode* PicconNodeTarget(std.PicconItemIterator* iterator)
 	{
-		return *(std.yi**)iterator;
+		return *(std.PicconItemNode**)iterator;
 	}
 
 	/// <summary>
 	/// Matches the count limit in AllocateParameters; changing one without the other lets a caller
 	/// ask for a size that the allocator then refuses.
 	/// </summary>
-	internal static unsafe ulong MaxAllocationCount(Block24C* allocator)
+	internal static unsafe ulong MaxAllocationCount(ParametersVector* allocator)
 	{
 		return 35474507834056830ul;
 	}
 
-	internal static unsafe std.za* ReturnAllocatorRef(std.za* self)
+	internal static unsafe std.ParametersAllocatorWrap* ReturnAllocatorRef(std.ParametersAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe std.xb* InitTreeNodeIterator(std.xb* iterator, std.yt* node, std.yw* tree)
+	internal static unsafe std.IntMapConstIterator* InitTreeNodeIterator(std.IntMapConstIterator* iterator, std.IntMapNode* node, std.IntMapVal* tree)
 	{
-		*(std.yt**)iterator = node;
+		*(std.IntMapNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe Block16I* TreeSentinelAddress(std.xb* iterator)
+	internal static unsafe IntMapPair* TreeSentinelAddress(std.IntMapConstIterator* iterator)
 	{
-		return (Block16I*)(*(byte**)iterator + 32);
+		return (IntMapPair*)(*(byte**)iterator + 32);
 	}
 
-	internal static unsafe void ReleaseTreeNodeBlock(std.ze* allocator, std.zg* node)
+	internal static unsafe void ReleaseNodeBlock(std.StringListAlloc* allocator, std.StringListNode* node)
 	{
 		delete((void*)node);
 	}
 
-	internal static unsafe std.xy* InitTreeValueIterator(std.xy* iterator, std.zg* node, std.zf* tree)
+	internal static unsafe std.StringListConstIterator* InitStringListValueIterator(std.StringListConstIterator* iterator, std.StringListNode* node, std.StringListVal* tree)
 	{
-		*(std.zg**)iterator = node;
+		*(std.StringListNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe std.xf* InitListNode(std.xf* iterator, std.yq* node, std.yp* list)
+	internal static unsafe std.IntListConstIterator* InitListNode(std.IntListConstIterator* iterator, std.IntListNode* node, std.IntListVal* list)
 	{
-		*(std.yq**)iterator = node;
+		*(std.IntListNode**)iterator = node;
 		return iterator;
 	}
 
 	/// <summary>
 	/// container is not read; only the character pointer is stored.
 	/// </summary>
-	internal static unsafe std.lg* ConstructStringFromPointer(std.lg* iterator, sbyte* target, std._Container_base0* container)
+	internal static unsafe std.StringConstIterator* ConstructStringFromPointer(std.StringConstIterator* iterator, sbyte* target, std._Container_base0* container)
 	{
 		*(sbyte**)iterator = target;
 		return iterator;
 	}
 
-	internal static unsafe std.yh* InitNodeHandle(std.yh* iterator, std.yi* node, std.yl* list)
+	internal static unsafe std.PicconItemUncheckedConstIterator* InitNodeHandle(std.PicconItemUncheckedConstIterator* iterator, std.PicconItemNode* node, std.PicconItemListVal* list)
 	{
-		*(std.yi**)iterator = node;
+		*(std.PicconItemNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe std.ym* InitCursorNode(std.ym* iterator, std.yq* node, std.yp* list)
+	internal static unsafe std.IntListUncheckedIterator* InitCursorNode(std.IntListUncheckedIterator* iterator, std.IntListNode* node, std.IntListVal* list)
 	{
-		*(std.yq**)iterator = node;
+		*(std.IntListNode**)iterator = node;
 		return iterator;
 	}
 
 	/// <summary>
 	/// Both null arguments are passed through to hjs as given.
 	/// </summary>
-	internal static unsafe std.yi* AllocateNodes(std.yk* list)
+	internal static unsafe std.PicconItemNode* AllocateNodes(std.PicconItemListAlloc* list)
 	{
 		return hjs(list, null, null);
 	}
 
-	internal static unsafe std.zk* ReturnNodeAllocatorRef(std.zk* self)
+	internal static unsafe std.PicconItemNodeAllocatorWrap* ReturnNodeAllocatorRef(std.PicconItemNodeAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void FreeNodeBlockZr(std.zr* allocator, std.yi* block, ulong count)
+	internal static unsafe void FreeNodeBlock(std.PicconItemNodeAllocator* allocator, std.PicconItemNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe void ReleaseNodeBlockYd(std.yd* allocator, std.yq* node)
+	internal static unsafe void ReleaseNodeBlock(std.IntListBuy* allocator, std.IntListNode* node)
 	{
 		delete((void*)node);
 	}
@@ -1028,37 +1028,37 @@ partial class Module1
 	/// <summary>
 	/// Both null arguments are passed through to hju as given.
 	/// </summary>
-	internal static unsafe std.yq* AllocateNodesYo(std.yo* list)
+	internal static unsafe std.IntListNode* AllocateNodes(std.IntListAlloc* list)
 	{
 		return hju(list, null, null);
 	}
 
-	internal static unsafe std.zs* ReturnNodeAllocatorZs(std.yo* source, std.zs* result)
+	internal static unsafe std.IntListNodeAllocatorWrap* ReturnNodeAllocator(std.IntListAlloc* source, std.IntListNodeAllocatorWrap* result)
 	{
 		return result;
 	}
 
-	internal static unsafe void FreeNodeBlockZs(std.zs* allocator, std.yq* block, ulong count)
+	internal static unsafe void FreeNodeBlock(std.IntListNodeAllocatorWrap* allocator, std.IntListNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe std.zl* ReturnArrayAllocator(std.zl* self)
+	internal static unsafe std.IntMapNodeAllocator* ReturnArrayAllocator(std.IntMapNodeAllocator* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void FreeStringArrayBlock(std.yx* allocator, std.ef* block, ulong count)
+	internal static unsafe void FreeStringArrayBlock(std.StringAllocator* allocator, std.@string* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe std.zm* ReturnStringAllocatorRef(std.zm* self)
+	internal static unsafe std.StringAllocatorWrap* ReturnStringAllocatorRef(std.StringAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe std.zt* ReturnParameterAllocator(std.zt* self)
+	internal static unsafe std.ParametersAllocator* ReturnParameterAllocator(std.ParametersAllocator* self)
 	{
 		return self;
 	}
@@ -1067,7 +1067,7 @@ partial class Module1
 	/// Returns null for a zero count without calling jyz, so a null result here does not by itself
 	/// mean allocation failed.
 	/// </summary>
-	internal static unsafe pcu._pcuparameters* AllocateParameters(std.za* allocator, ulong count)
+	internal static unsafe pcu._pcuparameters* AllocateParameters(std.ParametersAllocatorWrap* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1094,73 +1094,73 @@ partial class Module1
 	/// <summary>
 	/// count is not read; the block is freed as one unit whatever count is passed.
 	/// </summary>
-	internal static unsafe void FreeParameters(std.za* allocator, pcu._pcuparameters* block, ulong count)
+	internal static unsafe void FreeParameters(std.ParametersAllocatorWrap* allocator, pcu._pcuparameters* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe ulong MaxParameterCount(std.za* allocator)
+	internal static unsafe ulong MaxParameterCount(std.ParametersAllocatorWrap* allocator)
 	{
 		return 35474507834056830ul;
 	}
 
-	internal static unsafe std.zd* InitTreeRoot(std.zd* iterator, std.yt* node, std.yw* tree)
+	internal static unsafe std.IntMapUncheckedIterator* InitTreeRoot(std.IntMapUncheckedIterator* iterator, std.IntMapNode* node, std.IntMapVal* tree)
 	{
-		*(std.yt**)iterator = node;
+		*(std.IntMapNode**)iterator = node;
 		return iterator;
 	}
 
 	/// <summary>
 	/// Both null arguments are passed through to hkc as given.
 	/// </summary>
-	internal static unsafe std.zg* AllocateTreeNodes(std.ze* tree)
+	internal static unsafe std.StringListNode* AllocateNodes(std.StringListAlloc* tree)
 	{
 		return hkc(tree, null, null);
 	}
 
-	internal static unsafe std.zu* ReturnTreeAllocator(std.ze* source, std.zu* result)
+	internal static unsafe std.StringListNodeAllocatorWrap* ReturnNodeAllocator(std.StringListAlloc* source, std.StringListNodeAllocatorWrap* result)
 	{
 		return result;
 	}
 
-	internal static unsafe void FreeTreeNodeBlock(std.zu* allocator, std.zg* block, ulong count)
+	internal static unsafe void FreeNodeBlock(std.StringListNodeAllocatorWrap* allocator, std.StringListNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe std.zv* InitTreeHead(std.zv* iterator, std.zg* node, std.zf* tree)
+	internal static unsafe std.StringListUncheckedConstIterator* InitStringListHead(std.StringListUncheckedConstIterator* iterator, std.StringListNode* node, std.StringListVal* tree)
 	{
-		*(std.zg**)iterator = node;
+		*(std.StringListNode**)iterator = node;
 		return iterator;
 	}
 
-	internal static unsafe std.dh* ConstructStringFromBuffer(std.dh* iterator, sbyte* target, std._Container_base0* container)
+	internal static unsafe std.StringIterator* ConstructStringFromBuffer(std.StringIterator* iterator, sbyte* target, std._Container_base0* container)
 	{
 		*(sbyte**)iterator = target;
 		return iterator;
 	}
 
-	internal static unsafe std.zr* ReturnNodeAllocatorZr(std.zr* self)
+	internal static unsafe std.PicconItemNodeAllocator* ReturnNodeAllocator(std.PicconItemNodeAllocator* self)
 	{
 		return self;
 	}
 
-	internal static unsafe std.zs* ReturnNodeAllocatorZsRef(std.zs* self)
+	internal static unsafe std.IntListNodeAllocatorWrap* ReturnNodeAllocatorRef(std.IntListNodeAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void FreeNodeBlockZw(std.zw* allocator, std.yq* block, ulong count)
+	internal static unsafe void FreeNodeBlock(std.IntListNodeAllocator* allocator, std.IntListNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe void FreeParameterBlock(std.zt* allocator, pcu._pcuparameters* block, ulong count)
+	internal static unsafe void FreeParameterBlock(std.ParametersAllocator* allocator, pcu._pcuparameters* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe pcu._pcuparameters* AllocateParameterBlock(std.zt* allocator, ulong count)
+	internal static unsafe pcu._pcuparameters* AllocateParameterBlock(std.ParametersAllocator* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1181,22 +1181,22 @@ partial class Module1
 		return (pcu._pcuparameters*)block;
 	}
 
-	internal static unsafe ulong MaxParameterBlockCount(std.zt* allocator)
+	internal static unsafe ulong MaxParameterBlockCount(std.ParametersAllocator* allocator)
 	{
 		return 35474507834056830ul;
 	}
 
-	internal static unsafe std.zu* ReturnTreeAllocatorRef(std.zu* self)
+	internal static unsafe std.StringListNodeAllocatorWrap* ReturnNodeAllocatorRef(std.StringListNodeAllocatorWrap* self)
 	{
 		return self;
 	}
 
-	internal static unsafe void FreeTreeBlock(std.zy* allocator, std.zg* block, ulong count)
+	internal static unsafe void FreeNodeBlock(std.StringListNodeAllocator* allocator, std.StringListNode* block, ulong count)
 	{
 		delete((void*)block);
 	}
 
-	internal static unsafe std.yi* AllocateNodeArray(std.zk* allocator, ulong count)
+	internal static unsafe std.PicconItemNode* AllocateNodeArray(std.PicconItemNodeAllocatorWrap* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1214,10 +1214,10 @@ partial class Module1
 			jyz();
 			return null;
 		}
-		return (std.yi*)block;
+		return (std.PicconItemNode*)block;
 	}
 
-	internal static unsafe std.yq* AllocatePairArray(std.zs* allocator, ulong count)
+	internal static unsafe std.IntListNode* AllocatePairArray(std.IntListNodeAllocatorWrap* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1235,20 +1235,20 @@ partial class Module1
 			jyz();
 			return null;
 		}
-		return (std.yq*)block;
+		return (std.IntListNode*)block;
 	}
 
-	internal static unsafe std.zw* ReturnPairAllocator(std.zw* self)
+	internal static unsafe std.IntListNodeAllocator* ReturnPairAllocator(std.IntListNodeAllocator* self)
 	{
 		return self;
 	}
 
-	internal static unsafe ulong MaxParameterBlockCountZt(std.zt* allocator)
+	internal static unsafe ulong MaxParameterBlockCountAlt(std.ParametersAllocator* allocator)
 	{
 		return 35474507834056830ul;
 	}
 
-	internal static unsafe std.zg* AllocateTreeNodeArray(std.zu* allocator, ulong count)
+	internal static unsafe std.StringListNode* AllocateNodeArray(std.StringListNodeAllocatorWrap* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1266,15 +1266,15 @@ partial class Module1
 			jyz();
 			return null;
 		}
-		return (std.zg*)block;
+		return (std.StringListNode*)block;
 	}
 
-	internal static unsafe std.zy* ReturnTreeBlockAllocator(std.zy* self)
+	internal static unsafe std.StringListNodeAllocator* ReturnNodeAllocatorRef(std.StringListNodeAllocator* self)
 	{
 		return self;
 	}
 
-	internal static unsafe std.yi* AllocateNodeArrayZr(std.zr* allocator, ulong count)
+	internal static unsafe std.PicconItemNode* AllocateNodeArray(std.PicconItemNodeAllocator* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1290,10 +1290,10 @@ partial class Module1
 			jyz();
 			return null;
 		}
-		return (std.yi*)block;
+		return (std.PicconItemNode*)block;
 	}
 
-	internal static unsafe std.yq* AllocatePairArrayZw(std.zw* allocator, ulong count)
+	internal static unsafe std.IntListNode* AllocatePairArray(std.IntListNodeAllocator* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1309,10 +1309,10 @@ partial class Module1
 			jyz();
 			return null;
 		}
-		return (std.yq*)block;
+		return (std.IntListNode*)block;
 	}
 
-	internal static unsafe std.yt* AllocateTreeArray(std.yv* allocator, ulong count)
+	internal static unsafe std.IntMapNode* AllocateTreeArray(std.IntMapNodeAllocatorWrap* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1328,10 +1328,10 @@ partial class Module1
 			jyz();
 			return null;
 		}
-		return (std.yt*)block;
+		return (std.IntMapNode*)block;
 	}
 
-	internal static unsafe std.zg* AllocateTreeBlock(std.zy* allocator, ulong count)
+	internal static unsafe std.StringListNode* AllocateNodeArray(std.StringListNodeAllocator* allocator, ulong count)
 	{
 		if (count == 0ul)
 		{
@@ -1347,14 +1347,14 @@ partial class Module1
 			jyz();
 			return null;
 		}
-		return (std.zg*)block;
+		return (std.StringListNode*)block;
 	}
 
 	/// <summary>
 	/// Subtracts the raw stored addresses, so the result is in bytes, not elements. Example: 0x1010
 	/// minus 0x1000 gives 16.
 	/// </summary>
-	internal static unsafe long PointerDifference(std.dh* left, std.dh* right)
+	internal static unsafe long PointerDifference(std.StringIterator* left, std.StringIterator* right)
 	{
 		return *(long*)left - *(long*)right;
 	}

@@ -7,7 +7,7 @@ using pcu;
 internal partial class Module1
 {
 	// Vector destructors: each element, then the storage.
-	internal static unsafe void gnv(std.Block24B* self)
+	internal static unsafe void gnv(std.FilterItemVector* self)
 	{
 		for (_filteriteminfo* p = self->First; p < self->Last; p++)
 		{
@@ -16,7 +16,7 @@ internal partial class Module1
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void goe(std.Block24D* self)
+	internal static unsafe void goe(std.ToningItemVector* self)
 	{
 		for (_toningiteminfo* p = self->First; p < self->Last; p++)
 		{
@@ -25,38 +25,38 @@ internal partial class Module1
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void gos(std.Block24E* self)
+	internal static unsafe void gos(std.WbItemVector* self)
 	{
 		for (_wbiteminfo* p = self->First; p < self->Last; p++)
 		{
-			ClearEf(&p->caption);
+			ClearString(&p->caption);
 		}
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void got(std.Block24A* self)
+	internal static unsafe void got(std.AdlItemVector* self)
 	{
 		for (_adliteminfo* p = self->First; p < self->Last; p++)
 		{
-			ClearEf(&p->caption);
+			ClearString(&p->caption);
 		}
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void gon(std.ja* self) => FreeVector((void**)self);
+	internal static unsafe void gon(std.PositionVector* self) => FreeVector((void**)self);
 
-	internal static unsafe void hfq(Block24F* self)
+	internal static unsafe void hfq(StringVector* self)
 	{
-		for (std.ef* p = self->First; p < self->Last; p++)
+		for (std.@string* p = self->First; p < self->Last; p++)
 		{
-			ClearEf(p);
+			ClearString(p);
 		}
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void iwh(Block24G* self)
+	internal static unsafe void iwh(RenderedDataVector* self)
 	{
-		for (Block16L* p = self->First; p < self->Last; p++)
+		for (SharedRenderedData* p = self->First; p < self->Last; p++)
 		{
 			ReleaseShared(p->Rep);
 		}
@@ -71,15 +71,15 @@ internal partial class Module1
 	}
 
 	// Destroy an element in place; the storage stays.
-	internal static unsafe void ReleaseFilterItems(std.FilterItemAllocator* al, _filteriteminfo* p) => ClearEf(&p->caption);
-	internal static unsafe void ReleaseToningItems(std.ToningItemAllocator* al, _toningiteminfo* p) => ClearEf(&p->caption);
+	internal static unsafe void ReleaseFilterItems(std.FilterItemAllocator* al, _filteriteminfo* p) => ClearString(&p->caption);
+	internal static unsafe void ReleaseToningItems(std.ToningItemAllocator* al, _toningiteminfo* p) => ClearString(&p->caption);
 
 	// List destructors: each node with its element, then the head node.
-	internal static unsafe void hbr(std.xk* self)
+	internal static unsafe void hbr(std.PicconItemList* self)
 	{
 		if (self->Head != null)
 		{
-			for (std.yi* node = self->Head->Next; node != self->Head; node = node->Next)
+			for (std.PicconItemNode* node = self->Head->Next; node != self->Head; node = node->Next)
 			{
 				DestroyPicconItem(&node->Value);
 			}
@@ -87,15 +87,15 @@ internal partial class Module1
 		FreeList((void**)self);
 	}
 
-	internal static unsafe void hhg(std.xp* self) => FreeList((void**)self);
+	internal static unsafe void hhg(std.IntList* self) => FreeList((void**)self);
 
-	internal static unsafe void hig(std.xw* self)
+	internal static unsafe void hig(std.StringList* self)
 	{
 		if (self->Head != null)
 		{
-			for (std.zg* node = self->Head->Next; node != self->Head; node = node->Next)
+			for (std.StringListNode* node = self->Head->Next; node != self->Head; node = node->Next)
 			{
-				ClearEf(&node->Value);
+				ClearString(&node->Value);
 			}
 		}
 		FreeList((void**)self);
@@ -122,9 +122,9 @@ internal partial class Module1
 	}
 
 	// _Buynode: a node whose links are next and prev, or itself where they are null (a head).
-	internal static unsafe std.yi* hjs(std.yk* self, std.yi* next, std.yi* prev) => (std.yi*)BuyNode(56, next, prev);
-	internal static unsafe std.yq* hju(std.yo* self, std.yq* next, std.yq* prev) => (std.yq*)BuyNode(24, next, prev);
-	internal static unsafe std.zg* hkc(std.ze* self, std.zg* next, std.zg* prev) => (std.zg*)BuyNode(48, next, prev);
+	internal static unsafe std.PicconItemNode* hjs(std.PicconItemListAlloc* self, std.PicconItemNode* next, std.PicconItemNode* prev) => (std.PicconItemNode*)BuyNode(56, next, prev);
+	internal static unsafe std.IntListNode* hju(std.IntListAlloc* self, std.IntListNode* next, std.IntListNode* prev) => (std.IntListNode*)BuyNode(24, next, prev);
+	internal static unsafe std.StringListNode* hkc(std.StringListAlloc* self, std.StringListNode* next, std.StringListNode* prev) => (std.StringListNode*)BuyNode(48, next, prev);
 
 	private static unsafe void* BuyNode(ulong size, void* next, void* prev)
 	{
@@ -135,11 +135,11 @@ internal partial class Module1
 	}
 
 	// The map (a sorted binary tree under a head node; it is kept in order, not rebalanced).
-	private static unsafe std.yt* TreeHead(std.xq* tree)
+	private static unsafe std.IntMapNode* TreeHead(std.IntMap* tree)
 	{
 		if (tree->Head == null)
 		{
-			std.yt* head = (std.yt*)@new(48);
+			std.IntMapNode* head = (std.IntMapNode*)@new(48);
 			head->Left = head->Parent = head->Right = head;
 			head->Color = 1;
 			head->IsNil = 1;
@@ -152,9 +152,9 @@ internal partial class Module1
 	/// <summary>
 	/// A new node holding value, its links at the head (nil).
 	/// </summary>
-	internal static unsafe std.yt* hqk(std.yg* self, Block16I* value)
+	internal static unsafe std.IntMapNode* hqk(std.IntMapBuy* self, IntMapPair* value)
 	{
-		std.yt* node = (std.yt*)@new(48);
+		std.IntMapNode* node = (std.IntMapNode*)@new(48);
 		node->Left = node->Parent = node->Right = self->Head;
 		node->Color = 0;
 		node->IsNil = 0;
@@ -165,10 +165,10 @@ internal partial class Module1
 	/// <summary>
 	/// The first node whose key is not less than key, or the head.
 	/// </summary>
-	internal static unsafe std.yt* hhj(std.xq* self, int* key)
+	internal static unsafe std.IntMapNode* hhj(std.IntMap* self, int* key)
 	{
-		std.yt* where = TreeHead(self);
-		for (std.yt* node = where->Parent; node->IsNil == 0;)
+		std.IntMapNode* where = TreeHead(self);
+		for (std.IntMapNode* node = where->Parent; node->IsNil == 0;)
 		{
 			if (node->Value.Key < *key)
 			{
@@ -187,12 +187,12 @@ internal partial class Module1
 	/// Inserts value unless its key is there; result holds the node with that key and whether it
 	/// was inserted.
 	/// </summary>
-	internal static unsafe Block16J* hlh(std.xq* self, Block16J* result, bool leftish, Block16I* value, std._Nil nil)
+	internal static unsafe IntMapInsertResult* hlh(std.IntMap* self, IntMapInsertResult* result, bool leftish, IntMapPair* value, std._Nil nil)
 	{
-		std.yt* head = TreeHead(self);
-		std.yt* parent = head;
+		std.IntMapNode* head = TreeHead(self);
+		std.IntMapNode* parent = head;
 		bool left = true;
-		for (std.yt* node = head->Parent; node->IsNil == 0;)
+		for (std.IntMapNode* node = head->Parent; node->IsNil == 0;)
 		{
 			parent = node;
 			if (value->Key < node->Value.Key)
@@ -212,7 +212,7 @@ internal partial class Module1
 				return result;
 			}
 		}
-		std.yt* added = hqk((std.yg*)self, value);
+		std.IntMapNode* added = hqk((std.IntMapBuy*)self, value);
 		added->Parent = parent;
 		if (parent == head)
 		{
@@ -243,9 +243,9 @@ internal partial class Module1
 	/// <summary>
 	/// Steps a map iterator to the next key in order; the head (end) stays where it is.
 	/// </summary>
-	internal static unsafe void hif(std.zd* self)
+	internal static unsafe void hif(std.IntMapUncheckedIterator* self)
 	{
-		std.yt* node = self->Node;
+		std.IntMapNode* node = self->Node;
 		if (node->IsNil != 0)
 		{
 			return;
@@ -260,7 +260,7 @@ internal partial class Module1
 		}
 		else
 		{
-			std.yt* parent;
+			std.IntMapNode* parent;
 			while ((parent = node->Parent)->IsNil == 0 && node == parent->Right)
 			{
 				node = parent;
@@ -270,7 +270,7 @@ internal partial class Module1
 		self->Node = node;
 	}
 
-	internal static unsafe void hng(std.zd* self)
+	internal static unsafe void hng(std.IntMapUncheckedIterator* self)
 	{
 		self->Node = null;
 	}
@@ -278,7 +278,7 @@ internal partial class Module1
 	/// <summary>
 	/// shared_ptr copy construction: one more owner.
 	/// </summary>
-	internal static unsafe void iyc(std.aht* self, std.aht* other)
+	internal static unsafe void iyc(std.SharedRenderedDataPtr* self, std.SharedRenderedDataPtr* other)
 	{
 		*self = *other;
 		if (self->Rep != null)
@@ -303,7 +303,7 @@ internal partial class Module1
 
 	// Uninitialised copies and moves: each element built in place from its source. A moved-from
 	// range is destroyed by the caller afterwards, so moves copy too.
-	internal static unsafe _filteriteminfo* gvo(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.jz* al, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _filteriteminfo* gvo(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterInfoAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
@@ -312,7 +312,7 @@ internal partial class Module1
 		return dest;
 	}
 
-	internal static unsafe _toningiteminfo* gvp(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ke* al, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _toningiteminfo* gvp(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningInfoAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
@@ -321,7 +321,7 @@ internal partial class Module1
 		return dest;
 	}
 
-	internal static unsafe _position* gvq(_position* first, _position* last, _position* dest, std.kj* al, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _position* gvq(_position* first, _position* last, _position* dest, std.PositionAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
@@ -330,7 +330,7 @@ internal partial class Module1
 		return dest;
 	}
 
-	internal static unsafe _position* hyl(_position* first, _position* last, _position* dest, std.kj* al, _position* valueType, std._Nonscalar_ptr_iterator_tag tag) => gvq(first, last, dest, al, tag);
+	internal static unsafe _position* hyl(_position* first, _position* last, _position* dest, std.PositionAllocatorWrap* al, _position* valueType, std._Nonscalar_ptr_iterator_tag tag) => gvq(first, last, dest, al, tag);
 	internal static unsafe _filteriteminfo* UninitCopyFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => gvo(first, last, dest, null, tag);
 	internal static unsafe _toningiteminfo* UninitCopyToningItemsTagged(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => gvp(first, last, dest, null, tag);
 	internal static unsafe _filteriteminfo* MoveFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => gvo(first, last, dest, null, tag);
@@ -345,7 +345,7 @@ internal partial class Module1
 		return dest;
 	}
 
-	internal static unsafe _adliteminfo* inm(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.lb* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _adliteminfo* inm(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdlInfoAllocatorWrap* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
@@ -358,7 +358,7 @@ internal partial class Module1
 	internal static unsafe _adliteminfo* MoveAdjItemsTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => inm(first, last, dest, null, 0ul, tag);
 	internal static unsafe _adliteminfo* MoveAdjItemsForwardTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => inm(first, last, dest, null, 0ul, tag);
 
-	internal static unsafe _pcuparameters* hqn(_pcuparameters* first, _pcuparameters* last, _pcuparameters* dest, std.za* al, _pcuparameters* valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _pcuparameters* hqn(_pcuparameters* first, _pcuparameters* last, _pcuparameters* dest, std.ParametersAllocatorWrap* al, _pcuparameters* valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
@@ -367,11 +367,11 @@ internal partial class Module1
 		return dest;
 	}
 
-	internal static unsafe Block16L* jgp(Block16L* first, Block16L* last, Block16L* dest, std.ahl* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe SharedRenderedData* jgp(SharedRenderedData* first, SharedRenderedData* last, SharedRenderedData* dest, std.SharedRenderedDataAllocatorWrap* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
-			iyc((std.aht*)dest, (std.aht*)first);
+			iyc((std.SharedRenderedDataPtr*)dest, (std.SharedRenderedDataPtr*)first);
 		}
 		return dest;
 	}

@@ -35,7 +35,7 @@ internal partial class Module1
 	/// <summary>
 	/// ~_Sentry_base: the stand-in streams take no lock, so there is none to give back.
 	/// </summary>
-	internal static unsafe void jmu(std.em._Sentry_base* self)
+	internal static unsafe void jmu(std.istream._Sentry_base* self)
 	{
 	}
 }

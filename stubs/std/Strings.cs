@@ -1,21 +1,21 @@
 // Replaces the internals of std::string and std::wstring the native half calls (_Tidy, assign,
-// append, move, compare) over the layout of std.ef/std.eq: data, size, capacity. Both share one
+// append, move, compare) over the layout of std.string/std.wstring: data, size, capacity. Both share one
 // body per operation, with the character width as a parameter.
 using System;
 
 internal partial class Module1
 {
-	internal static unsafe void gni(std.ef* self, bool built, ulong newSize) => TidyString(self, built);
-	internal static unsafe void ivt(std.eq* self, bool built, ulong newSize) => TidyString((std.ef*)self, built);
-	internal static unsafe std.ef* gnh(std.ef* self, std.ef* right, ulong offset, ulong count) => AssignStringRange(self, right, offset, count, 1);
-	internal static unsafe std.eq* ixj(std.eq* self, std.eq* right, ulong offset, ulong count) => (std.eq*)AssignStringRange((std.ef*)self, (std.ef*)right, offset, count, 2);
-	internal static unsafe void hdx(std.ef* self, std.ef* right) => MoveString(self, right);
-	internal static unsafe void ivl(std.eq* self, std.eq* right) => MoveString((std.ef*)self, (std.ef*)right);
+	internal static unsafe void gni(std.@string* self, bool built, ulong newSize) => TidyString(self, built);
+	internal static unsafe void ivt(std.wstring* self, bool built, ulong newSize) => TidyString((std.@string*)self, built);
+	internal static unsafe std.@string* gnh(std.@string* self, std.@string* right, ulong offset, ulong count) => AssignStringRange(self, right, offset, count, 1);
+	internal static unsafe std.wstring* ixj(std.wstring* self, std.wstring* right, ulong offset, ulong count) => (std.wstring*)AssignStringRange((std.@string*)self, (std.@string*)right, offset, count, 2);
+	internal static unsafe void hdx(std.@string* self, std.@string* right) => MoveString(self, right);
+	internal static unsafe void ivl(std.wstring* self, std.wstring* right) => MoveString((std.@string*)self, (std.@string*)right);
 
 	/// <summary>
 	/// Appends count characters of right from offset on.
 	/// </summary>
-	internal static unsafe std.ef* hbf(std.ef* self, std.ef* right, ulong offset, ulong count)
+	internal static unsafe std.@string* hbf(std.@string* self, std.@string* right, ulong offset, ulong count)
 	{
 		if (offset > right->Size)
 		{
@@ -32,7 +32,7 @@ internal partial class Module1
 	/// <summary>
 	/// Appends count copies of ch.
 	/// </summary>
-	internal static unsafe std.ef* hbf(std.ef* self, ulong count, sbyte ch)
+	internal static unsafe std.@string* hbf(std.@string* self, ulong count, sbyte ch)
 	{
 		ulong size = self->Size;
 		ReserveString(self, size + count, 1);
@@ -47,7 +47,7 @@ internal partial class Module1
 	/// <summary>
 	/// Compares with a zero-ended string, byte by byte as unsigned values; null counts as empty.
 	/// </summary>
-	internal static unsafe int gmn(std.ef* self, sbyte* right)
+	internal static unsafe int gmn(std.@string* self, sbyte* right)
 	{
 		ulong rightSize = 0;
 		while (right != null && right[rightSize] != 0)
@@ -68,7 +68,7 @@ internal partial class Module1
 
 	// With built set the string was made before and its buffer is freed; otherwise its bytes are
 	// raw. Either way it is empty afterwards.
-	private static unsafe void TidyString(std.ef* self, bool built)
+	private static unsafe void TidyString(std.@string* self, bool built)
 	{
 		if (built)
 		{
@@ -77,7 +77,7 @@ internal partial class Module1
 		*self = default;
 	}
 
-	private static unsafe std.ef* AssignStringRange(std.ef* self, std.ef* right, ulong offset, ulong count, int width)
+	private static unsafe std.@string* AssignStringRange(std.@string* self, std.@string* right, ulong offset, ulong count, int width)
 	{
 		if (offset > right->Size)
 		{
@@ -90,7 +90,7 @@ internal partial class Module1
 		return self;
 	}
 
-	private static unsafe void MoveString(std.ef* self, std.ef* right)
+	private static unsafe void MoveString(std.@string* self, std.@string* right)
 	{
 		if (self != right)
 		{
@@ -101,7 +101,7 @@ internal partial class Module1
 	}
 
 	// Makes room for capacity characters and the ending zero, keeping the contents.
-	private static unsafe void ReserveString(std.ef* self, ulong capacity, int width)
+	private static unsafe void ReserveString(std.@string* self, ulong capacity, int width)
 	{
 		if (capacity <= self->Capacity && self->Data != null)
 		{
@@ -116,7 +116,7 @@ internal partial class Module1
 		SetStringSize(self, self->Size, width);
 	}
 
-	private static unsafe void SetStringSize(std.ef* self, ulong size, int width)
+	private static unsafe void SetStringSize(std.@string* self, ulong size, int width)
 	{
 		self->Size = size;
 		if (self->Data != null)

@@ -1,8 +1,8 @@
-// Replaces the ATL internals the native half calls: freeing the buffer an ATL holder (ATL.ho)
+// Replaces the ATL internals the native half calls: freeing the buffer an ATL holder (ATL.CHeapPtr)
 // owns.
 internal partial class Module1
 {
-	internal static unsafe void gmu(ATL.ho* self)
+	internal static unsafe void gmu(ATL.CHeapPtr* self)
 	{
 		free(self->Buffer);
 		self->Buffer = null;

@@ -30,7 +30,7 @@ namespace ATL
 	internal struct CAtlStringMgr { public IAtlStringMgr Base; }
 	internal struct CAtlReleaseManagedClassFactories { }
 	// A heap buffer owned by its holder and freed by gmu.
-	internal unsafe struct ho { public void* Buffer; }
+	internal unsafe struct CHeapPtr { public void* Buffer; }
 	internal unsafe struct ahb { public char* Psz; }
 	// Trace categories: named, nothing kept.
 	internal struct lj { } internal struct ll { } internal struct ln { } internal struct lq { }
@@ -42,13 +42,13 @@ namespace ATL
 	// COM pointer holders: the interface pointer at offset 0.
 	internal unsafe struct xm { public void* P; }
 	internal unsafe struct xn { public void* P; }
-	internal unsafe struct xz { public IStream* P; }
-	internal unsafe struct ya { public IPicture* P; }
-	internal unsafe struct yb { public void* P; }
+	internal unsafe struct CComPtrIStream { public IStream* P; }
+	internal unsafe struct CComPtrIPicture { public IPicture* P; }
+	internal unsafe struct NoAddRefReleaseIPicture { public void* P; }
 
 	namespace _ATL_SAFE_ALLOCA_IMPL
 	{
-		internal unsafe struct hf { public void* Head; }
+		internal unsafe struct CAtlSafeAllocBufferManager { public void* Head; }
 	}
 }
 

@@ -92,29 +92,29 @@ public unsafe class Module1Tests
 	[Fact]
 	public void ItemAllocationIsNullForZeroAndThrowsPastTheLimit()
 	{
-		std.jz al;
+		std.FilterInfoAllocatorWrap al;
 		Assert.True(Module1.AllocateFilterItems(&al, 0ul) == null);
 		pcu._filteriteminfo* items = Module1.AllocateFilterItems(&al, 3ul);
 		Assert.True(items != null);
 		Module1.FreeFilterItems(&al, items, 3ul);
-		Assert.Throws<OutOfMemoryException>(() => { std.jz a; Module1.AllocateFilterItems(&a, 461168601842738791ul); });
+		Assert.Throws<OutOfMemoryException>(() => { std.FilterInfoAllocatorWrap a; Module1.AllocateFilterItems(&a, 461168601842738791ul); });
 	}
 
 	[Fact]
 	public void StringsAssignAppendAndCompare()
 	{
-		std.ef a = default, b = default;
+		std.@string a = default, b = default;
 		Module1.hbf(&a, 2ul, (sbyte)'x');
 		Module1.AppendChar(&a, (sbyte)'y');
-		Module1.AssignEf(&b, &a);
+		Module1.CopyAssignString(&b, &a);
 		Module1.AppendString(&b, &a);
 		fixed (byte* text = new byte[] { (byte)'x', (byte)'x', (byte)'y', (byte)'x', (byte)'x', (byte)'y', 0 })
 		{
 			Assert.True(Module1.IsEqualToString(&b, (sbyte*)text));
 			Assert.True(Module1.StringNotEquals(&a, (sbyte*)text));
 		}
-		Module1.ClearEf(&a);
-		Module1.ClearEf(&b);
+		Module1.ClearString(&a);
+		Module1.ClearString(&b);
 	}
 
 	[Theory]
@@ -125,22 +125,22 @@ public unsafe class Module1Tests
 	public void FindPicconItemMatchesVersionBaseAndName(int version, int baseId, string name, int id)
 	{
 		pcu.CPCPicconDB db = default;
-		db.Items.Head = Module1.AllocateNodes((std.yk*)&db);
+		db.Items.Head = Module1.AllocateNodes((std.PicconItemListAlloc*)&db);
 		AddEntry(db.Items.Head, 0x01000001, 1, 962, "Mine");
 		AddEntry(db.Items.Head, 0x02000002, 2, 962, "Mine");
-		std.ef key = Text(name);
+		std.@string key = Text(name);
 		Assert.Equal(id, Module1.FindPicconItem(&db, version, baseId, &key));
-		Module1.ClearEf(&key);
+		Module1.ClearString(&key);
 		Module1.hbr(&db.Items);
 	}
 
-	private static void AddEntry(std.yi* head, int id, int version, int baseId, string name)
+	private static void AddEntry(std.PicconItemNode* head, int id, int version, int baseId, string name)
 	{
-		std.yi* node = Module1.hjs(null, head, head->Prev);
+		std.PicconItemNode* node = Module1.hjs(null, head, head->Prev);
 		node->Value = default;
 		node->Value.PicconID = id;
 		node->Value.Version = version;
-		node->Value.Parameters = Module1.AllocateParameters((std.za*)null, 1ul);
+		node->Value.Parameters = Module1.AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
 		*node->Value.Parameters = default;
 		node->Value.Parameters->BasePicconID = baseId;
 		node->Value.Parameters->Name = Text(name);
@@ -148,9 +148,9 @@ public unsafe class Module1Tests
 		head->Prev = node;
 	}
 
-	private static std.ef Text(string s)
+	private static std.@string Text(string s)
 	{
-		std.ef text = default;
+		std.@string text = default;
 		foreach (char c in s)
 		{
 			Module1.AppendChar(&text, (sbyte)c);

@@ -6,7 +6,7 @@ namespace pcu
 	// The picture-control store: the list of entries comes first.
 	internal struct CPCPicconDB
 	{
-		public std.xk Items;
+		public std.PicconItemList Items;
 		// 1 when the Optional Picture Controls (built-in ids 10 and 11) are installed.
 		public int OptionalInstalled;
 
@@ -36,7 +36,7 @@ internal partial class Module1
 		*self = *other;
 		if (other->Parameters != null)
 		{
-			self->Parameters = AllocateParameters((std.za*)null, 1ul);
+			self->Parameters = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
 			gjm(self->Parameters, other->Parameters);
 		}
 		if (other->Thumbnail != IntPtr.Zero)
@@ -64,13 +64,13 @@ internal partial class Module1
 	/// The id of the entry of version ver whose base is baseID and whose name is key; -1 when the
 	/// store holds none.
 	/// </summary>
-	internal static unsafe int ham(pcu.CPCPicconDB* self, int ver, int baseID, std.ef* key, std.xk* items)
+	internal static unsafe int ham(pcu.CPCPicconDB* self, int ver, int baseID, std.@string* key, std.PicconItemList* items)
 	{
 		if (items->Head == null)
 		{
 			return -1;
 		}
-		for (std.yi* node = items->Head->Next; node != items->Head; node = node->Next)
+		for (std.PicconItemNode* node = items->Head->Next; node != items->Head; node = node->Next)
 		{
 			pcu._pcuparameters* p = node->Value.Parameters;
 			if (node->Value.Version == ver && p != null && p->BasePicconID == baseID && IsEqualToString(key, p->Name.Data))

@@ -81,7 +81,7 @@ internal partial class Module1
 				case 10:
 					return DeleteCurvePoint(curve, a, b);
 				case 11:
-					ClearJa(&curve->Points);
+					ClearPositionVector(&curve->Points);
 					*curve = *read;
 					p->UsingCustomCurve = 1;
 					break;
@@ -164,14 +164,14 @@ internal partial class Module1
 		catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException
 			|| e is KeyNotFoundException || e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
 		{
-			ClearJa(&read.Points);
+			ClearPositionVector(&read.Points);
 			return -2;
 		}
 		*count = (int)(read.Points.Last - read.Points.First);
 		int result = *count < 2 ? -2 : EditCurve(self, 11, 0, 0, 0, 0, null, &read);
 		if (result != 0)
 		{
-			ClearJa(&read.Points);
+			ClearPositionVector(&read.Points);
 		}
 		return result;
 	}

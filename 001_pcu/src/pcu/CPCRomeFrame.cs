@@ -39,7 +39,7 @@ internal partial class Module1
 		}
 		if (self->LUTManager != null)
 		{
-			ClearJa(&self->LUTManager->Current.Points);
+			ClearPositionVector(&self->LUTManager->Current.Points);
 			delete(self->LUTManager);
 		}
 		delete(self->PicConManager);

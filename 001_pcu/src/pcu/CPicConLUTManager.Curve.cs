@@ -170,12 +170,12 @@ internal partial class Module1
 		{
 			k++;
 		}
-		std.kj al = default;
+		std.PositionAllocatorWrap al = default;
 		_position* points = AllocatePositions(&al, (ulong)n + 1ul);
 		CopyPositions(c->Points.First, c->Points.First + k, points, &al);
 		points[k] = new _position { x = x, y = y };
 		CopyPositions(c->Points.First + k, c->Points.Last, points + k + 1, &al);
-		ClearJa(&c->Points);
+		ClearPositionVector(&c->Points);
 		c->Points.First = points;
 		c->Points.Last = c->Points.End = points + n + 1;
 		*index = (int)k;
@@ -220,7 +220,7 @@ internal partial class Module1
 		{
 			return -1;
 		}
-		std.kj al = default;
+		std.PositionAllocatorWrap al = default;
 		CopyPositions(c->Points.First + k + 1, c->Points.Last, c->Points.First + k, &al);
 		c->Points.Last--;
 		return 0;

@@ -3,7 +3,7 @@ namespace pcu
 	// A tone curve: anchors, input/output levels and gamma.
 	internal struct _lutparameters
 	{
-		public std.ja Points;
+		public std.PositionVector Points;
 		public double BlackLevel;
 		public double BlackOutLevel;
 		public double WhiteLevel;
@@ -29,7 +29,7 @@ internal partial class Module1
 	{
 		if (param != &self->Current)
 		{
-			ClearJa(&self->Current.Points);
+			ClearPositionVector(&self->Current.Points);
 			CopyCurve(&self->Current, param);
 		}
 	}
@@ -40,7 +40,7 @@ internal partial class Module1
 	internal static unsafe void CopyCurve(pcu._lutparameters* self, pcu._lutparameters* other)
 	{
 		*self = *other;
-		std.kj al = default;
+		std.PositionAllocatorWrap al = default;
 		self->Points.First = AllocatePositions(&al, (ulong)(other->Points.Last - other->Points.First));
 		self->Points.Last = CopyPositions(other->Points.First, other->Points.Last, self->Points.First, &al);
 		self->Points.End = self->Points.Last;

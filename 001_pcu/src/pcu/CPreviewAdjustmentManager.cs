@@ -25,8 +25,8 @@ namespace pcu
 		public int Rotation;
 		// The white-balance types and Active D-Lighting levels offered, captions being resource
 		// keys: IDS_PCU_WB_<METHOD> (a preset: IDS_PCU_WB_PRESET_<K>K) and IDS_PCU_ADL_<LEVEL>.
-		public std.Block24E WhiteBalanceItems;
-		public std.Block24A ADLItems;
+		public std.WbItemVector WhiteBalanceItems;
+		public std.AdlItemVector ADLItems;
 	}
 }
 
@@ -45,7 +45,7 @@ internal partial class Module1
 		*self = default;
 		self->ADLUnchangedValue = 1;
 		ResetPreviewAdjustments(self);
-		std.Block24E* wb = &self->WhiteBalanceItems;
+		std.WbItemVector* wb = &self->WhiteBalanceItems;
 		wb->First = wb->Last = AllocateWbItems(null, 17);
 		wb->End = wb->First + 17;
 		for (int v = 0; v <= 16; v++, wb->Last++)
@@ -54,7 +54,7 @@ internal partial class Module1
 			wb->Last->WhiteBalanceType = v;
 			SetCaption(&wb->Last->caption, "IDS_PCU_WB_" + method.ToString().ToUpperInvariant() + (method == bellerio.wb_adjustment_definitions.method_type.preset ? "_" + Kelvin(WbTemperatureFromValue(self, v)) + "K" : ""));
 		}
-		std.Block24A* adl = &self->ADLItems;
+		std.AdlItemVector* adl = &self->ADLItems;
 		adl->First = adl->Last = AllocateAdjItems(null, (ulong)ADLNames.Length);
 		adl->End = adl->First + ADLNames.Length;
 		for (int v = 0; v < ADLNames.Length; v++, adl->Last++)
@@ -196,9 +196,9 @@ internal partial class Module1
 		}
 	}
 
-	private static unsafe void SetCaption(std.ef* caption, string key)
+	private static unsafe void SetCaption(std.@string* caption, string key)
 	{
 		*caption = default;
-		SetEfText(caption, key);
+		SetStringText(caption, key);
 	}
 }

@@ -384,13 +384,13 @@ namespace pcu
        /// </summary>
        public unsafe List<MANAGED_PCU_PARAMETERS> GetStoredPictureControlList()
        {
-           std.xk list;
+           std.PicconItemList list;
            if (NativeMethods.GetStoredPictureControlList(romeFrame, &list) != 0)
            {
                return null;
            }
            List<MANAGED_PCU_PARAMETERS> result = new List<MANAGED_PCU_PARAMETERS>();
-           for (std.yi* node = list.Head->Next; node != list.Head; node = node->Next)
+           for (std.PicconItemNode* node = list.Head->Next; node != list.Head; node = node->Next)
            {
                result.Add(ToManaged(node->Value.Parameters, node->Value.Thumbnail));
            }
@@ -414,10 +414,10 @@ namespace pcu
 
        private unsafe PCURESULT SetPicconText(string value, bool comment)
        {
-           std.ef text = default;
-           NativeMethods.SetEfText(&text, value);
+           std.@string text = default;
+           NativeMethods.SetStringText(&text, value);
            PCURESULT result = (PCURESULT)NativeMethods.SetPicconText(romeFrame, &text, comment);
-           NativeMethods.ClearEf(&text);
+           NativeMethods.ClearString(&text);
            return result;
        }
        public unsafe PCURESULT ImportPicconFile(string path)
@@ -516,13 +516,13 @@ namespace pcu
            for (ulong i = 0; i < (ulong)(p->FilterList.Last - p->FilterList.First); i++)
            {
                _filteriteminfo* f = NativeMethods.FilterItemAt(&p->FilterList, i);
-               filters.Add(new MANAGED_FILTER_ITEMINFO { FilterType = f->FilterType, caption = NativeMethods.EfText(&f->caption) });
+               filters.Add(new MANAGED_FILTER_ITEMINFO { FilterType = f->FilterType, caption = NativeMethods.StringText(&f->caption) });
            }
            List<MANAGED_TONING_ITEMINFO> tonings = new List<MANAGED_TONING_ITEMINFO>();
            for (ulong i = 0; i < (ulong)(p->ToningList.Last - p->ToningList.First); i++)
            {
                _toningiteminfo* t = NativeMethods.ToningItemAt(&p->ToningList, i);
-               tonings.Add(new MANAGED_TONING_ITEMINFO { ToningType = t->ToningType, caption = NativeMethods.EfText(&t->caption) });
+               tonings.Add(new MANAGED_TONING_ITEMINFO { ToningType = t->ToningType, caption = NativeMethods.StringText(&t->caption) });
            }
            return new MANAGED_PCU_PARAMETERS
            {
@@ -535,9 +535,9 @@ namespace pcu
                Process = p->Process,
                ModifiedPictureControlVersion = p->ModifiedPictureControlVersion,
                RecordedPictureControlVersion = p->RecordedPictureControlVersion,
-               Name = NativeMethods.EfText(&p->Name),
-               Comment = NativeMethods.EfText(&p->Comment),
-               Copyright = NativeMethods.EfText(&p->Copyright),
+               Name = NativeMethods.StringText(&p->Name),
+               Comment = NativeMethods.StringText(&p->Comment),
+               Copyright = NativeMethods.StringText(&p->Copyright),
                Thumbnail = thumbnail == IntPtr.Zero ? null : (System.Drawing.Bitmap)GCHandle.FromIntPtr(thumbnail).Target,
                CanSetQuickAdjust = p->CanSetQuickAdjust != 0,
                QuickAdjust_min = p->QuickAdjust.Min,

@@ -2,10 +2,10 @@ namespace pcu
 {
 	// The choice lists of a picture control and of the preview adjustments: the value a combo
 	// selects and its caption. Each is 40 bytes.
-	internal struct _filteriteminfo { public int FilterType; public std.ef caption; }
-	internal struct _toningiteminfo { public int ToningType; public std.ef caption; }
-	internal struct _wbiteminfo { public int WhiteBalanceType; public std.ef caption; }
-	internal struct _adliteminfo { public int ADL; public std.ef caption; }
+	internal struct _filteriteminfo { public int FilterType; public std.@string caption; }
+	internal struct _toningiteminfo { public int ToningType; public std.@string caption; }
+	internal struct _wbiteminfo { public int WhiteBalanceType; public std.@string caption; }
+	internal struct _adliteminfo { public int ADL; public std.@string caption; }
 
 	// A tone-curve anchor, 0..1 on both axes.
 	internal struct _position { public double x; public double y; }
@@ -20,28 +20,28 @@ internal partial class Module1
 	{
 		self->FilterType = other->FilterType;
 		self->caption = default;
-		AssignEf(&self->caption, &other->caption);
+		CopyAssignString(&self->caption, &other->caption);
 	}
 
 	internal static unsafe void gww(pcu._toningiteminfo* self, pcu._toningiteminfo* other)
 	{
 		self->ToningType = other->ToningType;
 		self->caption = default;
-		AssignEf(&self->caption, &other->caption);
+		CopyAssignString(&self->caption, &other->caption);
 	}
 
 	internal static unsafe void imr(pcu._wbiteminfo* self, pcu._wbiteminfo* other)
 	{
 		self->WhiteBalanceType = other->WhiteBalanceType;
 		self->caption = default;
-		AssignEf(&self->caption, &other->caption);
+		CopyAssignString(&self->caption, &other->caption);
 	}
 
 	internal static unsafe void ims(pcu._adliteminfo* self, pcu._adliteminfo* other)
 	{
 		self->ADL = other->ADL;
 		self->caption = default;
-		AssignEf(&self->caption, &other->caption);
+		CopyAssignString(&self->caption, &other->caption);
 	}
 
 	internal static unsafe void CopyConstructFilterItem(pcu._filteriteminfo* self, pcu._filteriteminfo* other) => gwv(self, other);

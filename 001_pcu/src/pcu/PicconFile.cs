@@ -28,8 +28,8 @@ internal partial class Module1
 	{
 		CultureInfo c = CultureInfo.InvariantCulture;
 		StringBuilder s = new StringBuilder(PicconFileHeader + "\n");
-		s.Append("VERSION=" + version + "\nBASE=" + MapPicconToCode(null, p->BasePicconID) + "\nNAME=" + Escape(EfText(&p->Name)));
-		s.Append("\nCOMMENT=" + Escape(comment) + "\nCOPYRIGHT=" + Escape(EfText(&p->Copyright)) + "\nPROCESS=" + p->Process);
+		s.Append("VERSION=" + version + "\nBASE=" + MapPicconToCode(null, p->BasePicconID) + "\nNAME=" + Escape(StringText(&p->Name)));
+		s.Append("\nCOMMENT=" + Escape(comment) + "\nCOPYRIGHT=" + Escape(StringText(&p->Copyright)) + "\nPROCESS=" + p->Process);
 		s.Append("\nDETAIL=" + p->IsDetailAdjustApplied + "\nFILTER=" + p->FilterType + "\nTONING=" + p->ToningType + "\nCUSTOMCURVE=" + p->UsingCustomCurve);
 		for (int i = 0; i < ValueKeys.Length; i++)
 		{
@@ -79,9 +79,9 @@ internal partial class Module1
 			_pcuparameters* read = NewParameters(BuiltInPiccons[baseId]);
 			*p = *read;
 			delete(read);
-			SetEfText(&p->Name, Regex.Unescape(v["NAME"]));
-			SetEfText(&p->Comment, Regex.Unescape(v["COMMENT"]));
-			SetEfText(&p->Copyright, Regex.Unescape(v["COPYRIGHT"]));
+			SetStringText(&p->Name, Regex.Unescape(v["NAME"]));
+			SetStringText(&p->Comment, Regex.Unescape(v["COMMENT"]));
+			SetStringText(&p->Copyright, Regex.Unescape(v["COPYRIGHT"]));
 			p->Process = int.Parse(v["PROCESS"], CultureInfo.InvariantCulture);
 			p->IsDetailAdjustApplied = byte.Parse(v["DETAIL"], CultureInfo.InvariantCulture);
 			p->FilterType = int.Parse(v["FILTER"], CultureInfo.InvariantCulture);
@@ -161,8 +161,8 @@ internal partial class Module1
 			(&curve->BlackLevel)[i] = double.Parse(v[CurveKeys[i]], CultureInfo.InvariantCulture);
 		}
 		string[] points = v["POINTS"] == "" ? new string[0] : v["POINTS"].Split(';');
-		ClearJa(&curve->Points);
-		std.kj al = default;
+		ClearPositionVector(&curve->Points);
+		std.PositionAllocatorWrap al = default;
 		curve->Points.First = AllocatePositions(&al, (ulong)points.Length);
 		curve->Points.Last = curve->Points.End = curve->Points.First + points.Length;
 		for (int i = 0; i < points.Length; i++)
@@ -194,7 +194,7 @@ internal partial class Module1
 			{
 				return -1;
 			}
-			return WritePicconFile(item->Parameters, version, comment ?? EfText(&item->Parameters->Comment), item->Thumbnail, path);
+			return WritePicconFile(item->Parameters, version, comment ?? StringText(&item->Parameters->Comment), item->Thumbnail, path);
 		}
 		finally
 		{
@@ -219,7 +219,7 @@ internal partial class Module1
 		try
 		{
 			CPCPicconDB* db = self->PicconDB;
-			_pcuparameters* p = AllocateParameters((std.za*)null, 1ul);
+			_pcuparameters* p = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
 			int version;
 			IntPtr thumbnail;
 			int result = ReadPicconFile(db, path, p, &version, &thumbnail);

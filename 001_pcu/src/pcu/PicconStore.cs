@@ -32,16 +32,16 @@ internal partial class Module1
 		return p;
 	}
 
-	internal static unsafe void SetEfText(std.ef* self, string text)
+	internal static unsafe void SetStringText(std.@string* self, string text)
 	{
-		ClearEf(self);
+		ClearString(self);
 		foreach (byte b in Encoding.UTF8.GetBytes(text ?? ""))
 		{
 			AppendChar(self, (sbyte)b);
 		}
 	}
 
-	internal static unsafe string EfText(std.ef* self)
+	internal static unsafe string StringText(std.@string* self)
 	{
 		return self->Data == null ? "" : new string(self->Data, 0, (int)self->Size, Encoding.UTF8);
 	}
@@ -78,7 +78,7 @@ internal partial class Module1
 			if (!IsSpecialPiconBase(db, BuiltInPiccons[i]) || db->OptionalInstalled != 0)
 			{
 				_pcuparameters* p = NewParameters(BuiltInPiccons[i]);
-				SetEfText(&p->Name, BuiltInNames[i]);
+				SetStringText(&p->Name, BuiltInNames[i]);
 				AddPicconItem(db, BuiltInPiccons[i], p, IntPtr.Zero);
 			}
 		}
@@ -97,7 +97,7 @@ internal partial class Module1
 			{
 				continue;
 			}
-			_pcuparameters* p = AllocateParameters((std.za*)null, 1ul);
+			_pcuparameters* p = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
 			if (ReadPicconFile(db, path, p, &version, &thumbnail) != 0)
 			{
 				delete(p);
@@ -135,7 +135,7 @@ internal partial class Module1
 		{
 			return -1;
 		}
-		return WritePicconFile(item->Parameters, item->Version, EfText(&item->Parameters->Comment), item->Thumbnail, PicconStorePath(db, item->PicconID));
+		return WritePicconFile(item->Parameters, item->Version, StringText(&item->Parameters->Comment), item->Thumbnail, PicconStorePath(db, item->PicconID));
 	}
 
 	/// <summary>
@@ -144,7 +144,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe _pcuparameters* NewParameters(int id)
 	{
-		_pcuparameters* p = AllocateParameters((std.za*)null, 1ul);
+		_pcuparameters* p = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
 		*p = default;
 		p->PictureControlID = id;
 		p->BasePicconID = id;
@@ -154,23 +154,23 @@ internal partial class Module1
 		ResetCurve(p);
 		if (MapPicconToCode(null, id) == MonochromeCode)
 		{
-			std.jz filterAl = default;
+			std.FilterInfoAllocatorWrap filterAl = default;
 			p->FilterList.First = AllocateFilterItems(&filterAl, (ulong)FilterCaptions.Length);
 			p->FilterList.Last = p->FilterList.End = p->FilterList.First + FilterCaptions.Length;
 			for (int i = 0; i < FilterCaptions.Length; i++)
 			{
 				p->FilterList.First[i] = default;
 				p->FilterList.First[i].FilterType = i;
-				SetEfText(&p->FilterList.First[i].caption, FilterCaptions[i]);
+				SetStringText(&p->FilterList.First[i].caption, FilterCaptions[i]);
 			}
-			std.ke toningAl = default;
+			std.ToningInfoAllocatorWrap toningAl = default;
 			p->ToningList.First = AllocateToningItems(&toningAl, (ulong)ToningCaptions.Length);
 			p->ToningList.Last = p->ToningList.End = p->ToningList.First + ToningCaptions.Length;
 			for (int i = 0; i < ToningCaptions.Length; i++)
 			{
 				p->ToningList.First[i] = default;
 				p->ToningList.First[i].ToningType = i;
-				SetEfText(&p->ToningList.First[i].caption, ToningCaptions[i]);
+				SetStringText(&p->ToningList.First[i].caption, ToningCaptions[i]);
 			}
 		}
 		return p;
@@ -181,8 +181,8 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ResetCurve(_pcuparameters* p)
 	{
-		ClearJa(&p->Curve.Points);
-		std.kj al = default;
+		ClearPositionVector(&p->Curve.Points);
+		std.PositionAllocatorWrap al = default;
 		p->Curve.Points.First = AllocatePositions(&al, 2ul);
 		p->Curve.Points.Last = p->Curve.Points.End = p->Curve.Points.First + 2;
 		p->Curve.Points.First[0] = default;
@@ -208,9 +208,9 @@ internal partial class Module1
 		return &AppendPicconNode(&db->Items, &item)->Value;
 	}
 
-	private static unsafe std.yi* AppendPicconNode(std.xk* list, CPCPicconDB._picconitem* item)
+	private static unsafe std.PicconItemNode* AppendPicconNode(std.PicconItemList* list, CPCPicconDB._picconitem* item)
 	{
-		std.yi* node = hjs(null, list->Head, list->Head->Prev);
+		std.PicconItemNode* node = hjs(null, list->Head, list->Head->Prev);
 		node->Value = *item;
 		node->Prev->Next = node;
 		list->Head->Prev = node;
@@ -225,7 +225,7 @@ internal partial class Module1
 	internal static unsafe CPCPicconDB._picconitem* FindPicconEntry(CPCPicconDB* db, int id)
 	{
 		bool builtIn = PicconKindFromId(db, id) == 0;
-		for (std.yi* node = db->Items.Head->Next; node != db->Items.Head; node = node->Next)
+		for (std.PicconItemNode* node = db->Items.Head->Next; node != db->Items.Head; node = node->Next)
 		{
 			int other = node->Value.PicconID;
 			if (builtIn ? PicconKindFromId(db, other) == 0 && MapPicconToCode(db, other) == MapPicconToCode(db, id) : other == id)
@@ -243,7 +243,7 @@ internal partial class Module1
 	private static unsafe int NewPicconId(CPCPicconDB* db, int version)
 	{
 		int last = 0;
-		for (std.yi* node = db->Items.Head->Next; node != db->Items.Head; node = node->Next)
+		for (std.PicconItemNode* node = db->Items.Head->Next; node != db->Items.Head; node = node->Next)
 		{
 			last = Math.Max(last, node->Value.PicconID & 0x00FFFFFF);
 		}
@@ -327,7 +327,7 @@ internal partial class Module1
 	private static unsafe void MakeCurrent(CPCRomeFrame* self, _pcuparameters* p)
 	{
 		ReleaseCurrent(self);
-		self->Current = AllocateParameters((std.za*)null, 1ul);
+		self->Current = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
 		gjm(self->Current, p);
 		PrepareParameters(self->PicconDB, self->Current, self->Version);
 	}
@@ -367,7 +367,7 @@ internal partial class Module1
 	/// Fills list (a list the caller destroys with hbr) with a copy of every entry for version 1
 	/// and again for version 2, built-in entries first.
 	/// </summary>
-	internal static unsafe int GetStoredPictureControlList(CPCRomeFrame* self, std.xk* list)
+	internal static unsafe int GetStoredPictureControlList(CPCRomeFrame* self, std.PicconItemList* list)
 	{
 		if (self == null)
 		{
@@ -380,7 +380,7 @@ internal partial class Module1
 			list->Head = hjs(null, null, null);
 			for (int version = 1; version <= 2; version++)
 			{
-				for (std.yi* node = self->PicconDB->Items.Head->Next; node != self->PicconDB->Items.Head; node = node->Next)
+				for (std.PicconItemNode* node = self->PicconDB->Items.Head->Next; node != self->PicconDB->Items.Head; node = node->Next)
 				{
 					CPCPicconDB._picconitem copy;
 					gzn(&copy, &node->Value);
@@ -539,7 +539,7 @@ internal partial class Module1
 				return -1;
 			}
 			int id = NewPicconId(self->PicconDB, version);
-			_pcuparameters* p = AllocateParameters((std.za*)null, 1ul);
+			_pcuparameters* p = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
 			gjm(p, self->Current);
 			p->PictureControlID = self->Current->PictureControlID = *newId = id;
 			return SavePicconItem(self->PicconDB, AddPicconItem(self->PicconDB, id, p, IntPtr.Zero));
@@ -554,7 +554,7 @@ internal partial class Module1
 	/// Renames the current custom entry (or sets its comment) and writes it at once; built-in
 	/// entries and unchanged texts are left alone.
 	/// </summary>
-	internal static unsafe int SetPicconText(CPCRomeFrame* self, std.ef* text, bool comment)
+	internal static unsafe int SetPicconText(CPCRomeFrame* self, std.@string* text, bool comment)
 	{
 		if (self == null)
 		{
@@ -569,13 +569,13 @@ internal partial class Module1
 				return -1;
 			}
 			CPCPicconDB._picconitem* item = FindPicconEntry(self->PicconDB, self->Current->PictureControlID);
-			std.ef* stored = item == null ? null : comment ? &item->Parameters->Comment : &item->Parameters->Name;
+			std.@string* stored = item == null ? null : comment ? &item->Parameters->Comment : &item->Parameters->Name;
 			if (item == null || item->Version <= 0 || IsEqualToString(stored, text->Data))
 			{
 				return 0;
 			}
-			AssignEf(stored, text);
-			AssignEf(comment ? &self->Current->Comment : &self->Current->Name, text);
+			CopyAssignString(stored, text);
+			CopyAssignString(comment ? &self->Current->Comment : &self->Current->Name, text);
 			return SavePicconItem(self->PicconDB, item);
 		}
 		finally
@@ -612,7 +612,7 @@ internal partial class Module1
 				ReleaseCurrent(self);
 			}
 			// The entry sits in its list node after the two links.
-			std.yi* node = (std.yi*)((byte*)item - 16);
+			std.PicconItemNode* node = (std.PicconItemNode*)((byte*)item - 16);
 			node->Prev->Next = node->Next;
 			node->Next->Prev = node->Prev;
 			self->PicconDB->Items.Size--;

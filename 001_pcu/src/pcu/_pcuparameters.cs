@@ -15,9 +15,9 @@ namespace pcu
 		public byte isSelectable;
 		public byte UsingCustomCurve;
 		public byte IsDetailAdjustApplied;
-		public std.ef Name;
-		public std.ef Comment;
-		public std.ef Copyright;
+		public std.@string Name;
+		public std.@string Comment;
+		public std.@string Copyright;
 		public _pcuvalue QuickAdjust;
 		public _pcuvalue Sharpening;
 		public _pcuvalue Clarity;
@@ -41,8 +41,8 @@ namespace pcu
 		public byte IsAutoSaturationEnabled;
 		public int FilterType;
 		public int ToningType;
-		public std.Block24B FilterList;
-		public std.Block24D ToningList;
+		public std.FilterItemVector FilterList;
+		public std.ToningItemVector ToningList;
 		// The custom curve stored with the picture control.
 		public _lutparameters Curve;
 	}
@@ -58,17 +58,17 @@ internal partial class Module1
 	{
 		*self = *other;
 		self->Name = default;
-		AssignEf(&self->Name, &other->Name);
+		CopyAssignString(&self->Name, &other->Name);
 		self->Comment = default;
-		AssignEf(&self->Comment, &other->Comment);
+		CopyAssignString(&self->Comment, &other->Comment);
 		self->Copyright = default;
-		AssignEf(&self->Copyright, &other->Copyright);
-		std.jz filterAl = default;
+		CopyAssignString(&self->Copyright, &other->Copyright);
+		std.FilterInfoAllocatorWrap filterAl = default;
 		ulong count = (ulong)(other->FilterList.Last - other->FilterList.First);
 		self->FilterList.First = AllocateFilterItems(&filterAl, count);
 		self->FilterList.Last = CopyFilterItems(other->FilterList.First, other->FilterList.Last, self->FilterList.First, &filterAl);
 		self->FilterList.End = self->FilterList.Last;
-		std.ke toningAl = default;
+		std.ToningInfoAllocatorWrap toningAl = default;
 		count = (ulong)(other->ToningList.Last - other->ToningList.First);
 		self->ToningList.First = AllocateToningItems(&toningAl, count);
 		self->ToningList.Last = CopyToningItems(other->ToningList.First, other->ToningList.Last, self->ToningList.First, &toningAl);
@@ -81,11 +81,11 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void gjj(pcu._pcuparameters* self)
 	{
-		ClearEf(&self->Name);
-		ClearEf(&self->Comment);
-		ClearEf(&self->Copyright);
-		ClearIy(&self->FilterList);
-		ClearIz(&self->ToningList);
-		ClearJa(&self->Curve.Points);
+		ClearString(&self->Name);
+		ClearString(&self->Comment);
+		ClearString(&self->Copyright);
+		ClearFilterItemVector(&self->FilterList);
+		ClearToningItemVector(&self->ToningList);
+		ClearPositionVector(&self->Curve.Points);
 	}
 }
