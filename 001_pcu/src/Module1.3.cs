@@ -10,8 +10,8 @@ internal partial class Module1
 	internal unsafe static IntMapNode* AllocateNodeArray(IntMapNodeAllocator* c, ulong _Count)
 	{
 		void* p;
-		// A zero count yields null without allocating and without calling jyz. Callers must read
-		// null here as an empty block, while null after jyz means the request was refused.
+		// A zero count yields null without allocating and without calling ThrowBadAlloc. Callers must read
+		// null here as an empty block, while null after ThrowBadAlloc means the request was refused.
 		if (_Count == 0)
 		{
 			p = null;
@@ -24,7 +24,7 @@ internal partial class Module1
 			// request.
 			if (384307168202282325 < _Count || (p = @new(_Count * 48uL)) == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -38,9 +38,9 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsEqualToString(@string* _Left, sbyte* _Right)
 	{
-		// The result is true only when gmn reports 0. Any other result from gmn, of either sign,
+		// The result is true only when CompareString reports 0. Any other result from CompareString, of either sign,
 		// gives false.
-		if (gmn(_Left, _Right) == 0)
+		if (CompareString(_Left, _Right) == 0)
 		{
 			return true;
 		}
@@ -98,14 +98,14 @@ internal partial class Module1
 			// it.
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, h);
+				CopyConstructParameters(_Ptr, h);
 			}
-			// flag becomes true only when gjm returns normally.
+			// flag becomes true only when CopyConstructParameters returns normally.
 			flag = true;
 		}
 		finally
 		{
-			// If gjm threw, the slot is handed to delete and the exception keeps propagating. Any
+			// If CopyConstructParameters threw, the slot is handed to delete and the exception keeps propagating. Any
 			// change here must keep the flag set after the copy, or a successful copy would be
 			// deleted.
 			if (!flag)
@@ -123,7 +123,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, h);
+				CopyConstructParameters(_Ptr, h);
 			}
 			flag = true;
 		}
@@ -198,7 +198,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringAt(StringListNodeAllocatorWrap* c, @string* _Ptr)
 	{
-		gni(_Ptr, true, 0uL);
+		TidyString(_Ptr, true, 0uL);
 	}
 
 	/// <summary>
@@ -261,7 +261,7 @@ internal partial class Module1
 			// size.
 			if (35474507834056830 < _Count || (p = @new(_Count * 520uL)) == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -323,7 +323,7 @@ internal partial class Module1
 			// 329406144173384850 * 56 = 18446744073709551600.
 			if (329406144173384850 < _Count || (p = @new(_Count * 56uL)) == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -343,7 +343,7 @@ internal partial class Module1
 			// 768614336404564650 * 24 = 18446744073709551600.
 			if (768614336404564650 < _Count || (p = @new(_Count * 24uL)) == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -363,7 +363,7 @@ internal partial class Module1
 			// the multiplication.
 			if (384307168202282325 < _Count || (p = @new(_Count * 48uL)) == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -381,7 +381,7 @@ internal partial class Module1
 		{
 			if (384307168202282325 < _Count || (p = @new(_Count * 48uL)) == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -394,7 +394,7 @@ internal partial class Module1
 
 	internal unsafe static IntMapIterator* ResetIntMapIterator(IntMapIterator* c)
 	{
-		hng((IntMapUncheckedIterator*)c);
+		ClearIntMapIterator((IntMapUncheckedIterator*)c);
 		return c;
 	}
 
@@ -418,7 +418,7 @@ internal partial class Module1
 
 	internal unsafe static IntMapConstIterator* ResetIntMapConstIterator(IntMapConstIterator* c)
 	{
-		hng((IntMapUncheckedIterator*)c);
+		ClearIntMapIterator((IntMapUncheckedIterator*)c);
 		return c;
 	}
 
@@ -507,7 +507,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, c);
+				CopyConstructParameters(_Ptr, c);
 			}
 			flag = true;
 		}
@@ -533,7 +533,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, c);
+				CopyConstructParameters(_Ptr, c);
 			}
 			flag = true;
 		}
@@ -566,7 +566,7 @@ internal partial class Module1
 	internal unsafe static _pcuparameters* CopyParametersRange(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, ParametersAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
-		return hqn(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+		return CopyConstructParametersRange(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
 	}
 
 	internal unsafe static void ReleaseStringListNode(StringListNodeAllocator* _Al, StringListNode** _Ptr)
@@ -584,7 +584,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringNode(StringListNodeAllocator* _Al, @string* _Ptr)
 	{
-		gni(_Ptr, true, 0uL);
+		TidyString(_Ptr, true, 0uL);
 	}
 
 	internal unsafe static PicconItemNode** PassThroughPicconItemNodeArg(PicconItemNode** _Arg)
@@ -706,7 +706,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, _Val);
+				CopyConstructParameters(_Ptr, _Val);
 			}
 			flag = true;
 		}
@@ -741,8 +741,8 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// This follows the same guard as the parameter copies, with gzn doing the copy. Only a throw
-	/// from gzn leads to delete.
+	/// This follows the same guard as the parameter copies, with CopyConstructPicconItem doing the copy. Only a throw
+	/// from CopyConstructPicconItem leads to delete.
 	/// </summary>
 	internal unsafe static void AssignPicconItemGuarded(PicconItemNodeAllocatorWrap* c, _picconitem* _Ptr, _picconitem* h)
 	{
@@ -752,7 +752,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gzn(_Ptr, h);
+				CopyConstructPicconItem(_Ptr, h);
 			}
 			flag = true;
 		}
@@ -788,7 +788,7 @@ internal partial class Module1
 
 	internal unsafe static IntMapNode* ConstructIntMapNode(IntMap* c, _Nil __unnamed000, IntMapPair* _Val)
 	{
-		return hqk((IntMapBuy*)c, _Val);
+		return BuyIntMapNode((IntMapBuy*)c, _Val);
 	}
 
 	internal unsafe static IntMapIterator* PassThroughIntMapIteratorArg(IntMapIterator* _Arg)
@@ -818,7 +818,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, h);
+				CopyConstructParameters(_Ptr, h);
 			}
 			flag = true;
 		}
@@ -837,7 +837,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringBlock(StringAllocatorWrap* c, @string* _Ptr)
 	{
-		gni(_Ptr, true, 0uL);
+		TidyString(_Ptr, true, 0uL);
 	}
 
 	internal unsafe static void ReleaseIntListNodeBlock(IntListNodeAllocator* c, IntListNode** _Ptr)
@@ -856,7 +856,7 @@ internal partial class Module1
 	internal unsafe static _pcuparameters* CopyParametersRangeAlt(_pcuparameters* _First, _pcuparameters* _Last, _pcuparameters* _Dest, ParametersAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
-		return hqn(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+		return CopyConstructParametersRange(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
 	}
 
 	/// <summary>
@@ -878,12 +878,12 @@ internal partial class Module1
 
 	internal unsafe static void DestroyParameters(ParametersAllocatorWrap* c, _pcuparameters* _Ptr)
 	{
-		gjj(_Ptr);
+		DestructParameters(_Ptr);
 	}
 
 	internal unsafe static void DestroyStringSlot(StringListNodeAllocator* c, @string* _Ptr)
 	{
-		gni(_Ptr, true, 0uL);
+		TidyString(_Ptr, true, 0uL);
 	}
 
 	internal unsafe static void AssignPicconItemNodeBlockGuarded(PicconItemNodeAllocator* c, PicconItemNode** _Ptr, PicconItemNode** h)
@@ -971,11 +971,11 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// gni always runs. Bit 0 of A_0 then decides whether the storage itself is deleted.
+	/// TidyString always runs. Bit 0 of A_0 then decides whether the storage itself is deleted.
 	/// </summary>
 	internal unsafe static void* ReleaseStringAndReturn(@string* c, uint A_0)
 	{
-		gni(c, true, 0uL);
+		TidyString(c, true, 0uL);
 		if ((A_0 & 1u) != 0)
 		{
 			delete(c);
@@ -1016,7 +1016,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gzn(_Ptr, c);
+				CopyConstructPicconItem(_Ptr, c);
 			}
 			flag = true;
 		}
@@ -1052,7 +1052,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyString(StringAllocator* _Al, @string* _Ptr)
 	{
-		gni(_Ptr, true, 0uL);
+		TidyString(_Ptr, true, 0uL);
 	}
 
 	internal unsafe static _pcuparameters* GetNullParameters(_pcuparameters* A_0)
@@ -1062,7 +1062,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyParameters(ParametersAllocator* _Al, _pcuparameters* _Ptr)
 	{
-		gjj(_Ptr);
+		DestructParameters(_Ptr);
 	}
 
 	internal unsafe static void DeleteIntMapNode(IntMapBuy* c, IntMapNode* _Pnode)
@@ -1078,7 +1078,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gzn(_Ptr, h);
+				CopyConstructPicconItem(_Ptr, h);
 			}
 			flag = true;
 		}
@@ -1114,7 +1114,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringSlot(StringAllocator* c, @string* _Ptr)
 	{
-		gni(_Ptr, true, 0uL);
+		TidyString(_Ptr, true, 0uL);
 	}
 
 	internal unsafe static void AssignParametersGuarded(ParametersAllocatorWrap* c, _pcuparameters* _Ptr, _pcuparameters* h)
@@ -1125,7 +1125,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, h);
+				CopyConstructParameters(_Ptr, h);
 			}
 			flag = true;
 		}
@@ -1139,11 +1139,11 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// gjj runs on the element in place. The storage is not freed here.
+	/// DestructParameters runs on the element in place. The storage is not freed here.
 	/// </summary>
 	internal unsafe static void DestroyParametersSlot(ParametersAllocator* c, _pcuparameters* _Ptr)
 	{
-		gjj(_Ptr);
+		DestructParameters(_Ptr);
 	}
 
 	internal unsafe static _pcuparameters* PassThroughParamsAlt(_pcuparameters* _Arg)
@@ -1159,7 +1159,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, c);
+				CopyConstructParameters(_Ptr, c);
 			}
 			flag = true;
 		}
@@ -1180,7 +1180,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				gjm(_Ptr, h);
+				CopyConstructParameters(_Ptr, h);
 			}
 			flag = true;
 		}
@@ -1222,21 +1222,21 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// hsw is registered with the managed exit list, so it runs at module exit in reverse order of
+	/// ExitHandler2 is registered with the managed exit list, so it runs at module exit in reverse order of
 	/// registration.
 	/// </summary>
 	internal unsafe static void RegisterExitHandler2()
 	{
-		_atexit_m((delegate*<void>)(&hsw));
+		_atexit_m((delegate*<void>)(&ExitHandler2));
 	}
 
 	/// <summary>
-	/// axn is set only after gih returns. If gih throws, the flag stays false.
+	/// moduleInitialized is set only after InitializeModuleCore returns. If InitializeModuleCore throws, the flag stays false.
 	/// </summary>
 	internal unsafe static void InitializeAndFlag()
 	{
-		gih();
-		axn = true;
+		InitializeModuleCore();
+		moduleInitialized = true;
 	}
 
 	internal unsafe static byte* ReadSharedBytesPointer(SharedBytes* c)
@@ -1279,13 +1279,13 @@ internal partial class Module1
 
 	internal unsafe static void RegisterExitHandlerAlt()
 	{
-		_atexit_m((delegate*<void>)(&hvm));
+		_atexit_m((delegate*<void>)(&ExitHandlerAlt));
 	}
 
 	internal unsafe static void InitializeAndFlagAlt()
 	{
-		gih();
-		axn = true;
+		InitializeModuleCore();
+		moduleInitialized = true;
 	}
 
 	internal static void ThrowIfFailed2(int hr)
@@ -1325,7 +1325,7 @@ internal partial class Module1
 
 	internal unsafe static void ApplyLutParameters(CPicConLUTManager* c, _lutparameters* param)
 	{
-		meu(c, param);
+		SetCurrentCurve(c, param);
 	}
 
 	/// <summary>
@@ -1406,7 +1406,7 @@ internal partial class Module1
 
 	internal unsafe static INikonImageAdjustment_Curves* GetCurvesInterface(INikonImage* pImage)
 	{
-		return hye(pImage);
+		return QueryCurvesAdjustment(pImage);
 	}
 
 	internal unsafe static _position* PassThroughPositionPtr(_position* _Val)
@@ -1422,13 +1422,13 @@ internal partial class Module1
 	internal unsafe static _position* CopyPositionRange(_position* _First, _position* _Last, _position* _Dest, PositionAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
-		return hyl(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+		return CopyConstructPositionRangeTyped(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
 	}
 
 	internal unsafe static _position* CopyPositionRangeAlt(_position* _First, _position* _Last, _position* _Dest, PositionAllocatorWrap* _Al)
 	{
 		_Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(_Nonscalar_ptr_iterator_tag);
-		return hyl(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
+		return CopyConstructPositionRangeTyped(_First, _Last, _Dest, _Al, null, _Nonscalar_ptr_iterator_tag);
 	}
 
 	internal unsafe static _position* GetNullPosition(_position* A_0)
@@ -1443,13 +1443,13 @@ internal partial class Module1
 
 	internal unsafe static void RegisterShutdownHandler()
 	{
-		_atexit_m((delegate*<void>)(&iab));
+		_atexit_m((delegate*<void>)(&ShutdownHandler));
 	}
 
 	internal unsafe static void InitializeOnceFlag()
 	{
-		gih();
-		axn = true;
+		InitializeModuleCore();
+		moduleInitialized = true;
 	}
 
 	/// <summary>

@@ -123,10 +123,10 @@ internal partial class Module1
 		return false;
 	}
 
-	internal unsafe static void DestroyFilterItems(pcu._filteriteminfo* _First, ulong _Count, std.FilterAllocator* _Al)
+	internal unsafe static void DefaultFillFilterItems(pcu._filteriteminfo* _First, ulong _Count, std.FilterAllocator* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(std._Nonscalar_ptr_iterator_tag);
-		Module1.DestroyFilterItemsTagged(_First, _Count, _Al, 0L, _Nonscalar_ptr_iterator_tag);
+		Module1.DefaultFillFilterItemsTagged(_First, _Count, _Al, 0L, _Nonscalar_ptr_iterator_tag);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -135,10 +135,10 @@ internal partial class Module1
 		return false;
 	}
 
-	internal unsafe static void DestroyToningItems(pcu._toningiteminfo* _First, ulong _Count, std.ToningAllocator* _Al)
+	internal unsafe static void DefaultFillToningItems(pcu._toningiteminfo* _First, ulong _Count, std.ToningAllocator* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(std._Nonscalar_ptr_iterator_tag);
-		Module1.DestroyToningItemsTagged(_First, _Count, _Al, 0L, _Nonscalar_ptr_iterator_tag);
+		Module1.DefaultFillToningItemsTagged(_First, _Count, _Al, 0L, _Nonscalar_ptr_iterator_tag);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -818,7 +818,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// A zero count returns null without allocating. A count above the cap, or a failed allocation,
-	/// calls jyz and then returns null, so a caller gets null in all three cases.
+	/// calls ThrowBadAlloc and then returns null, so a caller gets null in all three cases.
 	/// </summary>
 	internal unsafe static pcu._wbiteminfo* AllocateWbItems(std.WbAllocator* c, ulong _Count)
 	{
@@ -833,10 +833,10 @@ internal partial class Module1
 				ptr = Module1.@new(_Count * 40UL);
 			}
 			// Also reached when the cap check failed, because ptr is still null then. Both cases
-			// call jyz and return null.
+			// call ThrowBadAlloc and return null.
 			if (ptr == null)
 			{
-				Module1.jyz();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -863,7 +863,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// Same rules as AllocateWbItems: zero gives null with no allocation, and a count over the cap
-	/// or a failed allocation calls jyz and returns null.
+	/// or a failed allocation calls ThrowBadAlloc and returns null.
 	/// </summary>
 	internal unsafe static pcu._adliteminfo* AllocateAdjItems(std.AdjAllocator* c, ulong _Count)
 	{
@@ -876,7 +876,7 @@ internal partial class Module1
 			}
 			if (ptr == null)
 			{
-				Module1.jyz();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -940,7 +940,7 @@ internal partial class Module1
 			}
 			if (ptr == null)
 			{
-				Module1.jyz();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -977,7 +977,7 @@ internal partial class Module1
 			}
 			if (ptr == null)
 			{
-				Module1.jyz();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -1143,7 +1143,7 @@ internal partial class Module1
 			}
 			if (ptr == null)
 			{
-				Module1.jyz();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -1164,7 +1164,7 @@ internal partial class Module1
 			}
 			if (ptr == null)
 			{
-				Module1.jyz();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}

@@ -7,9 +7,9 @@ internal partial class Module1
 	internal static unsafe pcu._adliteminfo* CopyNonscalarAdl(pcu._adliteminfo* _First, pcu._adliteminfo* _Last, pcu._adliteminfo* _Dest, std.AdlInfoAllocatorWrap* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
-		// The default nonscalar tag selects the element-by-element copy in inm, so each item is
+		// The default nonscalar tag selects the element-by-element copy in CopyConstructAdlItemRange, so each item is
 		// copied individually rather than as a raw block.
-		return inm(_First, _Last, _Dest, _Al, 0uL, val);
+		return CopyConstructAdlItemRange(_First, _Last, _Dest, _Al, 0uL, val);
 	}
 
 	internal static unsafe pcu._adliteminfo* GetAdlItemBegin(std.AdlItemVectorIterator* self)
@@ -45,7 +45,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// flag is set only after construction succeeds. The finally block deletes the slot only if imr
+	/// flag is set only after construction succeeds. The finally block deletes the slot only if CopyConstructWbItem
 	/// threw. A null _Ptr skips construction and counts as success.
 	/// </summary>
 	internal static unsafe void ConstructWbItemGuarded(std.WbInfoAllocatorWrap* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
@@ -60,7 +60,7 @@ internal partial class Module1
 			}
 			else
 			{
-				imr(_Ptr, _Val);
+				CopyConstructWbItem(_Ptr, _Val);
 				flag = true;
 			}
 		}
@@ -74,8 +74,8 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// This is the same guarded pattern as the wbiteminfo version, with ims doing the construction.
-	/// The cleanup in finally runs only when ims throws.
+	/// This is the same guarded pattern as the wbiteminfo version, with CopyConstructAdjItem doing the construction.
+	/// The cleanup in finally runs only when CopyConstructAdjItem throws.
 	/// </summary>
 	internal static unsafe void ConstructAdlItemGuarded(std.AdlInfoAllocatorWrap* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
 	{
@@ -89,7 +89,7 @@ internal partial class Module1
 			}
 			else
 			{
-				ims(_Ptr, _Val);
+				CopyConstructAdjItem(_Ptr, _Val);
 				flag = true;
 			}
 		}
@@ -119,7 +119,7 @@ internal partial class Module1
 			}
 			else
 			{
-				imr(_Ptr, _Val);
+				CopyConstructWbItem(_Ptr, _Val);
 				flag = true;
 			}
 		}
@@ -149,7 +149,7 @@ internal partial class Module1
 			}
 			else
 			{
-				ims(_Ptr, _Val);
+				CopyConstructAdjItem(_Ptr, _Val);
 				flag = true;
 			}
 		}
@@ -174,7 +174,7 @@ internal partial class Module1
 			}
 			else
 			{
-				imr(_Ptr, _Val);
+				CopyConstructWbItem(_Ptr, _Val);
 				flag = true;
 			}
 		}
@@ -199,7 +199,7 @@ internal partial class Module1
 			}
 			else
 			{
-				ims(_Ptr, _Val);
+				CopyConstructAdjItem(_Ptr, _Val);
 				flag = true;
 			}
 		}
@@ -290,15 +290,15 @@ internal partial class Module1
 
 	internal static unsafe void RegisterExitHandler4()
 	{
-		// ipy is registered to run at process exit. Registering it again would run it twice.
-		_atexit_m((delegate*<void>)&ipy);
+		// ExitHandler4 is registered to run at process exit. Registering it again would run it twice.
+		_atexit_m((delegate*<void>)&ExitHandler4);
 	}
 
 	internal static unsafe void ShutdownCleanupFlag()
 	{
-		gih();
-		// gih runs before axn is set, so axn is true only once gih has returned.
-		axn = true;
+		InitializeModuleCore();
+		// InitializeModuleCore runs before moduleInitialized is set, so moduleInitialized is true only once InitializeModuleCore has returned.
+		moduleInitialized = true;
 	}
 
 	/// <summary>
@@ -360,15 +360,15 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool InitializeGraphicsState()
 	{
-		ird();
-		irf();
+		GetRendererState();
+		StartRenderer();
 		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsRenderReady()
 	{
-		return irm(ird());
+		return IsRendererStarted(GetRendererState());
 	}
 
 	/// <summary>
@@ -386,16 +386,16 @@ internal partial class Module1
 		// Without it, assigning a container to itself would empty it.
 		if (self != _Right)
 		{
-			// Clearing first frees the old elements before ivl copies _Right in.
-			ivt(self, true, 0uL);
-			ivl(self, _Right);
+			// Clearing first frees the old elements before AssignMovedWString copies _Right in.
+			TidyWString(self, true, 0uL);
+			AssignMovedWString(self, _Right);
 		}
 		return self;
 	}
 
 	internal static unsafe void ResetContainer(std.wstring* self)
 	{
-		ivt(self, true, 0uL);
+		TidyWString(self, true, 0uL);
 	}
 
 	internal static unsafe INikonImage* GetImagePointer(SharedImage* self)
@@ -410,7 +410,7 @@ internal partial class Module1
 
 	internal static unsafe void DestroyHolder(RenderedDataVector* self)
 	{
-		iwh(self);
+		DestroyRenderedDataVector(self);
 	}
 
 	/// <summary>
@@ -520,7 +520,7 @@ internal partial class Module1
 	{
 		// Position 0 with count ulong.MaxValue (npos) means the whole of _Right, from start to
 		// end.
-		return ixj(self, _Right, 0uL, 18446744073709551615uL);
+		return AssignWSubstring(self, _Right, 0uL, 18446744073709551615uL);
 	}
 
 	internal static unsafe std.WideCharAllocator* GetStringAllocator(std.WideCharAllocator* self)
@@ -612,7 +612,7 @@ internal partial class Module1
 	internal static unsafe std.wstring* EraseAllElements(std.wstring* self, std.wstring* _Right)
 	{
 		// As with ClearContainerRange, position 0 with npos covers every element of _Right.
-		return ixj(self, _Right, 0uL, 18446744073709551615uL);
+		return AssignWSubstring(self, _Right, 0uL, 18446744073709551615uL);
 	}
 
 	internal static unsafe std.WideCharAllocatorWrap* GetStringAllocatorRef(std.WideCharAllocatorWrap* self)
@@ -673,20 +673,20 @@ internal partial class Module1
 	internal static unsafe SharedRenderedData* AllocateElements(std.SharedRenderedDataAllocatorWrap* self, ulong _Count)
 	{
 		void* result = null;
-		// A zero count skips allocation and returns null without calling jyz. Callers must accept
+		// A zero count skips allocation and returns null without calling ThrowBadAlloc. Callers must accept
 		// null for an empty request.
 		if (_Count != 0uL)
 		{
 			// 1152921504606846975 is ulong.MaxValue / 16. It is the largest count whose 16-byte
 			// total fits in ulong, so the checked multiply cannot throw. A larger count leaves
-			// result null and goes to jyz.
+			// result null and goes to ThrowBadAlloc.
 			if (1152921504606846975uL >= _Count)
 			{
 				result = @new(checked(_Count * 16uL));
 			}
 			if (result == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -720,7 +720,7 @@ internal partial class Module1
 			}
 			if (result == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -738,14 +738,14 @@ internal partial class Module1
 		if (_Count != 0uL)
 		{
 			// 9223372036854775807 is ulong.MaxValue / 2, the largest char count whose 2-byte total
-			// fits. A larger count falls through to jyz.
+			// fits. A larger count falls through to ThrowBadAlloc.
 			if (9223372036854775807uL >= _Count)
 			{
 				result = @new(checked(_Count * 2uL));
 			}
 			if (result == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -773,7 +773,7 @@ internal partial class Module1
 			}
 			if (result == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -816,7 +816,7 @@ internal partial class Module1
 
 	internal static unsafe INikonImageAdjustment_PictureControl* GetPictureControlAdjustment(INikonImage* pImage)
 	{
-		return jcm(pImage);
+		return QueryPictureControlAdjustment(pImage);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -827,23 +827,23 @@ internal partial class Module1
 
 	internal static unsafe INikonImageAdjustment_ExposureSettings* GetExposureAdjustment(INikonImage* pImage)
 	{
-		return jcn(pImage);
+		return QueryExposureAdjustment(pImage);
 	}
 
 	internal static unsafe INikonImageAdjustment_WhiteBalance* GetWhiteBalanceAdjustment(INikonImage* pImage)
 	{
-		return jco(pImage);
+		return QueryWhiteBalanceAdjustment(pImage);
 	}
 
 	internal static unsafe INikonImageAdjustment_Transform* GetTransformAdjustment(INikonImage* pImage)
 	{
-		return jcp(pImage);
+		return QueryTransformAdjustment(pImage);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool StringNotEquals(std.@string* _Left, sbyte* _Right)
 	{
-		return gmn(_Left, _Right) != 0;
+		return CompareString(_Left, _Right) != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -975,7 +975,7 @@ internal partial class Module1
 			}
 			if (result == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -993,7 +993,7 @@ internal partial class Module1
 			}
 			if (result == null)
 			{
-				jyz();
+				ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -1101,9 +1101,9 @@ internal partial class Module1
 	internal static unsafe SharedRenderedData* CopyElementsAlloc(SharedRenderedData* _First, SharedRenderedData* _Last, SharedRenderedData* _Dest, std.SharedRenderedDataAllocatorWrap* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
-		// The nonscalar tag makes jgp copy element by element, since SharedRenderedData is copied through
-		// iyc.
-		return jgp(_First, _Last, _Dest, _Al, 0uL, val);
+		// The nonscalar tag makes CopyConstructSharedRenderedDataRange copy element by element, since SharedRenderedData is copied through
+		// CopySharedRenderedDataPtr.
+		return CopyConstructSharedRenderedDataRange(_First, _Last, _Dest, _Al, 0uL, val);
 	}
 
 	internal static unsafe INikonImageLoadService** IdentityLoadServicePointerRef(INikonImageLoadService** _Arg)
@@ -1123,8 +1123,8 @@ internal partial class Module1
 
 	internal static unsafe void* DestroyRenderedData(CPCURenderedData* renderedData, uint flags)
 	{
-		hsz(renderedData);
-		// hsz always runs. The memory itself is freed only when bit 0 of flags is set. The
+		DestructRenderedData(renderedData);
+		// DestructRenderedData always runs. The memory itself is freed only when bit 0 of flags is set. The
 		// returned pointer no longer refers to valid memory in that case and must not be used.
 		if ((flags & 1u) != 0u)
 		{
@@ -1170,7 +1170,7 @@ internal partial class Module1
 	internal static unsafe SharedRenderedData* CopyElementsAllocFallback(SharedRenderedData* _First, SharedRenderedData* _Last, SharedRenderedData* _Dest, std.SharedRenderedDataAllocatorWrap* _Al)
 	{
 		std._Nonscalar_ptr_iterator_tag val = default(std._Nonscalar_ptr_iterator_tag);
-		return jgp(_First, _Last, _Dest, _Al, 0uL, val);
+		return CopyConstructSharedRenderedDataRange(_First, _Last, _Dest, _Al, 0uL, val);
 	}
 
 	internal static unsafe SharedRenderedData** AssignElementPointer(SharedRenderedData** _Dest, SharedRenderedData* _Src)
@@ -1185,7 +1185,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// iyc fills the 16-byte element. If it throws, the finally block deletes the slot before the
+	/// CopySharedRenderedDataPtr fills the 16-byte element. If it throws, the finally block deletes the slot before the
 	/// exception propagates.
 	/// </summary>
 	internal static unsafe void ConstructElementGuarded(std.SharedRenderedDataAllocatorWrap* self, SharedRenderedData* _Ptr, SharedRenderedData* _Val)
@@ -1200,7 +1200,7 @@ internal partial class Module1
 			}
 			else
 			{
-				iyc((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
+				CopySharedRenderedDataPtr((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
 				flag = true;
 			}
 		}
@@ -1230,7 +1230,7 @@ internal partial class Module1
 			}
 			else
 			{
-				iyc((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
+				CopySharedRenderedDataPtr((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
 				flag = true;
 			}
 		}
@@ -1255,7 +1255,7 @@ internal partial class Module1
 			}
 			else
 			{
-				iyc((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
+				CopySharedRenderedDataPtr((std.SharedRenderedDataPtr*)_Ptr, (std.SharedRenderedDataPtr*)_Val);
 				flag = true;
 			}
 		}
@@ -1271,7 +1271,7 @@ internal partial class Module1
 	internal static unsafe SharedRenderedData* CopyElementAssign(SharedRenderedData* self, SharedRenderedData* _Right)
 	{
 		// This copy has no self-assignment check, so self and _Right may be the same element.
-		iyc((std.SharedRenderedDataPtr*)self, (std.SharedRenderedDataPtr*)_Right);
+		CopySharedRenderedDataPtr((std.SharedRenderedDataPtr*)self, (std.SharedRenderedDataPtr*)_Right);
 		return self;
 	}
 
@@ -1282,13 +1282,13 @@ internal partial class Module1
 
 	internal static unsafe void RegisterShutdownHandler2()
 	{
-		_atexit_m((delegate*<void>)&jik);
+		_atexit_m((delegate*<void>)&ShutdownHandler2);
 	}
 
 	internal static unsafe void ShutdownCleanup()
 	{
-		gih();
-		axn = true;
+		InitializeModuleCore();
+		moduleInitialized = true;
 	}
 
 	internal static unsafe uint MapRegistryValueType(pcu.CPCRegistry* registry, pcu.CPCRegistry.ValueType type)
@@ -1396,7 +1396,7 @@ internal partial class Module1
 
 	internal static unsafe void DestroySentry(std.istream.sentry* self)
 	{
-		jmu((std.istream._Sentry_base*)self);
+		DestructSentryBase((std.istream._Sentry_base*)self);
 	}
 
 	internal static void ThrowLastWin32Error()
@@ -1421,13 +1421,13 @@ internal partial class Module1
 
 	internal static unsafe void RegisterStreamCleanup()
 	{
-		_atexit_m((delegate*<void>)&jlt);
+		_atexit_m((delegate*<void>)&StreamCleanupHandler);
 	}
 
 	internal static unsafe void StreamCleanupFlag()
 	{
-		gih();
-		axn = true;
+		InitializeModuleCore();
+		moduleInitialized = true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

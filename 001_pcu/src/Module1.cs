@@ -126,17 +126,17 @@ internal partial class Module1
 
     internal static unsafe void ReleaseRuntimeError(std.runtime_error* self)
     {
-        jyy((std.exception*)self);
+        DestructException((std.exception*)self);
     }
 
     internal static unsafe void ReleaseOverflowError(std.overflow_error* self)
     {
-        jyy((std.exception*)self);
+        DestructException((std.exception*)self);
     }
 
     internal static unsafe void ReleaseUnderflowError(std.underflow_error* self)
     {
-        jyy((std.exception*)self);
+        DestructException((std.exception*)self);
     }
 
     /// <summary>
@@ -162,17 +162,17 @@ internal partial class Module1
 
     internal static unsafe void ReleaseSystemErrorBase(std._System_error* self)
     {
-        jyy((std.exception*)self);
+        DestructException((std.exception*)self);
     }
 
     internal static unsafe void ReleaseSystemError(std.system_error* self)
     {
-        jyy((std.exception*)self);
+        DestructException((std.exception*)self);
     }
 
     internal static unsafe void ReleaseIosFailure(std.ios_base.failure* self)
     {
-        jyy((std.exception*)self);
+        DestructException((std.exception*)self);
     }
 
     /// <summary>
@@ -228,13 +228,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// A zero result from jyo means failure. GetLastError is read right away so no later call can
+    /// A zero result from InitializeCriticalSectionEx means failure. GetLastError is read right away so no later call can
     /// overwrite it. Success returns 0.
     /// </summary>
     internal static unsafe int InitCriticalSection(ATL.CComCriticalSection* self)
     {
         int hr = 0;
-        if (jyo((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
+        if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
         {
             hr = HRESULT_FROM_WIN32(GetLastError());
         }
@@ -332,11 +332,11 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// ghz is registered through _atexit_m to run when the process exits.
+    /// ExitCallback is registered through _atexit_m to run when the process exits.
     /// </summary>
     internal static unsafe void RegisterExitCallback()
     {
-        _atexit_m(&ghz);
+        _atexit_m(&ExitCallback);
     }
 
     internal static unsafe ATL.IAtlStringMgr* GetStringManagerInterface(ATL.CAtlStringMgr* self)
@@ -345,21 +345,21 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Always returns true once gih has returned.
+    /// Always returns true once InitializeModuleCore has returned.
     /// </summary>
     internal static unsafe bool EnsureInitialized()
     {
-        gih();
+        InitializeModuleCore();
         return true;
     }
 
     /// <summary>
-    /// axn is set only after gih returns, so an exception from gih leaves it unset.
+    /// moduleInitialized is set only after InitializeModuleCore returns, so an exception from InitializeModuleCore leaves it unset.
     /// </summary>
     internal static unsafe void MarkInitialized()
     {
-        gih();
-        axn = true;
+        InitializeModuleCore();
+        moduleInitialized = true;
     }
 
     internal static unsafe bellerio.image_lock* AssignImageLock(bellerio.image_lock* self, bellerio.image_lock* other)
@@ -384,7 +384,7 @@ internal partial class Module1
     internal static unsafe pcu.CPcuAutoLock* AcquireAutoLock(pcu.CPcuAutoLock* self, pcu.CPcuMutex* mtx)
     {
         *(pcu.CPcuMutex**)self = mtx;
-        jma(mtx);
+        LockMutex(mtx);
         return self;
     }
 
@@ -393,7 +393,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseAutoLock(pcu.CPcuAutoLock* self)
     {
-        jmb(*(pcu.CPcuMutex**)self);
+        UnlockMutex(*(pcu.CPcuMutex**)self);
     }
 
     /// <summary>
@@ -402,7 +402,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void* DestroyImageManager(pcu.CImageManager* self, uint flags)
     {
-        ise(self);
+        DestructImageManager(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -415,7 +415,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void* DestroyRomeFrame(pcu.CPCRomeFrame* self, uint flags)
     {
-        gje(self);
+        DestructRomeFrame(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -425,7 +425,7 @@ internal partial class Module1
 
     internal static unsafe void ClearString(std.@string* self)
     {
-        gni(self, true, 0ul);
+        TidyString(self, true, 0ul);
     }
 
     /// <summary>
@@ -436,34 +436,34 @@ internal partial class Module1
     {
         if (self != _Right)
         {
-            gnh(self, _Right, 0ul, ulong.MaxValue);
+            AssignSubstring(self, _Right, 0ul, ulong.MaxValue);
         }
         return self;
     }
 
     internal static unsafe void ClearFilterItemVector(FilterItemVector* self)
     {
-        gnv(self);
+        DestroyFilterItemVector(self);
     }
 
     internal static unsafe void ClearToningItemVector(ToningItemVector* self)
     {
-        goe(self);
+        DestroyToningItemVector(self);
     }
 
     internal static unsafe void ClearPositionVector(std.PositionVector* self)
     {
-        gon(self);
+        DestroyPositionVector(self);
     }
 
     internal static unsafe void ClearWbItemVector(WbItemVector* self)
     {
-        gos(self);
+        DestroyWbItemVector(self);
     }
 
     internal static unsafe void ClearAdlItemVector(AdlItemVector* self)
     {
-        got(self);
+        DestroyAdlItemVector(self);
     }
 
     internal static unsafe IBellerioImage* GetImage(SharedImage* self)
@@ -472,11 +472,11 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Unlike CopyAssignString, there is no self-check, and the result of gnh is returned directly.
+    /// Unlike CopyAssignString, there is no self-check, and the result of AssignSubstring is returned directly.
     /// </summary>
     internal static unsafe std.@string* AssignWholeString(std.@string* self, std.@string* _Right)
     {
-        return gnh(self, _Right, 0ul, ulong.MaxValue);
+        return AssignSubstring(self, _Right, 0ul, ulong.MaxValue);
     }
 
     internal static unsafe std.CharAllocator* GetSelf(std.CharAllocator* self)
@@ -621,7 +621,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -667,7 +667,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -720,7 +720,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -832,7 +832,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -870,7 +870,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -908,7 +908,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -952,7 +952,7 @@ internal partial class Module1
             block = @new(_Count);
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -997,7 +997,7 @@ internal partial class Module1
             block = @new(_Count);
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1195,7 +1195,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseHeapPtr(ATL.CHeapPtr* self)
     {
-        gmu(self);
+        FreeHeapPtr(self);
     }
 
     /// <summary>
@@ -1282,7 +1282,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1300,7 +1300,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1318,7 +1318,7 @@ internal partial class Module1
             }
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1333,7 +1333,7 @@ internal partial class Module1
             block = @new(_Count);
             if (block == null)
             {
-                jyz();
+                ThrowBadAlloc();
                 return null;
             }
         }

@@ -3,13 +3,13 @@ using System.Runtime.InteropServices;
 partial class Module1
 {
 	/// <summary>
-	/// The default tag carries no data; it only selects the overload of gvo that handles non-scalar
+	/// The default tag carries no data; it only selects the overload of CopyConstructFilterItemRange that handles non-scalar
 	/// records.
 	/// </summary>
 	internal static unsafe pcu._filteriteminfo* CopyFilterItems(pcu._filteriteminfo* first, pcu._filteriteminfo* last, pcu._filteriteminfo* dest, std.FilterInfoAllocatorWrap* allocator)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-		return gvo(first, last, dest, allocator, tag);
+		return CopyConstructFilterItemRange(first, last, dest, allocator, tag);
 	}
 
 	internal static unsafe pcu._filteriteminfo** StoreFilterItemPointer(pcu._filteriteminfo** dest, pcu._filteriteminfo* source)
@@ -26,7 +26,7 @@ partial class Module1
 	internal static unsafe pcu._toningiteminfo* CopyToningItems(pcu._toningiteminfo* first, pcu._toningiteminfo* last, pcu._toningiteminfo* dest, std.ToningInfoAllocatorWrap* allocator)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-		return gvp(first, last, dest, allocator, tag);
+		return CopyConstructToningItemRange(first, last, dest, allocator, tag);
 	}
 
 	internal static unsafe pcu._toningiteminfo** StoreToningItemPointer(pcu._toningiteminfo** dest, pcu._toningiteminfo* source)
@@ -43,7 +43,7 @@ partial class Module1
 	internal static unsafe pcu._position* CopyPositions(pcu._position* first, pcu._position* last, pcu._position* dest, std.PositionAllocatorWrap* allocator)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-		return gvq(first, last, dest, allocator, tag);
+		return CopyConstructPositionRange(first, last, dest, allocator, tag);
 	}
 
 	internal static unsafe pcu._position** StorePositionPointer(pcu._position** dest, pcu._position* source)
@@ -106,24 +106,24 @@ partial class Module1
 	}
 
 	/// <summary>
-	/// A null target skips gwv entirely, so value is not read either.
+	/// A null target skips CopyConstructFilterItem entirely, so value is not read either.
 	/// </summary>
 	internal static unsafe void ConstructFilterItem(std.FilterInfoAllocatorWrap* allocator, pcu._filteriteminfo* target, pcu._filteriteminfo* value)
 	{
 		if (target != null)
 		{
-			gwv(target, value);
+			CopyConstructFilterItem(target, value);
 		}
 	}
 
 	/// <summary>
-	/// A null target skips gww entirely, so value is not read either.
+	/// A null target skips CopyConstructToningItem entirely, so value is not read either.
 	/// </summary>
 	internal static unsafe void ConstructToningItem(std.ToningInfoAllocatorWrap* allocator, pcu._toningiteminfo* target, pcu._toningiteminfo* value)
 	{
 		if (target != null)
 		{
-			gww(target, value);
+			CopyConstructToningItem(target, value);
 		}
 	}
 
@@ -140,7 +140,7 @@ partial class Module1
 	{
 		if (target != null)
 		{
-			gwv(target, value);
+			CopyConstructFilterItem(target, value);
 		}
 	}
 
@@ -153,7 +153,7 @@ partial class Module1
 	{
 		if (target != null)
 		{
-			gww(target, value);
+			CopyConstructToningItem(target, value);
 		}
 	}
 
@@ -166,7 +166,7 @@ partial class Module1
 	{
 		if (target != null)
 		{
-			gwv(target, value);
+			CopyConstructFilterItem(target, value);
 		}
 	}
 
@@ -174,7 +174,7 @@ partial class Module1
 	{
 		if (target != null)
 		{
-			gww(target, value);
+			CopyConstructToningItem(target, value);
 		}
 	}
 
@@ -224,29 +224,29 @@ partial class Module1
 	}
 
 	/// <summary>
-	/// gyq is registered to run when the process exits.
+	/// ExitHandler is registered to run when the process exits.
 	/// </summary>
 	internal static unsafe void RegisterExitHandler()
 	{
-		_atexit_m((delegate*<void>)&gyq);
+		_atexit_m((delegate*<void>)&ExitHandler);
 	}
 
 	/// <summary>
-	/// gih runs before axn is set, so axn being true means gih has already returned.
+	/// InitializeModuleCore runs before moduleInitialized is set, so moduleInitialized being true means InitializeModuleCore has already returned.
 	/// </summary>
 	internal static unsafe void InitializeRuntime()
 	{
-		gih();
-		axn = true;
+		InitializeModuleCore();
+		moduleInitialized = true;
 	}
 
 	/// <summary>
-	/// gjj always runs on the record before any memory is freed. Bit 0 of flags decides whether the
+	/// DestructParameters always runs on the record before any memory is freed. Bit 0 of flags decides whether the
 	/// block itself is deleted; other bits are ignored.
 	/// </summary>
 	internal static unsafe void* ReleaseParameters(pcu._pcuparameters* parameters, uint flags)
 	{
-		gjj(parameters);
+		DestructParameters(parameters);
 		if ((flags & 1u) != 0u)
 		{
 			delete((void*)parameters);
@@ -261,7 +261,7 @@ partial class Module1
 	/// </summary>
 	internal static unsafe int FindPicconItem(pcu.CPCPicconDB* db, int ver, int baseID, std.@string* key)
 	{
-		return ham(db, ver, baseID, key, (std.PicconItemList*)db);
+		return FindPicconIdByName(db, ver, baseID, key, (std.PicconItemList*)db);
 	}
 
 	/// <summary>
@@ -348,28 +348,28 @@ partial class Module1
 
 	internal static unsafe std.@string* MoveAssignString(std.@string* target, std.@string* source)
 	{
-		// On self-assignment neither gni nor hdx is called, so the string is returned untouched.
+		// On self-assignment neither TidyString nor AssignMovedString is called, so the string is returned untouched.
 		if (target != source)
 		{
-			gni(target, true, 0ul);
-			hdx(target, source);
+			TidyString(target, true, 0ul);
+			AssignMovedString(target, source);
 		}
 		return target;
 	}
 
 	internal static unsafe std.@string* AppendString(std.@string* target, std.@string* source)
 	{
-		return hbf(target, source, 0ul, ulong.MaxValue);
+		return AppendToString(target, source, 0ul, ulong.MaxValue);
 	}
 
 	internal static unsafe std.@string* AppendChar(std.@string* target, sbyte ch)
 	{
-		return hbf(target, 1ul, ch);
+		return AppendToString(target, 1ul, ch);
 	}
 
 	internal static unsafe std.@string* AssignStringCopy(std.@string* target, std.@string* source)
 	{
-		return hbf(target, source, 0ul, ulong.MaxValue);
+		return AppendToString(target, source, 0ul, ulong.MaxValue);
 	}
 
 	internal static unsafe std.PicconItemConstIterator* CopyIterator(std.PicconItemList* source, std.PicconItemConstIterator* result)
@@ -392,7 +392,7 @@ partial class Module1
 
 	internal static unsafe IntMapInsertResult* InsertNodeValue(std.IntMap* tree, IntMapInsertResult* result, IntMapPair* value)
 	{
-		hlh(tree, result, false, value, ciy);
+		IntMapInsert(tree, result, false, value, Nil);
 		return result;
 	}
 
@@ -402,9 +402,9 @@ partial class Module1
 		return result;
 	}
 
-	internal static unsafe void ClearNodeList(StringVector* list)
+	internal static unsafe void ClearStringVector(StringVector* list)
 	{
-		hfq(list);
+		DestroyStringVector(list);
 	}
 
 	internal static unsafe std.StringVectorIterator* CopyListIterator(StringVector* source, std.StringVectorIterator* result)
@@ -482,7 +482,7 @@ partial class Module1
 
 	internal static unsafe std.IntMapIterator* AdvanceNodeIterator(std.IntMapIterator* iterator)
 	{
-		hif((std.IntMapUncheckedIterator*)iterator);
+		AdvanceIntMapIterator((std.IntMapUncheckedIterator*)iterator);
 		return iterator;
 	}
 
@@ -588,9 +588,9 @@ partial class Module1
 		return result;
 	}
 
-	internal static unsafe void DestroyIterator(std.PicconItemList* iterator)
+	internal static unsafe void ClearPicconItemList(std.PicconItemList* iterator)
 	{
-		hbr(iterator);
+		DestroyPicconItemList(iterator);
 	}
 
 	internal static unsafe std.yj* GetSelf(std.yj* self)
@@ -614,9 +614,9 @@ partial class Module1
 		return result;
 	}
 
-	internal static unsafe void ResetCursor(std.IntList* cursor)
+	internal static unsafe void ClearIntList(std.IntList* cursor)
 	{
-		hhg(cursor);
+		DestroyIntList(cursor);
 	}
 
 	internal static unsafe std.yn* SelfAddress(std.yn* self)
@@ -636,7 +636,7 @@ partial class Module1
 
 	internal static unsafe std.IntMapIterator* LookupNodeByKey(std.IntMap* tree, std.IntMapIterator* result, int* keyValue)
 	{
-		*(void**)result = hhj(tree, keyValue);
+		*(void**)result = IntMapLowerBound(tree, keyValue);
 		return result;
 	}
 
@@ -791,7 +791,7 @@ partial class Module1
 
 	internal static unsafe std.IntMapConstIterator* AdvanceTreeIterator(std.IntMapConstIterator* iterator)
 	{
-		hif((std.IntMapUncheckedIterator*)iterator);
+		AdvanceIntMapIterator((std.IntMapUncheckedIterator*)iterator);
 		return iterator;
 	}
 
@@ -800,9 +800,9 @@ partial class Module1
 		return *(std.IntMapNode**)iterator;
 	}
 
-	internal static unsafe void ClearTree(std.StringList* tree)
+	internal static unsafe void ClearStringList(std.StringList* tree)
 	{
-		hig(tree);
+		DestroyStringList(tree);
 	}
 
 	internal static unsafe void ReleaseBlock(std.StringListAlloc* holder)
@@ -1003,11 +1003,11 @@ partial class Module1
 	}
 
 	/// <summary>
-	/// Both null arguments are passed through to hjs as given.
+	/// Both null arguments are passed through to BuyPicconItemNode as given.
 	/// </summary>
 	internal static unsafe std.PicconItemNode* AllocateNodes(std.PicconItemListAlloc* list)
 	{
-		return hjs(list, null, null);
+		return BuyPicconItemNode(list, null, null);
 	}
 
 	internal static unsafe std.PicconItemNodeAllocatorWrap* ReturnNodeAllocatorRef(std.PicconItemNodeAllocatorWrap* self)
@@ -1026,11 +1026,11 @@ partial class Module1
 	}
 
 	/// <summary>
-	/// Both null arguments are passed through to hju as given.
+	/// Both null arguments are passed through to BuyIntListNode as given.
 	/// </summary>
 	internal static unsafe std.IntListNode* AllocateNodes(std.IntListAlloc* list)
 	{
-		return hju(list, null, null);
+		return BuyIntListNode(list, null, null);
 	}
 
 	internal static unsafe std.IntListNodeAllocatorWrap* ReturnNodeAllocator(std.IntListAlloc* source, std.IntListNodeAllocatorWrap* result)
@@ -1064,7 +1064,7 @@ partial class Module1
 	}
 
 	/// <summary>
-	/// Returns null for a zero count without calling jyz, so a null result here does not by itself
+	/// Returns null for a zero count without calling ThrowBadAlloc, so a null result here does not by itself
 	/// mean allocation failed.
 	/// </summary>
 	internal static unsafe pcu._pcuparameters* AllocateParameters(std.ParametersAllocatorWrap* allocator, ulong count)
@@ -1083,9 +1083,9 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			// jyz runs on both an over-limit count and a failed @new, and null is returned
+			// ThrowBadAlloc runs on both an over-limit count and a failed @new, and null is returned
 			// afterwards.
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (pcu._pcuparameters*)block;
@@ -1111,11 +1111,11 @@ partial class Module1
 	}
 
 	/// <summary>
-	/// Both null arguments are passed through to hkc as given.
+	/// Both null arguments are passed through to BuyStringListNode as given.
 	/// </summary>
 	internal static unsafe std.StringListNode* AllocateNodes(std.StringListAlloc* tree)
 	{
-		return hkc(tree, null, null);
+		return BuyStringListNode(tree, null, null);
 	}
 
 	internal static unsafe std.StringListNodeAllocatorWrap* ReturnNodeAllocator(std.StringListAlloc* source, std.StringListNodeAllocatorWrap* result)
@@ -1175,7 +1175,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (pcu._pcuparameters*)block;
@@ -1211,7 +1211,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (std.PicconItemNode*)block;
@@ -1232,7 +1232,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (std.IntListNode*)block;
@@ -1263,7 +1263,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (std.StringListNode*)block;
@@ -1287,7 +1287,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (std.PicconItemNode*)block;
@@ -1306,7 +1306,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (std.IntListNode*)block;
@@ -1325,7 +1325,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (std.IntMapNode*)block;
@@ -1344,7 +1344,7 @@ partial class Module1
 		}
 		if (block == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 			return null;
 		}
 		return (std.StringListNode*)block;

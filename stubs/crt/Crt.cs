@@ -40,14 +40,14 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// operator new: a failed allocation throws through jyz, so the result is never null.
+	/// operator new: a failed allocation throws through ThrowBadAlloc, so the result is never null.
 	/// </summary>
 	internal static unsafe void* @new(ulong size)
 	{
 		void* p = malloc(size);
 		if (p == null)
 		{
-			jyz();
+			ThrowBadAlloc();
 		}
 		return p;
 	}
@@ -60,7 +60,7 @@ internal partial class Module1
 	/// <summary>
 	/// std::_Xbad_alloc.
 	/// </summary>
-	internal static void jyz()
+	internal static void ThrowBadAlloc()
 	{
 		throw new OutOfMemoryException();
 	}
@@ -115,7 +115,7 @@ internal partial class Module1
 	/// <summary>
 	/// The module initialiser: from its first call on, the exit list runs when the process ends.
 	/// </summary>
-	internal static void gih()
+	internal static void InitializeModuleCore()
 	{
 		lock (exitList)
 		{
@@ -143,26 +143,18 @@ internal partial class Module1
 		}
 	}
 
-	internal static void InitializeModuleCore() => gih();
-
 	// Set once the module initialiser has run.
-	internal static bool axn;
-
-	internal static bool moduleInitialized
-	{
-		get => axn;
-		set => axn = value;
-	}
+	internal static bool moduleInitialized;
 
 	// The exit handlers of the translation units: they destroy the units' file-scope objects, and
 	// the units compiled here have none.
-	internal static void ghz() { }
-	internal static void gyq() => ghz();
-	internal static void hsw() => ghz();
-	internal static void hvm() => ghz();
-	internal static void iab() => ghz();
-	internal static void ipy() => ghz();
-	internal static void jik() => ghz();
-	internal static void jlt() => ghz();
-	internal static void ExitHandler3() => ghz();
+	internal static void ExitCallback() { }
+	internal static void ExitHandler() => ExitCallback();
+	internal static void ExitHandler2() => ExitCallback();
+	internal static void ExitHandlerAlt() => ExitCallback();
+	internal static void ShutdownHandler() => ExitCallback();
+	internal static void ExitHandler4() => ExitCallback();
+	internal static void ShutdownHandler2() => ExitCallback();
+	internal static void StreamCleanupHandler() => ExitCallback();
+	internal static void ExitHandler3() => ExitCallback();
 }

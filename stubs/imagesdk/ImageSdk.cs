@@ -1,5 +1,5 @@
 // Replaces the camera image SDK's functions the native half calls: the renderer's start-up
-// state (ird/irf/irm) and the adjustment interfaces of an image. An image is one object serving
+// state (GetRendererState/StartRenderer/IsRendererStarted) and the adjustment interfaces of an image. An image is one object serving
 // all of its interfaces, so each accessor returns the image itself under that interface.
 internal partial class Module1
 {
@@ -9,7 +9,7 @@ internal partial class Module1
 	/// <summary>
 	/// The renderer's state block (one int: 1 once started), made on first use.
 	/// </summary>
-	internal static unsafe void* ird()
+	internal static unsafe void* GetRendererState()
 	{
 		lock (rendererLock)
 		{
@@ -25,21 +25,21 @@ internal partial class Module1
 	/// <summary>
 	/// Starts the renderer.
 	/// </summary>
-	internal static unsafe void* irf()
+	internal static unsafe void* StartRenderer()
 	{
-		int* state = (int*)ird();
+		int* state = (int*)GetRendererState();
 		*state = 1;
 		return state;
 	}
 
-	internal static unsafe bool irm(void* state)
+	internal static unsafe bool IsRendererStarted(void* state)
 	{
 		return *(int*)state == 1;
 	}
 
-	internal static unsafe INikonImageAdjustment_Curves* hye(INikonImage* image) => (INikonImageAdjustment_Curves*)image;
-	internal static unsafe INikonImageAdjustment_PictureControl* jcm(INikonImage* image) => (INikonImageAdjustment_PictureControl*)image;
-	internal static unsafe INikonImageAdjustment_ExposureSettings* jcn(INikonImage* image) => (INikonImageAdjustment_ExposureSettings*)image;
-	internal static unsafe INikonImageAdjustment_WhiteBalance* jco(INikonImage* image) => (INikonImageAdjustment_WhiteBalance*)image;
-	internal static unsafe INikonImageAdjustment_Transform* jcp(INikonImage* image) => (INikonImageAdjustment_Transform*)image;
+	internal static unsafe INikonImageAdjustment_Curves* QueryCurvesAdjustment(INikonImage* image) => (INikonImageAdjustment_Curves*)image;
+	internal static unsafe INikonImageAdjustment_PictureControl* QueryPictureControlAdjustment(INikonImage* image) => (INikonImageAdjustment_PictureControl*)image;
+	internal static unsafe INikonImageAdjustment_ExposureSettings* QueryExposureAdjustment(INikonImage* image) => (INikonImageAdjustment_ExposureSettings*)image;
+	internal static unsafe INikonImageAdjustment_WhiteBalance* QueryWhiteBalanceAdjustment(INikonImage* image) => (INikonImageAdjustment_WhiteBalance*)image;
+	internal static unsafe INikonImageAdjustment_Transform* QueryTransformAdjustment(INikonImage* image) => (INikonImageAdjustment_Transform*)image;
 }

@@ -7,7 +7,7 @@ using pcu;
 internal partial class Module1
 {
 	// Vector destructors: each element, then the storage.
-	internal static unsafe void gnv(std.FilterItemVector* self)
+	internal static unsafe void DestroyFilterItemVector(std.FilterItemVector* self)
 	{
 		for (_filteriteminfo* p = self->First; p < self->Last; p++)
 		{
@@ -16,7 +16,7 @@ internal partial class Module1
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void goe(std.ToningItemVector* self)
+	internal static unsafe void DestroyToningItemVector(std.ToningItemVector* self)
 	{
 		for (_toningiteminfo* p = self->First; p < self->Last; p++)
 		{
@@ -25,7 +25,7 @@ internal partial class Module1
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void gos(std.WbItemVector* self)
+	internal static unsafe void DestroyWbItemVector(std.WbItemVector* self)
 	{
 		for (_wbiteminfo* p = self->First; p < self->Last; p++)
 		{
@@ -34,7 +34,7 @@ internal partial class Module1
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void got(std.AdlItemVector* self)
+	internal static unsafe void DestroyAdlItemVector(std.AdlItemVector* self)
 	{
 		for (_adliteminfo* p = self->First; p < self->Last; p++)
 		{
@@ -43,9 +43,9 @@ internal partial class Module1
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void gon(std.PositionVector* self) => FreeVector((void**)self);
+	internal static unsafe void DestroyPositionVector(std.PositionVector* self) => FreeVector((void**)self);
 
-	internal static unsafe void hfq(StringVector* self)
+	internal static unsafe void DestroyStringVector(StringVector* self)
 	{
 		for (std.@string* p = self->First; p < self->Last; p++)
 		{
@@ -54,7 +54,7 @@ internal partial class Module1
 		FreeVector((void**)self);
 	}
 
-	internal static unsafe void iwh(RenderedDataVector* self)
+	internal static unsafe void DestroyRenderedDataVector(RenderedDataVector* self)
 	{
 		for (SharedRenderedData* p = self->First; p < self->Last; p++)
 		{
@@ -75,7 +75,7 @@ internal partial class Module1
 	internal static unsafe void ReleaseToningItems(std.ToningItemAllocator* al, _toningiteminfo* p) => ClearString(&p->caption);
 
 	// List destructors: each node with its element, then the head node.
-	internal static unsafe void hbr(std.PicconItemList* self)
+	internal static unsafe void DestroyPicconItemList(std.PicconItemList* self)
 	{
 		if (self->Head != null)
 		{
@@ -87,9 +87,9 @@ internal partial class Module1
 		FreeList((void**)self);
 	}
 
-	internal static unsafe void hhg(std.IntList* self) => FreeList((void**)self);
+	internal static unsafe void DestroyIntList(std.IntList* self) => FreeList((void**)self);
 
-	internal static unsafe void hig(std.StringList* self)
+	internal static unsafe void DestroyStringList(std.StringList* self)
 	{
 		if (self->Head != null)
 		{
@@ -122,9 +122,9 @@ internal partial class Module1
 	}
 
 	// _Buynode: a node whose links are next and prev, or itself where they are null (a head).
-	internal static unsafe std.PicconItemNode* hjs(std.PicconItemListAlloc* self, std.PicconItemNode* next, std.PicconItemNode* prev) => (std.PicconItemNode*)BuyNode(56, next, prev);
-	internal static unsafe std.IntListNode* hju(std.IntListAlloc* self, std.IntListNode* next, std.IntListNode* prev) => (std.IntListNode*)BuyNode(24, next, prev);
-	internal static unsafe std.StringListNode* hkc(std.StringListAlloc* self, std.StringListNode* next, std.StringListNode* prev) => (std.StringListNode*)BuyNode(48, next, prev);
+	internal static unsafe std.PicconItemNode* BuyPicconItemNode(std.PicconItemListAlloc* self, std.PicconItemNode* next, std.PicconItemNode* prev) => (std.PicconItemNode*)BuyNode(56, next, prev);
+	internal static unsafe std.IntListNode* BuyIntListNode(std.IntListAlloc* self, std.IntListNode* next, std.IntListNode* prev) => (std.IntListNode*)BuyNode(24, next, prev);
+	internal static unsafe std.StringListNode* BuyStringListNode(std.StringListAlloc* self, std.StringListNode* next, std.StringListNode* prev) => (std.StringListNode*)BuyNode(48, next, prev);
 
 	private static unsafe void* BuyNode(ulong size, void* next, void* prev)
 	{
@@ -152,7 +152,7 @@ internal partial class Module1
 	/// <summary>
 	/// A new node holding value, its links at the head (nil).
 	/// </summary>
-	internal static unsafe std.IntMapNode* hqk(std.IntMapBuy* self, IntMapPair* value)
+	internal static unsafe std.IntMapNode* BuyIntMapNode(std.IntMapBuy* self, IntMapPair* value)
 	{
 		std.IntMapNode* node = (std.IntMapNode*)@new(48);
 		node->Left = node->Parent = node->Right = self->Head;
@@ -165,7 +165,7 @@ internal partial class Module1
 	/// <summary>
 	/// The first node whose key is not less than key, or the head.
 	/// </summary>
-	internal static unsafe std.IntMapNode* hhj(std.IntMap* self, int* key)
+	internal static unsafe std.IntMapNode* IntMapLowerBound(std.IntMap* self, int* key)
 	{
 		std.IntMapNode* where = TreeHead(self);
 		for (std.IntMapNode* node = where->Parent; node->IsNil == 0;)
@@ -187,7 +187,7 @@ internal partial class Module1
 	/// Inserts value unless its key is there; result holds the node with that key and whether it
 	/// was inserted.
 	/// </summary>
-	internal static unsafe IntMapInsertResult* hlh(std.IntMap* self, IntMapInsertResult* result, bool leftish, IntMapPair* value, std._Nil nil)
+	internal static unsafe IntMapInsertResult* IntMapInsert(std.IntMap* self, IntMapInsertResult* result, bool leftish, IntMapPair* value, std._Nil nil)
 	{
 		std.IntMapNode* head = TreeHead(self);
 		std.IntMapNode* parent = head;
@@ -212,7 +212,7 @@ internal partial class Module1
 				return result;
 			}
 		}
-		std.IntMapNode* added = hqk((std.IntMapBuy*)self, value);
+		std.IntMapNode* added = BuyIntMapNode((std.IntMapBuy*)self, value);
 		added->Parent = parent;
 		if (parent == head)
 		{
@@ -243,7 +243,7 @@ internal partial class Module1
 	/// <summary>
 	/// Steps a map iterator to the next key in order; the head (end) stays where it is.
 	/// </summary>
-	internal static unsafe void hif(std.IntMapUncheckedIterator* self)
+	internal static unsafe void AdvanceIntMapIterator(std.IntMapUncheckedIterator* self)
 	{
 		std.IntMapNode* node = self->Node;
 		if (node->IsNil != 0)
@@ -270,7 +270,7 @@ internal partial class Module1
 		self->Node = node;
 	}
 
-	internal static unsafe void hng(std.IntMapUncheckedIterator* self)
+	internal static unsafe void ClearIntMapIterator(std.IntMapUncheckedIterator* self)
 	{
 		self->Node = null;
 	}
@@ -278,7 +278,7 @@ internal partial class Module1
 	/// <summary>
 	/// shared_ptr copy construction: one more owner.
 	/// </summary>
-	internal static unsafe void iyc(std.SharedRenderedDataPtr* self, std.SharedRenderedDataPtr* other)
+	internal static unsafe void CopySharedRenderedDataPtr(std.SharedRenderedDataPtr* self, std.SharedRenderedDataPtr* other)
 	{
 		*self = *other;
 		if (self->Rep != null)
@@ -303,25 +303,25 @@ internal partial class Module1
 
 	// Uninitialised copies and moves: each element built in place from its source. A moved-from
 	// range is destroyed by the caller afterwards, so moves copy too.
-	internal static unsafe _filteriteminfo* gvo(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterInfoAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _filteriteminfo* CopyConstructFilterItemRange(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterInfoAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
-			gwv(dest, first);
+			CopyConstructFilterItem(dest, first);
 		}
 		return dest;
 	}
 
-	internal static unsafe _toningiteminfo* gvp(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningInfoAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _toningiteminfo* CopyConstructToningItemRange(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningInfoAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
-			gww(dest, first);
+			CopyConstructToningItem(dest, first);
 		}
 		return dest;
 	}
 
-	internal static unsafe _position* gvq(_position* first, _position* last, _position* dest, std.PositionAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _position* CopyConstructPositionRange(_position* first, _position* last, _position* dest, std.PositionAllocatorWrap* al, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
@@ -330,54 +330,54 @@ internal partial class Module1
 		return dest;
 	}
 
-	internal static unsafe _position* hyl(_position* first, _position* last, _position* dest, std.PositionAllocatorWrap* al, _position* valueType, std._Nonscalar_ptr_iterator_tag tag) => gvq(first, last, dest, al, tag);
-	internal static unsafe _filteriteminfo* UninitCopyFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => gvo(first, last, dest, null, tag);
-	internal static unsafe _toningiteminfo* UninitCopyToningItemsTagged(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => gvp(first, last, dest, null, tag);
-	internal static unsafe _filteriteminfo* MoveFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => gvo(first, last, dest, null, tag);
-	internal static unsafe _toningiteminfo* MoveToningItemsTagged(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => gvp(first, last, dest, null, tag);
+	internal static unsafe _position* CopyConstructPositionRangeTyped(_position* first, _position* last, _position* dest, std.PositionAllocatorWrap* al, _position* valueType, std._Nonscalar_ptr_iterator_tag tag) => CopyConstructPositionRange(first, last, dest, al, tag);
+	internal static unsafe _filteriteminfo* UninitCopyFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => CopyConstructFilterItemRange(first, last, dest, null, tag);
+	internal static unsafe _toningiteminfo* UninitCopyToningItemsTagged(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => CopyConstructToningItemRange(first, last, dest, null, tag);
+	internal static unsafe _filteriteminfo* MoveFilterItemsTagged(_filteriteminfo* first, _filteriteminfo* last, _filteriteminfo* dest, std.FilterAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => CopyConstructFilterItemRange(first, last, dest, null, tag);
+	internal static unsafe _toningiteminfo* MoveToningItemsTagged(_toningiteminfo* first, _toningiteminfo* last, _toningiteminfo* dest, std.ToningAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => CopyConstructToningItemRange(first, last, dest, null, tag);
 
 	internal static unsafe _wbiteminfo* MoveWbItemsTagged(_wbiteminfo* first, _wbiteminfo* last, _wbiteminfo* dest, std.WbAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
-			imr(dest, first);
+			CopyConstructWbItem(dest, first);
 		}
 		return dest;
 	}
 
-	internal static unsafe _adliteminfo* inm(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdlInfoAllocatorWrap* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _adliteminfo* CopyConstructAdlItemRange(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdlInfoAllocatorWrap* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
-			ims(dest, first);
+			CopyConstructAdjItem(dest, first);
 		}
 		return dest;
 	}
 
 	internal static unsafe _wbiteminfo* MoveWbItemsForwardTagged(_wbiteminfo* first, _wbiteminfo* last, _wbiteminfo* dest, std.WbAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => MoveWbItemsTagged(first, last, dest, al, 0L, tag);
-	internal static unsafe _adliteminfo* MoveAdjItemsTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => inm(first, last, dest, null, 0ul, tag);
-	internal static unsafe _adliteminfo* MoveAdjItemsForwardTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => inm(first, last, dest, null, 0ul, tag);
+	internal static unsafe _adliteminfo* MoveAdjItemsTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag) => CopyConstructAdlItemRange(first, last, dest, null, 0ul, tag);
+	internal static unsafe _adliteminfo* MoveAdjItemsForwardTagged(_adliteminfo* first, _adliteminfo* last, _adliteminfo* dest, std.AdjAllocator* al, std._Nonscalar_ptr_iterator_tag tag) => CopyConstructAdlItemRange(first, last, dest, null, 0ul, tag);
 
-	internal static unsafe _pcuparameters* hqn(_pcuparameters* first, _pcuparameters* last, _pcuparameters* dest, std.ParametersAllocatorWrap* al, _pcuparameters* valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe _pcuparameters* CopyConstructParametersRange(_pcuparameters* first, _pcuparameters* last, _pcuparameters* dest, std.ParametersAllocatorWrap* al, _pcuparameters* valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
-			gjm(dest, first);
+			CopyConstructParameters(dest, first);
 		}
 		return dest;
 	}
 
-	internal static unsafe SharedRenderedData* jgp(SharedRenderedData* first, SharedRenderedData* last, SharedRenderedData* dest, std.SharedRenderedDataAllocatorWrap* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe SharedRenderedData* CopyConstructSharedRenderedDataRange(SharedRenderedData* first, SharedRenderedData* last, SharedRenderedData* dest, std.SharedRenderedDataAllocatorWrap* al, ulong valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (; first != last; first++, dest++)
 		{
-			iyc((std.SharedRenderedDataPtr*)dest, (std.SharedRenderedDataPtr*)first);
+			CopySharedRenderedDataPtr((std.SharedRenderedDataPtr*)dest, (std.SharedRenderedDataPtr*)first);
 		}
 		return dest;
 	}
 
 	// Value-initialise count elements: value 0 and an empty caption.
-	internal static unsafe void DestroyFilterItemsTagged(_filteriteminfo* first, ulong count, std.FilterAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe void DefaultFillFilterItemsTagged(_filteriteminfo* first, ulong count, std.FilterAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (ulong i = 0; i < count; i++)
 		{
@@ -385,7 +385,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void DestroyToningItemsTagged(_toningiteminfo* first, ulong count, std.ToningAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe void DefaultFillToningItemsTagged(_toningiteminfo* first, ulong count, std.ToningAllocator* al, long valueType, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (ulong i = 0; i < count; i++)
 		{

@@ -4,12 +4,12 @@ using System.Threading;
 
 internal partial class Module1
 {
-	internal static std._Nil ciy;
+	internal static std._Nil Nil;
 
 	/// <summary>
 	/// ~exception: frees the message when the exception owns it.
 	/// </summary>
-	internal static unsafe void jyy(std.exception* self)
+	internal static unsafe void DestructException(std.exception* self)
 	{
 		if (self->DoFree != 0)
 		{
@@ -35,7 +35,7 @@ internal partial class Module1
 	/// <summary>
 	/// ~_Sentry_base: the stand-in streams take no lock, so there is none to give back.
 	/// </summary>
-	internal static unsafe void jmu(std.istream._Sentry_base* self)
+	internal static unsafe void DestructSentryBase(std.istream._Sentry_base* self)
 	{
 	}
 }

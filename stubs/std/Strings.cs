@@ -5,17 +5,17 @@ using System;
 
 internal partial class Module1
 {
-	internal static unsafe void gni(std.@string* self, bool built, ulong newSize) => TidyString(self, built);
-	internal static unsafe void ivt(std.wstring* self, bool built, ulong newSize) => TidyString((std.@string*)self, built);
-	internal static unsafe std.@string* gnh(std.@string* self, std.@string* right, ulong offset, ulong count) => AssignStringRange(self, right, offset, count, 1);
-	internal static unsafe std.wstring* ixj(std.wstring* self, std.wstring* right, ulong offset, ulong count) => (std.wstring*)AssignStringRange((std.@string*)self, (std.@string*)right, offset, count, 2);
-	internal static unsafe void hdx(std.@string* self, std.@string* right) => MoveString(self, right);
-	internal static unsafe void ivl(std.wstring* self, std.wstring* right) => MoveString((std.@string*)self, (std.@string*)right);
+	internal static unsafe void TidyString(std.@string* self, bool built, ulong newSize) => TidyString(self, built);
+	internal static unsafe void TidyWString(std.wstring* self, bool built, ulong newSize) => TidyString((std.@string*)self, built);
+	internal static unsafe std.@string* AssignSubstring(std.@string* self, std.@string* right, ulong offset, ulong count) => AssignStringRange(self, right, offset, count, 1);
+	internal static unsafe std.wstring* AssignWSubstring(std.wstring* self, std.wstring* right, ulong offset, ulong count) => (std.wstring*)AssignStringRange((std.@string*)self, (std.@string*)right, offset, count, 2);
+	internal static unsafe void AssignMovedString(std.@string* self, std.@string* right) => MoveString(self, right);
+	internal static unsafe void AssignMovedWString(std.wstring* self, std.wstring* right) => MoveString((std.@string*)self, (std.@string*)right);
 
 	/// <summary>
 	/// Appends count characters of right from offset on.
 	/// </summary>
-	internal static unsafe std.@string* hbf(std.@string* self, std.@string* right, ulong offset, ulong count)
+	internal static unsafe std.@string* AppendToString(std.@string* self, std.@string* right, ulong offset, ulong count)
 	{
 		if (offset > right->Size)
 		{
@@ -32,7 +32,7 @@ internal partial class Module1
 	/// <summary>
 	/// Appends count copies of ch.
 	/// </summary>
-	internal static unsafe std.@string* hbf(std.@string* self, ulong count, sbyte ch)
+	internal static unsafe std.@string* AppendToString(std.@string* self, ulong count, sbyte ch)
 	{
 		ulong size = self->Size;
 		ReserveString(self, size + count, 1);
@@ -47,7 +47,7 @@ internal partial class Module1
 	/// <summary>
 	/// Compares with a zero-ended string, byte by byte as unsigned values; null counts as empty.
 	/// </summary>
-	internal static unsafe int gmn(std.@string* self, sbyte* right)
+	internal static unsafe int CompareString(std.@string* self, sbyte* right)
 	{
 		ulong rightSize = 0;
 		while (right != null && right[rightSize] != 0)

@@ -2,7 +2,7 @@
 // owns.
 internal partial class Module1
 {
-	internal static unsafe void gmu(ATL.CHeapPtr* self)
+	internal static unsafe void FreeHeapPtr(ATL.CHeapPtr* self)
 	{
 		free(self->Buffer);
 		self->Buffer = null;

@@ -29,7 +29,7 @@ namespace ATL
 	internal struct IAtlStringMgr { }
 	internal struct CAtlStringMgr { public IAtlStringMgr Base; }
 	internal struct CAtlReleaseManagedClassFactories { }
-	// A heap buffer owned by its holder and freed by gmu.
+	// A heap buffer owned by its holder and freed by FreeHeapPtr.
 	internal unsafe struct CHeapPtr { public void* Buffer; }
 	internal unsafe struct ahb { public char* Psz; }
 	// Trace categories: named, nothing kept.

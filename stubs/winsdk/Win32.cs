@@ -17,7 +17,7 @@ internal partial class Module1
 	/// <summary>
 	/// InitializeCriticalSectionEx: the spin count and flags change nothing here; never fails.
 	/// </summary>
-	internal static unsafe int jyo(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags)
+	internal static unsafe int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags)
 	{
 		InitializeCriticalSection(section);
 		return 1;

@@ -104,7 +104,7 @@ public unsafe class Module1Tests
 	public void StringsAssignAppendAndCompare()
 	{
 		std.@string a = default, b = default;
-		Module1.hbf(&a, 2ul, (sbyte)'x');
+		Module1.AppendToString(&a, 2ul, (sbyte)'x');
 		Module1.AppendChar(&a, (sbyte)'y');
 		Module1.CopyAssignString(&b, &a);
 		Module1.AppendString(&b, &a);
@@ -131,12 +131,12 @@ public unsafe class Module1Tests
 		std.@string key = Text(name);
 		Assert.Equal(id, Module1.FindPicconItem(&db, version, baseId, &key));
 		Module1.ClearString(&key);
-		Module1.hbr(&db.Items);
+		Module1.DestroyPicconItemList(&db.Items);
 	}
 
 	private static void AddEntry(std.PicconItemNode* head, int id, int version, int baseId, string name)
 	{
-		std.PicconItemNode* node = Module1.hjs(null, head, head->Prev);
+		std.PicconItemNode* node = Module1.BuyPicconItemNode(null, head, head->Prev);
 		node->Value = default;
 		node->Value.PicconID = id;
 		node->Value.Version = version;

@@ -17,7 +17,7 @@ namespace pcu
 
 internal partial class Module1
 {
-	internal static unsafe void ise(pcu.CImageManager* self)
+	internal static unsafe void DestructImageManager(pcu.CImageManager* self)
 	{
 		if (self->Image != null)
 		{

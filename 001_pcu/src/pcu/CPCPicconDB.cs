@@ -31,13 +31,13 @@ internal partial class Module1
 	/// Copy constructor of a store entry: the values, a copy of its parameters and a handle of its
 	/// own to the same thumbnail.
 	/// </summary>
-	internal static unsafe void gzn(pcu.CPCPicconDB._picconitem* self, pcu.CPCPicconDB._picconitem* other)
+	internal static unsafe void CopyConstructPicconItem(pcu.CPCPicconDB._picconitem* self, pcu.CPCPicconDB._picconitem* other)
 	{
 		*self = *other;
 		if (other->Parameters != null)
 		{
 			self->Parameters = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
-			gjm(self->Parameters, other->Parameters);
+			CopyConstructParameters(self->Parameters, other->Parameters);
 		}
 		if (other->Thumbnail != IntPtr.Zero)
 		{
@@ -64,7 +64,7 @@ internal partial class Module1
 	/// The id of the entry of version ver whose base is baseID and whose name is key; -1 when the
 	/// store holds none.
 	/// </summary>
-	internal static unsafe int ham(pcu.CPCPicconDB* self, int ver, int baseID, std.@string* key, std.PicconItemList* items)
+	internal static unsafe int FindPicconIdByName(pcu.CPCPicconDB* self, int ver, int baseID, std.@string* key, std.PicconItemList* items)
 	{
 		if (items->Head == null)
 		{

@@ -26,7 +26,7 @@ internal partial class Module1
 	/// <summary>
 	/// Destructor: frees the parts and the lock.
 	/// </summary>
-	internal static unsafe void gje(pcu.CPCRomeFrame* self)
+	internal static unsafe void DestructRomeFrame(pcu.CPCRomeFrame* self)
 	{
 		if (self->ImageManager != null)
 		{
@@ -34,7 +34,7 @@ internal partial class Module1
 		}
 		if (self->PicconDB != null)
 		{
-			hbr(&self->PicconDB->Items);
+			DestroyPicconItemList(&self->PicconDB->Items);
 			delete(self->PicconDB);
 		}
 		if (self->LUTManager != null)

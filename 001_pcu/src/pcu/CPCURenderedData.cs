@@ -19,7 +19,7 @@ namespace pcu
 
 internal partial class Module1
 {
-	internal static unsafe void hsz(pcu.CPCURenderedData* self)
+	internal static unsafe void DestructRenderedData(pcu.CPCURenderedData* self)
 	{
 		delete(self->Bits);
 		self->Bits = null;

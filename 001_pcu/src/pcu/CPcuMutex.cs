@@ -8,12 +8,12 @@ namespace pcu
 
 internal partial class Module1
 {
-	internal static unsafe void jma(pcu.CPcuMutex* self)
+	internal static unsafe void LockMutex(pcu.CPcuMutex* self)
 	{
 		EnterCriticalSection(&self->Section);
 	}
 
-	internal static unsafe void jmb(pcu.CPcuMutex* self)
+	internal static unsafe void UnlockMutex(pcu.CPcuMutex* self)
 	{
 		LeaveCriticalSection(&self->Section);
 	}

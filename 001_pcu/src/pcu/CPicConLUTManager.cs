@@ -25,7 +25,7 @@ internal partial class Module1
 	/// <summary>
 	/// Makes param the current curve.
 	/// </summary>
-	internal static unsafe void meu(pcu.CPicConLUTManager* self, pcu._lutparameters* param)
+	internal static unsafe void SetCurrentCurve(pcu.CPicConLUTManager* self, pcu._lutparameters* param)
 	{
 		if (param != &self->Current)
 		{

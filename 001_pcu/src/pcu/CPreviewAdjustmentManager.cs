@@ -69,8 +69,8 @@ internal partial class Module1
 	{
 		if (self != null)
 		{
-			gos(&self->WhiteBalanceItems);
-			got(&self->ADLItems);
+			DestroyWbItemVector(&self->WhiteBalanceItems);
+			DestroyAdlItemVector(&self->ADLItems);
 			delete(self);
 		}
 	}

@@ -394,7 +394,7 @@ namespace pcu
            {
                result.Add(ToManaged(node->Value.Parameters, node->Value.Thumbnail));
            }
-           NativeMethods.hbr(&list);
+           NativeMethods.DestroyPicconItemList(&list);
            return result;
        }
        public unsafe PCURESULT CreateThumbnail(int id, string imagePath, int size)
@@ -594,14 +594,14 @@ namespace pcu
        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
        {
            // Only the frame is released when this is false. The progress cells are freed only on
-           // the true path, through mbu.
+           // the true path, through ReleaseFrameAndProgress.
            if (!A_0)
            {
-               mbv();
+               ReleaseFrame();
            }
            else
            {
-               mbu();
+               ReleaseFrameAndProgress();
            }
        }
 
@@ -614,17 +614,17 @@ namespace pcu
            GC.SuppressFinalize((object)this);
        }
 
-       private unsafe void mbu()
+       private unsafe void ReleaseFrameAndProgress()
        {
            // The frame is torn down first, so the progress cells are still allocated while it
            // shuts down.
-           mbv();
+           ReleaseFrame();
            NativeMethods.delete((void*)m_ProgressLoading);
            NativeMethods.delete((void*)m_ProgressRendering);
            m_ProgressLoading = m_ProgressRendering = null;
        }
 
-       private unsafe void mbv()
+       private unsafe void ReleaseFrame()
        {
            // Read once into a local; a null frame means there is nothing to release.
            CPCRomeFrame* _cPCRomeFrame = this.romeFrame;

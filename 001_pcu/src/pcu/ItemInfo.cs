@@ -16,36 +16,31 @@ internal partial class Module1
 	/// <summary>
 	/// Copy constructors of the four item records: the value, then a fresh copy of the caption.
 	/// </summary>
-	internal static unsafe void gwv(pcu._filteriteminfo* self, pcu._filteriteminfo* other)
+	internal static unsafe void CopyConstructFilterItem(pcu._filteriteminfo* self, pcu._filteriteminfo* other)
 	{
 		self->FilterType = other->FilterType;
 		self->caption = default;
 		CopyAssignString(&self->caption, &other->caption);
 	}
 
-	internal static unsafe void gww(pcu._toningiteminfo* self, pcu._toningiteminfo* other)
+	internal static unsafe void CopyConstructToningItem(pcu._toningiteminfo* self, pcu._toningiteminfo* other)
 	{
 		self->ToningType = other->ToningType;
 		self->caption = default;
 		CopyAssignString(&self->caption, &other->caption);
 	}
 
-	internal static unsafe void imr(pcu._wbiteminfo* self, pcu._wbiteminfo* other)
+	internal static unsafe void CopyConstructWbItem(pcu._wbiteminfo* self, pcu._wbiteminfo* other)
 	{
 		self->WhiteBalanceType = other->WhiteBalanceType;
 		self->caption = default;
 		CopyAssignString(&self->caption, &other->caption);
 	}
 
-	internal static unsafe void ims(pcu._adliteminfo* self, pcu._adliteminfo* other)
+	internal static unsafe void CopyConstructAdjItem(pcu._adliteminfo* self, pcu._adliteminfo* other)
 	{
 		self->ADL = other->ADL;
 		self->caption = default;
 		CopyAssignString(&self->caption, &other->caption);
 	}
-
-	internal static unsafe void CopyConstructFilterItem(pcu._filteriteminfo* self, pcu._filteriteminfo* other) => gwv(self, other);
-	internal static unsafe void CopyConstructToningItem(pcu._toningiteminfo* self, pcu._toningiteminfo* other) => gww(self, other);
-	internal static unsafe void CopyConstructWbItem(pcu._wbiteminfo* self, pcu._wbiteminfo* other) => imr(self, other);
-	internal static unsafe void CopyConstructAdjItem(pcu._adliteminfo* self, pcu._adliteminfo* other) => ims(self, other);
 }

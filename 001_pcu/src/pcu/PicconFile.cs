@@ -108,7 +108,7 @@ internal partial class Module1
 		catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException
 			|| e is KeyNotFoundException || e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
 		{
-			gjj(p);
+			DestructParameters(p);
 			*p = default;
 			return -2;
 		}
@@ -225,7 +225,7 @@ internal partial class Module1
 			int result = ReadPicconFile(db, path, p, &version, &thumbnail);
 			if (result == 0 && IsSpecialPiconBase(db, p->BasePicconID) && db->OptionalInstalled == 0)
 			{
-				gjj(p);
+				DestructParameters(p);
 				if (thumbnail != IntPtr.Zero)
 				{
 					GCHandle.FromIntPtr(thumbnail).Free();

@@ -68,7 +68,7 @@ internal partial class Module1
 
 	private static unsafe void LoadPicconDB(CPCPicconDB* db)
 	{
-		db->Items.Head = hjs(null, null, null);
+		db->Items.Head = BuyPicconItemNode(null, null, null);
 		using (RegistryKey key = Registry.LocalMachine.OpenSubKey(OptionalPicconKey))
 		{
 			db->OptionalInstalled = key != null ? 1 : 0;
@@ -210,7 +210,7 @@ internal partial class Module1
 
 	private static unsafe std.PicconItemNode* AppendPicconNode(std.PicconItemList* list, CPCPicconDB._picconitem* item)
 	{
-		std.PicconItemNode* node = hjs(null, list->Head, list->Head->Prev);
+		std.PicconItemNode* node = BuyPicconItemNode(null, list->Head, list->Head->Prev);
 		node->Value = *item;
 		node->Prev->Next = node;
 		list->Head->Prev = node;
@@ -328,7 +328,7 @@ internal partial class Module1
 	{
 		ReleaseCurrent(self);
 		self->Current = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
-		gjm(self->Current, p);
+		CopyConstructParameters(self->Current, p);
 		PrepareParameters(self->PicconDB, self->Current, self->Version);
 	}
 
@@ -351,7 +351,7 @@ internal partial class Module1
 			{
 				return -1;
 			}
-			gjm(dest, p);
+			CopyConstructParameters(dest, p);
 			PrepareParameters(self->PicconDB, dest, self->Version);
 			INikonImage* image = self->ImageManager->Image;
 			dest->RecordedPictureControlVersion = image == null ? 0 : image->PictureControlVersion;
@@ -364,7 +364,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Fills list (a list the caller destroys with hbr) with a copy of every entry for version 1
+	/// Fills list (a list the caller destroys with DestroyPicconItemList) with a copy of every entry for version 1
 	/// and again for version 2, built-in entries first.
 	/// </summary>
 	internal static unsafe int GetStoredPictureControlList(CPCRomeFrame* self, std.PicconItemList* list)
@@ -377,13 +377,13 @@ internal partial class Module1
 		AcquireAutoLock(&autoLock, &self->Mutex);
 		try
 		{
-			list->Head = hjs(null, null, null);
+			list->Head = BuyPicconItemNode(null, null, null);
 			for (int version = 1; version <= 2; version++)
 			{
 				for (std.PicconItemNode* node = self->PicconDB->Items.Head->Next; node != self->PicconDB->Items.Head; node = node->Next)
 				{
 					CPCPicconDB._picconitem copy;
-					gzn(&copy, &node->Value);
+					CopyConstructPicconItem(&copy, &node->Value);
 					PrepareParameters(self->PicconDB, copy.Parameters, version);
 					AppendPicconNode(list, &copy);
 				}
@@ -511,7 +511,7 @@ internal partial class Module1
 				return 0;
 			}
 			ReleaseParameters(item->Parameters, 0u);
-			gjm(item->Parameters, self->Current);
+			CopyConstructParameters(item->Parameters, self->Current);
 			return SavePicconItem(self->PicconDB, item);
 		}
 		finally
@@ -540,7 +540,7 @@ internal partial class Module1
 			}
 			int id = NewPicconId(self->PicconDB, version);
 			_pcuparameters* p = AllocateParameters((std.ParametersAllocatorWrap*)null, 1ul);
-			gjm(p, self->Current);
+			CopyConstructParameters(p, self->Current);
 			p->PictureControlID = self->Current->PictureControlID = *newId = id;
 			return SavePicconItem(self->PicconDB, AddPicconItem(self->PicconDB, id, p, IntPtr.Zero));
 		}

@@ -54,7 +54,7 @@ internal partial class Module1
 	/// Copy constructor: the plain values byte for byte, then fresh copies of the strings, the
 	/// filter and toning lists and the curve.
 	/// </summary>
-	internal static unsafe void gjm(pcu._pcuparameters* self, pcu._pcuparameters* other)
+	internal static unsafe void CopyConstructParameters(pcu._pcuparameters* self, pcu._pcuparameters* other)
 	{
 		*self = *other;
 		self->Name = default;
@@ -79,7 +79,7 @@ internal partial class Module1
 	/// <summary>
 	/// Destructor: frees the strings, the lists and the curve points.
 	/// </summary>
-	internal static unsafe void gjj(pcu._pcuparameters* self)
+	internal static unsafe void DestructParameters(pcu._pcuparameters* self)
 	{
 		ClearString(&self->Name);
 		ClearString(&self->Comment);

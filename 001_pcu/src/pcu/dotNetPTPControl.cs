@@ -10,7 +10,7 @@ namespace pcu
         /// The number of cameras connected to the camera link.
         /// </summary>
         public uint GetCount() { return Module1.GetPtpDeviceCount(); }
-        private void mas()
+        private void ReleaseCameraLink()
         {
         }
         /// <summary>
