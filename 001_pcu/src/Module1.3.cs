@@ -971,12 +971,12 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// TidyString always runs. Bit 0 of A_0 then decides whether the storage itself is deleted.
+	/// TidyString always runs. Bit 0 of flags then decides whether the storage itself is deleted.
 	/// </summary>
-	internal unsafe static void* ReleaseStringAndReturn(@string* c, uint A_0)
+	internal unsafe static void* ReleaseStringAndReturn(@string* c, uint flags)
 	{
 		TidyString(c, true, 0uL);
-		if ((A_0 & 1u) != 0)
+		if ((flags & 1u) != 0)
 		{
 			delete(c);
 		}
@@ -988,7 +988,7 @@ internal partial class Module1
 	internal unsafe static int* GetIntListConstIteratorOffsetPointer(IntListConstIterator* c)
 	{
 		// This adds 16 bytes to the stored address, not 16 ints. A stored 0x1000 gives 0x1010.
-		return (int*)(void*)(*(long*)c + 16L);
+		return (int*)(*(long*)c + 16L);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

@@ -90,7 +90,7 @@ internal partial class Module1
 	{
 		// Reads the first 4 bytes of the manager as an int. Only the exact value 1 counts as
 		// enabled; any other value, including other nonzero ones, reads as disabled.
-		return *(int*)(void*)c == 1;
+		return *(int*)c == 1;
 	}
 
 	internal unsafe static pcu._filteriteminfo* FilterItemAt(std.FilterItemVector* c, ulong _Pos)

@@ -249,11 +249,11 @@ partial class Module1
 		DestructParameters(parameters);
 		if ((flags & 1u) != 0u)
 		{
-			delete((void*)parameters);
+			delete(parameters);
 		}
 		// The pointer is returned even after it was deleted, so when bit 0 was set the caller may
 		// only compare it, never dereference it.
-		return (void*)parameters;
+		return parameters;
 	}
 
 	/// <summary>
@@ -693,7 +693,7 @@ partial class Module1
 	/// </summary>
 	internal static unsafe void FreeNodeArray(std.IntMapNodeAllocatorWrap* allocator, std.IntMapNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe std.IntMapNode** NodePointerCast(std.IntMapNode* node)
@@ -867,7 +867,7 @@ partial class Module1
 
 	internal static unsafe void ReleaseNodeBlock(std.PicconItemListAlloc* allocator, std.PicconItemNode* node)
 	{
-		delete((void*)node);
+		delete(node);
 	}
 
 	internal static unsafe std.PicconItemNodeAllocatorWrap* ReturnNodeAllocator(std.PicconItemListAlloc* source, std.PicconItemNodeAllocatorWrap* result)
@@ -877,12 +877,12 @@ partial class Module1
 
 	internal static unsafe void FreeNodeBlock(std.PicconItemNodeAllocatorWrap* allocator, std.PicconItemNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe void ReleaseNodeBlock(std.IntListAlloc* allocator, std.IntListNode* node)
 	{
-		delete((void*)node);
+		delete(node);
 	}
 
 	/// <summary>
@@ -895,7 +895,7 @@ partial class Module1
 
 	internal static unsafe void ReleaseNodeArrayBlock(std.IntMapAlloc* allocator, std.IntMapNode* node)
 	{
-		delete((void*)node);
+		delete(node);
 	}
 
 	internal static unsafe std.IntMapNodeAllocatorWrap* ReturnVectorAllocator(std.IntMapNodeAllocatorWrap* self)
@@ -905,7 +905,7 @@ partial class Module1
 
 	internal static unsafe void FreeNodeArrayBlock(std.IntMapNodeAllocator* allocator, std.IntMapNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe std.StringAllocatorWrap* ReturnStringAllocator(std.StringVectorAlloc* source, std.StringAllocatorWrap* result)
@@ -915,7 +915,7 @@ partial class Module1
 
 	internal static unsafe void FreeStringBlock(std.StringAllocatorWrap* allocator, std.@string* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe std.StringVectorConstIterator* ConstructVectorIterator(std.StringVectorConstIterator* iterator, std.@string* target, std._Container_base0* container)
@@ -966,7 +966,7 @@ partial class Module1
 
 	internal static unsafe void ReleaseNodeBlock(std.StringListAlloc* allocator, std.StringListNode* node)
 	{
-		delete((void*)node);
+		delete(node);
 	}
 
 	internal static unsafe std.StringListConstIterator* InitStringListValueIterator(std.StringListConstIterator* iterator, std.StringListNode* node, std.StringListVal* tree)
@@ -1017,12 +1017,12 @@ partial class Module1
 
 	internal static unsafe void FreeNodeBlock(std.PicconItemNodeAllocator* allocator, std.PicconItemNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe void ReleaseNodeBlock(std.IntListBuy* allocator, std.IntListNode* node)
 	{
-		delete((void*)node);
+		delete(node);
 	}
 
 	/// <summary>
@@ -1040,7 +1040,7 @@ partial class Module1
 
 	internal static unsafe void FreeNodeBlock(std.IntListNodeAllocatorWrap* allocator, std.IntListNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe std.IntMapNodeAllocator* ReturnArrayAllocator(std.IntMapNodeAllocator* self)
@@ -1050,7 +1050,7 @@ partial class Module1
 
 	internal static unsafe void FreeStringArrayBlock(std.StringAllocator* allocator, std.@string* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe std.StringAllocatorWrap* ReturnStringAllocatorRef(std.StringAllocatorWrap* self)
@@ -1096,7 +1096,7 @@ partial class Module1
 	/// </summary>
 	internal static unsafe void FreeParameters(std.ParametersAllocatorWrap* allocator, pcu._pcuparameters* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe ulong MaxParameterCount(std.ParametersAllocatorWrap* allocator)
@@ -1125,7 +1125,7 @@ partial class Module1
 
 	internal static unsafe void FreeNodeBlock(std.StringListNodeAllocatorWrap* allocator, std.StringListNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe std.StringListUncheckedConstIterator* InitStringListHead(std.StringListUncheckedConstIterator* iterator, std.StringListNode* node, std.StringListVal* tree)
@@ -1152,12 +1152,12 @@ partial class Module1
 
 	internal static unsafe void FreeNodeBlock(std.IntListNodeAllocator* allocator, std.IntListNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe void FreeParameterBlock(std.ParametersAllocator* allocator, pcu._pcuparameters* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe pcu._pcuparameters* AllocateParameterBlock(std.ParametersAllocator* allocator, ulong count)
@@ -1193,7 +1193,7 @@ partial class Module1
 
 	internal static unsafe void FreeNodeBlock(std.StringListNodeAllocator* allocator, std.StringListNode* block, ulong count)
 	{
-		delete((void*)block);
+		delete(block);
 	}
 
 	internal static unsafe std.PicconItemNode* AllocateNodeArray(std.PicconItemNodeAllocatorWrap* allocator, ulong count)

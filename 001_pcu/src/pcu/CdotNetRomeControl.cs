@@ -46,8 +46,8 @@ namespace pcu
            {
                return PCURESULT.PCU_RETURN_ERR_FAILED;
            }
-           *(int*)m_ProgressLoading = 0;
-           *(int*)m_ProgressRendering = 0;
+           *m_ProgressLoading = 0;
+           *m_ProgressRendering = 0;
            return PCURESULT.PCU_SUCCESS;
        }
 
@@ -62,8 +62,8 @@ namespace pcu
            {
                return PCURESULT.PCU_RETURN_ERR_FAILED;
            }
-           loadingProgress = *(int*)m_ProgressLoading;
-           renderingProgress = *(int*)m_ProgressRendering;
+           loadingProgress = *m_ProgressLoading;
+           renderingProgress = *m_ProgressRendering;
            return PCURESULT.PCU_SUCCESS;
        }
 
@@ -87,9 +87,9 @@ namespace pcu
            return (PCURESULT)NativeMethods.ResetAllParameters(romeFrame);
        }
 
-       public unsafe PCURESULT SetPCEnable([MarshalAs(UnmanagedType.U1)] bool A_0)
+       public unsafe PCURESULT SetPCEnable([MarshalAs(UnmanagedType.U1)] bool val)
        {
-           return (PCURESULT)NativeMethods.SetPCEnable(romeFrame, A_0);
+           return (PCURESULT)NativeMethods.SetPCEnable(romeFrame, val);
        }
 
        public unsafe PCURESULT SetPictureControlProcess(int val)
@@ -152,19 +152,19 @@ namespace pcu
            return (PCURESULT)NativeMethods.SetHue(romeFrame, val);
        }
 
-       public unsafe PCURESULT SetFilterType(int A_0)
+       public unsafe PCURESULT SetFilterType(int val)
        {
-           return (PCURESULT)NativeMethods.SetFilterType(romeFrame, A_0);
+           return (PCURESULT)NativeMethods.SetFilterType(romeFrame, val);
        }
 
-       public unsafe PCURESULT SetToning(int A_0)
+       public unsafe PCURESULT SetToning(int val)
        {
-           return (PCURESULT)NativeMethods.SetToning(romeFrame, A_0);
+           return (PCURESULT)NativeMethods.SetToning(romeFrame, val);
        }
 
-       public unsafe PCURESULT SetToningSaturation(double A_0)
+       public unsafe PCURESULT SetToningSaturation(double val)
        {
-           return (PCURESULT)NativeMethods.SetToningSaturation(romeFrame, A_0);
+           return (PCURESULT)NativeMethods.SetToningSaturation(romeFrame, val);
        }
 
        public unsafe PCURESULT ResetLUT()
@@ -172,14 +172,14 @@ namespace pcu
            return (PCURESULT)NativeMethods.ResetLUT(romeFrame);
        }
 
-       public unsafe PCURESULT SetLUTEnabled([MarshalAs(UnmanagedType.U1)] bool A_0)
+       public unsafe PCURESULT SetLUTEnabled([MarshalAs(UnmanagedType.U1)] bool val)
        {
-           return (PCURESULT)NativeMethods.SetLUTEnabled(romeFrame, A_0);
+           return (PCURESULT)NativeMethods.SetLUTEnabled(romeFrame, val);
        }
 
-       public unsafe PCURESULT SetLUTContrastAuto([MarshalAs(UnmanagedType.U1)] bool A_0)
+       public unsafe PCURESULT SetLUTContrastAuto([MarshalAs(UnmanagedType.U1)] bool val)
        {
-           return (PCURESULT)NativeMethods.SetLUTContrastAuto(romeFrame, A_0);
+           return (PCURESULT)NativeMethods.SetLUTContrastAuto(romeFrame, val);
        }
 
        /// <summary>
@@ -591,11 +591,11 @@ namespace pcu
        }
 
        [HandleProcessCorruptedStateExceptions]
-       protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+       protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
        {
            // Only the frame is released when this is false. The progress cells are freed only on
            // the true path, through ReleaseFrameAndProgress.
-           if (!A_0)
+           if (!disposing)
            {
                ReleaseFrame();
            }
@@ -608,10 +608,10 @@ namespace pcu
        public void Dispose()
        {
            // Passing true releases the frame and both progress cells.
-           this.Dispose(true);
+           Dispose(true);
            // Native memory has already been released above, so this tells the runtime to skip
            // finalization for this object.
-           GC.SuppressFinalize((object)this);
+           GC.SuppressFinalize(this);
        }
 
        private unsafe void ReleaseFrameAndProgress()
@@ -619,22 +619,21 @@ namespace pcu
            // The frame is torn down first, so the progress cells are still allocated while it
            // shuts down.
            ReleaseFrame();
-           NativeMethods.delete((void*)m_ProgressLoading);
-           NativeMethods.delete((void*)m_ProgressRendering);
+           NativeMethods.delete(m_ProgressLoading);
+           NativeMethods.delete(m_ProgressRendering);
            m_ProgressLoading = m_ProgressRendering = null;
        }
 
        private unsafe void ReleaseFrame()
        {
-           // Read once into a local; a null frame means there is nothing to release.
-           CPCRomeFrame* _cPCRomeFrame = this.romeFrame;
-           if (_cPCRomeFrame != null)
+           // A null frame means there is nothing to release.
+           if (romeFrame != null)
            {
                // The engine teardown has to run before the memory is deleted. Reversing the two
                // calls would make DestroyRomeFrame work on freed memory.
-               NativeMethods.DestroyRomeFrame(_cPCRomeFrame, 0u);
-               NativeMethods.delete((void*)_cPCRomeFrame);
-               this.romeFrame = null;
+               NativeMethods.DestroyRomeFrame(romeFrame, 0u);
+               NativeMethods.delete(romeFrame);
+               romeFrame = null;
            }
        }
    }
