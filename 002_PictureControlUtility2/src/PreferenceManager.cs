@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using NumParameter = PictureControlUtility2.AdjustSliderValue;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -331,9 +330,9 @@ namespace PictureControlUtility2 {
 
                 // 前回に調整した値があったら、復元する
                 PreviewAdjustmentParameters clone = new PreviewAdjustmentParameters();
-                clone.Exposure                  = (NumParameter)vm.Properties.PreviewAdjustment.Exposure.CloneValue();
-                clone.WhiteBalance_Temperature  = (NumParameter)vm.Properties.PreviewAdjustment.WhiteBalance_Temperature.CloneValue();
-                clone.WhiteBalance_Tint         = (NumParameter)vm.Properties.PreviewAdjustment.WhiteBalance_Tint.CloneValue();
+                clone.Exposure                  = vm.Properties.PreviewAdjustment.Exposure.CloneValue();
+                clone.WhiteBalance_Temperature  = vm.Properties.PreviewAdjustment.WhiteBalance_Temperature.CloneValue();
+                clone.WhiteBalance_Tint         = vm.Properties.PreviewAdjustment.WhiteBalance_Tint.CloneValue();
                 clone.Exposure.CurrentValue   = Convert.ToDouble(reg.GetValue("LastPreviewAdjustment_Exposure"));
                 clone.WhiteBalance            = Convert.ToInt32(reg.GetValue("LastPreviewAdjustment_WhiteBalance"));
                 clone.WhiteBalance_Temperature.CurrentValue 
