@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using pcul = pculang;
 using System.ComponentModel;
 using System.Windows.Input;
 using PictureControlUtility2.View.CustomControl;
