@@ -47,7 +47,7 @@ namespace PictureControlUtility2
                     //Modify要求がある
                     if (modifyRequestDicitionary.ContainsKey(index))
                     {
-                        checkRequest = (AnchorPointChangeRequest)modifyRequestDicitionary[index];
+                        checkRequest = modifyRequestDicitionary[index];
                     }
 
                     //変える前のポイントが違う

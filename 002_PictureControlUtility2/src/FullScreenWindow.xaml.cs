@@ -50,7 +50,7 @@ namespace PictureControlUtility2
                 var hwnd = new WindowInteropHelper(this).Handle;
                 var value = GetWindowLong(hwnd, GWL_STYLE);
                 SetWindowLong(hwnd, GWL_STYLE,
-                    (int)(value & ~WS_SYSMENU));
+                    value & ~WS_SYSMENU);
                 HwndSource src = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
                 src.AddHook(WndProc);
 

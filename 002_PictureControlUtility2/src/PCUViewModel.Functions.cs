@@ -315,7 +315,7 @@ namespace PictureControlUtility2
 
                 // ADL on with version 1 takes precedence over the custom-curve reason, so only one
                 // text is shown.
-                if (adl > (int)ActiveDLightingValue.OFF && (int)this.Properties.CurrentPicConVersion == 1)
+                if (adl > (int)ActiveDLightingValue.OFF && this.Properties.CurrentPicConVersion == 1)
                 {
                     values.DisabledText = App.GetLang().GetLocalizedString("IDS_PCU_ADJUSTMENT_CONTRAST_DISABLED_TEXT_ADL");
                     values.ShowDisabledText = true;
@@ -349,7 +349,7 @@ namespace PictureControlUtility2
             {
                 // Same precedence as for contrast.
                 if (adl > (int)ActiveDLightingValue.OFF
-                    && (int)this.Properties.CurrentPicConVersion == 1)
+                    && this.Properties.CurrentPicConVersion == 1)
                 {
                     AdjustSliderValue data = prop.Brightness;
                     data.DisabledText = App.GetLang().GetLocalizedString("IDS_PCU_ADJUSTMENT_BRIGHTNESS_DISABLED_TEXT_ADL");
@@ -371,7 +371,7 @@ namespace PictureControlUtility2
             //*********	Customize Tone Curveの Switch	*********
 
             if (adl > (int)ActiveDLightingValue.OFF
-                && (int)this.Properties.CurrentPicConVersion == 1 && this.Properties.IsD2XModeCameraImage)
+                && this.Properties.CurrentPicConVersion == 1 && this.Properties.IsD2XModeCameraImage)
             {
                 // Disabled only when ADL is on, the version is 1 and the image is a D2X-mode
                 // camera image.

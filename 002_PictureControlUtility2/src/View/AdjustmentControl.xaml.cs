@@ -103,7 +103,7 @@ namespace PictureControlUtility2.View
       // 各スライダーについて現在のＰＩＣＯＮの変数で表示を更新する
       foreach (var slider in AdjustSliders)
       {
-        var value = (double)(slider.DataContext as AdjustSliderValue).CurrentValue;
+        var value = (slider.DataContext as AdjustSliderValue).CurrentValue;
         // Version 2 shows two decimals, others the value's default text: 1.5 becomes "1.50" under
         // version 2 and "1.5" otherwise. The format follows the view model's current version, not
         // this property's new value.

@@ -513,7 +513,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty HistogramDataProperty = DependencyProperty.Register("HistogramData", typeof(MANAGED_HISTOGRAM_DATA), typeof(ToneControl), new PropertyMetadata(null, OnHistogramDataChanged));
         private static void OnHistogramDataChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
 
             // While hidden, a new histogram is not drawn; it waits for the next redraw.
             if (app.Visibility != Visibility.Visible) return;
@@ -529,7 +529,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty UseOriginalHistogramProperty = DependencyProperty.Register("UseOriginalHistogram", typeof(bool), typeof(ToneControl), new PropertyMetadata(true, OnUseOriginalHistogramPropertyChanged));
         private static void OnUseOriginalHistogramPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = ((ToneControl)obj) as ToneControl;
+            var app = obj as ToneControl;
             app.DrawHistogram();
         }
 
@@ -541,7 +541,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty LutProperty = DependencyProperty.Register("Lut", typeof(int[]), typeof(ToneControl), new PropertyMetadata(null, OnLutChanged));
         private static void OnLutChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
 
             if (app.Visibility != Visibility.Visible) return;
 
@@ -560,7 +560,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty PixelDataProperty = DependencyProperty.Register("PixelData", typeof(MANAGED_PIXEL_DATA), typeof(ToneControl), new PropertyMetadata(null, OnPixelDataChanged));
         private static void OnPixelDataChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
 
             if (app.Visibility != Visibility.Visible) return;
 
@@ -575,7 +575,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty WhiteOutProperty = DependencyProperty.Register("WhiteOut", typeof(double), typeof(ToneControl), new PropertyMetadata(1.0, OnWhiteOutChanged));
         private static void OnWhiteOutChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
             // Forwarded to the label, which clamps it. A real change then reaches
             // InOutLevelChanged.
             app.whiteOutLabel.YValue = (double)e.NewValue;
@@ -588,7 +588,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty WhiteInProperty = DependencyProperty.Register("WhiteIn", typeof(double), typeof(ToneControl), new PropertyMetadata(1.0, OnWhiteInChanged));
         private static void OnWhiteInChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
             app.whiteInLabel.XValue = (double)e.NewValue;
         }
         public double BlackOut
@@ -599,7 +599,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty BlackOutProperty = DependencyProperty.Register("BlackOut", typeof(double), typeof(ToneControl), new PropertyMetadata(0.0, OnBlackOutChanged));
         private static void OnBlackOutChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
             app.blackOutLabel.YValue = (double)e.NewValue;
         }
         public double BlackIn
@@ -610,7 +610,7 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty BlackInProperty = DependencyProperty.Register("BlackIn", typeof(double), typeof(ToneControl), new PropertyMetadata(0.0, OnBlackInChanged));
         private static void OnBlackInChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
             app.blackInLabel.XValue = (double)e.NewValue;
         }
 
@@ -625,7 +625,7 @@ namespace PictureControlUtility2.View
             // description - 値が変更されたとき
             var newv = e.NewValue as List<PCUPoint>;
             var oldv = e.OldValue as List<PCUPoint>;
-            var app = (ToneControl)obj as ToneControl;
+            var app = obj as ToneControl;
 
             if (app.Visibility != Visibility.Visible)
                 return;
@@ -1150,7 +1150,7 @@ namespace PictureControlUtility2.View
             if (Lut != null)
             {
                 double yValue = Lut[GetX(pos.X, Lut.Length - 1)];
-                int valueOnMarkPoint = Convert.ToInt32((double)yValue / (Lut.Length - 1) * 255);
+                int valueOnMarkPoint = Convert.ToInt32(yValue / (Lut.Length - 1) * 255);
 
 
                 yLabel_onPoint.Content = valueOnMarkPoint.ToString();
