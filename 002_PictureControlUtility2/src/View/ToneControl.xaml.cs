@@ -476,27 +476,27 @@ namespace PictureControlUtility2.View
             // swapped the delegate between the read and the write.
             add
             {
-                EventHandler handler2;
+                EventHandler expected;
                 EventHandler onChanged = this.onChanged;
                 do
                 {
-                    handler2 = onChanged;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    onChanged = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.onChanged, handler3, handler2);
+                    expected = onChanged;
+                    EventHandler updated = (EventHandler)Delegate.Combine(expected, value);
+                    onChanged = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.onChanged, updated, expected);
                 }
-                while (onChanged != handler2);
+                while (onChanged != expected);
             }
             remove
             {
-                EventHandler handler2;
+                EventHandler expected;
                 EventHandler onChanged = this.onChanged;
                 do
                 {
-                    handler2 = onChanged;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    onChanged = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.onChanged, handler3, handler2);
+                    expected = onChanged;
+                    EventHandler updated = (EventHandler)Delegate.Remove(expected, value);
+                    onChanged = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.onChanged, updated, expected);
                 }
-                while (onChanged != handler2);
+                while (onChanged != expected);
             }
         }
         #endregion イベント
@@ -513,12 +513,12 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty HistogramDataProperty = DependencyProperty.Register("HistogramData", typeof(MANAGED_HISTOGRAM_DATA), typeof(ToneControl), new PropertyMetadata(null, OnHistogramDataChanged));
         private static void OnHistogramDataChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
+            var control = obj as ToneControl;
 
             // While hidden, a new histogram is not drawn; it waits for the next redraw.
-            if (app.Visibility != Visibility.Visible) return;
+            if (control.Visibility != Visibility.Visible) return;
 
-            app.DrawHistogram();
+            control.DrawHistogram();
         }
 
         public bool UseOriginalHistogram
@@ -529,8 +529,8 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty UseOriginalHistogramProperty = DependencyProperty.Register("UseOriginalHistogram", typeof(bool), typeof(ToneControl), new PropertyMetadata(true, OnUseOriginalHistogramPropertyChanged));
         private static void OnUseOriginalHistogramPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
-            app.DrawHistogram();
+            var control = obj as ToneControl;
+            control.DrawHistogram();
         }
 
         public int[] Lut
@@ -541,15 +541,15 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty LutProperty = DependencyProperty.Register("Lut", typeof(int[]), typeof(ToneControl), new PropertyMetadata(null, OnLutChanged));
         private static void OnLutChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
+            var control = obj as ToneControl;
 
-            if (app.Visibility != Visibility.Visible) return;
+            if (control.Visibility != Visibility.Visible) return;
 
             // Anchors, curve, pointer readout and level labels are all redrawn from the new LUT.
-            app.DrawAnchorPoints();
-            app.DrawCustomCurve();
-            app.DrawMousePositionLine(false);
-            app.DrawBWLabel();
+            control.DrawAnchorPoints();
+            control.DrawCustomCurve();
+            control.DrawMousePositionLine(false);
+            control.DrawBWLabel();
         }
 
         public MANAGED_PIXEL_DATA PixelData
@@ -560,11 +560,11 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty PixelDataProperty = DependencyProperty.Register("PixelData", typeof(MANAGED_PIXEL_DATA), typeof(ToneControl), new PropertyMetadata(null, OnPixelDataChanged));
         private static void OnPixelDataChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
+            var control = obj as ToneControl;
 
-            if (app.Visibility != Visibility.Visible) return;
+            if (control.Visibility != Visibility.Visible) return;
 
-            app.DrawMousePositionLine(true);
+            control.DrawMousePositionLine(true);
         }
 
         public double WhiteOut
@@ -575,10 +575,10 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty WhiteOutProperty = DependencyProperty.Register("WhiteOut", typeof(double), typeof(ToneControl), new PropertyMetadata(1.0, OnWhiteOutChanged));
         private static void OnWhiteOutChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
+            var control = obj as ToneControl;
             // Forwarded to the label, which clamps it. A real change then reaches
             // InOutLevelChanged.
-            app.whiteOutLabel.YValue = (double)e.NewValue;
+            control.whiteOutLabel.YValue = (double)e.NewValue;
         }
         public double WhiteIn
         {
@@ -588,8 +588,8 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty WhiteInProperty = DependencyProperty.Register("WhiteIn", typeof(double), typeof(ToneControl), new PropertyMetadata(1.0, OnWhiteInChanged));
         private static void OnWhiteInChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
-            app.whiteInLabel.XValue = (double)e.NewValue;
+            var control = obj as ToneControl;
+            control.whiteInLabel.XValue = (double)e.NewValue;
         }
         public double BlackOut
         {
@@ -599,8 +599,8 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty BlackOutProperty = DependencyProperty.Register("BlackOut", typeof(double), typeof(ToneControl), new PropertyMetadata(0.0, OnBlackOutChanged));
         private static void OnBlackOutChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
-            app.blackOutLabel.YValue = (double)e.NewValue;
+            var control = obj as ToneControl;
+            control.blackOutLabel.YValue = (double)e.NewValue;
         }
         public double BlackIn
         {
@@ -610,8 +610,8 @@ namespace PictureControlUtility2.View
         public static readonly DependencyProperty BlackInProperty = DependencyProperty.Register("BlackIn", typeof(double), typeof(ToneControl), new PropertyMetadata(0.0, OnBlackInChanged));
         private static void OnBlackInChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            var app = obj as ToneControl;
-            app.blackInLabel.XValue = (double)e.NewValue;
+            var control = obj as ToneControl;
+            control.blackInLabel.XValue = (double)e.NewValue;
         }
 
         public List<PCUPoint> AnchorPoints
@@ -625,9 +625,9 @@ namespace PictureControlUtility2.View
             // description - 値が変更されたとき
             var newv = e.NewValue as List<PCUPoint>;
             var oldv = e.OldValue as List<PCUPoint>;
-            var app = obj as ToneControl;
+            var control = obj as ToneControl;
 
-            if (app.Visibility != Visibility.Visible)
+            if (control.Visibility != Visibility.Visible)
                 return;
 
             if(oldv!=null)
@@ -1127,24 +1127,24 @@ namespace PictureControlUtility2.View
 
             // outerGraphArea covers the margins too, so these coordinates include graphArea.Margin
             // and are clamped to the graph box in that space.
-            Point mouService = Mouse.GetPosition(outerGraphArea);
+            Point outerPos = Mouse.GetPosition(outerGraphArea);
             if (useValueOnImage)
             {
-                mouService.X = graphArea.Margin.Left + pos.X;
+                outerPos.X = graphArea.Margin.Left + pos.X;
             }
             else
             {
-                mouService.X = (mouService.X > maxWidth ? maxWidth : (mouService.X < minWidth ? minWidth : mouService.X));
-                mouService.Y = (mouService.Y > maxHeight ? maxHeight : (mouService.Y < minHeight ? minHeight : mouService.Y));
+                outerPos.X = (outerPos.X > maxWidth ? maxWidth : (outerPos.X < minWidth ? minWidth : outerPos.X));
+                outerPos.Y = (outerPos.Y > maxHeight ? maxHeight : (outerPos.Y < minHeight ? minHeight : outerPos.Y));
             }
 
             Canvas.SetTop(xLabel, graphArea.ActualHeight);
             // ActualWidth is from the last layout pass, so the first readout may be off-centre
             // until the label has been measured.
-            Canvas.SetLeft(xLabel, mouService.X - graphArea.Margin.Left - (xLabel.ActualWidth / 2));
+            Canvas.SetLeft(xLabel, outerPos.X - graphArea.Margin.Left - (xLabel.ActualWidth / 2));
             Panel.SetZIndex(xLabel, zIndex_bwHArea);
 
-            Canvas.SetTop(yLabel, mouService.Y - (yLabel.ActualHeight / 2));
+            Canvas.SetTop(yLabel, outerPos.Y - (yLabel.ActualHeight / 2));
             Canvas.SetLeft(yLabel, -(yLabel.ActualWidth));
 
             if (Lut != null)
@@ -1482,7 +1482,7 @@ namespace PictureControlUtility2.View
             {
                 DrawMousePositionLine(false);
 
-                var lut = AnchorPoints.ToList();
+                var anchorPointList = AnchorPoints.ToList();
                 if (isDragging)
                 {
                     var clickPos = Mouse.GetPosition(graphArea) - rectClickOffset;
@@ -1491,7 +1491,7 @@ namespace PictureControlUtility2.View
                     // CanvasからはみでたらPointを削除
                     if (clickValue.X < -diff || (1.0 + diff) < clickValue.X || clickValue.Y < -diff || (1.0 + diff) < clickValue.Y)
                     {
-                        if (vm.Properties.PictureControlParameters.LUTData.ActiveAnchorIndex != 0 && vm.Properties.PictureControlParameters.LUTData.ActiveAnchorIndex != lut.Count - 1)
+                        if (vm.Properties.PictureControlParameters.LUTData.ActiveAnchorIndex != 0 && vm.Properties.PictureControlParameters.LUTData.ActiveAnchorIndex != anchorPointList.Count - 1)
                         {
                             isDragging = false;
                             vm.Properties.IsEditingCustomCurve = false;
@@ -1509,27 +1509,27 @@ namespace PictureControlUtility2.View
                     var val_y = (float)(clickValue.Y > WhiteOut ? WhiteOut : (clickValue.Y < BlackOut ? BlackOut : clickValue.Y));
 
                     // X座標の移動先がほかのアンカーポイントと重ならないように
-                    for (var index = 0; index < lut.Count; index++)
+                    for (var index = 0; index < anchorPointList.Count; index++)
                     {
                         if (vm.Properties.PictureControlParameters.LUTData.ActiveAnchorIndex != index)
                         {
-                            var target = lut[index];
-                            var cond1 = 1.0 / 255.0;    // お互いの位置が
-                            if (Math.Abs(target.X - val_x) < cond1)     // X座標の差が1以下だったら
+                            var target = anchorPointList[index];
+                            var minDistance = 1.0 / 255.0;    // お互いの位置が
+                            if (Math.Abs(target.X - val_x) < minDistance)     // X座標の差が1以下だったら
                             {
                                 if (target.X < modifyingValue.X)    // 現在差し示しているポイントよりも左にあって
                                 {
-                                    if (target.X + cond1 < WhiteIn)   // かつ 現在差し示しているポイントが白点よりも左にあって
+                                    if (target.X + minDistance < WhiteIn)   // かつ 現在差し示しているポイントが白点よりも左にあって
                                     {
-                                        val_x = (float)(target.X + cond1);    // 左に寄せる
+                                        val_x = (float)(target.X + minDistance);    // 左に寄せる
                                         break;
                                     }
                                 }
                                 else if (target.X > modifyingValue.X)  // 現在差し示しているポイントよりも右にあって
                                 {
-                                    if (BlackIn < target.X - cond1)   // かつ 現在差し示しているポイントが黒点よりも右にあるなら
+                                    if (BlackIn < target.X - minDistance)   // かつ 現在差し示しているポイントが黒点よりも右にあるなら
                                     {
-                                        val_x = (float)(target.X - cond1);    // 右に寄せる
+                                        val_x = (float)(target.X - minDistance);    // 右に寄せる
                                         break;
                                     }
                                 }
