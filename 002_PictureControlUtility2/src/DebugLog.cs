@@ -21,8 +21,8 @@ namespace PictureControlUtility2
             {
                 // The timestamp is prefixed to the format string, not added to p, so the caller's
                 // placeholders keep their indices: "Load {0}" becomes "<timestamp> Load {0}".
-                string BiasValue = GetDateTime() + format;
-                outputfile.Write(BiasValue, p);
+                string stampedFormat = GetDateTime() + format;
+                outputfile.Write(stampedFormat, p);
             }
         }
 
@@ -35,8 +35,8 @@ namespace PictureControlUtility2
 
             using (System.IO.StreamWriter outputfile = new System.IO.StreamWriter(GetDebugLogPath(), true, System.Text.Encoding.UTF8))
             {
-                string BiasValue = GetDateTime() + format;
-                outputfile.WriteLine(BiasValue, p);
+                string stampedFormat = GetDateTime() + format;
+                outputfile.WriteLine(stampedFormat, p);
             }
         }
 

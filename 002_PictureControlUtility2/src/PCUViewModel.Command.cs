@@ -1261,10 +1261,10 @@ namespace PictureControlUtility2
             //PTP対処
             dotNetPTPControl hPtpProc = new dotNetPTPControl();
             // Any non-zero count blocks both card import and card export.
-            uint periodicCount = hPtpProc.GetCount();
+            uint cameraCount = hPtpProc.GetCount();
 
             // 判別コマンドを行う。
-            if (periodicCount > 0)
+            if (cameraCount > 0)
             {
                 MessageBox.Show(App.GetLang().GetLocalizedString("IDS_PCU_ERROR_PTPCONNECTION")
                     , App.GetLang().GetLocalizedString("IDS_PCU_ERROR")
@@ -1491,10 +1491,10 @@ namespace PictureControlUtility2
             string selectedDrivePath = "";
             //PTP対処
             dotNetPTPControl hPtpProc = new dotNetPTPControl();
-            uint periodicCount = hPtpProc.GetCount();
+            uint cameraCount = hPtpProc.GetCount();
 
             // 判別コマンドを行う。
-            if (periodicCount > 0)
+            if (cameraCount > 0)
             {
                 System.Windows.MessageBox.Show(App.GetLang().GetLocalizedString("IDS_PCU_ERROR_PTPCONNECTION")
               , App.GetLang().GetLocalizedString("IDS_PCU_ERROR")

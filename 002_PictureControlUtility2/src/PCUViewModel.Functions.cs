@@ -90,14 +90,14 @@ namespace PictureControlUtility2
                 prop.BlackInLevel = 0.0;
                 prop.BlackOutLevel = 0.0;
                 prop.AnchorPointList = new List<PCUPoint>();
-                int x = 256;
-                prop.Lut = new int[x];
-                int[] y = new int[x];
+                int lutLength = 256;
+                prop.Lut = new int[lutLength];
+                int[] identityLut = new int[lutLength];
                 for (int i = 0; i < prop.Lut.Length; i++)
                 {
-                    y[i] = i;
+                    identityLut[i] = i;
                 }
-                prop.Lut = y;
+                prop.Lut = identityLut;
             }
             else
             {

@@ -398,9 +398,9 @@ namespace PictureControlUtility2.View
         {
             // Maps a count to a y coordinate with 0 at the bottom, since canvas y grows downward.
             // Example: height 160, count 40 and maxVal 160 give (1 - 0.25) * 160 = 120.
-            double ty = histogramArea.ActualHeight;
-            double ii = (double)i / (double)maxVal;
-            double ymax = (1 - ii) * ty;
+            double height = histogramArea.ActualHeight;
+            double ratio = (double)i / (double)maxVal;
+            double ymax = (1 - ratio) * height;
 
             return ymax;
         }

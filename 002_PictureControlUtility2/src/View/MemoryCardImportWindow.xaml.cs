@@ -90,9 +90,9 @@ namespace PictureControlUtility2.View
             // Only one message is shown, however many rows are invalid.
             if (opcNG)
             {
-                var window = App.GetLang().GetLocalizedString("IDS_PCU_ERROR_OPC_NOTFOUND");
+                var message = App.GetLang().GetLocalizedString("IDS_PCU_ERROR_OPC_NOTFOUND");
                 var caption = (App.GetLang().GetLocalizedString("IDS_PCU_ERROR"));
-                  System.Windows.MessageBox.Show(window, caption);
+                  System.Windows.MessageBox.Show(message, caption);
             }
         }
     }

@@ -127,12 +127,12 @@ namespace PictureControlUtility2.View
             // picture-control version.
             if (enable && view.Visibility == Visibility.Visible && pcp.ModifiedPictureControlVersion == viewmodel.Properties.CurrentPicConVersion)
             {
-                var lvi = PCUHelper.FindVisualParent<PicConItemContainer>(view);
+                var container = PCUHelper.FindVisualParent<PicConItemContainer>(view);
                 // Assigns only on a real change, so the selection is not set again to the same
                 // item.
-                if (lvi.picconListBox.SelectedItem != pcp)
+                if (container.picconListBox.SelectedItem != pcp)
                 {
-                    lvi.picconListBox.SelectedItem = pcp;
+                    container.picconListBox.SelectedItem = pcp;
                 }
             }
         }

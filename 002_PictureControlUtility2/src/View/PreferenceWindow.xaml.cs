@@ -57,8 +57,8 @@ namespace PictureControlUtility2.View
             vmodel.Properties.Preferences.IsD2XModeVisible = D2XModeVisibleCheckBox.IsChecked.Value;
             // The preferences are saved only on OK. The window rect is still written on every
             // move.
-            PreferenceManager bSave = new PreferenceManager();
-            bSave.SavePreferenceData(vmodel);
+            PreferenceManager preferenceManager = new PreferenceManager();
+            preferenceManager.SavePreferenceData(vmodel);
             this.Close();
         }
 
