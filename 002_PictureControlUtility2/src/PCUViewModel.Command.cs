@@ -299,10 +299,8 @@ namespace PictureControlUtility2
         /// </summary>
         private bool SaveCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
             // 上書き保存できる条件
-            if (pm.Properties.CanOverwriteCurrentPiccon)
+            if (this.Properties.CanOverwriteCurrentPiccon)
             {
                 return true;
             }
@@ -450,15 +448,14 @@ namespace PictureControlUtility2
             // Pending edits are resolved before the import. A List<string> imports several files
             // and a string imports one; any other argument imports nothing.
             ConfirmSave();
-            PCUViewModel pm = this;
 
             if (id is List<string>)
             {
-                pm.m_threadControl.ImportFiles((List<string>)id);
+                this.m_threadControl.ImportFiles((List<string>)id);
             }
             else if (id is string)
             {
-                pm.m_threadControl.ImportFile((string)id);
+                this.m_threadControl.ImportFile((string)id);
             }
         }
 
@@ -721,14 +718,12 @@ namespace PictureControlUtility2
 
         private bool CommentCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.SelectedPictureControlIDList.Count > 1)
+            if (this.Properties.SelectedPictureControlIDList.Count > 1)
             {
                 return false;
             }
 
-            return pm.Properties.PictureControlParameters.IsCustomPiccon;
+            return this.Properties.PictureControlParameters.IsCustomPiccon;
         }
 
         public ICommand ContextMenuRename
@@ -806,14 +801,12 @@ namespace PictureControlUtility2
 
         private bool ContextMenuCommentCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.SelectedPictureControlIDList.Count > 1)
+            if (this.Properties.SelectedPictureControlIDList.Count > 1)
             {
                 return false;
             }
 
-            return pm.Properties.PictureControlParameters.IsCustomPiccon;
+            return this.Properties.PictureControlParameters.IsCustomPiccon;
         }
         #endregion
 
@@ -848,14 +841,12 @@ namespace PictureControlUtility2
 
         private bool RenameCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.SelectedPictureControlIDList.Count > 1)
+            if (this.Properties.SelectedPictureControlIDList.Count > 1)
             {
                 return false;
             }
 
-            return pm.Properties.PictureControlParameters.IsCustomPiccon;
+            return this.Properties.PictureControlParameters.IsCustomPiccon;
         }
 
         public ICommand ImportPicconFile
@@ -903,11 +894,10 @@ namespace PictureControlUtility2
             if (result == true && result != null)
             {
                 List<string> imports = dialog.FileNames.ToList();
-                PCUViewModel pm = this;
 
-                if (pm.ImportFile.CanExecute(imports))
+                if (this.ImportFile.CanExecute(imports))
                 {
-                    pm.ImportFile.Execute(imports);
+                    this.ImportFile.Execute(imports);
                 }
             }
         }
@@ -1253,7 +1243,6 @@ namespace PictureControlUtility2
             }
 
 
-            PCUViewModel pm = this;
             bool isSelectedDrive = false;
             bool loadFileError = false;
             List<string> fileErrorPath = new List<string>();
@@ -1273,7 +1262,7 @@ namespace PictureControlUtility2
             else
             {
                 // 接続されたドライブがpcmのドライブかどうか判別する - 今は全てのリムーバブルメディアを取得しているだけ
-                List<RemovableDeviceInfo> foundramovableDeviceList = pm.Properties.RemovableDeviceList;
+                List<RemovableDeviceInfo> foundramovableDeviceList = this.Properties.RemovableDeviceList;
 
 
                 if (foundramovableDeviceList.Count == 0)
@@ -1294,7 +1283,7 @@ namespace PictureControlUtility2
                     //見つかったリムーバブルデバイスが2個以上あったときに、
                     //ここでウィンドウを開いて候補から探たしてもらう
                     SelectDriveWindow sdw = new SelectDriveWindow();
-                    sdw.DataContext = pm;
+                    sdw.DataContext = this;
                     bool? result = sdw.ShowDialog();
                     if ((result == true) && (result != null))
                     {
@@ -1430,7 +1419,7 @@ namespace PictureControlUtility2
                     {
 
                         MemoryCardImportWindow mciw = new MemoryCardImportWindow(pcList);//見つけたファイルのリストを渡してる
-                        mciw.DataContext = pm;//bindするデータを渡してる
+                        mciw.DataContext = this;//bindするデータを渡してる
                         bool? result = mciw.ShowDialog();
                         if ((result == true) && (result != null))
                         {
@@ -1438,9 +1427,9 @@ namespace PictureControlUtility2
                             // already said why. The card import then starts over from the top,
                             // including the reset and drive selection, until the user cancels or
                             // an import passes.
-                            if (pm.ImportFile.CanExecute(mciw.SelectedPath))
+                            if (this.ImportFile.CanExecute(mciw.SelectedPath))
                             {
-                                pm.ImportFile.Execute(mciw.SelectedPath);
+                                this.ImportFile.Execute(mciw.SelectedPath);
 
                             }
                             else
@@ -1486,7 +1475,6 @@ namespace PictureControlUtility2
             // first free PICCONnn slot.
             ConfirmSave();
 
-            PCUViewModel pm = this;
             bool isSelectedDrive = false;
             string selectedDrivePath = "";
             //PTP対処
@@ -1500,21 +1488,21 @@ namespace PictureControlUtility2
               , App.GetLang().GetLocalizedString("IDS_PCU_ERROR")
               , MessageBoxButton.OK, MessageBoxImage.Warning);
             }
-            else if (pm.Properties.RemovableDeviceList.Count == 0)
+            else if (this.Properties.RemovableDeviceList.Count == 0)
             {
                 MessageBox.Show(App.GetLang().GetLocalizedString("IDS_PCU_ERROR_MEMORYCARD_NOTFOUND")
                  , App.GetLang().GetLocalizedString("IDS_PCU_ERROR")
                  , MessageBoxButton.OK, MessageBoxImage.Warning);
             }
-            else if (pm.Properties.RemovableDeviceList.Count == 1)
+            else if (this.Properties.RemovableDeviceList.Count == 1)
             {
-                selectedDrivePath = pm.Properties.RemovableDeviceList[0].drive;
+                selectedDrivePath = this.Properties.RemovableDeviceList[0].drive;
                 isSelectedDrive = true;
             }
-            else if (pm.Properties.RemovableDeviceList.Count > 1)
+            else if (this.Properties.RemovableDeviceList.Count > 1)
             {
                 SelectDriveWindow sdw = new SelectDriveWindow();
-                sdw.DataContext = pm;
+                sdw.DataContext = this;
                 bool? result = sdw.ShowDialog();
                 if ((result == true) && (result != null))
                 {
@@ -1918,20 +1906,16 @@ namespace PictureControlUtility2
 
         private void EditResetCommandExecute(object o)
         {
-            PCUViewModel pm = this;
-
             // Goes through ResetAllParameters, so the user is still asked to confirm.
-            if (pm.ResetAllParameters.CanExecute(null))
+            if (this.ResetAllParameters.CanExecute(null))
             {
-                pm.ResetAllParameters.Execute(null);
+                this.ResetAllParameters.Execute(null);
             }
         }
 
         private bool EditResetCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.PictureControlParameters.IsModified)
+            if (this.Properties.PictureControlParameters.IsModified)
             {
                 return true;
             }
@@ -2024,10 +2008,9 @@ namespace PictureControlUtility2
             dialog.Filter = "NEF File|*.NEF";
             dialog.InitialDirectory = this.Properties.Preferences.LastOpenImageFolderPath;
 
-            PCUViewModel pm = this;
-            pm.Properties.IsDisplayingLoadImageError = false;
-            pm.Properties.IsInvalidExtensionImageFile = false;
-            pm.Properties.IsInvalidImageFilePath = false;
+            this.Properties.IsDisplayingLoadImageError = false;
+            this.Properties.IsInvalidExtensionImageFile = false;
+            this.Properties.IsInvalidImageFilePath = false;
 
             // Show open file dialog box
             bool? result = dialog.ShowDialog();
@@ -2037,9 +2020,9 @@ namespace PictureControlUtility2
             {
                 // Open document
                 string filename = dialog.FileName;
-                if (pm.LoadImage.CanExecute(filename))
+                if (this.LoadImage.CanExecute(filename))
                 {
-                    pm.LoadImage.Execute(filename);
+                    this.LoadImage.Execute(filename);
                 }
                 this.Properties.Preferences.LastOpenImageFolderPath = System.IO.Path.GetDirectoryName(dialog.FileName);
             }
@@ -2095,10 +2078,9 @@ namespace PictureControlUtility2
 
         private void PreviewRotateCWCommandExecute(object o)
         {
-            PCUViewModel pm = this;
             // Degrees are not wrapped here, so 270 plus 90 gives 360. The change handler queues
             // the rotation job.
-            pm.Properties.PreviewAdjustment.PreviewRotationDegree += 90;
+            this.Properties.PreviewAdjustment.PreviewRotationDegree += 90;
         }
 
         private bool PreviewRotateCWCommandCanExecute(object o)
@@ -2124,9 +2106,8 @@ namespace PictureControlUtility2
 
         private void PreviewRotateCCWCommandExecute(object o)
         {
-            PCUViewModel pm = this;
             // Not wrapped either: 0 minus 90 gives -90.
-            pm.Properties.PreviewAdjustment.PreviewRotationDegree -= 90;
+            this.Properties.PreviewAdjustment.PreviewRotationDegree -= 90;
         }
 
         private bool PreviewRotateCCWCommandCanExecute(object o)
@@ -2152,8 +2133,7 @@ namespace PictureControlUtility2
 
         private void PreviewRotate180CommandExecute(object o)
         {
-            PCUViewModel pm = this;
-            pm.Properties.PreviewAdjustment.PreviewRotationDegree += 180;
+            this.Properties.PreviewAdjustment.PreviewRotationDegree += 180;
         }
 
         private bool PreviewRotate180CommandCanExecute(object o)
@@ -2179,8 +2159,7 @@ namespace PictureControlUtility2
 
         private void SwitchPreviewFullScreenCommandExecute(object o)
         {
-            PCUViewModel pm = this;
-            pm.Properties.FullScreenMode = !pm.Properties.FullScreenMode;
+            this.Properties.FullScreenMode = !this.Properties.FullScreenMode;
         }
 
         private bool SwitchPreviewFullScreenCommandCanExecute(object o)
@@ -2240,12 +2219,11 @@ namespace PictureControlUtility2
             // ignored. An empty string matches at index 0 and gives 0.0, and null throws from
             // IndexOf.
             string param = (string)o;
-            PCUViewModel pm = this;
             int idx = "12345".IndexOf(param);
             if (idx >= 0)
             {
                 double[] ratio = { 0.0, 1.0, 2.0, 3.0, 4.0 };
-                pm.Properties.PreviewAdjustment.PreviewZoomRatio = ratio[idx];
+                this.Properties.PreviewAdjustment.PreviewZoomRatio = ratio[idx];
                 // Re-evaluates CanExecute on all commands after the zoom change.
                 CommandManager.InvalidateRequerySuggested();
             }
