@@ -69,8 +69,7 @@ namespace PictureControlUtility2
         }
         private static string GetDebugLogPath()
         {
-            var path = System.AppDomain.CurrentDomain.BaseDirectory + DebugLog.logFileName;
-            return path;
+            return System.AppDomain.CurrentDomain.BaseDirectory + DebugLog.logFileName;
         }
 
     }

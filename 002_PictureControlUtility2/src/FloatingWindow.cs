@@ -150,8 +150,6 @@ namespace PictureControlUtility2.View
             // Listeners run before the window exists or the panel moves.
             OnFloatingStatusChanging(eArg);
 
-            var input_screen = GetScreenFromWindow(App.AppMainWindow);
-
             contextMenu.Items.Remove(menuFloat);
             contextMenu.Items.Insert(0, menuDock);
 

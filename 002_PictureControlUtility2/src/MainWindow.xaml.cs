@@ -193,8 +193,6 @@ namespace PictureControlUtility2
 		private void DisableFocusChangingWithArrowKeys()
 		{
 			// メインウィンドウ以外でも他の入力フィールドに矢印によるフォーカスの移動を生じさせてはいけない
-			var windows = Application.Current.Windows;
-
 			// Only buttons and expanders that exist in open windows when Loaded fires get the
 			// handler. Controls created later are not covered.
 			foreach (var item in Application.Current.Windows)

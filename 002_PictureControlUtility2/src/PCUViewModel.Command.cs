@@ -421,10 +421,9 @@ namespace PictureControlUtility2
         /// </summary>
         public int GetDistinctPicconCount()
         {
-            int picconCount = this.Properties.PictureControlList
+            return this.Properties.PictureControlList
             .Where(p => p.IsCustomPiccon)
             .Select(p => p.PicconID).Distinct().Count();
-            return picconCount;
         }
 
         public ICommand ImportFile
@@ -932,7 +931,7 @@ namespace PictureControlUtility2
             FileExportWindow fe = new FileExportWindow();
             fe.DataContext = this;
             fe.Initialize();
-            bool? result = fe.ShowDialog();
+            fe.ShowDialog();
         }
 
         private bool OpenExportPicconFileDialogCommandCanExecute(object o)
@@ -2483,8 +2482,7 @@ namespace PictureControlUtility2
             dialog.Filter = App.GetLang().GetLocalizedString("IDS_PCU_TONECURVE_LOAD_FILTER");
 
             bool? result = dialog.ShowDialog();
-            bool? f = result;
-            if (f.GetValueOrDefault() == true && f.HasValue == true)
+            if (result.GetValueOrDefault() == true && result.HasValue == true)
             {
                 // The path is set before the job is queued so that the job reads this file.
                 this.Properties.LoadingCustomCurveFilePath = dialog.FileName;
@@ -2523,8 +2521,7 @@ namespace PictureControlUtility2
 
             bool? result = dialog.ShowDialog();
             PCURESULT pcuResult;
-            bool? f = result;
-            if (f.GetValueOrDefault() == true && f.HasValue == true)
+            if (result.GetValueOrDefault() == true && result.HasValue == true)
             {
                 // Exports only after OK in the dialog. A result other than OK from ExportLUTFile
                 // shows an error.

@@ -118,8 +118,7 @@ namespace PictureControlUtility2
                 // Low 24 bits of PicconID, with the version bits stripped. Example: 0x01000005
                 // gives 5, while a built-in ID such as 962 comes back unchanged because its high
                 // bits are clear.
-                int nCreatedNumber = PicconID & (0x00FFFFFF);
-                return nCreatedNumber;
+                return PicconID & (0x00FFFFFF);
             }
         }
 

@@ -529,16 +529,14 @@ namespace PictureControlUtility2 {
                         return new GridLength(1, GridUnitType.Star);
                     }
                     else {
-                        GridLength tmp = new GridLength(Convert.ToDouble(val.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Star);
-                        return tmp;
+                        return new GridLength(Convert.ToDouble(val.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Star);
                     }
                 }
                 else if (val == "Auto") {
                     return GridLength.Auto;
                 }
                 else {
-                    GridLength tmp = new GridLength(Convert.ToDouble(val, CultureInfo.InvariantCulture));
-                    return tmp;
+                    return new GridLength(Convert.ToDouble(val, CultureInfo.InvariantCulture));
                 }
             }
         }

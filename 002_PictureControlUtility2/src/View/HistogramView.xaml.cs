@@ -400,9 +400,8 @@ namespace PictureControlUtility2.View
             // Example: height 160, count 40 and maxVal 160 give (1 - 0.25) * 160 = 120.
             double height = histogramArea.ActualHeight;
             double ratio = (double)i / (double)maxVal;
-            double ymax = (1 - ratio) * height;
 
-            return ymax;
+            return (1 - ratio) * height;
         }
     }
 }

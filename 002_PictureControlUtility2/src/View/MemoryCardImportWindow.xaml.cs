@@ -81,8 +81,7 @@ namespace PictureControlUtility2.View
             {
                 if (!((bool)((object[])item)[3]))
                 {
-                    var listViewItem = listView.ItemContainerGenerator.ContainerFromItem(item);
-                    var conItem = (ListViewItem)listViewItem;
+                    var conItem = (ListViewItem)listView.ItemContainerGenerator.ContainerFromItem(item);
                     conItem.IsEnabled = false;
                     opcNG = true;
                 }

@@ -958,8 +958,7 @@ namespace PictureControlUtility2.View
             IInputElement element = this.picconListBox.InputHitTest(pt);
             if (element != null)
             {
-                ListBoxItem item = PCUHelper.FindVisualParent<ListBoxItem>(element as FrameworkElement);
-                return item;
+                return PCUHelper.FindVisualParent<ListBoxItem>(element as FrameworkElement);
             }
             return null;
         }

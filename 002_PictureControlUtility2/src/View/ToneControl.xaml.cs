@@ -749,15 +749,14 @@ namespace PictureControlUtility2.View
                     whiteOutLabel.YValue = blackOutLabel.YValue;
             }
 
-            var svmanager = vm;
             if (sender == blackInLabel)
-                svmanager.Properties.PictureControlParameters.LUTData.BlackInLevel = blackInLabel.XValue;
+                vm.Properties.PictureControlParameters.LUTData.BlackInLevel = blackInLabel.XValue;
             if (sender == blackOutLabel)
-                svmanager.Properties.PictureControlParameters.LUTData.BlackOutLevel = blackOutLabel.YValue;
+                vm.Properties.PictureControlParameters.LUTData.BlackOutLevel = blackOutLabel.YValue;
             if (sender == whiteInLabel)
-                svmanager.Properties.PictureControlParameters.LUTData.WhiteInLevel = whiteInLabel.XValue;
+                vm.Properties.PictureControlParameters.LUTData.WhiteInLevel = whiteInLabel.XValue;
             if (sender == whiteOutLabel)
-                svmanager.Properties.PictureControlParameters.LUTData.WhiteOutLevel = whiteOutLabel.YValue;
+                vm.Properties.PictureControlParameters.LUTData.WhiteOutLevel = whiteOutLabel.YValue;
 
             DrawBWLabel();
             DrawAnchorPoints();
@@ -1409,8 +1408,7 @@ namespace PictureControlUtility2.View
                 return null;
             }
 
-            var point = vm.Properties.PictureControlParameters.LUTData.AnchorPointList[vm.Properties.PictureControlParameters.LUTData.ActiveAnchorIndex];
-            return point;
+            return vm.Properties.PictureControlParameters.LUTData.AnchorPointList[vm.Properties.PictureControlParameters.LUTData.ActiveAnchorIndex];
         }
         /// <summary>
         /// 指しているポイントを削除
