@@ -343,7 +343,7 @@ namespace PictureControlUtility2
 						string parentDir = System.IO.Path.GetFileName(Path.GetDirectoryName(s));
 						// Files inside a folder named pcu_drag_out_temp are refused, even with a
 						// valid extension.
-						if (parentDir == "pcu_drag_out_temp")
+						if (parentDir == App.DragDropTempFolderName)
 						{
 							isValidFile = false;
 							break;

@@ -1137,7 +1137,7 @@ namespace PictureControlUtility2
             StringCollection files = new StringCollection();
 
             // ドラッグアンドドロップで出力する前にtempフォルダ内にあるファイルを全削除
-            string dragOutTempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pcu_drag_out_temp");
+            string dragOutTempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), App.DragDropTempFolderName);
             // CreateDirectory does nothing when the folder exists. The folder is then emptied so
             // files from an earlier drag are not offered again.
             System.IO.Directory.CreateDirectory(dragOutTempPath);

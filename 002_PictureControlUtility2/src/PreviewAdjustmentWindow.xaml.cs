@@ -181,15 +181,15 @@ namespace PictureControlUtility2
 
             // The confirmation is the last operand, so it is shown only when the other conditions
             // hold. It applies only when moving up from 1.
-            if (oldADLValue == 1 
-                && newADLValue > 1
+            if (oldADLValue == (int)ActiveDLightingValue.OFF 
+                && newADLValue > (int)ActiveDLightingValue.OFF
                 && viewModel.Properties.IsD2XModeCameraImage == true
                 && viewModel.Properties.CurrentPicConVersion == 1
                 && MessageBoxCheck.Show(MessageBoxCheckType.ApplyADL) == (int)MessageBoxResult.No)
             {
                 // A "No" puts the combo back to 1. This raises SelectionChanged again with 1 as
                 // the new value, which asks nothing.
-                combo_ADL.SelectedValue = 1;
+                combo_ADL.SelectedValue = (int)ActiveDLightingValue.OFF;
             }
             viewModel.Properties.PreviewAdjustment.ActiveDLighting = (int)combo_ADL.SelectedValue;
         }

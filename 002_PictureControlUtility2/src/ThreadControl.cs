@@ -855,7 +855,7 @@ namespace PictureControlUtility2
                     // a dirty preset is being set to version 1 and the engine answered 1. Any
                     // answer but Yes (6) restores the previous product on the UI thread.
                     if(dirty && result_ver == (PCURESULT)1 && prevVersion == 1){
-                        if(PCUHelper.ShowMessageBoxOnMainThread(MessageBoxCheckType.ChangeVersion) != 6) {
+                        if(PCUHelper.ShowMessageBoxOnMainThread(MessageBoxCheckType.ChangeVersion) != (int)MessageBoxResult.Yes) {
                             Task.Factory.StartNew(() => {
                                 vm.Properties.CurrentProduct = vm.Properties.PreviousProduct;
                             }, CancellationToken.None, TaskCreationOptions.None, guiThreadTaskScheduler);

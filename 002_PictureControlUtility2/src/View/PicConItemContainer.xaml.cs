@@ -588,7 +588,7 @@ namespace PictureControlUtility2.View
 
                     // Once there are 150 distinct items, saving as new is refused with an error,
                     // but overwriting an existing item is still offered.
-                    if (vm.GetDistinctPicconCount() >= 150 && saveAsNew != false)
+                    if (vm.GetDistinctPicconCount() >= PCUViewModel.PICCONDATA_MAXCOUNT && saveAsNew != false)
                     {
                         MessageBox.Show(App.GetLang().GetLocalizedString("IDS_PCU_ERROR_CUSTOMPC_IMPORT_OVERLIMIT"), App.GetLang().GetLocalizedString("IDS_PCU_ERROR"), MessageBoxButton.OK);
                     }
