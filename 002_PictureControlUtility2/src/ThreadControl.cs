@@ -353,9 +353,9 @@ namespace PictureControlUtility2
             // Compared before ImageFilePath is replaced, so it tells whether the request reloads
             // the image already shown.
             bool isSameURI = vm.Properties.LoadingImageFilePath.Equals(vm.Properties.ImageFilePath);
-            PCURESULT p = 0;
+            PCURESULT p = PCURESULT.PCU_SUCCESS;
             p = m_rome.CanLoadImageFile(vm.Properties.LoadingImageFilePath);
-            if (p == 0){
+            if (p == PCURESULT.PCU_SUCCESS){
                 vm.Properties.PictureControlParameters.RecordedPictureControlVersion = 0;
                 vm.Properties.PreviewAdjustment.PreviewRotationDegree = 0;
                 // プログレスバー更新
@@ -373,7 +373,7 @@ namespace PictureControlUtility2
                 });
                 p = m_rome.LoadImageFile(vm.Properties.LoadingImageFilePath, ref _isEdited, ref _isADLApplied, ref _isSidecarFilePresent);
 
-                if (p == 0){
+                if (p == PCURESULT.PCU_SUCCESS){
                     bool prevIsD2X = vm.Properties.IsD2XModeCameraImage;
                     bool currIsD2X = false;
                     m_rome.GetIsD2XModeCameraImage(ref currIsD2X);
@@ -448,14 +448,14 @@ namespace PictureControlUtility2
                     vm.Properties.IsDisplayingLoadImageError = true;
                 }
             }
-            if (isSameURI || !vm.Properties.IsLoadedFirstImageFile || p == 0){
-                if ((!isSameURI && !vm.Properties.IsLoadedFirstImageFile) && p != 0){
+            if (isSameURI || !vm.Properties.IsLoadedFirstImageFile || p == PCURESULT.PCU_SUCCESS){
+                if ((!isSameURI && !vm.Properties.IsLoadedFirstImageFile) && p != PCURESULT.PCU_SUCCESS){
                     vm.Properties.LoadingImageFilePath = vm.Properties.ImageFilePath;
                 }
             }
             // When the shown image itself fails to reload, the request falls back to the default
             // image path.
-            if(isSameURI && p != 0){
+            if(isSameURI && p != PCURESULT.PCU_SUCCESS){
                 vm.Properties.LoadingImageFilePath = PreferenceData.defaultImagePath();
             }
             // Still true here only when CanLoadImageFile accepted the file but LoadImageFile
@@ -577,7 +577,7 @@ namespace PictureControlUtility2
             PCURESULT result = m_rome.GetPreviewBitmapSize(ratio, ref w, ref h);
             int originalX = (int)(vm.Properties.ImageCenterRatio.X * w - desired_width / 2);
             int originalY = (int)(vm.Properties.ImageCenterRatio.Y * h - desired_height / 2);
-            if (result != 0){
+            if (result != PCURESULT.PCU_SUCCESS){
                 return; // もはやディスポーズされた可能性
             }
             Bitmap bitmap = null;
@@ -702,7 +702,7 @@ namespace PictureControlUtility2
 
         public void Save(){
             PCURESULT result = m_rome.Save();
-            if (result == 0){
+            if (result == PCURESULT.PCU_SUCCESS){
                 // The 160 thumbnail is made only after a successful save. The list refresh and
                 // preset reselect always run.
                 result = m_rome.CreateThumbnail(vm.Properties.CurrentPictureControlID, vm.Properties.ImageFilePath, 160);
@@ -716,7 +716,7 @@ namespace PictureControlUtility2
         public void SaveAsNew(String name, String comment){
             int result_id = 0;
             PCURESULT result = m_rome.SaveAsNew(vm.Properties.CurrentPicConVersion, out result_id);
-            if(result == 0){
+            if(result == PCURESULT.PCU_SUCCESS){
                 // Name and comment are set after the thumbnail and before the list is re-read, so
                 // the new entry shows them.
                 m_rome.CreateThumbnail(result_id, vm.Properties.ImageFilePath, 160);
@@ -836,7 +836,7 @@ namespace PictureControlUtility2
                     m_rome.SetPicconVersion(vm.Properties.CurrentPicConVersion);
                     // A rejected switch is queued again and retried on a later pass until the
                     // engine accepts it.
-                    if (resultID != 0){
+                    if (resultID != PCURESULT.PCU_SUCCESS){
                         AddTask(JobType.SetPicconID);
                     }
                     
