@@ -88,7 +88,7 @@ namespace PictureControlUtility2.View
             #region コンストラクタ
             public VLevelLabel()
             {
-                var gra = new List<Point>
+                var points = new List<Point>
                 {
                     new Point(0, 0),
                     new Point(20, 0),
@@ -97,7 +97,7 @@ namespace PictureControlUtility2.View
                     new Point(0, 10)
                 };
 
-                polygon.Points = new PointCollection(gra);
+                polygon.Points = new PointCollection(points);
                 polygon.Stroke = Brushes.Black;
                 polygon.Fill = Brushes.White;
                 Children.Add(polygon);
@@ -383,7 +383,7 @@ namespace PictureControlUtility2.View
             public HLevelLabelL()
                 : base()
             {
-                var gra = new List<Point>
+                var points = new List<Point>
                 {
                     new Point(offset, 0),
                     new Point(offset, offset),
@@ -393,7 +393,7 @@ namespace PictureControlUtility2.View
                     new Point(0, offset)
                 };
 
-                polygon.Points = new PointCollection(gra);
+                polygon.Points = new PointCollection(points);
                 HPosition = Position.Left;
             }
         }
@@ -405,7 +405,7 @@ namespace PictureControlUtility2.View
             public HLevelLabelR()
                 : base()
             {
-                var gra = new List<Point>
+                var points = new List<Point>
                 {
                     new Point(offset, 0),
                     new Point(2 * offset, offset),
@@ -415,7 +415,7 @@ namespace PictureControlUtility2.View
                     new Point(offset, offset)
                 };
 
-                polygon.Points = new PointCollection(gra);
+                polygon.Points = new PointCollection(points);
                 HPosition = Position.Right;
             }
         }
