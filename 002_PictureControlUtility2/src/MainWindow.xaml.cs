@@ -143,14 +143,14 @@ namespace PictureControlUtility2
 				Top = screenY + ((screenHeight - Height) / 2);
 			}
 
-			Binding b1 = new Binding("Properties.Preferences.FirstPaneCollapsed");
-			this.SetBinding(IsFirstPaneCollapsedProperty, b1);
+			Binding firstPaneBinding = new Binding("Properties.Preferences.FirstPaneCollapsed");
+			this.SetBinding(IsFirstPaneCollapsedProperty, firstPaneBinding);
 
-			Binding b3 = new Binding("Properties.Preferences.ThirdPaneCollapsed");
-			this.SetBinding(IsThirdPaneCollapsedProperty, b3);
+			Binding thirdPaneBinding = new Binding("Properties.Preferences.ThirdPaneCollapsed");
+			this.SetBinding(IsThirdPaneCollapsedProperty, thirdPaneBinding);
 
-			Binding b2 = new Binding("Properties.IsHistogramVisible");
-			this.SetBinding(IsHistogramVisibleProperty, b2);
+			Binding histogramBinding = new Binding("Properties.IsHistogramVisible");
+			this.SetBinding(IsHistogramVisibleProperty, histogramBinding);
 
 		}
 
