@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using static PictureControlUtility2.PCUHelper;
 using WF = System.Windows.Forms;
 using System.Windows.Shell;
 
