@@ -143,14 +143,14 @@ namespace PictureControlUtility2
 				Top = screenY + ((screenHeight - Height) / 2);
 			}
 
-			Binding b1 = new Binding("Properties.Preferences.FirstPaneCollapsed");
-			this.SetBinding(IsFirstPaneCollapsedProperty, b1);
+			Binding firstPaneBinding = new Binding("Properties.Preferences.FirstPaneCollapsed");
+			this.SetBinding(IsFirstPaneCollapsedProperty, firstPaneBinding);
 
-			Binding b3 = new Binding("Properties.Preferences.ThirdPaneCollapsed");
-			this.SetBinding(IsThirdPaneCollapsedProperty, b3);
+			Binding thirdPaneBinding = new Binding("Properties.Preferences.ThirdPaneCollapsed");
+			this.SetBinding(IsThirdPaneCollapsedProperty, thirdPaneBinding);
 
-			Binding b2 = new Binding("Properties.IsHistogramVisible");
-			this.SetBinding(IsHistogramVisibleProperty, b2);
+			Binding histogramBinding = new Binding("Properties.IsHistogramVisible");
+			this.SetBinding(IsHistogramVisibleProperty, histogramBinding);
 
 		}
 
@@ -193,8 +193,6 @@ namespace PictureControlUtility2
 		private void DisableFocusChangingWithArrowKeys()
 		{
 			// メインウィンドウ以外でも他の入力フィールドに矢印によるフォーカスの移動を生じさせてはいけない
-			var windows = Application.Current.Windows;
-
 			// Only buttons and expanders that exist in open windows when Loaded fires get the
 			// handler. Controls created later are not covered.
 			foreach (var item in Application.Current.Windows)
@@ -345,7 +343,7 @@ namespace PictureControlUtility2
 						string parentDir = System.IO.Path.GetFileName(Path.GetDirectoryName(s));
 						// Files inside a folder named pcu_drag_out_temp are refused, even with a
 						// valid extension.
-						if (parentDir == "pcu_drag_out_temp")
+						if (parentDir == App.DragDropTempFolderName)
 						{
 							isValidFile = false;
 							break;

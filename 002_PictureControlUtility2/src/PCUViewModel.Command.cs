@@ -299,10 +299,8 @@ namespace PictureControlUtility2
         /// </summary>
         private bool SaveCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
             // 上書き保存できる条件
-            if (pm.Properties.CanOverwriteCurrentPiccon)
+            if (this.Properties.CanOverwriteCurrentPiccon)
             {
                 return true;
             }
@@ -423,10 +421,9 @@ namespace PictureControlUtility2
         /// </summary>
         public int GetDistinctPicconCount()
         {
-            int picconCount = this.Properties.PictureControlList
+            return this.Properties.PictureControlList
             .Where(p => p.IsCustomPiccon)
             .Select(p => p.PicconID).Distinct().Count();
-            return picconCount;
         }
 
         public ICommand ImportFile
@@ -450,15 +447,14 @@ namespace PictureControlUtility2
             // Pending edits are resolved before the import. A List<string> imports several files
             // and a string imports one; any other argument imports nothing.
             ConfirmSave();
-            PCUViewModel pm = this;
 
             if (id is List<string>)
             {
-                pm.m_threadControl.ImportFiles((List<string>)id);
+                this.m_threadControl.ImportFiles((List<string>)id);
             }
             else if (id is string)
             {
-                pm.m_threadControl.ImportFile((string)id);
+                this.m_threadControl.ImportFile((string)id);
             }
         }
 
@@ -721,14 +717,12 @@ namespace PictureControlUtility2
 
         private bool CommentCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.SelectedPictureControlIDList.Count > 1)
+            if (this.Properties.SelectedPictureControlIDList.Count > 1)
             {
                 return false;
             }
 
-            return pm.Properties.PictureControlParameters.IsCustomPiccon;
+            return this.Properties.PictureControlParameters.IsCustomPiccon;
         }
 
         public ICommand ContextMenuRename
@@ -806,14 +800,12 @@ namespace PictureControlUtility2
 
         private bool ContextMenuCommentCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.SelectedPictureControlIDList.Count > 1)
+            if (this.Properties.SelectedPictureControlIDList.Count > 1)
             {
                 return false;
             }
 
-            return pm.Properties.PictureControlParameters.IsCustomPiccon;
+            return this.Properties.PictureControlParameters.IsCustomPiccon;
         }
         #endregion
 
@@ -848,14 +840,12 @@ namespace PictureControlUtility2
 
         private bool RenameCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.SelectedPictureControlIDList.Count > 1)
+            if (this.Properties.SelectedPictureControlIDList.Count > 1)
             {
                 return false;
             }
 
-            return pm.Properties.PictureControlParameters.IsCustomPiccon;
+            return this.Properties.PictureControlParameters.IsCustomPiccon;
         }
 
         public ICommand ImportPicconFile
@@ -903,11 +893,10 @@ namespace PictureControlUtility2
             if (result == true && result != null)
             {
                 List<string> imports = dialog.FileNames.ToList();
-                PCUViewModel pm = this;
 
-                if (pm.ImportFile.CanExecute(imports))
+                if (this.ImportFile.CanExecute(imports))
                 {
-                    pm.ImportFile.Execute(imports);
+                    this.ImportFile.Execute(imports);
                 }
             }
         }
@@ -942,7 +931,7 @@ namespace PictureControlUtility2
             FileExportWindow fe = new FileExportWindow();
             fe.DataContext = this;
             fe.Initialize();
-            bool? result = fe.ShowDialog();
+            fe.ShowDialog();
         }
 
         private bool OpenExportPicconFileDialogCommandCanExecute(object o)
@@ -1148,7 +1137,7 @@ namespace PictureControlUtility2
             StringCollection files = new StringCollection();
 
             // ドラッグアンドドロップで出力する前にtempフォルダ内にあるファイルを全削除
-            string dragOutTempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pcu_drag_out_temp");
+            string dragOutTempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), App.DragDropTempFolderName);
             // CreateDirectory does nothing when the folder exists. The folder is then emptied so
             // files from an earlier drag are not offered again.
             System.IO.Directory.CreateDirectory(dragOutTempPath);
@@ -1253,7 +1242,6 @@ namespace PictureControlUtility2
             }
 
 
-            PCUViewModel pm = this;
             bool isSelectedDrive = false;
             bool loadFileError = false;
             List<string> fileErrorPath = new List<string>();
@@ -1261,10 +1249,10 @@ namespace PictureControlUtility2
             //PTP対処
             dotNetPTPControl hPtpProc = new dotNetPTPControl();
             // Any non-zero count blocks both card import and card export.
-            uint periodicCount = hPtpProc.GetCount();
+            uint cameraCount = hPtpProc.GetCount();
 
             // 判別コマンドを行う。
-            if (periodicCount > 0)
+            if (cameraCount > 0)
             {
                 MessageBox.Show(App.GetLang().GetLocalizedString("IDS_PCU_ERROR_PTPCONNECTION")
                     , App.GetLang().GetLocalizedString("IDS_PCU_ERROR")
@@ -1273,7 +1261,7 @@ namespace PictureControlUtility2
             else
             {
                 // 接続されたドライブがpcmのドライブかどうか判別する - 今は全てのリムーバブルメディアを取得しているだけ
-                List<RemovableDeviceInfo> foundramovableDeviceList = pm.Properties.RemovableDeviceList;
+                List<RemovableDeviceInfo> foundramovableDeviceList = this.Properties.RemovableDeviceList;
 
 
                 if (foundramovableDeviceList.Count == 0)
@@ -1294,7 +1282,7 @@ namespace PictureControlUtility2
                     //見つかったリムーバブルデバイスが2個以上あったときに、
                     //ここでウィンドウを開いて候補から探たしてもらう
                     SelectDriveWindow sdw = new SelectDriveWindow();
-                    sdw.DataContext = pm;
+                    sdw.DataContext = this;
                     bool? result = sdw.ShowDialog();
                     if ((result == true) && (result != null))
                     {
@@ -1430,7 +1418,7 @@ namespace PictureControlUtility2
                     {
 
                         MemoryCardImportWindow mciw = new MemoryCardImportWindow(pcList);//見つけたファイルのリストを渡してる
-                        mciw.DataContext = pm;//bindするデータを渡してる
+                        mciw.DataContext = this;//bindするデータを渡してる
                         bool? result = mciw.ShowDialog();
                         if ((result == true) && (result != null))
                         {
@@ -1438,9 +1426,9 @@ namespace PictureControlUtility2
                             // already said why. The card import then starts over from the top,
                             // including the reset and drive selection, until the user cancels or
                             // an import passes.
-                            if (pm.ImportFile.CanExecute(mciw.SelectedPath))
+                            if (this.ImportFile.CanExecute(mciw.SelectedPath))
                             {
-                                pm.ImportFile.Execute(mciw.SelectedPath);
+                                this.ImportFile.Execute(mciw.SelectedPath);
 
                             }
                             else
@@ -1486,35 +1474,34 @@ namespace PictureControlUtility2
             // first free PICCONnn slot.
             ConfirmSave();
 
-            PCUViewModel pm = this;
             bool isSelectedDrive = false;
             string selectedDrivePath = "";
             //PTP対処
             dotNetPTPControl hPtpProc = new dotNetPTPControl();
-            uint periodicCount = hPtpProc.GetCount();
+            uint cameraCount = hPtpProc.GetCount();
 
             // 判別コマンドを行う。
-            if (periodicCount > 0)
+            if (cameraCount > 0)
             {
                 System.Windows.MessageBox.Show(App.GetLang().GetLocalizedString("IDS_PCU_ERROR_PTPCONNECTION")
               , App.GetLang().GetLocalizedString("IDS_PCU_ERROR")
               , MessageBoxButton.OK, MessageBoxImage.Warning);
             }
-            else if (pm.Properties.RemovableDeviceList.Count == 0)
+            else if (this.Properties.RemovableDeviceList.Count == 0)
             {
                 MessageBox.Show(App.GetLang().GetLocalizedString("IDS_PCU_ERROR_MEMORYCARD_NOTFOUND")
                  , App.GetLang().GetLocalizedString("IDS_PCU_ERROR")
                  , MessageBoxButton.OK, MessageBoxImage.Warning);
             }
-            else if (pm.Properties.RemovableDeviceList.Count == 1)
+            else if (this.Properties.RemovableDeviceList.Count == 1)
             {
-                selectedDrivePath = pm.Properties.RemovableDeviceList[0].drive;
+                selectedDrivePath = this.Properties.RemovableDeviceList[0].drive;
                 isSelectedDrive = true;
             }
-            else if (pm.Properties.RemovableDeviceList.Count > 1)
+            else if (this.Properties.RemovableDeviceList.Count > 1)
             {
                 SelectDriveWindow sdw = new SelectDriveWindow();
-                sdw.DataContext = pm;
+                sdw.DataContext = this;
                 bool? result = sdw.ShowDialog();
                 if ((result == true) && (result != null))
                 {
@@ -1918,20 +1905,16 @@ namespace PictureControlUtility2
 
         private void EditResetCommandExecute(object o)
         {
-            PCUViewModel pm = this;
-
             // Goes through ResetAllParameters, so the user is still asked to confirm.
-            if (pm.ResetAllParameters.CanExecute(null))
+            if (this.ResetAllParameters.CanExecute(null))
             {
-                pm.ResetAllParameters.Execute(null);
+                this.ResetAllParameters.Execute(null);
             }
         }
 
         private bool EditResetCommandCanExecute(object o)
         {
-            PCUViewModel pm = this;
-
-            if (pm.Properties.PictureControlParameters.IsModified)
+            if (this.Properties.PictureControlParameters.IsModified)
             {
                 return true;
             }
@@ -2024,10 +2007,9 @@ namespace PictureControlUtility2
             dialog.Filter = "NEF File|*.NEF";
             dialog.InitialDirectory = this.Properties.Preferences.LastOpenImageFolderPath;
 
-            PCUViewModel pm = this;
-            pm.Properties.IsDisplayingLoadImageError = false;
-            pm.Properties.IsInvalidExtensionImageFile = false;
-            pm.Properties.IsInvalidImageFilePath = false;
+            this.Properties.IsDisplayingLoadImageError = false;
+            this.Properties.IsInvalidExtensionImageFile = false;
+            this.Properties.IsInvalidImageFilePath = false;
 
             // Show open file dialog box
             bool? result = dialog.ShowDialog();
@@ -2037,9 +2019,9 @@ namespace PictureControlUtility2
             {
                 // Open document
                 string filename = dialog.FileName;
-                if (pm.LoadImage.CanExecute(filename))
+                if (this.LoadImage.CanExecute(filename))
                 {
-                    pm.LoadImage.Execute(filename);
+                    this.LoadImage.Execute(filename);
                 }
                 this.Properties.Preferences.LastOpenImageFolderPath = System.IO.Path.GetDirectoryName(dialog.FileName);
             }
@@ -2095,10 +2077,9 @@ namespace PictureControlUtility2
 
         private void PreviewRotateCWCommandExecute(object o)
         {
-            PCUViewModel pm = this;
             // Degrees are not wrapped here, so 270 plus 90 gives 360. The change handler queues
             // the rotation job.
-            pm.Properties.PreviewAdjustment.PreviewRotationDegree += 90;
+            this.Properties.PreviewAdjustment.PreviewRotationDegree += 90;
         }
 
         private bool PreviewRotateCWCommandCanExecute(object o)
@@ -2124,9 +2105,8 @@ namespace PictureControlUtility2
 
         private void PreviewRotateCCWCommandExecute(object o)
         {
-            PCUViewModel pm = this;
             // Not wrapped either: 0 minus 90 gives -90.
-            pm.Properties.PreviewAdjustment.PreviewRotationDegree -= 90;
+            this.Properties.PreviewAdjustment.PreviewRotationDegree -= 90;
         }
 
         private bool PreviewRotateCCWCommandCanExecute(object o)
@@ -2152,8 +2132,7 @@ namespace PictureControlUtility2
 
         private void PreviewRotate180CommandExecute(object o)
         {
-            PCUViewModel pm = this;
-            pm.Properties.PreviewAdjustment.PreviewRotationDegree += 180;
+            this.Properties.PreviewAdjustment.PreviewRotationDegree += 180;
         }
 
         private bool PreviewRotate180CommandCanExecute(object o)
@@ -2179,8 +2158,7 @@ namespace PictureControlUtility2
 
         private void SwitchPreviewFullScreenCommandExecute(object o)
         {
-            PCUViewModel pm = this;
-            pm.Properties.FullScreenMode = !pm.Properties.FullScreenMode;
+            this.Properties.FullScreenMode = !this.Properties.FullScreenMode;
         }
 
         private bool SwitchPreviewFullScreenCommandCanExecute(object o)
@@ -2240,12 +2218,11 @@ namespace PictureControlUtility2
             // ignored. An empty string matches at index 0 and gives 0.0, and null throws from
             // IndexOf.
             string param = (string)o;
-            PCUViewModel pm = this;
             int idx = "12345".IndexOf(param);
             if (idx >= 0)
             {
                 double[] ratio = { 0.0, 1.0, 2.0, 3.0, 4.0 };
-                pm.Properties.PreviewAdjustment.PreviewZoomRatio = ratio[idx];
+                this.Properties.PreviewAdjustment.PreviewZoomRatio = ratio[idx];
                 // Re-evaluates CanExecute on all commands after the zoom change.
                 CommandManager.InvalidateRequerySuggested();
             }
@@ -2505,8 +2482,7 @@ namespace PictureControlUtility2
             dialog.Filter = App.GetLang().GetLocalizedString("IDS_PCU_TONECURVE_LOAD_FILTER");
 
             bool? result = dialog.ShowDialog();
-            bool? f = result;
-            if (f.GetValueOrDefault() == true && f.HasValue == true)
+            if (result.GetValueOrDefault() == true && result.HasValue == true)
             {
                 // The path is set before the job is queued so that the job reads this file.
                 this.Properties.LoadingCustomCurveFilePath = dialog.FileName;
@@ -2545,8 +2521,7 @@ namespace PictureControlUtility2
 
             bool? result = dialog.ShowDialog();
             PCURESULT pcuResult;
-            bool? f = result;
-            if (f.GetValueOrDefault() == true && f.HasValue == true)
+            if (result.GetValueOrDefault() == true && result.HasValue == true)
             {
                 // Exports only after OK in the dialog. A result other than OK from ExportLUTFile
                 // shows an error.

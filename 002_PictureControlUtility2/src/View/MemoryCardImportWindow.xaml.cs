@@ -81,8 +81,7 @@ namespace PictureControlUtility2.View
             {
                 if (!((bool)((object[])item)[3]))
                 {
-                    var listViewItem = listView.ItemContainerGenerator.ContainerFromItem(item);
-                    var conItem = (ListViewItem)listViewItem;
+                    var conItem = (ListViewItem)listView.ItemContainerGenerator.ContainerFromItem(item);
                     conItem.IsEnabled = false;
                     opcNG = true;
                 }
@@ -90,9 +89,9 @@ namespace PictureControlUtility2.View
             // Only one message is shown, however many rows are invalid.
             if (opcNG)
             {
-                var window = App.GetLang().GetLocalizedString("IDS_PCU_ERROR_OPC_NOTFOUND");
+                var message = App.GetLang().GetLocalizedString("IDS_PCU_ERROR_OPC_NOTFOUND");
                 var caption = (App.GetLang().GetLocalizedString("IDS_PCU_ERROR"));
-                  System.Windows.MessageBox.Show(window, caption);
+                  System.Windows.MessageBox.Show(message, caption);
             }
         }
     }

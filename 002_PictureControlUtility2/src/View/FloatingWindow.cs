@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using static PictureControlUtility2.PCUHelper;
 using WF = System.Windows.Forms;
 using System.Windows.Shell;
 
@@ -149,8 +148,6 @@ namespace PictureControlUtility2.View
             eArg.Status = FloatingStatus.Floating;
             // Listeners run before the window exists or the panel moves.
             OnFloatingStatusChanging(eArg);
-
-            var input_screen = GetScreenFromWindow(App.AppMainWindow);
 
             contextMenu.Items.Remove(menuFloat);
             contextMenu.Items.Insert(0, menuDock);
