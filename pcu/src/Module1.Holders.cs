@@ -50,7 +50,6 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ConstructWbItemGuarded(std.WbInfoAllocatorWrap* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
 	{
-		pcu._wbiteminfo* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -68,7 +67,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -79,7 +78,6 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ConstructAdlItemGuarded(std.AdlInfoAllocatorWrap* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
 	{
-		pcu._adliteminfo* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -97,7 +95,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -109,7 +107,6 @@ internal partial class Module1
 
 	internal static unsafe void ConstructWbItemAllocGuarded(std.WbInfoAllocator* _Al, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
 	{
-		pcu._wbiteminfo* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -127,7 +124,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -139,7 +136,6 @@ internal partial class Module1
 
 	internal static unsafe void ConstructAdlItemAllocGuarded(std.AdlInfoAllocator* _Al, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
 	{
-		pcu._adliteminfo* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -157,14 +153,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal static unsafe void ConstructWbItemAllocOwned(std.WbInfoAllocator* self, pcu._wbiteminfo* _Ptr, pcu._wbiteminfo* _Val)
 	{
-		pcu._wbiteminfo* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -182,14 +177,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal static unsafe void ConstructAdlItemAllocOwned(std.AdlInfoAllocator* self, pcu._adliteminfo* _Ptr, pcu._adliteminfo* _Val)
 	{
-		pcu._adliteminfo* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -207,7 +201,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -892,7 +886,6 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ConstructStringPtrGuarded(std.WideCharAllocatorWrap* self, char** _Ptr, char** _Val)
 	{
-		char** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -910,7 +903,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1055,7 +1048,6 @@ internal partial class Module1
 
 	internal static unsafe void ConstructCharPtrGuarded(std.WideCharAllocator* _Al, char** _Ptr, char** _Val)
 	{
-		char** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1073,7 +1065,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1135,7 +1127,6 @@ internal partial class Module1
 
 	internal static unsafe void ConstructCharPtrCopy(std.WideCharAllocator* self, char** _Ptr, char** _Val)
 	{
-		char** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1153,7 +1144,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1190,7 +1181,6 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ConstructElementGuarded(std.SharedRenderedDataAllocatorWrap* self, SharedRenderedData* _Ptr, SharedRenderedData* _Val)
 	{
-		SharedRenderedData* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1208,7 +1198,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1220,7 +1210,6 @@ internal partial class Module1
 
 	internal static unsafe void ConstructElementGuardedAlloc(std.SharedRenderedDataAllocator* _Al, SharedRenderedData* _Ptr, SharedRenderedData* _Val)
 	{
-		SharedRenderedData* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1238,14 +1227,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal static unsafe void ConstructElementRangeGuarded(std.SharedRenderedDataAllocator* self, SharedRenderedData* _Ptr, SharedRenderedData* _Val)
 	{
-		SharedRenderedData* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1263,7 +1251,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}

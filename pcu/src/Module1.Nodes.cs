@@ -90,7 +90,6 @@ internal partial class Module1
 
 	internal unsafe static void CopyParametersChecked(ParametersAllocatorWrap* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -110,14 +109,13 @@ internal partial class Module1
 			// deleted.
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void CopyParametersCheckedAlt(ParametersAllocatorWrap* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -131,7 +129,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -207,7 +205,6 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void AssignPicconItemNodePointerGuarded(PicconItemNodeAllocatorWrap* c, PicconItemNode** _Ptr, PicconItemNode** h)
 	{
-		PicconItemNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -221,14 +218,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignIntListNodePointerGuarded(IntListNodeAllocatorWrap* c, IntListNode** _Ptr, IntListNode** h)
 	{
-		IntListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -242,7 +238,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -270,7 +266,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignStringListNodePointerGuarded(StringListNodeAllocatorWrap* c, StringListNode** _Ptr, StringListNode** h)
 	{
-		StringListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -284,14 +279,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignIntMapNodePointerGuarded(IntMapNodeAllocatorWrap* c, IntMapNode** _Ptr, IntMapNode** h)
 	{
-		IntMapNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -305,7 +299,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -501,7 +495,6 @@ internal partial class Module1
 
 	internal unsafe static void CopyParametersGuarded(ParametersAllocator* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -515,7 +508,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -527,7 +520,6 @@ internal partial class Module1
 
 	internal unsafe static void CopyParametersGuardedAlt(ParametersAllocator* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -541,7 +533,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -594,7 +586,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignPicconItemNodeGuarded(PicconItemNodeAllocator* _Al, PicconItemNode** _Ptr, PicconItemNode** c)
 	{
-		PicconItemNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -608,7 +599,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -620,7 +611,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignIntListNodeGuarded(IntListNodeAllocator* _Al, IntListNode** _Ptr, IntListNode** c)
 	{
-		IntListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -634,7 +624,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -646,7 +636,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignStringListNodeGuarded(StringListNodeAllocator* _Al, StringListNode** _Ptr, StringListNode** c)
 	{
-		StringListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -660,7 +649,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -672,7 +661,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignIntMapNodeGuarded(IntMapNodeAllocator* _Al, IntMapNode** _Ptr, IntMapNode** c)
 	{
-		IntMapNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -686,7 +674,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -700,7 +688,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignParametersGuarded(ParametersAllocator* c, _pcuparameters* _Ptr, _pcuparameters* _Val)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -714,7 +701,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -746,7 +733,6 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void AssignPicconItemGuarded(PicconItemNodeAllocatorWrap* c, _picconitem* _Ptr, _picconitem* h)
 	{
-		_picconitem* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -760,14 +746,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignIntGuarded(IntListNodeAllocatorWrap* c, int* _Ptr, int* h)
 	{
-		int* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -781,7 +766,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -812,7 +797,6 @@ internal partial class Module1
 
 	internal unsafe static void CopyParametersGuardedSlot(ParametersAllocator* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -826,7 +810,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -888,7 +872,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignPicconItemNodeBlockGuarded(PicconItemNodeAllocator* c, PicconItemNode** _Ptr, PicconItemNode** h)
 	{
-		PicconItemNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -902,14 +885,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignIntListNodeBlockGuarded(IntListNodeAllocator* c, IntListNode** _Ptr, IntListNode** h)
 	{
-		IntListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -923,14 +905,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignStringListNodeBlockGuarded(StringListNodeAllocator* c, StringListNode** _Ptr, StringListNode** h)
 	{
-		StringListNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -944,14 +925,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignIntMapNodeBlockGuarded(IntMapNodeAllocator* c, IntMapNode** _Ptr, IntMapNode** h)
 	{
-		IntMapNode** ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -965,7 +945,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1010,7 +990,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignPicconItemNodeGuarded(PicconItemNodeAllocator* _Al, _picconitem* _Ptr, _picconitem* c)
 	{
-		_picconitem* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1024,14 +1003,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignIntNodeGuarded(IntListNodeAllocator* _Al, int* _Ptr, int* c)
 	{
-		int* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1045,7 +1023,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1072,7 +1050,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignPicconItemGuarded(PicconItemNodeAllocator* c, _picconitem* _Ptr, _picconitem* h)
 	{
-		_picconitem* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1086,14 +1063,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignIntGuarded(IntListNodeAllocator* c, int* _Ptr, int* h)
 	{
-		int* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1107,7 +1083,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1119,7 +1095,6 @@ internal partial class Module1
 
 	internal unsafe static void AssignParametersGuarded(ParametersAllocatorWrap* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1133,7 +1108,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
@@ -1153,7 +1128,6 @@ internal partial class Module1
 
 	internal unsafe static void CopyParametersGuardedC(ParametersAllocator* _Al, _pcuparameters* _Ptr, _pcuparameters* c)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1167,14 +1141,13 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
 
 	internal unsafe static void AssignParametersChecked(ParametersAllocator* c, _pcuparameters* _Ptr, _pcuparameters* h)
 	{
-		_pcuparameters* ptr = _Ptr;
 		bool flag = false;
 		try
 		{
@@ -1188,7 +1161,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete(ptr, _Ptr);
+				delete(_Ptr, _Ptr);
 			}
 		}
 	}
