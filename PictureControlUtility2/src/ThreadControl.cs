@@ -353,8 +353,7 @@ namespace PictureControlUtility2
             // Compared before ImageFilePath is replaced, so it tells whether the request reloads
             // the image already shown.
             bool isSameURI = vm.Properties.LoadingImageFilePath.Equals(vm.Properties.ImageFilePath);
-            PCURESULT p = PCURESULT.PCU_SUCCESS;
-            p = m_rome.CanLoadImageFile(vm.Properties.LoadingImageFilePath);
+            PCURESULT p = m_rome.CanLoadImageFile(vm.Properties.LoadingImageFilePath);
             if (p == PCURESULT.PCU_SUCCESS){
                 vm.Properties.PictureControlParameters.RecordedPictureControlVersion = 0;
                 vm.Properties.PreviewAdjustment.PreviewRotationDegree = 0;
